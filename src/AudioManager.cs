@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.Serialization;
+
+
+/// <summary>
+/// Has no fields or methods.
+/// </summary>
+public class AudioManager : MonoBehaviour
+{
+}

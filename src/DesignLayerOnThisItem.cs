@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker component with no members; only its presence on an object can matter.
+/// </summary>
+public class DesignLayerOnThisItem : MonoBehaviour {}

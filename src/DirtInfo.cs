@@ -1,0 +1,12 @@
+using Sirenix.OdinInspector;
+using UnityEngine;
+
+/// <summary>
+/// Data asset holding a dirt name and its amount.
+/// </summary>
+[CreateAssetMenu(fileName = "DirtInfo ", menuName = "ScriptableObjects/Dirt/DirtInfo")]
+public class DirtInfo : SerializedScriptableObject
+{
+	public readonly string DirtName;
+    public readonly float DirtAmount;
+}

@@ -1,0 +1,5 @@
+public enum InteractionMode
+{
+    Gameplay = 0,
+    BuildMode = 1,
+}

@@ -1,0 +1,5 @@
+public enum MoveAxis
+{
+    Vertical = 0,
+    Horizontal = 1
+}

@@ -1,0 +1,5 @@
+public enum NotificationPosition
+{
+    Top,
+    Middle,
+}

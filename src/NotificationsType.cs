@@ -1,0 +1,6 @@
+public enum NotificationsType
+{
+    Positive,
+    Negative,
+    Neutral
+}

@@ -1,0 +1,5 @@
+public enum PackageType
+{
+    Rectangle,
+    Square
+}

@@ -1,0 +1,5 @@
+public enum PhysicalForm
+{
+    Solid = 0,
+    Liquid = 1
+}

@@ -1,0 +1,8 @@
+public enum RecipeCategory
+{
+    All,
+    Chocolate,
+    Filling,
+    Icing,
+    Other
+}

@@ -1,0 +1,57 @@
+/// <summary>
+/// Explicit numbers identify each setting, so renaming is fine but renumbering is not.
+/// </summary>
+public enum SettingName
+{
+    QualitySetting = 0,
+    ShadowResolutionSetting = 1,
+    AntialiasingSetting = 2,
+    PostProcessingSetting = 3,
+    LimitFPSSetting = 4,
+    OutlineColorSetting = 5,
+    ShadowsSetting = 6,
+    TextureQualitySetting = 7,
+    VSync = 8,
+    MotionBlur = 9,
+    Bloom = 10,
+    DepthOfField = 11,
+    AmbientOcclusion = 12,
+    Contrast = 13,
+    Saturation = 14,
+    PostExposure = 15,
+    VolumetricCloudsSetting = 16,
+    MaxShadowDistance = 17,
+    Vignette = 18,
+    WhiteBalance = 19,
+    IndirectLight = 20,
+    ChromaticAberration = 21,
+    ScreenMode = 22,
+    Resolution = 23,
+    RightSidedCamera = 24,
+    Display = 25,
+    RainQuality = 26,
+    MasterVolume = 27,
+    MusicVolume = 28,
+    SoundVolume = 29,
+    FieldOfView = 30,
+    MouseSensitivity = 31,
+    Language = 32,
+    InvertCameraVerticalMovement = 33,
+    EnableShadows = 34,
+    UIVolume = 35,
+    PetNeeds = 36,
+    InvertInventory = 37,
+    VerticalPouring = 38,
+    EnableFPSLimiting = 39,
+    FPSLimitingAmount = 40,
+    ContactShadows = 41,
+    MicroShadow = 42,
+    GamepadGameplaySensitivity = 43,
+    GamepadUiSensitivity = 44,
+    GraphicsPreset = 45,
+    NotificationsTimeMultiplier = 46,
+    /// <summary>
+    /// Newest entry; continue numbering from 48.
+    /// </summary>
+    DisplayScreen = 47
+}

@@ -1,0 +1,5 @@
+public enum SettingsTabName
+{
+    GraphicsTab = 0,
+    GeneralTab = 1
+}

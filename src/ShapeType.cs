@@ -1,0 +1,14 @@
+public enum ShapeType
+{
+    None=0,
+    Current,
+    Round,
+    Bronze,
+    Colorful,
+    Silver,
+    Tiles,
+    GreenTiles,
+    Granite,
+    Marble,
+    Classic
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Concrete bool version, since the tree works with closed generic types.
+/// </summary>
+public class TaskUseItemOnItemBool : TaskUseItemOnItem<bool>
+{
+}

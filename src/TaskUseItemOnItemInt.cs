@@ -1,0 +1,6 @@
+/// <summary>
+/// Concrete int version, since the tree works with closed generic types.
+/// </summary>
+public class TaskUseItemOnItemInt : TaskUseItemOnItem<int>
+{
+}

@@ -1,0 +1,6 @@
+public enum UnitType
+{
+    None = 0,
+    Weight = 1,
+    Temperature = 2
+}
