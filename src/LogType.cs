@@ -1,0 +1,12 @@
+namespace ObbeRelLogger
+{
+    public enum LogType
+    {
+        Log,
+        Error,
+        Warning,
+        Message,
+        Info,
+        GameFlow
+    }
+}

@@ -1,0 +1,40 @@
+// Stand-in for UnityEngine.Application (Unity engine): version, language, a writable data folder and the log event.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public enum SystemLanguage
+    {
+        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese,
+        Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian,
+        Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish,
+        Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
+    }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static event LogCallback logMessageReceived;
+
+        public static string version { get; set; } = "1.0";
+        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        public static bool isPlaying => true;
+        public static bool isEditor => false;
+        public static string persistentDataPath
+        {
+            get
+            {
+                string path = Environment.GetEnvironmentVariable("GAME_DATA_PATH") ?? Path.Combine(Path.GetTempPath(), "chocolate-factory");
+                Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+        public static int targetFrameRate { get; set; } = -1;
+        public static void Quit() => quitRequested = true;
+        public static bool quitRequested { get; private set; }
+        public static void OpenURL(string url) { }
+
+        internal static void Send(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
+    }
+}

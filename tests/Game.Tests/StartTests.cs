@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using Logger = ObbeRelLogger.Logger;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class StartTests
+{
+    private class Probe : MonoBehaviour, IServiceLocatorComponent, IAwake, IStartable, IUpdateable
+    {
+        [ServiceLocatorComponent(true)] private Logger _logger;
+        public readonly List<string> Calls = new List<string>();
+        public ServiceLocator MyServiceLocator { get; set; }
+        public bool Enabled { get; set; } = true;
+        public Logger FoundLogger => _logger;
+        public void CustomAwake() => Calls.Add(_logger != null ? "awake" : "awake without logger");
+        public void CustomStart() => Calls.Add("start");
+        public void CustomUpdate() => Calls.Add("update");
+    }
+
+    // S1: the scene locator fills the members, then runs CustomAwake, CustomStart, CustomUpdate.
+    [Fact]
+    public void SceneLocatorStartsEveryComponentInOrder()
+    {
+        Probe probe = null;
+        FactoryScene.Build(scene => probe = scene.Add("Probe").AddComponent<Probe>());
+
+        Assert.Equal(new[] { "awake", "start" }, probe.Calls);
+        Assert.NotNull(probe.MyServiceLocator);
+        InputPlayer.Wait(2 * InputPlayer.FrameLength);
+        Assert.Equal(new[] { "awake", "start", "update", "update" }, probe.Calls);
+
+        probe.Enabled = false;
+        InputPlayer.Wait(InputPlayer.FrameLength);
+        Assert.Equal(4, probe.Calls.Count);
+    }
+
+    // S1 mistake: a component that already has a locator keeps it.
+    [Fact]
+    public void ComponentKeepsTheLocatorItAlreadyHas()
+    {
+        Probe probe = null;
+        ServiceLocator own = null;
+        FactoryScene.Build(scene =>
+        {
+            GameObject item = scene.Add("Item");
+            own = item.AddComponent<ServiceLocator>();
+            probe = item.AddComponent<Probe>();
+        });
+        Assert.Same(own, probe.MyServiceLocator);
+        ((IServiceLocatorComponent)probe).SetupServiceLocator(SceneServiceLocator.Instance);
+        Assert.Same(own, probe.MyServiceLocator);
+    }
+}
