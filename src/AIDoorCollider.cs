@@ -29,7 +29,7 @@ public class AIDoorCollider : MonoBehaviour, IStartable, IServiceLocatorComponen
 
     public void CustomStart()
     {
-        this.TryRegisterLogger();
+        ((ILogger)this).TryRegisterLogger();
         
         // Serialized references take precedence. Components on the same object are the fallback.
         if (_doorInfo == null) TryGetComponent(out _doorInfo);

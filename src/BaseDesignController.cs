@@ -68,7 +68,7 @@ public abstract class BaseDesignController : MonoBehaviour, IServiceLocatorCompo
 
     private void Start()
     {
-        this.TryRegisterLogger();
+        ((ILogger)this).TryRegisterLogger();
     }
 
     protected virtual void Update()

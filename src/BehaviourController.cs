@@ -42,7 +42,7 @@ public class BehaviourController : MonoBehaviour, IServiceLocatorComponent, ILog
 
     private void Awake()
     {
-        this.TryRegisterLogger();
+        ((ILogger)this).TryRegisterLogger();
         if (_behaviourTree == null)
             return;
 

@@ -4,6 +4,7 @@ using I2.Loc;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Manufacture;
 
 /// <summary>
 /// Recipe page of the handbook; lists recipes visible in the book, filtered by a category dropdown,

@@ -8,6 +8,7 @@ using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;
 using UnityEngine.Serialization;
+using LogType = ObbeRelLogger.LogType;
 
 /// <summary>
 /// Front end of the room restyling flow. It turns string choices from the selection UI into
@@ -108,7 +109,7 @@ public class CustomizationManager : MonoBehaviour, IServiceLocatorComponent, ISa
 
     private void Start()
     {
-        this.TryRegisterLogger();
+        ((ILogger)this).TryRegisterLogger();
     }
 
     public void ChangeShapeObject(Room room,CustomizableObjectType objectType, ShapeType shapeType)

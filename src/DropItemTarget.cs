@@ -4,6 +4,7 @@ using System.Linq;
 using ObbeRelLogger;
 using UnityEngine;
 using UnityEngine.Events;
+using LogType = ObbeRelLogger.LogType;
 
 /// <summary>
 /// Drop spot that holds carried items, locks their physics while attached and keeps their save
@@ -74,7 +75,7 @@ public class DropItemTarget : MonoBehaviour, IServiceLocatorComponent, IStartabl
     /// </summary>
     public void CustomStart()
     {
-        this.TryRegisterLogger();
+        ((ILogger)this).TryRegisterLogger();
 
         if (!isActiveAndEnabled)
         {

@@ -385,7 +385,7 @@ public class FormingPressFillingSpot : IngredientContainer, ICleanable
         base.CanBeInteractedWith(out failureReasons, itemInHand, itemInInteraction);
 
         // A broken spot rejects a syringe that is not in use.
-        if(itemInHand != null && itemInHand.TryGetServiceLocatorComponent<SyringePouringController>(out var syringePouringController, checkParentObject: true) 
+        if(itemInHand != null && itemInHand.TryGetServiceLocatorComponent<SyringePouringController>(out var syringePouringController, callInitInterfaces: true) 
             && syringePouringController != null && Failed && !syringePouringController.IsUsed)
         {
             failureReasons.Add(FailureReason.Broken);

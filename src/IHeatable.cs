@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using ObbeRelLogger;
 using UnityEngine;
+using LogType = ObbeRelLogger.LogType;
 
 /// <summary>
 /// Interface IHeatable: A heatable object.

@@ -3,6 +3,7 @@ using ObbeRelLogger;
 using JetBrains.Annotations;
 using Sirenix.Utilities;
 using UnityEngine;
+using LogType = ObbeRelLogger.LogType;
 
 public interface IPourable
 {

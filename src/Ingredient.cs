@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Manufacture;
 
 /// <summary>
 /// Base for items usable in recipes; subclasses add their own fields to the shared parameter set.

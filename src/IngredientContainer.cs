@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Manufacture;
 
 /// <summary>
 /// Holds ingredients with a shared Amount and an average temperature. Interface members are called

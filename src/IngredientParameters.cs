@@ -4,6 +4,7 @@ using System.Linq;
 using Ingredients;
 using Parameters;
 using UnityEngine;
+using Manufacture;
 
 /// <summary>
 /// One ingredient and the ingredients mixed into it, forming a tree through IngredientsInside.

@@ -5,7 +5,7 @@ using UnityEngine;
 /// Serializable so the values can be set in the Unity inspector per item.
 /// </summary>
 [Serializable]
-public struct ItemHologramSettingsStruct
+public struct ItemHologramSettings
 {
     public bool IsVertical;
     public float SnappingGridSize;

@@ -3,6 +3,7 @@ using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.Serialization;
 using DG.Tweening;
+using I2.Loc;
 
 /// <summary>
 /// An item killer
@@ -53,7 +54,7 @@ public class ItemKillerManager : MonoBehaviour, ILogger, IServiceLocatorComponen
         }
         else if (other.TryGetComponent<ItemServiceLocator>(out var item))
         {
-            if (!item.TryGetServiceLocatorComponent<VisualItemService>(out var visualItem, includeFamily: true))
+            if (!item.TryGetServiceLocatorComponent<VisualItemService>(out var visualItem, searchRecursively: true))
                 return;
             // Items on the "Hand" layer are skipped, so carrying an item across the boundary does
             // not teleport it or count as a throw.

@@ -21,7 +21,7 @@ namespace ObbeRelLogger
                 Debug.Log(line);
         }
 
-        public void Log(UnityEngine.LogType logType, string tag, object context, string message)
+        public void Log(UnityEngine.LogType logType, string tag, object context, string message, string details = "", string memberName = "")
         {
             Log(logType == UnityEngine.LogType.Error || logType == UnityEngine.LogType.Exception ? LogType.Error
                 : logType == UnityEngine.LogType.Warning ? LogType.Warning : LogType.Log, tag, context, message);

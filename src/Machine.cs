@@ -7,6 +7,7 @@ using I2.Loc;
 using Object;
 using UnityEngine;
 using ObbeRelLogger;
+using LogType = ObbeRelLogger.LogType;
 
 public abstract class Machine : MonoBehaviour, IAwake, IHasInfo, IUnlockable, IUpgradeable, IServiceLocatorComponent,
     IInteractable, IAIUsable, ILogger

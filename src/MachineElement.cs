@@ -7,6 +7,7 @@ using ObbeRelLogger;
 using UnityEngine;
 using UnityEngine.Events;
 using Object = UnityEngine.Object;
+using LogType = ObbeRelLogger.LogType;
 
 /// <summary>
 /// Base for machine controls: holds a clamped value, optional discrete steps, connected controllers

@@ -7,6 +7,7 @@ using System.Diagnostics;
 using UnityEngine;
 using UnityEngine.Events;
 using Debug = UnityEngine.Debug;
+using Manufacture;
 
 public class Melanger : MachineTriggerable
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using ObbeRelLogger;
 using UnityEngine;
+using LogType = ObbeRelLogger.LogType;
 
 /// <summary>
 /// Helper robot component. It reports status rows for the info panel, allows interaction only in

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using UnityEngine;
+using Manufacture;
 
 [Serializable]
 public class Order : IHasInfo
@@ -1040,7 +1041,7 @@ public class Order : IHasInfo
     {
         List<AdditionalInfoFieldContent> orderInfo = new List<AdditionalInfoFieldContent>();
 
-        if (!SceneServiceLocator.Instance.TryGetServiceLocatorComponent(out _visualsManager, throwErrorIfNotFound: false, logCreationIfNotFound: true))
+        if (!SceneServiceLocator.Instance.TryGetServiceLocatorComponent(out _visualsManager, callInitInterfaces: false, searchRecursively: true))
         {
             Debug.LogError($"_visualsManager is null");
             return orderInfo;

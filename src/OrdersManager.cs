@@ -5,6 +5,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UIElements;
+using Manufacture;
 
 public class OrdersManager : MonoBehaviour, IManager, IServiceLocatorComponent, IStartable, ISaveable<SaveData>, IUpdateable, ILogger, IPlayAudio
 {

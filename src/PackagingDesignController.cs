@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Utils;
 using System.Linq;
 using DG.Tweening;
-using Logger = Utils.Logger;
+using Logger = ObbeRelLogger.Logger;
 
 /// <summary>
 /// Design controller for packages: spawns the package prefab, tracks the space budget of placed

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ObbeRelLogger;
 using UnityEngine;
+using LogType = ObbeRelLogger.LogType;
 
 /// <summary>
 /// Class for managing progression. Has methods to unlock and lock upgrades and updates objects appropriately upon doing so, as well as
@@ -34,7 +35,7 @@ public class ProgressionManager : MonoBehaviour, IServiceLocatorComponent, ISave
 
     private void Awake()
     {
-        TryRegisterLogger();
+        ((ILogger)this).TryRegisterLogger();
         
         // All unlockable objects
         _unlockableObjects = FindObjectsByType<Unlockable>(FindObjectsSortMode.None).ToList();

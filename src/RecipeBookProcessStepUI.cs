@@ -1,4 +1,5 @@
 using UnityEngine;
+using Manufacture;
 
 public class RecipeBookProcessStepUI : MonoBehaviour
 {

@@ -5,6 +5,7 @@ using I2.Loc;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Manufacture;
 
 public class RecipeCalculator : MonoBehaviour, IServiceLocatorComponent
 {

@@ -23,9 +23,9 @@ public class TestDoorOpener : MonoBehaviour, IServiceLocatorComponent, IStartabl
                 if (target.transform.TryGetComponent(out ItemDetectable detectable))
                 {
                     // DoorInfo only has to exist; the action found next does the opening.
-                    if (detectable.MyServiceLocator.TryGetServiceLocatorComponent(out DoorInfo info, allowKinChildren: true, checkMyChildren: true))
+                    if (detectable.MyServiceLocator.TryGetServiceLocatorComponent(out DoorInfo info, callInitInterfaces: true, searchRecursively: true))
                     {
-                        if (detectable.MyServiceLocator.TryGetServiceLocatorComponent(out OpenCloseDoorAction openDoorAction, checkKindParents: false, checkMyChildren: true))
+                        if (detectable.MyServiceLocator.TryGetServiceLocatorComponent(out OpenCloseDoorAction openDoorAction, callInitInterfaces: false, searchRecursively: true))
                         {
                             // This opener's locator is passed for all three arguments.
                             openDoorAction.Perform(MyServiceLocator, MyServiceLocator, MyServiceLocator);

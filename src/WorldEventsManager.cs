@@ -5,6 +5,7 @@ using System.Linq;
 using ObbeRelLogger;
 using SaveSystem;
 using UnityEngine;
+using LogType = ObbeRelLogger.LogType;
 
 /// <summary>
 /// Draws world events at random by weight, filtered by reputation level, and runs each one on a

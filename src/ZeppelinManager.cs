@@ -2,6 +2,7 @@ using System.Collections;
 using DG.Tweening;
 using ObbeRelLogger;
 using UnityEngine;
+using LogType = ObbeRelLogger.LogType;
 
 /// <summary>
 /// Flies the shop and order zeppelins to their delivery points and back with DOTween sequences.

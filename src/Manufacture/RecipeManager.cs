@@ -4,6 +4,7 @@ using System.Linq;
 using ObbeRelLogger;
 using I2.Loc;
 using UnityEngine;
+using LogType = ObbeRelLogger.LogType;
 
 namespace Manufacture
 {

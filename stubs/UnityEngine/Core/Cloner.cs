@@ -27,7 +27,7 @@ namespace UnityEngine
             {
                 root = Build(source, map);
                 foreach (var pair in map.ToList())
-                    if (pair.Key is Component from && !(from is Transform)) CopyFields(from, pair.Value, map);
+                    if (pair.Key is Component from && (!(from is Transform) || from is RectTransform)) CopyFields(from, pair.Value, map);
             }
             finally { EngineLoop.Suspended = false; }
             root.name = source.name + "(Clone)";
@@ -47,7 +47,7 @@ namespace UnityEngine
 
         private static GameObject Build(GameObject source, Dictionary<object, object> map)
         {
-            var go = new GameObject(source.name) { tag = source.tag, layer = source.layer };
+            var go = new GameObject(source.name, source.transform is RectTransform ? new[] { typeof(RectTransform) } : Type.EmptyTypes) { tag = source.tag, layer = source.layer };
             map[source] = go;
             map[source.transform] = go.transform;
             go.transform.localPosition = source.transform.localPosition;
@@ -75,9 +75,7 @@ namespace UnityEngine
 
         private static bool IsSerialized(FieldInfo f)
         {
-            if (f.IsInitOnly || f.IsNotSerialized || f.IsLiteral) return false;
-            if (f.IsPublic) return true;
-            return f.GetCustomAttributes(true).Any(a => a is SerializeField || a is SerializeReference || a.GetType().Name == "OdinSerializeAttribute");
+            return SerializedFields.IsSerialized(f) || f.IsDefined(typeof(SerializeReference), true);
         }
 
         private static object CopyValue(object value, Dictionary<object, object> map)
@@ -102,7 +100,7 @@ namespace UnityEngine
                 }
             }
             Type type = value.GetType();
-            if (type.IsPrimitive || type.IsEnum || !type.IsSerializable || type.IsGenericType && !type.IsValueType) return value;
+            if (type.IsPrimitive || type.IsEnum || !type.IsSerializable || type.IsGenericType && !type.IsValueType && !(value is Events.UnityEventBase)) return value;
             object clone = type.IsValueType ? value : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))

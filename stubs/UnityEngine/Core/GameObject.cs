@@ -48,7 +48,9 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
+            if (type == typeof(RectTransform)) return RectTransform.Replace(this);
             var c = (Component)Activator.CreateInstance(type, true);
+            SerializedFields.FillDefaults(c);
             c.Attach(this);
             ComponentList.Add(c);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))

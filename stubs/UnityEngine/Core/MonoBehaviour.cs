@@ -30,6 +30,7 @@ namespace UnityEngine
         {
             var so = (ScriptableObject)System.Activator.CreateInstance(type, true);
             so.name = "";
+            SerializedFields.FillDefaults(so);
             EngineLoop.Call(so, "Awake");
             EngineLoop.Call(so, "OnEnable");
             return so;

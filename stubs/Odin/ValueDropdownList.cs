@@ -1,0 +1,18 @@
+// Stand-in for Sirenix.OdinInspector.ValueDropdownList (Odin Inspector): the labelled choices an inspector dropdown offers.
+using System.Collections.Generic;
+
+namespace Sirenix.OdinInspector
+{
+    public struct ValueDropdownItem<T>
+    {
+        public string Text;
+        public T Value;
+
+        public ValueDropdownItem(string text, T value) { Text = text; Value = value; }
+    }
+
+    public class ValueDropdownList<T> : List<ValueDropdownItem<T>>
+    {
+        public void Add(string text, T value) => Add(new ValueDropdownItem<T>(text, value));
+    }
+}
