@@ -31,10 +31,49 @@ public class InputPlayer
             case "wait":
                 Wait(Number(words, 1));
                 return true;
+            case "look":
+                Look(rest);
+                return true;
+            case "press":
+                Hold(rest, 0f);
+                return true;
+            case "hold":
+                Hold(string.Join(" ", words.Skip(1).SkipLast(1)), Number(words, words.Length - 1));
+                return true;
+            case "axis":
+                Player.SetAxis(string.Join(" ", words.Skip(1).SkipLast(1)), Number(words, words.Length - 1));
+                EngineLoop.RunFrame(FrameLength);
+                return true;
             default:
                 Console.WriteLine($"unknown input: {line}");
                 return true;
         }
+    }
+
+    private static Rewired.Player Player => Rewired.ReInput.players.GetPlayer(0);
+
+    /// <summary>Turns the player's camera to the named object, so the game's own selection picks it.</summary>
+    public static void Look(string objectName)
+    {
+        GameObject target = EngineLoop.AllGameObjects().FirstOrDefault(item => item.name == objectName && item.activeInHierarchy);
+        if (target == null || Camera.main == null)
+        {
+            Console.WriteLine($"nothing to look at: {objectName}");
+            return;
+        }
+        Collider collider = target.GetComponentInChildren<Collider>();
+        Camera.main.transform.LookAt(collider != null ? collider.bounds.center : target.transform.position);
+        EngineLoop.RunFrame(FrameLength);
+    }
+
+    /// <summary>Presses an action's button, holds it for the given seconds and lets it go.</summary>
+    public static void Hold(string action, float seconds)
+    {
+        Player.SetButton(action, true);
+        EngineLoop.RunFrame(FrameLength);
+        Wait(seconds);
+        Player.SetButton(action, false);
+        EngineLoop.RunFrame(FrameLength);
     }
 
     private static float Number(string[] words, int index) =>

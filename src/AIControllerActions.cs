@@ -63,7 +63,7 @@ public class AIControllerActions
             _aiController.MinItemInteractionDistance,
             _aiController.RotationSpeed,
             _aiController.MinAngleToFinishRotation,
-            onPickUpCallback: () =>
+            onItemPickedUp: () =>
             {
                 // Runs when the robot actually grabs the item, not when the command is queued, so
                 // the item's colliders and RVO obstacle stay active until pickup.
@@ -159,12 +159,12 @@ public class AIControllerActions
             _aiController.MinItemInteractionDistance,
             _aiController.RotationSpeed,
             _aiController.MinAngleToFinishRotation,
-            dropPointGetter: () => GetDropPoint(locationType, item),
-            onPickUpCallback: () =>
+            getTargetPosition: () => GetDropPoint(locationType, item),
+            onItemPickedUp: () =>
             {
                 ToggleCollidersAndObstacle(itemDataContainer, false);
             },
-            onDropCallback: () =>
+            onItemPutDown: () =>
             {
                 // Re-enables colliders and obstacle once the item is placed, undoing the pickup
                 // toggle; leaving this out would leave a dropped item non-solid and invisible to
@@ -205,8 +205,8 @@ public class AIControllerActions
             _aiController.MinItemInteractionDistance,
             _aiController.RotationSpeed,
             _aiController.MinAngleToFinishRotation,
-            dropPointGetter: () => GetDropPoint(locationType, item),
-            onDropCallback: () =>
+            getTargetPosition: () => GetDropPoint(locationType, item),
+            onItemPutDown: () =>
             {
                 ToggleCollidersAndObstacle(itemDataContainer, true);
             });
@@ -276,13 +276,13 @@ public class AIControllerActions
             _aiController.MinPlayerInteractionDistance,
             _aiController.RotationSpeed,
             _aiController.MinAngleToFinishRotation,
-            onPickUpCallback: () =>
+            onItemPickedUp: () =>
             {
                 // The callbacks here are the reverse of the other pickup methods: colliders go on
                 // at pickup and off at drop.
                 ToggleCollidersAndObstacle(itemDataContainer, true);
             },
-            onDropCallback: () =>
+            onItemPutDown: () =>
             {
                 ToggleCollidersAndObstacle(itemDataContainer, false);
             },
@@ -352,11 +352,11 @@ public class AIControllerActions
             _aiController.RotationSpeed,
             _aiController.MinAngleToFinishRotation,
             conditionCheck,
-            onPickUpCallback: () =>
+            onItemPickedUp: () =>
             {
                 ToggleCollidersAndObstacle(itemDataContainer, false);
             },
-            onDropCallback: () =>
+            onItemPutDown: () =>
             {
                 ToggleCollidersAndObstacle(itemDataContainer, true);
             },
@@ -477,7 +477,7 @@ public class AIControllerActions
                 _aiController.MinItemInteractionDistance,
                 _aiController.RotationSpeed,
                 _aiController.MinAngleToFinishRotation,
-                onPickUpCallback: () =>
+                onItemPickedUp: () =>
                 {
                     ToggleCollidersAndObstacle(mainItemDataContainer, false);
                 },
@@ -615,7 +615,7 @@ public class AIControllerActions
             _aiController.RotationSpeed,
             _aiController.MinAngleToFinishRotation,
             _aiController.CommandMovementSpeed,
-            onEndDelay: 0.1f);
+            minInteractionDistance: 0.1f);
 
         if (addToCommandQueue)
             _aiController.AddCommand(command);

@@ -1,5 +1,4 @@
 using UnityEngine;
-using static UnityHelpers.ExtendedDebug;
 
 /// <summary>
 /// Robot dock whose main controller toggles maintenance mode and which shows the robot's battery.
@@ -118,7 +117,7 @@ public class AIDockingStation : Machine, IStartable, IInteractable
                 // With movement unlocked, a command is queued to send the robot to the station.
                 _aiController.AddCreateCommandAction(() =>
                 {
-                    return _aiController.Actions.CallRobotToDockingStation(_aiUpgradeManager.DockingStation.transform);
+                    return _aiController.Actions.CallRobotToDockingStation();
                 });
             }
         }
@@ -153,7 +152,7 @@ public class AIDockingStation : Machine, IStartable, IInteractable
             string mntModeInfo = TranslationKeys.GetTranslation(TranslationKeys.AIPrefix, "Maintenance mode");
             string mntModeInfoValue = TranslationKeys.GetTranslation(TranslationKeys.GeneralPrefix, _aiController.IsInMaintenanceMode ? "On" : "Off");
             var mntModeContent = new AdditionalInfoFieldContent(mntModeInfo, mntModeInfoValue, 
-                color: _aiController.IsInMaintenanceMode ? _visualsManager.GetColor(ColorType.Success) : _visualsManager.GetColor(ColorType.Error));
+                valueColor: _aiController.IsInMaintenanceMode ? _visualsManager.GetColor(ColorType.Success) : _visualsManager.GetColor(ColorType.Error));
             additionList.Add(mntModeContent);
                 
             string energyInfo = TranslationKeys.GetTranslation(TranslationKeys.AIPrefix, "Battery status");
@@ -161,7 +160,7 @@ public class AIDockingStation : Machine, IStartable, IInteractable
             // error, e.g. 15 shows as warning.
             var energyValue = string.Format("{0:F0}%", _aiController.EnergyPercentage);
             var energyContent = new AdditionalInfoFieldContent(energyInfo, energyValue, 
-                color: _aiController.EnergyPercentage > 20 ? _visualsManager.GetColor(ColorType.Success) 
+                valueColor: _aiController.EnergyPercentage > 20 ? _visualsManager.GetColor(ColorType.Success) 
                     : _aiController.EnergyPercentage > 10 ? _visualsManager.GetColor(ColorType.Warning) 
                     : _visualsManager.GetColor(ColorType.Error));
             additionList.Add(energyContent);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using static UnityHelpers.ExtendedDebug;
 
 /// <summary>
 /// Plays docking, up/down movement and random machine sounds.

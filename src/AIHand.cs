@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityUtility.Services;
 
 public class AIHand : Hand
 {

@@ -6,8 +6,6 @@ using System.Linq;
 using JetBrains.Annotations;
 using Pathfinding.RVO;
 using UnityEngine;
-using UnityUtility.Services;
-using UnityUtility.UpdateSystem;
 
 // ReSharper disable IdentifierTypo
 
@@ -275,6 +273,6 @@ public class AIInteraction
     {
         // Availability is checked against HeldItem and ItemToInteractWith, so SetupActions must
         // assign those before this runs.
-        return actions.FirstOrDefault(action => action.Available(AICharacter.MyServiceLocator, HeldItem, ItemToInteractWith));
+        return actions.FirstOrDefault(action => action.Available(AICharacter, HeldItem, ItemToInteractWith));
     }
 }

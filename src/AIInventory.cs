@@ -2,8 +2,6 @@
 
 using System;
 using UnityEngine;
-using UnityUtility;
-using UnityUtility.Services;
 
 #endregion
 

@@ -61,7 +61,7 @@ public class AIUseItemOnItemAction : AIAction<int>
         {
             if (interactionItem.TryGetServiceLocatorComponent(out IAIUsable IAIUsable))
             {
-                valueToPass = IAIUsable.ValueForAI.GetValue();
+                valueToPass = System.Convert.ToInt32(IAIUsable.ValueForAI.GetValue());
             }
         }
 

@@ -128,7 +128,7 @@ public class AIUseItemWithBaseActionOnTargetAction : AIBaseAction
         }
         
         // Items with no AI value pass 0.
-        int valueToPass = IAIUsable.ValueForAI == null ? 0 : IAIUsable.ValueForAI.GetValue();
+        int valueToPass = IAIUsable.ValueForAI == null ? 0 : System.Convert.ToInt32(IAIUsable.ValueForAI.GetValue());
         // Only the action's type is forwarded, not the configured instance.
         var actionToPerformType = _actionToPerform.GetType();
 

@@ -324,11 +324,11 @@ public class AdditionalActions : MonoBehaviour, IServiceLocatorComponent, IWindo
         if (slider == null) return;
         if (text == null) return;
 
-        slider.minValue = commandMenuItem.AIUsable.GetMinValue();
-        slider.maxValue = commandMenuItem.AIUsable.GetMaxValue();
+        slider.minValue = Convert.ToSingle(commandMenuItem.AIUsable.GetMinValue());
+        slider.maxValue = Convert.ToSingle(commandMenuItem.AIUsable.GetMaxValue());
         // The value is set before any listener is attached, so no listener fires here. The initial
         // value is pushed to the action explicitly just below.
-        slider.value = commandMenuItem.AIUsable.GetValue();
+        slider.value = Convert.ToSingle(commandMenuItem.AIUsable.GetValue());
 
         var aiUsable = commandMenuItem.Action;
         // A Weight slider that starts at its minimum has nothing to move, so it is disabled and no

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using TMPro;
-using static UnityHelpers.ExtendedDebug;
 
 /// <summary>
 /// Dial gauge that shows a value as text and turns a needle to match.

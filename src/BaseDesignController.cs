@@ -1,11 +1,11 @@
 using System;
+using BELMETO.VirtualControllers;
 using Cinemachine;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using DG.Tweening;
 using I2.Loc;
-using PopSystem;
 
 /// <summary>
 /// Base for design modes: drives a dedicated virtual camera, highlights the element under the mouse

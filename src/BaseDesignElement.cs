@@ -1,3 +1,4 @@
+using BELMETO.VirtualControllers;
 using Rewired;
 using Sirenix.OdinInspector;
 using UnityEngine;

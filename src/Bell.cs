@@ -102,7 +102,7 @@ public class Bell : MonoBehaviour, IPlayAudio
 		if(_audioPlayer == null) { return; }
 		if(_audioSource == null) { return; }
 		if(_audioStorage == null) { return; }
-		this.PlayOneShotWithAudioSourceSetting(_audioPlayer, _audioSource, _audioStorage.GetRandomAudioEventVariant());
+		((IPlayAudio)this).PlayOneShotWithAudioSourceSetting(_audioPlayer, _audioSource, _audioStorage.GetRandomAudioEventVariant());
 	}
 
 	/// <summary>

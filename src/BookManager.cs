@@ -1,3 +1,4 @@
+using BELMETO.VirtualControllers;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.Events;

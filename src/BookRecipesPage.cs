@@ -70,8 +70,8 @@ public class BookRecipesPage : BaseBookPage
 
     public void Initialize(RecipeCategory recipeCategory)
     {
-        // None stands for all visible recipes rather than a category of its own.
-        if (recipeCategory == RecipeCategory.None)
+        // All stands for all visible recipes rather than a category of its own.
+        if (recipeCategory == RecipeCategory.All)
         {
             Initialize(_allRecipes);
             return;

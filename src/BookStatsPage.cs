@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Shared.SimpleServiceLocator.Scripts.Core;
 using UnityEngine;
 
 /// <summary>

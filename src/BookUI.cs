@@ -1,4 +1,3 @@
-using Shared.SimpleServiceLocator.Scripts.Core;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -220,7 +220,7 @@ public class Bowl : IngredientContainer, ITransformable, IControllableManually, 
         if (!_recipeManager.TryGetRecipe(IngredientsParameters, out recipeResult, 
                 out failureReasons,
                 out transferToIngredientsInside, 
-                PowerLevelStatus.Full,
+                PowerLevelStatus.Optimal,
                 checkConsistency, 
                 showNotifications,
                 checkOnlyBaseIngredients,
@@ -307,7 +307,7 @@ public class Bowl : IngredientContainer, ITransformable, IControllableManually, 
         {
             foreach (var ingredientParameter in IngredientsParameters)
             {
-                result.AddRange(ingredientParameter.ToContent(color: _parameterColor));
+                result.AddRange(ingredientParameter.ToContent(parameterColor: _parameterColor));
             }
 
             if (IngredientsParameters.Count > 1)

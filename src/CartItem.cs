@@ -1,4 +1,3 @@
-using Shared.SimpleServiceLocator.Scripts.Core;
 using TMPro;
 using UnityEngine;
 

@@ -22,7 +22,7 @@ public static class CommandCreator
         // return null.
         AssertNotNull(itemDataContainer, nameof(itemDataContainer));
 
-        if (locationType == LocationType.Unknown)
+        if (locationType == LocationType.None)
         {
             return null;
         }
@@ -86,7 +86,7 @@ public static class CommandCreator
     {
         AssertNotNull(itemDataContainer, nameof(itemDataContainer));
 
-        if (locationType == LocationType.Unknown)
+        if (locationType == LocationType.None)
         {
             return null;
         }
@@ -297,8 +297,8 @@ public static class CommandCreator
             return null;
         }
 
-        // Machines get their own interaction distance and time, and a long interaction instead of
-        // a click.
+        // Machines get their own interaction distance and a longer interaction time than
+        // an item; both use the primary interaction.
         bool isMachine = itemDataContainer.MyServiceLocator.TryGetServiceLocatorComponent(out Machine machine, true, true);
 
         float minInteractionDistance =
@@ -327,7 +327,7 @@ public static class CommandCreator
         AttachNodes(ref command,
             NodeCreator.TaskDebug(TranslationKeys.Translate(TranslationKeys.RobotUseItem, item)),
             NodeCreator.TaskInteractWith(itemDataContainer,
-                isMachine ? InteractionType.Long : InteractionType.Click), NodeCreator.TaskWait(interactionTime));
+                InteractionType.PrimaryInteraction), NodeCreator.TaskWait(interactionTime));
 
         if (isMachine)
         {
@@ -374,7 +374,7 @@ public static class CommandCreator
                 ExecutionTiming.Before, action),
             NodeCreator.TaskWait(interactionTime),
             NodeCreator.TaskUseItemOnItem(itemDataContainer, valueToPass, actionToPerform,
-                isMachine ? InteractionType.Long : InteractionType.Click),
+                InteractionType.PrimaryInteraction),
             NodeCreator.TaskWait(interactionTime * 0.5f),
             NodeCreator.TaskPerformAdditionalOperations(itemServiceLocator,
                 ExecutionTiming.End, ExecutionTiming.After, action),

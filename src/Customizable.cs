@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Cinemachine;
 using I2.Loc;
-using SaveSystem;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;
@@ -119,7 +118,7 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
         {
             Logger?.Log(LogType.Log, nameof(Customizable), this,
                     $"There's no any renderers.",
-                methodName: nameof(SetCurrentMaterial));
+                callingFunction: nameof(SetCurrentMaterial));
             return;
         }
 
@@ -203,7 +202,7 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
         {
             Logger?.Log(LogType.Log, nameof(Customizable), this,
                     $"There's no any renderers.",
-                methodName: nameof(SetNewMaterial));
+                callingFunction: nameof(SetNewMaterial));
             return;
         }
 
@@ -232,19 +231,19 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
         {
             if (_customizableObjectType != objectType) return;
             
-            // Empty cancels the preview: the materials captured at the start are put back and the
+            // None cancels the preview: the materials captured at the start are put back and the
             // shop entry is marked as the anchor with price 0.
-            if (type == MaterialType.Empty)
+            if (type == MaterialType.None)
             {
                 SetPreviousMaterial();
 
                 _customizationManager?.AssignMeToShopList(
                     _room,
                     _customizableObjectType, 
-                    isAnchor: true,
+                    currentStyle: true,
                     price: 0,
-                    reputationLevelNeeded: _materialContainer.GetReputationLevelOfMaterial(_viewedMaterialType),
-                    isBought: false
+                    reputationLevel: _materialContainer.GetReputationLevelOfMaterial(_viewedMaterialType),
+                    bought: false
                 );
                 
                 _viewedMaterialType = _currentMaterialType;
@@ -257,7 +256,7 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
             {
                 Logger?.Log(LogType.Log, nameof(Customizable), this,
                         $"There's no any renderers.",
-                    methodName: nameof(SetNewMaterial));
+                    callingFunction: nameof(SetNewMaterial));
                 return;
             }
             
@@ -284,11 +283,11 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
             // matches the applied type.
             _customizationManager?.AssignMeToShopList(
                 room: _room,
-                objectType: _customizableObjectType,
+                obj: _customizableObjectType,
                 price: CheckForPriceByMaterialType(_viewedMaterialType),
-                reputationLevelNeeded: _materialContainer.GetReputationLevelOfMaterial(_viewedMaterialType),
-                isAnchor: _viewedMaterialType == _currentMaterialType,
-                isBought: _boughtMaterialTypes.Contains(_viewedMaterialType));
+                reputationLevel: _materialContainer.GetReputationLevelOfMaterial(_viewedMaterialType),
+                currentStyle: _viewedMaterialType == _currentMaterialType,
+                bought: _boughtMaterialTypes.Contains(_viewedMaterialType));
         }
     }
 
@@ -371,7 +370,7 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
             _modelsContainer.GetPriceOfShape(_viewedShapeType),
             _modelsContainer.GetReputationLevelOfShape(_viewedShapeType),
             _viewedShapeType == _currentShapeType,
-            isBought: false
+            bought: false
         );
     }
     
@@ -453,7 +452,7 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
         {
             Logger?.Log(LogType.Log, nameof(Customizable), this,
                     $"There's no any renderers.",
-                methodName: nameof(GetPreviousMaterial));
+                callingFunction: nameof(GetPreviousMaterial));
             return;
         }
         
@@ -508,7 +507,7 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
             _modelsContainer.GetPriceOfShape(_currentShapeType), 
             _modelsContainer.GetReputationLevelOfShape(_currentShapeType),
             _viewedMaterialType == _currentMaterialType,
-            isBought: false
+            bought: false
         );
     }
 
@@ -582,7 +581,7 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
         {
             Logger?.Log(LogType.Log, nameof(Customizable), this,
                     $"There's no any renderers.",
-                methodName: nameof(SetPreviousMaterial));
+                callingFunction: nameof(SetPreviousMaterial));
             return;
         }
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Local.Coding.Extensions;
 
 /// <summary>
 /// Forwards to a material storage; the flag decides whether materials are matched by colour instead

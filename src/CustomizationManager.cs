@@ -181,7 +181,7 @@ public class CustomizationManager : MonoBehaviour, IServiceLocatorComponent, ISa
 
         if (UpdatePrice() > 0)
         {
-            this.PlayAudio(_audioPlayerPurchase, _audioSourcePurchase, _audioStoragePurchase);    
+            ((IPlayAudio)this).PlayAudio(_audioPlayerPurchase, _audioSourcePurchase, _audioStoragePurchase);    
         }
         
         _itemsToBuy.Clear();

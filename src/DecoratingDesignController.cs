@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 using I2.Loc;
-using SweetSugar.Scripts.System.ServiceLocatorSystem;
 using UnityEngine;
 using UnityEngine.Events;
 using Random = UnityEngine.Random;

@@ -19,7 +19,7 @@ public class DecorationInBox : MonoBehaviour,  IServiceLocatorComponent
     {
         if (MyServiceLocator.TryGetComponent(out ItemDataContainer dataContainer))
         {
-            _warehouseManager.AddItemToInventory(dataContainer, addToSave: true);
+            _warehouseManager.AddItemToInventory(dataContainer, refreshInventory: true);
         }
     }
 
@@ -27,7 +27,7 @@ public class DecorationInBox : MonoBehaviour,  IServiceLocatorComponent
     {
         if (MyServiceLocator.TryGetComponent(out ItemDataContainer dataContainer))
         {
-            _warehouseManager.RemoveItemFromInventory(dataContainer, addToSave: true);
+            _warehouseManager.RemoveItemFromInventory(dataContainer, refreshInventory: true);
         }
     }
 

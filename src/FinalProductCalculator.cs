@@ -24,7 +24,7 @@ public static class FinalProductCalculator
             }
             else if (IngredientUtilities.TryGetIngredientParameterForType(order.OrderParameters, IngredientType.Chocolate, out IngredientParameters chocolateIngredientParameters))
             {
-                orderProducts.Add(new IngredientParameters(chocolateIngredientParameters, quality: false));
+                orderProducts.Add(new IngredientParameters(chocolateIngredientParameters, calculateQuality: false));
             }
         }
 

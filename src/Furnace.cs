@@ -10,6 +10,7 @@ using UnityEngine;
 /// </summary>
 public class Furnace : MachineTriggerable, IPlayAudio
 {
+    private const string LOG_NOTIFICATION = "[Notification] ";
     [SerializeField]
     private DoorInfo _furnaceDoor;
     [SerializeField]

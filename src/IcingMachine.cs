@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
-using AudioSystem;
 using DG.Tweening;
 using System;
-using Agents;
-using Items;
 using UnityEngine.Rendering;
 
 public class IcingMachine : Machine
@@ -721,7 +718,7 @@ public class IcingMachine : Machine
                         string upgradeLabel = TranslationKeys.GetTranslation(TranslationKeys.UnlocksPrefix, upgrade.ToString());
                         string upgradeContent = TranslationKeys.GetTranslation(TranslationKeys.GeneralPrefix, _progressionManager.IsUnlocked(upgrade) ? "Installed" : "Missing");
                         AdditionalInfoFieldContent content = new(upgradeLabel, upgradeContent, 
-                            contentColor: _progressionManager.IsUnlocked(upgrade) ? _successColor : _errorColor);
+                            valueColor: _progressionManager.IsUnlocked(upgrade) ? _successColor : _errorColor);
                         
                         if(_progressionManager.IsUnlocked(upgrade)) info.Add(content);
                     }

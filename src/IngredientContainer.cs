@@ -259,7 +259,7 @@ public class IngredientContainer : MonoBehaviour, IFillable, IPourable, IHasInfo
         }
 
         ItemDataActionStatData data = new ItemDataActionStatData(itemDataContainer.ItemData.Guid);
-        _ = _statsManager.AddStat(_emptyStat, data);
+        _statsManager.AddStat(_emptyStat, data);
     }
 
     protected virtual void OnDisable()
@@ -773,7 +773,7 @@ public class IngredientContainer : MonoBehaviour, IFillable, IPourable, IHasInfo
 
             foreach (var ingredientSave in save.IngredientsSaveData)
             {
-                IngredientParameters ingredient = new IngredientParameters(ingredientSave.ConvertToIngredientParameters(), false, isGeneratedOnInitialization: true);
+                IngredientParameters ingredient = new IngredientParameters(ingredientSave.ConvertToIngredientParameters(), false, calculateQuality: false);
                 IngredientsParameters.Add(ingredient);
             }
 

@@ -10,4 +10,5 @@ public enum ItemType
     Butter = 7,
     Salt = 8,
     LemonZest = 9,
+    Disk = 10,
 }

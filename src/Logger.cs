@@ -10,7 +10,7 @@ namespace ObbeRelLogger
     {
         public ServiceLocator MyServiceLocator { get; set; }
 
-        public void Log(LogType logType, string tag, object context, string message)
+        public void Log(LogType logType, string tag, object context, string message, string details = "", string callingFunction = "")
         {
             string line = $"[{tag}] {message}";
             if (logType == LogType.Error)
@@ -21,10 +21,14 @@ namespace ObbeRelLogger
                 Debug.Log(line);
         }
 
-        public void Log(UnityEngine.LogType logType, string tag, object context, string message, string details = "", string memberName = "")
+        public void Log(UnityEngine.LogType logType, string tag, object context, string message, string details = "", string callingFunction = "")
         {
             Log(logType == UnityEngine.LogType.Error || logType == UnityEngine.LogType.Exception ? LogType.Error
-                : logType == UnityEngine.LogType.Warning ? LogType.Warning : LogType.Log, tag, context, message);
+                : logType == UnityEngine.LogType.Warning ? LogType.Warning : LogType.Log, tag, context, message, details, callingFunction);
         }
+
+        public void Log(UnityEngine.LogType logType, object context, string message) => Log(logType, context?.GetType().Name, context, message);
+
+        public void Log(UnityEngine.LogType logType, string message) => Log(logType, "Log", null, message);
     }
 }

@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Data;
 using I2.Loc;
-using Object;
 using UnityEngine;
 using ObbeRelLogger;
 using LogType = ObbeRelLogger.LogType;
@@ -277,9 +275,9 @@ public abstract class Machine : MonoBehaviour, IAwake, IHasInfo, IUnlockable, IU
 
         foreach (var unlockable in _unlockables)
         {
-            // UnlockType.none and hidden upgrades never appear as possible upgrades in the info
+            // UnlockType.None and hidden upgrades never appear as possible upgrades in the info
             // panel.
-            if (unlockable.UnlockType == UnlockType.none)
+            if (unlockable.UnlockType == UnlockType.None)
                 continue;
             
             if (_hiddenUpgrades.Contains(unlockable.UnlockType))
@@ -461,7 +459,7 @@ public abstract class Machine : MonoBehaviour, IAwake, IHasInfo, IUnlockable, IU
             percentage = Mathf.Abs(100 - _maintenanceController.DamageLevel);
             var optimalTechnicalStatusField = new AdditionalInfoFieldContent(TranslationKeys.Translate(TranslationKeys.TechnicalStatus),
             $"{TranslationKeys.GetTranslation(TranslationKeys.GeneralPrefix, _maintenanceController.TechnicalStatus.ToString())} ({percentage:F0}%)",
-            color: color);
+            valueColor: color);
             
             result.Add(optimalTechnicalStatusField);
         }
@@ -469,7 +467,7 @@ public abstract class Machine : MonoBehaviour, IAwake, IHasInfo, IUnlockable, IU
         {
             var defaultTechnicalStatusField = new AdditionalInfoFieldContent(TranslationKeys.Translate(TranslationKeys.TechnicalStatus),
             $"{TranslationKeys.GetTranslation(TranslationKeys.GeneralPrefix, TechnicalStatus.Operational.ToString())} ({100:F0}%)",
-            color: _successColor);
+            valueColor: _successColor);
             
             result.Add(defaultTechnicalStatusField);
         }
@@ -497,7 +495,7 @@ public abstract class Machine : MonoBehaviour, IAwake, IHasInfo, IUnlockable, IU
                         var upgradeField = new AdditionalInfoFieldContent(
                             TranslationKeys.GetTranslation(TranslationKeys.UnlocksPrefix, upgradeType.ToString()),
                             TranslationKeys.GetTranslation(TranslationKeys.GeneralPrefix, _progressionManager.IsUnlocked(upgradeType) ? "Installed" : "Missing"),
-                            color: _progressionManager.IsUnlocked(upgradeType) ? _successColor : _errorColor);
+                            valueColor: _progressionManager.IsUnlocked(upgradeType) ? _successColor : _errorColor);
                     
                         result.Add(upgradeField);
                     }

@@ -1,5 +1,3 @@
-using BELMETO.Machines;
-using BELMETO.Services;
 using BELMETO.VirtualControllers;
 using UnityEngine;
 

@@ -1,4 +1,5 @@
 using DG.Tweening;
+using BELMETO.VirtualControllers;
 using Rewired;
 using UnityEngine;
 

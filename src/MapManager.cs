@@ -1,4 +1,3 @@
-using Particles;
 using UnityEngine;
 using UnityEngine.UI;
 

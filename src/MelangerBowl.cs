@@ -162,13 +162,13 @@ public class MelangerBowl : IngredientContainer, ITransformable, IUnlockable
         {
             // On failure the temperature is pushed off the machine setting by a percentage of it,
             // times a multiplier; e.g. 50 degrees, 10 percent and multiplier -1 give 45.
-            float machineTemperature = _melanger.GetTemperature(setInMachine: true);
+            float machineTemperature = _melanger.GetTemperature(log: true);
 
             ingredient.SetTemperature(hasFailed
                 ? machineTemperature + Utilities.GetValueFromPercentage(machineTemperature, percentageModificationTemperature) * temperatureDifferenceMultiplier
-                : machineTemperature, alwaysOverride: false);
+                : machineTemperature, keepMinMaxTemperature: false);
 
-            Consistency machineConsistency = _melanger.GetConsistency(setInMachine: true);
+            Consistency machineConsistency = _melanger.GetConsistency(log: true);
 
             // Consistency can only rise here: the machine setting replaces the ingredient's only
             // if it is higher.
@@ -276,11 +276,11 @@ public class MelangerBowl : IngredientContainer, ITransformable, IUnlockable
             return false;
         }
 
-        // Power level defaults to Normal without a melanger, but the two lines below still call
+        // Power level defaults to Optimal without a melanger, but the two lines below still call
         // into it.
-        PowerLevelStatus powerLevelStatus = _melanger != null ? _melanger.CurrentPowerLevelStatus : PowerLevelStatus.Normal;
-        Consistency machineConsistency = _melanger.GetConsistency(setInMachine: true);
-        float machineTemperature = _melanger.GetTemperature(setInMachine: true);
+        PowerLevelStatus powerLevelStatus = _melanger != null ? _melanger.CurrentPowerLevelStatus : PowerLevelStatus.Optimal;
+        Consistency machineConsistency = _melanger.GetConsistency(log: true);
+        float machineTemperature = _melanger.GetTemperature(log: true);
 
         // Machine consistency and temperature are passed only when checking against machine
         // settings; Unlimited and -1 are passed otherwise.
@@ -353,11 +353,11 @@ public class MelangerBowl : IngredientContainer, ITransformable, IUnlockable
             }
         }
 
-        recipeResult.SetTemperature(_melanger.GetTemperature(setInMachine: true), alwaysOverride: false);
+        recipeResult.SetTemperature(_melanger.GetTemperature(log: true), keepMinMaxTemperature: false);
 
         // The recipe is copied so the shared recipe object is not changed by amount or quality
         // below.
-        IngredientParameters ingredientParameters = new IngredientParameters(recipeResult, setAsStartSetting: false);
+        IngredientParameters ingredientParameters = new IngredientParameters(recipeResult);
 
         if (transferToIngredientsInside)
         {
@@ -376,8 +376,8 @@ public class MelangerBowl : IngredientContainer, ITransformable, IUnlockable
         ingredientParameters.Quality = IngredientUtilities.GetAverageQuality(IngredientsParameters);
 
         // Quality starts as the average of the inputs, then moves one step: down on failure unless
-        // already VeryBad, up when power level exceeds 3.
-        if (shouldFail && ingredientParameters.Quality > IngredientQuality.VeryBad)
+        // already Defective, up when power level exceeds 3.
+        if (shouldFail && ingredientParameters.Quality > IngredientQuality.Defective)
         {
             ingredientParameters.Quality--;
         }
@@ -463,9 +463,7 @@ public class MelangerBowl : IngredientContainer, ITransformable, IUnlockable
     public override bool CanBeInteractedWith(out HashSet<FailureReason> failureReasons, ServiceLocator caller = null,
         ServiceLocator itemInHand = null, ServiceLocator itemInInteraction = null)
     {
-        // The base call does not receive caller, and itemInHand is passed first; the final
-        // argument is null.
-        base.CanBeInteractedWith(out failureReasons, itemInHand, itemInInteraction, null);
+        base.CanBeInteractedWith(out failureReasons, caller, itemInHand, itemInInteraction);
 
         if (_melanger != null && _melanger.IsWorking)
         {

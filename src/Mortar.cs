@@ -291,9 +291,9 @@ public class Mortar : IngredientContainer, ITransformable, IControllableManually
         else
         {
             foreach (var ingredient in IngredientsParameters) {
-                // A single ingredient shows only basic fields; totals are added below when there
-                // are several.
-                resultInfo.AddRange(ingredient.ToContent(valueColor: _parameterColor, onlyBasic:IngredientsParameters.Count == 1));
+                // A single ingredient shows its temperature in its own row; totals are added below
+                // when there are several.
+                resultInfo.AddRange(ingredient.ToContent(parameterColor: _parameterColor, showTemperature: IngredientsParameters.Count == 1));
             }
 
             if (IngredientsParameters.Count > 1)
@@ -365,7 +365,7 @@ public class Mortar : IngredientContainer, ITransformable, IControllableManually
             return;
         }
 
-        var content = $"{ingredientType}: {ingredientConsistency.ToLower()}\n";
+        var content = $"{ingredientType}: {((string)ingredientConsistency).ToLower()}\n";
         
         consistencyChangedNotification.Append(content);
     }

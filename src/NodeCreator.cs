@@ -53,6 +53,23 @@ public static class NodeCreator
         return task;
     }
 
+    public static TaskUseItemOnItem<T> TaskUseItemOnItem<T>(ItemDataContainer itemDataContainer, T valueToPass, Type actionToPerform, InteractionType interactionType = InteractionType.PrimaryInteraction) where T : IComparable<T>
+    {
+        TaskUseItemOnItem<T> task = ScriptableObject.CreateInstance<TaskUseItemOnItem<T>>();
+        // The held item is used on the target, which may be an item or a machine.
+        task.SetupNode(itemDataContainer, AIAnimationType.UseMachine, valueToPass, actionToPerform, interactionType, true, new List<AIFunctionType> { AIFunctionType.ItemInteraction, AIFunctionType.MachineInteraction });
+
+        return task;
+    }
+
+    public static TaskUseItem<T> TaskUseItem<T>(T valueToPass, IUsableByAI usableByAI)
+    {
+        TaskUseItem<T> task = ScriptableObject.CreateInstance<TaskUseItem<T>>();
+        task.SetupNode(valueToPass, AIAnimationType.UseMachine, usableByAI, true, new List<AIFunctionType> { AIFunctionType.MachineInteraction });
+
+        return task;
+    }
+
     public static TaskRotateTowards TaskRotateTowards(Func<Vector3?> getTargetPosition, float rotationSpeed, float minAngleToAccept, bool canInterruptByFailure = true)
     {
         TaskRotateTowards task = ScriptableObject.CreateInstance<TaskRotateTowards>();
@@ -64,9 +81,9 @@ public static class NodeCreator
     public static TaskWait TaskWait(float waitTime, bool turnOnMaintenanceMode = false, Func<bool> conditionCheck = null)
     {
         TaskWait task = ScriptableObject.CreateInstance<TaskWait>();
-        // turnOffWhenDone is false and onItemPutDown is null; only the wait time, the maintenance
+        // It cannot interrupt by failure and keeps its own functions; only the wait time, the maintenance
         // flag and the condition come from the caller.
-        task.SetupNode(waitTime, turnOffWhenDone: false, onItemPutDown: null, turnOnMaintenanceMode, conditionCheck);
+        task.SetupNode(waitTime, canInterruptByFail: false, requiredFeatures: null, turnOnMaintenanceMode, conditionCheck);
 
         return task;
     }
@@ -83,7 +100,7 @@ public static class NodeCreator
     {
         TaskToggleColliders task = ScriptableObject.CreateInstance<TaskToggleColliders>();
         // An empty list puts this task under no AIFunctionType.
-        task.SetupNode(collidersToToggle, state, canInterruptByFailure: true, new List<AIFunctionType>{});
+        task.SetupNode(collidersToToggle, state, canInterruptByFail: true, new List<AIFunctionType>{});
 
         return task;
     }
@@ -91,7 +108,7 @@ public static class NodeCreator
     public static TaskPutDown TaskPutDown(Func<Vector3?> getTargetPosition, Action onItemPutDown = null)
     {
         TaskPutDown task = ScriptableObject.CreateInstance<TaskPutDown>();
-        task.SetupNode(getTargetPosition, canInterruptByFailure: true, onItemPutDown, new List<AIFunctionType> { AIFunctionType.ItemInteraction });
+        task.SetupNode(getTargetPosition, canInterruptByFail: true, onItemPutDown, new List<AIFunctionType> { AIFunctionType.ItemInteraction });
 
         return task;
     }
@@ -118,7 +135,7 @@ public static class NodeCreator
     public static TaskMaintenanceMode TaskMaintenanceMode(bool stateToSet, bool playAnimation = true)
     {
         TaskMaintenanceMode task = ScriptableObject.CreateInstance<TaskMaintenanceMode>();
-        task.SetupNode(stateToSet, turnOffWhenDone: false, onItemPutDown: null, playAnimation);
+        task.SetupNode(stateToSet, canInterruptByFail: false, requiredFeatures: null, playAnimation);
 
         return task;
     }

@@ -23,7 +23,7 @@ public class Nougat : MonoBehaviour, IAI, IServiceLocatorComponent, IInteractabl
     
     private ShowAdditionalInfo _showAdditionalInfo;
     
-    [ServiceLocatorComponent(true, false)]
+    [field: ServiceLocatorComponent(true, false)]
     public Logger Logger { get; set; }
 
     public ServiceLocator MyServiceLocator { get; set; }
@@ -64,13 +64,13 @@ public class Nougat : MonoBehaviour, IAI, IServiceLocatorComponent, IInteractabl
             bool maintenanceModeIsEnabled = _aiController.IsInMaintenanceMode || _aiController.IsInTemporaryMaintenanceMode;
             AdditionalInfoFieldContent maintenanceModeStatus = new AdditionalInfoFieldContent(TranslationKeys.GetTranslation<string>(TranslationKeys.AIPrefix, "Maintenance mode"), 
                 TranslationKeys.GetTranslation<string>(TranslationKeys.GeneralPrefix, maintenanceModeIsEnabled ? "On" : "Off"),
-                foregroundColor: maintenanceModeIsEnabled ? _visualsManager.GetColor(ColorType.Success) : _visualsManager.GetColor(ColorType.Error));
+                valueColor: maintenanceModeIsEnabled ? _visualsManager.GetColor(ColorType.Success) : _visualsManager.GetColor(ColorType.Error));
             additionalInfoFieldContents.Add(maintenanceModeStatus);
         
             // Battery Status
             AdditionalInfoFieldContent batteryState = new AdditionalInfoFieldContent(TranslationKeys.GetTranslation<string>(TranslationKeys.AIPrefix, "Battery status"),
                 $"{_aiController.EnergyPercentage:F0}%",
-                foregroundColor: _aiController.EnergyPercentage > 20 ? _visualsManager.GetColor(ColorType.Success) : _aiController.EnergyPercentage > 10 ? _visualsManager.GetColor(ColorType.Warning) : _visualsManager.GetColor(ColorType.Error));
+                valueColor: _aiController.EnergyPercentage > 20 ? _visualsManager.GetColor(ColorType.Success) : _aiController.EnergyPercentage > 10 ? _visualsManager.GetColor(ColorType.Warning) : _visualsManager.GetColor(ColorType.Error));
             // Battery color is success above 20, warning above 10 and error at 10 or below. For
             // example, 15.4 is shown as "15%" in warning color.
             additionalInfoFieldContents.Add(batteryState);
@@ -92,7 +92,7 @@ public class Nougat : MonoBehaviour, IAI, IServiceLocatorComponent, IInteractabl
                 {
                     AdditionalInfoFieldContent functionStatus = new AdditionalInfoFieldContent(TranslationKeys.GetTranslation<string>(TranslationKeys.AIFunctionTypePrefix, function.ToString()), 
                         TranslationKeys.GetTranslation<string>(TranslationKeys.GeneralPrefix, _aiUpgradeManager.IsFunctionUnlocked(function) ? "Installed" : "Missing"),
-                        foregroundColor: _aiUpgradeManager.IsFunctionUnlocked(function) ? _visualsManager.GetColor(ColorType.Success) : _visualsManager.GetColor(ColorType.Error));
+                        valueColor: _aiUpgradeManager.IsFunctionUnlocked(function) ? _visualsManager.GetColor(ColorType.Success) : _visualsManager.GetColor(ColorType.Error));
                     additionalInfoFieldContents.Add(functionStatus);
                 }
             }

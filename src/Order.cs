@@ -539,12 +539,12 @@ public class Order : IHasInfo
 
         // Chocolate is built from the recipe with its parameters kept, not its contents;
         // SetWeightOfChocolate later matches these against the recipe components.
-        IngredientParameters chocolate = new IngredientParameters(chocolateRecipe, keepIngredientsInside: false, keepParameters: true);
+        IngredientParameters chocolate = new IngredientParameters(chocolateRecipe) { IngredientsInside = new ObservableList<IngredientParameters>() };
         chocolate.TrySetParameterValue(ParameterType.IsCrystallized, true);
         chocolate.TrySetParameterValue(ParameterType.IsTempered, true);
         chocolate.Quality = _quality;
 
-        targetIngredientParameters.AddToIngredientsInside(chocolate, false, ignoreChecking: true);
+        targetIngredientParameters.AddToIngredientsInside(chocolate, false);
 
         _logger?.Log(ObbeRelLogger.LogType.Info, "Order", this, $"Chocolate has been added to order");
     }
@@ -653,17 +653,12 @@ public class Order : IHasInfo
 
         IngredientParameters orderIngredient = new IngredientParameters(
             type: ingredientType,
-            ingredientUseType: ingredientUseType,
+            useType: ingredientUseType,
             quality: ingredientQuality,
             consistency: _recipeManager != null ? _recipeManager.GetConsistencyForType(ingredientType) : Consistency.Whole,
             physicalForm: _recipeManager != null ? _recipeManager.GetPhysicalFormForType(ingredientType) : PhysicalForm.Solid,
             amount: amount, 
-            tempStepValue: 0, 
-            tempStepsAmount: 0, 
-            maxThreshold: 200f, 
-            minTemperature: null,
-            keepIngredientsInside: false, 
-            keepParameters: true
+            maxTemperature: 200f
             );
 
         // The first ingredient added becomes the root of the order tree; GenerateOrder therefore
@@ -685,16 +680,16 @@ public class Order : IHasInfo
             {
                 if (IngredientUtilities.TryGetIngredientParameterForType(targetIngredientParameters, IngredientType.Chocolate, out IngredientParameters chocolateParameters))
                 {
-                    chocolateParameters.AddToIngredientsInside(orderIngredient, false, ignoreChecking: ignoreCheckingTheMixtureIngredient);
+                    chocolateParameters.AddToIngredientsInside(orderIngredient, false);
                 }
                 else
                 {
-                    finalProductParameters.AddToIngredientsInside(orderIngredient, false, ignoreChecking: ignoreCheckingTheMixtureIngredient);
+                    finalProductParameters.AddToIngredientsInside(orderIngredient, false);
                 }
             }
             else
             {
-                targetIngredientParameters.AddToIngredientsInside(orderIngredient, false, ignoreChecking: ignoreCheckingTheMixtureIngredient);
+                targetIngredientParameters.AddToIngredientsInside(orderIngredient, false);
             }
         }
 
@@ -1096,7 +1091,7 @@ public class Order : IHasInfo
             }
         }
 
-        if (_orderParameters.TryGetParameterValue(ParameterType.FinalProductType, out FinalProductType finalProductType, debugError: false))
+        if (_orderParameters.TryGetParameterValue(ParameterType.FinalProductType, out FinalProductType finalProductType))
         {
             key = TranslationKeys.IngredientsProductType;
             string finalProductValue = (string)TranslationKeys.GetTranslation(TranslationKeys.IngredientsProductTypePrefix, finalProductType.ToString());

@@ -485,12 +485,12 @@ public class OrdersManager : MonoBehaviour, IManager, IServiceLocatorComponent, 
                 _statsManager.AddStat(_allCustomersAchievement);
             }
             
-            IActionStatData data = new IntActionStatData(CompletedOrders());
+            AActionStatData data = new IntActionStatData(CompletedOrders());
             _statsManager.AddStat(_ordersCount, data);
 
             if (isOnTime)
             {
-                IActionStatData onTimeData = new IntActionStatData(CompletedOrdersOnTime());
+                AActionStatData onTimeData = new IntActionStatData(CompletedOrdersOnTime());
                 _statsManager.AddStat(_ordersOnTimeCount, onTimeData);
             }
             

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using BELMETO.VirtualControllers;
 using UnityEngine;
 
 /// <summary>

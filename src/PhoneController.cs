@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BELMETO.Services;
 using Sirenix.Utilities;
 using UnityEngine;
 

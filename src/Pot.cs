@@ -766,7 +766,7 @@ public class Pot : Bowl, IHeatable, IPlayAudio
 
         // Burning goes ahead if at least one ingredient is not bad-quality waste.
         return IngredientsParameters.Any(ingredient =>
-            !(ingredient.UseType == IngredientUseType.Waste && ingredient.Quality == IngredientQuality.Bad));
+            !(ingredient.UseType == IngredientUseType.Waste && ingredient.Quality == IngredientQuality.Defective));
     }
 
     // HEATER
@@ -861,7 +861,7 @@ public class Pot : Bowl, IHeatable, IPlayAudio
                 fields.Add(
                 new AdditionalInfoFieldContent(TranslationKeys.IngredientsTemperature,
                                                TextFormater.FormatTemperature(avgTemp),
-                                               color: avgTemp >= _errorTemperatureThreshold ? _errorColor : (avgTemp >= _warningTemperatureThreshold ? _warningColor : _defaultColor)));
+                                               valueColor: avgTemp >= _errorTemperatureThreshold ? _errorColor : (avgTemp >= _warningTemperatureThreshold ? _warningColor : _defaultColor)));
             }
                 
             else
@@ -881,7 +881,7 @@ public class Pot : Bowl, IHeatable, IPlayAudio
                         IsValidRecipeAvailable
                             ? TranslationKeys.Yes
                             : TranslationKeys.No,
-                        color: IsValidRecipeAvailable
+                        valueColor: IsValidRecipeAvailable
                             ? _successColor
                             : _errorColor
                         )

@@ -1,4 +1,3 @@
-using ObbeRel.Finals;
 using I2.Loc;
 using System;
 using System.Collections.Generic;
@@ -123,8 +122,8 @@ public class PressForm : IngredientContainer, ITransformable, ICleanable
         // discarded rather than pressed.
         if (Amount.Value < _minAmountToTransform)
         {
-            ClearIngredients();
-            RefreshAmount();
+            ((ITransformable)this).ClearIngredients();
+            ((ITransformable)this).RefreshAmount();
 
             return;
         }
@@ -145,7 +144,7 @@ public class PressForm : IngredientContainer, ITransformable, ICleanable
                     _notificationsSystem.SendNotificationFailureReasons(FailureReason.MoreThanOneTypeOfChocolate);
                 }
 
-                ClearIngredients();
+                ((ITransformable)this).ClearIngredients();
 
                 IngredientParameters defectiveChocolateParameters = new(IngredientType.UnusableMass,
                                                                         IngredientUseType.Waste,
@@ -157,7 +156,7 @@ public class PressForm : IngredientContainer, ITransformable, ICleanable
                                                                         IngredientsParameters, false, true);
                 IngredientsParameters.Add(defectiveChocolateParameters);
 
-                RefreshAmount();
+                ((ITransformable)this).RefreshAmount();
 
                 Logger?.Log(ObbeRelLogger.LogType.GameFlow, "Press Form", this, $"{transform.name} created {defectiveChocolateParameters.Type}");
             }
@@ -229,8 +228,8 @@ public class PressForm : IngredientContainer, ITransformable, ICleanable
 
         // The form is emptied only after the product parameters have copied what they need from
         // the ingredients.
-        ClearIngredients();
-        RefreshAmount();
+        ((ITransformable)this).ClearIngredients();
+        ((ITransformable)this).RefreshAmount();
 
         FinalProduct finalProduct = Instantiate(_finalProductPrefab, _spawnPoint.position, _spawnPoint.rotation);
         if (_finalProductDropItemTarget != null && finalProduct.MyServiceLocator.TryGetServiceLocatorComponent(out PickupAction pickupAction, true))

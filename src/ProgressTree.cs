@@ -121,7 +121,7 @@ public class ProgressTree : MonoBehaviour, IServiceLocatorComponent
         {
             foreach (var questToUnlock in _questsToUnlock)
             {
-                questToUnlock.CalculateCount(_questManager.ActiveQuest, _questManager);
+                questToUnlock.CalculateCount(_questManager.GetActiveQuest(), _questManager);
             }
         }
     }

@@ -71,16 +71,16 @@ public class ProgressionManager : MonoBehaviour, IServiceLocatorComponent, ISave
         // Take local variable
         int reputationLevel = level < 0 ? _reputationManager.ReputationLevel : level;
         // All objects with the required level are being unlocked
-        foreach (Unlockable unlockable in _unlockableObjects.Where(unlockable => unlockable.AvailableFromLevel <= reputationLevel && (unlockable.UnlockType == UnlockType.NOT_EXIST || unlockable.UnlockByReputation)))
+        foreach (Unlockable unlockable in _unlockableObjects.Where(unlockable => unlockable.AvailableFromLevel <= reputationLevel && (unlockable.UnlockType == UnlockType.None || unlockable.UnlockByReputation)))
         {
             // The query admits objects that have no upgrade type or that are flagged
             // UnlockByReputation. Objects that are already unlocked are skipped, so each one
             // unlocks only once here.
             if (unlockable.IsUnlocked == false)
             {
-                // NOT_EXIST is never added to the set, so objects gated only by level do not
+                // None is never added to the set, so objects gated only by level do not
                 // appear in the saved unlocks.
-                if (unlockable.UnlockType != UnlockType.NOT_EXIST) _unlockedUpgrades.Add(unlockable.UnlockType);
+                if (unlockable.UnlockType != UnlockType.None) _unlockedUpgrades.Add(unlockable.UnlockType);
                 unlockable.Unlock();
             }
         }

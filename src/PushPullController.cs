@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using BELMETO.AudioClipData;
 using BELMETO.VirtualControllers;
 using Rewired;
 using UnityEngine;

@@ -44,7 +44,7 @@ public class QuestRewardMachineDamage : AQuestReward
         MachineData machineData;
         // Only the first machine whose item data matches is damaged.
         machineData = machinesManager.Machines.FirstOrDefault((machineData) => machineData.Machine?.GetItemData() == _machineItemData);
-        IServiceLocator locator = machineData.Machine.MyServiceLocator;
+        ServiceLocator locator = machineData.Machine.MyServiceLocator;
 
         if (!locator.TryGetServiceLocatorComponent(out MaintenanceController maintenanceController))
         {

@@ -23,6 +23,7 @@ public class QuestTaskDismountHorse : AQuestTask
         if (_dismountCount >= _dismountAmount)
         {
             ClearOnTaskProgress();
+            IsCompleted = true;
 
             return IsCompleted;
         }

@@ -33,20 +33,18 @@ public class RandomFinalProductVisualDebugger : VisualDebugger
 
         if (_ordersManager == null)
         {
-            // The fallback is a basic, solid, stackable bitter chocolate product with value 200
-            // and zero radius, scale and reward.
+            // The fallback is a basic, solid bitter chocolate product.
             IngredientParameters parameters = new IngredientParameters(IngredientType.FinalProduct, IngredientUseType.FinalProduct, IngredientQuality.Basic,
-                                                                        Consistency.Whole, PhysicalForm.Solid, radius: 0, scale: 0, reward: 0, 
-                                                                        value: 200, subIngredients: null, canMerge: false, canStack: true, 
-                                                                        new Parameter<ChocolateType>(ParameterType.ChocolateType, ChocolateType.Bitter));
+                                                                        Consistency.Whole, PhysicalForm.Solid,
+                                                                        parameters: new Parameter<ChocolateType>(ParameterType.ChocolateType, ChocolateType.Bitter));
             FinalProduct finalProduct1 = Instantiate(_finalProductPrefab, _player.transform.position, Quaternion.identity);
             finalProduct1.Initialize(parameters, layout);
 
             return;
         }
 
-        // No difficulty and no forced reputation unlock. If this returns null, nothing is spawned.
-        _order = _ordersManager.GenerateNewOrder(forceReputationUnlock: false, difficultyLevel: DifficultyLevel.None);
+        // No difficulty: the orders manager picks it. If this returns null, nothing is spawned.
+        _order = _ordersManager.GenerateNewOrder(difficultyLevel: DifficultyLevel.None);
 
         if (_order == null)
             return;

@@ -104,7 +104,7 @@ public class RecipeCalculator : MonoBehaviour, IServiceLocatorComponent
 		if (_recipeManager.TryGetChocolate(recipeBook.Recipe.IngredientParameters, out var chocolate))
 		{
 			_temperaturesObject.SetActive(value: true);
-			IngredientTemperatures temperatures = chocolate.Temperatures;
+			EnumValueList<TemperatureType, float> temperatures = chocolate.Temperatures;
 			temperatures.TryGetMinMax(TemperatureType.Working, out (float, float) _);
 			if (temperatures.TryGetMinMax(TemperatureType.Tempering, out var value))
 			{

@@ -85,14 +85,14 @@ public class RecipeContainer : MonoBehaviour, IServiceLocatorComponent
 		}
 		if (checkOnlyBaseIngredients)
 		{
-			if (!IngredientUtilities.CheckForIngredientTypes(availableIngredients, list2, checkAmount: true, checkUnique: false))
+			if (!IngredientUtilities.CheckForIngredientTypes(availableIngredients, list2, checkForAll: true))
 			{
 				failureReasons.Add(FailureReason.IncorrectIngredients);
 				_notificationsSystem.SendNotificationFailureReasons(FailureReason.IncorrectIngredients);
 				return false;
 			}
 		}
-		else if (!IngredientUtilities.CheckForIngredientTypes(availableIngredients, list, checkAmount: true))
+		else if (!IngredientUtilities.CheckForIngredientTypes(availableIngredients, list, checkForAll: true))
 		{
 			failureReasons.Add(FailureReason.IncorrectIngredients);
 			_notificationsSystem.SendNotificationFailureReasons(FailureReason.IncorrectIngredients);

@@ -85,6 +85,18 @@ public class ReferenceValue<T> : ReferenceValue where T : IComparable<T>
         Value = _value;
     }
 
+    /// <summary>
+    /// Drops every subscriber of every event.
+    /// </summary>
+    public void ClearAllActions()
+    {
+        OnValueChanged = null;
+        OnValueIncreased = null;
+        OnValueDecreased = null;
+        OnMaxValueReached = null;
+        OnMinValueReached = null;
+    }
+
     public static implicit operator T(ReferenceValue<T> referenceValue) => referenceValue.Value;
 
     public override object GetValue() => _value;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using I2.Loc;
 using Sirenix.OdinInspector;
-using SOPattern;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

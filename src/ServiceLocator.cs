@@ -111,8 +111,8 @@ public class ServiceLocator : MonoBehaviour
     }
 
     /// <summary>
-    /// Fills the [ServiceLocatorComponent] fields of a component: from its own locator when
-    /// the attribute says isLocal, else from the scene's.
+    /// Fills the [ServiceLocatorComponent] fields of a component: from its own locator and the
+    /// locators above it, then, unless the attribute says isLocal, from the whole scene.
     /// </summary>
     internal static void InjectMembers(Component component)
     {
@@ -123,8 +123,12 @@ public class ServiceLocator : MonoBehaviour
                 ServiceLocatorComponentAttribute attribute = field.GetCustomAttribute<ServiceLocatorComponentAttribute>();
                 if (attribute == null)
                     continue;
-                ServiceLocator source = attribute.IsLocal ? own : SceneServiceLocator.Instance;
-                if (source != null && source.TryGetServiceLocatorComponent(field.FieldType, out object found, false, attribute.IsSearchedInChilds))
+                object found = null;
+                for (ServiceLocator locator = own; locator != null && found == null; locator = locator.ParentLocator)
+                    locator.TryGetServiceLocatorComponent(field.FieldType, out found, false, locator == own && attribute.IsSearchedInChilds);
+                if (found == null && !attribute.IsLocal && SceneServiceLocator.Instance != null)
+                    SceneServiceLocator.Instance.TryGetServiceLocatorComponent(field.FieldType, out found, false, attribute.IsSearchedInChilds);
+                if (found != null)
                     field.SetValue(component, found);
                 else if (attribute.NotNull)
                     Debug.LogError($"{component.name}: no {field.FieldType.Name} found for {type.Name}.{field.Name}");

@@ -2,7 +2,8 @@ using System;
 
 /// <summary>
 /// Marks a field (or, with field:, an auto-property) that the scene's service locator fills
-/// before CustomAwake: from the object's own locator when isLocal, else from the scene's.
+/// before CustomAwake: from the object's own locator and those above it, then, unless
+/// isLocal, from the whole scene; isSearchedInChilds also searches the child locators.
 /// </summary>
 [AttributeUsage(AttributeTargets.Field)]
 public class ServiceLocatorComponentAttribute : Attribute

@@ -1,4 +1,3 @@
-using PluginMaster;
 using UnityEngine;
 
 public class ShopZeppelin : Zeppelin

@@ -1,6 +1,6 @@
+using BELMETO.VirtualControllers;
 using Rewired;
 using UnityEngine;
-using static UnityHelpers.ExtendedDebug;
 
 /// <summary>
 /// Manual tool whose X/Y tilt is clamped to limits and whose input magnitude is reported as

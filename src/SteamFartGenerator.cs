@@ -101,7 +101,7 @@ public class SteamFartGenerator : MonoBehaviour
         {
             if (_fartsPool == null)
             {
-                if (_poolType == PoolType.Standart)
+                if (_poolType == PoolType.Stack)
                 {
                     // Standard pool checks for double release, starts at 10 and keeps up to 20
                     // idle effects.

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using Fabric.Utilities;
 using I2.Loc;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,6 @@
+using BELMETO.VirtualControllers;
 using Rewired;
 using UnityEngine;
-using static UnityHelpers.ExtendedDebug;
 
 /// <summary>
 /// Moves an ingredient between a syringe and an item in whole steps driven by vertical input.

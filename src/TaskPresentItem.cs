@@ -113,7 +113,7 @@ public class TaskPresentItem : NodeTask {
 
         // Retried every tick until it works; the flag then stops further drops and repeat
         // callbacks.
-        _itemDropped = _aiInteraction.TryDropItem(checkWalkAnimation: false);
+        _itemDropped = _aiInteraction.TryDropItem(changeRigidbodyProperties: false);
 
         if (_itemDropped)
             _onItemPutDown?.Invoke();

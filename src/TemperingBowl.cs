@@ -120,7 +120,7 @@ public class TemperingBowl : IngredientContainer, ITransformable
             if (!_temperingMachine.IsPowerLevelControllerUnlocked) continue;
             // Filling suitability and quality changes apply only above the Yellow sector, and only
             // with the power-level controller unlocked.
-            if (_temperingMachine.CurrentPowerLevelStatus <= BarometerSectorType.Yellow) continue;
+            if (_temperingMachine.CurrentPowerLevelStatus <= (PowerLevelStatus)BarometerSectorType.Yellow) continue;
             chocolate.TrySetParameterValue(ParameterType.IsSuitableForFilling, true);
             Logger?.Log(LogType.Log, "Tempering Machine Bowl", this, $"Chocolate of type {chocolateType} is suitable for filling");
 

@@ -1,4 +1,3 @@
-using ModularFramework.Core;
 using UnityEngine;
 public class TestDoorOpener : MonoBehaviour, IServiceLocatorComponent, IStartable
 {

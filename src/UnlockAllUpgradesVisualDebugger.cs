@@ -111,7 +111,7 @@ public class UnlockAllUpgradesVisualDebugger : VisualDebugger
             return;
         
         HashSet<UnlockType> unlocks = unlockTypes.Where(unlock => unlock != UnlockType.None).ToHashSet();
-        _progressionManager.UnlockUpgrades(unlockables: unlocks, showNotification: true, showProgressionPopUp: false);
+        _progressionManager.UnlockUpgrades(unlockTypes: unlocks, showNotifications: true);
     }
 
     void Unlock(UnlockType unlockType)
@@ -122,7 +122,7 @@ public class UnlockAllUpgradesVisualDebugger : VisualDebugger
         if (unlockType == UnlockType.None)
             return;
 
-        _progressionManager.UnlockUpgrade(unlockType, showNotification: true, showProgressionPopUp: false);
+        _progressionManager.UnlockUpgrade(unlockType, showNotification: true);
     }
 
     void UnlockCustomizationMachine()
@@ -130,7 +130,7 @@ public class UnlockAllUpgradesVisualDebugger : VisualDebugger
         if (_progressionManager == null)
             return;
 
-        _progressionManager.UnlockUpgrade(UnlockType.CustomizationMachine, showNotification: true, showProgressionPopUp: false);
+        _progressionManager.UnlockUpgrade(UnlockType.CustomizationMachine, showNotification: true);
     }
 
     /// <summary>

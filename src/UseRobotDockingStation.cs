@@ -39,7 +39,7 @@ public class UseRobotDockingStation : BaseAction
         else
         {
             aiController.AddCreateCommandAction(() => aiController.Actions
-                .CallRobotToDockingStation(aiUpgradeManager.DockingStation.transform));
+                .CallRobotToDockingStation());
         }
 
         base.Perform(playerServiceLocator, itemInInteractionServiceLocator, itemInHand);

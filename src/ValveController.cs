@@ -1,7 +1,4 @@
 using System.Collections.Generic;
-using BELMETO.AudioClipData;
-using BELMETO.Machines;
-using BELMETO.Services;
 using BELMETO.VirtualControllers;
 using Rewired;
 using UnityEngine;

@@ -107,7 +107,7 @@ public class Whistle : MonoBehaviour, IPlayAudio
 			yield return null;
 		}
 		_shouldPlayAudio = false;
-		this.StopAudio(_audioPlayer, _audioSource);
+		((IPlayAudio)this).StopAudio(_audioPlayer, _audioSource);
 		_audioSource.pitch = _originalPitch;
 	}
 
@@ -120,7 +120,7 @@ public class Whistle : MonoBehaviour, IPlayAudio
 			// cannot fight over pitch.
 			if(_audioModifyingCoroutine != null) { StopCoroutine(_audioModifyingCoroutine); }
 			_audioModifyingCoroutine = StartCoroutine(IncreasePitch());
-			this.PlayAudio(_audioPlayer, _audioSource, _audioStorage);
+			((IPlayAudio)this).PlayAudio(_audioPlayer, _audioSource, _audioStorage);
 			
 		}
 		else

@@ -12,5 +12,14 @@ namespace Cinemachine
         public virtual void ForceCameraPosition(Vector3 pos, Quaternion rot) => transform.SetPositionAndRotation(pos, rot);
     }
 
-    public class CinemachineFreeLook : CinemachineVirtualCameraBase { }
+    [System.Serializable]
+    public struct LensSettings
+    {
+        public float FieldOfView;
+    }
+
+    public class CinemachineFreeLook : CinemachineVirtualCameraBase
+    {
+        public LensSettings m_Lens = new LensSettings { FieldOfView = 40f };
+    }
 }

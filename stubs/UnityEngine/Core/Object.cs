@@ -65,3 +65,11 @@ namespace UnityEngine
         }
     }
 }
+
+namespace UnityEngine
+{
+    public class MissingReferenceException : System.Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
+    }
+}

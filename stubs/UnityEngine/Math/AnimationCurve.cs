@@ -31,6 +31,9 @@ namespace UnityEngine
         public AnimationCurve(params Keyframe[] keys) => _keys = keys.OrderBy(k => k.time).ToArray();
 
         // Clamped outside the first and last key; between keys a cubic Hermite over the keys' tangents.
+        public Keyframe[] keys { get => (Keyframe[])_keys.Clone(); set => _keys = value.OrderBy(k => k.time).ToArray(); }
+        public int length => _keys.Length;
+
         public float Evaluate(float time)
         {
             if (_keys.Length == 0)

@@ -1,0 +1,8 @@
+/// <summary>
+/// What a consumable gives the robot when used on it.
+/// </summary>
+public enum AIConsumableType
+{
+    None,
+    Energy
+}

@@ -1,0 +1,37 @@
+/// <summary>
+/// Why an interactable refuses an interaction; tooltips and notifications are chosen by it.
+/// </summary>
+public enum FailureReason
+{
+    Unavailable = 0,
+    InInventory = 1,
+    InUse = 2,
+    IsWorking = 3,
+    IsMoving = 4,
+    IsEmpty = 5,
+    IsNotEmpty = 6,
+    IsFull = 7,
+    IsClosed = 8,
+    DoorIsClosed = 9,
+    Broken = 10,
+    IncorrectRotation = 11,
+    IncorrectAmount = 12,
+    IncorrectIngredients = 13,
+    IncorrectConsistency = 14,
+    IncorrectProportions = 15,
+    IncorrectPowerLevel = 16,
+    IncorrectReputationLevel = 17,
+    TemperatureTooHigh = 18,
+    TemperatureTooLow = 19,
+    MoreThanOneTypeOfChocolate = 20,
+    NoRecipeFound = 21,
+    NotUnlocked = 22,
+    AlreadyUnlocked = 23,
+    MissingUpgrade = 24,
+    MissingController = 25,
+    NotInMaintenanceMode = 26,
+    InvalidTarget = 27,
+    LackOfFunds = 28,
+    PressFormsNotEmpty = 29,
+    PressFormsNotUnlocked = 30,
+}

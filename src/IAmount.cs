@@ -1,0 +1,7 @@
+/// <summary>
+/// Something holding an amount that others can read and watch.
+/// </summary>
+public interface IAmount
+{
+    ReferenceValue<int> Amount { get; set; }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Something whose info rows the info panel lists while the player looks at it.
+/// </summary>
+public interface IHasInfo
+{
+    List<AdditionalInfoFieldContent> GetInfo();
+}

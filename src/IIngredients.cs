@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks an object that holds ingredients.
+/// </summary>
+public interface IIngredients
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the saved state of an inventory.
+/// </summary>
+public interface IInventoryInfo
+{
+}

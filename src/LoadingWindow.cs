@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The loading screen shown while the game goes back to the main menu.
+/// </summary>
+public class LoadingWindow : MonoBehaviour
+{
+    [SerializeField] private GameObject _loadingScreen;
+    [SerializeField] private string _mainMenuSceneName = "MainMenu";
+
+    public void OnMainMenuLoad()
+    {
+        if (_loadingScreen != null)
+            _loadingScreen.SetActive(true);
+
+        SceneManager.LoadScene(_mainMenuSceneName);
+    }
+}
