@@ -3,13 +3,14 @@ using System;
 using UnityEngine;
 using Logger = ObbeRelLogger.Logger;
 
-public class FactoryScene
+public partial class FactoryScene
 {
     public GameObject Root { get; private set; }
 
     /// <summary>
     /// Builds the scene on an inactive root, sets the serialized fields, then activates it, so
     /// every component wakes with its fields set. addObjects may add more objects before that.
+    /// Each area of the factory is built by its own part of this class.
     /// </summary>
     public static FactoryScene Build(Action<FactoryScene> addObjects = null)
     {
@@ -21,10 +22,34 @@ public class FactoryScene
         GameObject managers = scene.Add("Managers");
         managers.AddComponent<Logger>();
 
+        scene.BuildServices();
+        scene.BuildPlayer();
+        scene.BuildProcessing();
+        scene.BuildFuelAndPouring();
+        scene.BuildPowerAndUpkeep();
+        scene.BuildForming();
+        scene.BuildOrders();
+        scene.BuildRobot();
+        scene.BuildBook();
+        scene.BuildQuests();
+        scene.BuildGameState();
+
         addObjects?.Invoke(scene);
         scene.Root.SetActive(true);
         return scene;
     }
+
+    partial void BuildServices();
+    partial void BuildPlayer();
+    partial void BuildProcessing();
+    partial void BuildFuelAndPouring();
+    partial void BuildPowerAndUpkeep();
+    partial void BuildForming();
+    partial void BuildOrders();
+    partial void BuildRobot();
+    partial void BuildBook();
+    partial void BuildQuests();
+    partial void BuildGameState();
 
     public GameObject Add(string name, GameObject parent = null)
     {
@@ -32,6 +57,9 @@ public class FactoryScene
         go.transform.SetParent((parent ?? Root).transform, false);
         return go;
     }
+
+    /// <summary>Makes a prefab: kept out of the scene until something instantiates it.</summary>
+    public static GameObject Prefab(string name) => EngineLoop.CreatePrefab(name);
 
     public static void Set(object target, string field, object value) => EngineLoop.SetField(target, field, value);
 }

@@ -11,6 +11,24 @@ public class InputPlayer
 
     public InputPlayer(FactoryScene scene) => _scene = scene;
 
+    /// <summary>Builds a fresh scene, collects its output and plays the lines, as the program does.</summary>
+    public static FactoryScene Play(params string[] lines)
+    {
+        Output.Start();
+        FactoryScene scene = FactoryScene.Build();
+        Run(lines);
+        return scene;
+    }
+
+    /// <summary>Plays input lines in the current scene.</summary>
+    public static void Run(params string[] lines)
+    {
+        var player = new InputPlayer(null);
+        foreach (string line in lines)
+            if (!player.Run(line))
+                return;
+    }
+
     public static void Wait(float seconds)
     {
         for (float t = 0f; t < seconds - 1e-4f; t += FrameLength)
@@ -45,7 +63,7 @@ public class InputPlayer
                 EngineLoop.RunFrame(FrameLength);
                 return true;
             default:
-                Console.WriteLine($"unknown input: {line}");
+                Output.Print($"unknown input: {line}");
                 return true;
         }
     }
@@ -58,7 +76,7 @@ public class InputPlayer
         GameObject target = EngineLoop.AllGameObjects().FirstOrDefault(item => item.name == objectName && item.activeInHierarchy);
         if (target == null || Camera.main == null)
         {
-            Console.WriteLine($"nothing to look at: {objectName}");
+            Output.Print($"nothing to look at: {objectName}");
             return;
         }
         Collider collider = target.GetComponentInChildren<Collider>();

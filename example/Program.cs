@@ -7,9 +7,10 @@ public static class Program
 {
     public static void Main()
     {
-        Application.logMessageReceived += (condition, stackTrace, type) => Console.WriteLine($"[{type}] {condition}");
+        Output.Echo = true;
+        Output.Start();
         FactoryScene scene = FactoryScene.Build();
-        Console.WriteLine("factory started");
+        Output.Print("factory started");
         var input = new InputPlayer(scene);
         var lines = new List<string>();
         if (Console.IsInputRedirected)
@@ -20,6 +21,6 @@ public static class Program
         foreach (string line in lines)
             if (!input.Run(line))
                 break;
-        Console.WriteLine($"factory stopped at {Time.time:0.##} s");
+        Output.Print($"factory stopped at {Time.time:0.##} s");
     }
 }

@@ -28,6 +28,8 @@ namespace UnityEngine
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public bool isStatic { get; set; }
+        internal bool IsAssetRoot;
+        internal bool IsAsset => transform.root.gameObject.IsAssetRoot;
         public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
