@@ -16,6 +16,7 @@ public class InputPlayer
     {
         Output.Start();
         FactoryScene scene = FactoryScene.Build();
+        Output.Watch(scene);
         Run(lines);
         return scene;
     }
@@ -52,6 +53,9 @@ public class InputPlayer
             case "look":
                 Look(rest);
                 return true;
+            case "walk":
+                Walk(rest);
+                return true;
             case "press":
                 Hold(rest, 0f);
                 return true;
@@ -81,6 +85,35 @@ public class InputPlayer
         }
         Collider collider = target.GetComponentInChildren<Collider>();
         Camera.main.transform.LookAt(collider != null ? collider.bounds.center : target.transform.position);
+        EngineLoop.RunFrame(FrameLength);
+    }
+
+    /// <summary>
+    /// Walks the player toward the named object with the movement axes until it stands within
+    /// 1.5 m of it (on the ground plane), or for at most 20 s.
+    /// </summary>
+    public static void Walk(string objectName)
+    {
+        GameObject target = EngineLoop.AllGameObjects().FirstOrDefault(item => item.name == objectName && item.activeInHierarchy);
+        Transform player = UnityEngine.Object.FindObjectOfType<PlayerStateMachine>()?.transform;
+        if (target == null || player == null)
+        {
+            Output.Print($"nothing to walk to: {objectName}");
+            return;
+        }
+        for (float time = 0f; time < 20f; time += FrameLength)
+        {
+            Vector3 toTarget = target.transform.position - player.position;
+            toTarget.y = 0f;
+            if (toTarget.magnitude <= 1.5f)
+                break;
+            Vector3 local = player.InverseTransformDirection(toTarget.normalized);
+            Player.SetAxis(InputActionNames.MoveHorizontal, local.x);
+            Player.SetAxis(InputActionNames.MoveVertical, local.z);
+            EngineLoop.RunFrame(FrameLength);
+        }
+        Player.SetAxis(InputActionNames.MoveHorizontal, 0f);
+        Player.SetAxis(InputActionNames.MoveVertical, 0f);
         EngineLoop.RunFrame(FrameLength);
     }
 

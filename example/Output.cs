@@ -1,6 +1,8 @@
 // The engine's part: what the game shows the player, printed as lines and kept for the tests to read.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using TMPro;
 using UnityEngine;
 
 public static class Output
@@ -18,6 +20,55 @@ public static class Output
             return;
         _listening = true;
         Application.logMessageReceived += (condition, stackTrace, type) => Print($"[{type}] {condition}");
+    }
+
+    /// <summary>
+    /// Prints the funds and the reputation when they change, and the info rows of what the
+    /// player looks at when they change.
+    /// </summary>
+    public static void Watch(FactoryScene scene)
+    {
+        ServiceLocator locator = SceneServiceLocator.Instance;
+        if (locator.TryGetServiceLocatorComponent(out FundsManager funds))
+            funds.OnFundsChanged += total => Print($"[Funds] {total} {funds.Currency}");
+        if (locator.TryGetServiceLocatorComponent(out ReputationManager reputation))
+            reputation.OnReputationChanged += total => Print($"[Reputation] {total}");
+        locator.TryGetServiceLocatorComponent(out _infoPanel);
+        _shownRows = string.Empty;
+        if (_watching)
+            return;
+        _watching = true;
+        EngineLoop.AfterUpdate += PrintInfoRows;
+    }
+
+    private static bool _watching;
+    private static AdditionalInfoPanel _infoPanel;
+    private static string _shownRows = string.Empty;
+
+    /// <summary>The rows the info panel shows now, one "Title: value" line each.</summary>
+    public static List<string> InfoRows()
+    {
+        var rows = new List<string>();
+        if (_infoPanel == null || !((GameObject)EngineLoop.GetField(_infoPanel, "_panel")).activeInHierarchy)
+            return rows;
+        foreach (AdditionalInfoField field in ((Transform)EngineLoop.GetField(_infoPanel, "_content")).GetComponentsInChildren<AdditionalInfoField>())
+        {
+            string title = ((TMP_Text)EngineLoop.GetField(field, "_title")).text;
+            string value = ((TMP_Text)EngineLoop.GetField(field, "_value")).text;
+            rows.Add(string.IsNullOrEmpty(value) ? title : $"{title}: {value}");
+        }
+        return rows;
+    }
+
+    private static void PrintInfoRows()
+    {
+        List<string> rows = InfoRows();
+        string shown = string.Join("\n", rows);
+        if (shown == _shownRows)
+            return;
+        _shownRows = shown;
+        foreach (string row in rows)
+            Print($"[Info] {row}");
     }
 
     public static void Print(string line)

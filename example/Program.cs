@@ -10,6 +10,7 @@ public static class Program
         Output.Echo = true;
         Output.Start();
         FactoryScene scene = FactoryScene.Build();
+        Output.Watch(scene);
         Output.Print("factory started");
         var input = new InputPlayer(scene);
         var lines = new List<string>();

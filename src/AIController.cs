@@ -257,6 +257,7 @@ public class AIController : MonoBehaviour, IServiceLocatorComponent, IStartable,
         }
         
         RichAI = Instantiate(_robotPrefab, spawnPoint.position, spawnPoint.rotation);
+        MyServiceLocator.ConnectObject(RichAI.transform);
         // While docked, the robot is parented to the call point so it follows the station.
         // SetCanMoveCoroutine unparents it on departure.
         RichAI.transform.SetParent(_aiDockingStation.CallPoint);

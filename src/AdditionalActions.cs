@@ -164,6 +164,8 @@ public class AdditionalActions : MonoBehaviour, IServiceLocatorComponent, IWindo
         }
     }
 
+    private void Start() => WindowOpened();
+
     private void WindowOpened()
     {
         CreateButtons(_aiMenuItems);

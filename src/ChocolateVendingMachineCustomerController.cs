@@ -137,6 +137,8 @@ public class ChocolateVendingMachineCustomerController : MonoBehaviour, IService
             yield break;
         }
 
+        _isWaiting = true;
+
         if (_debug)
         {
             Debug.Log("Chocolate Vending Machine || Waiting before next shopping");
@@ -158,8 +160,6 @@ public class ChocolateVendingMachineCustomerController : MonoBehaviour, IService
             Debug.Log("Chocolate Vending Machine || Waiting ended");
         }
 
-        // If this customer buys nothing, no next wait is scheduled here. The cycle only resumes
-        // through a later StartShopping call, such as the next door close.
         TryShopForChocolate();
     }
 
@@ -182,13 +182,10 @@ public class ChocolateVendingMachineCustomerController : MonoBehaviour, IService
 
         GenerateCustomer();
 
-        if (!TryCreateList(_chocolateVendingMachine.FinalProductsWithPrice))
+        // A customer who buys nothing lets the next one come.
+        if (!TryCreateList(_chocolateVendingMachine.FinalProductsWithPrice) || !TryBuyChocolate())
         {
-            return;
-        }
-
-        if (!TryBuyChocolate())
-        {
+            StartShopping();
             return;
         }
 
@@ -495,7 +492,7 @@ public class ChocolateVendingMachineCustomerController : MonoBehaviour, IService
 
     public void Initialize(SaveData save)
     {
-        _moneyFromSelling = save.VendingMachineMoneyFromSelling;
+        _moneyFromSelling = save?.VendingMachineMoneyFromSelling ?? 0;
 
         // Money from a sale interrupted by saving is paid out when the game loads.
         if (_moneyFromSelling > 0)

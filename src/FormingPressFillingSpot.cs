@@ -172,6 +172,12 @@ public class FormingPressFillingSpot : IngredientContainer, ICleanable
         return IngredientsParameters != null && IngredientsParameters.Count > 0;
     }
 
+    void ICleanable.Clean(bool generateWaste)
+    {
+        ((ICleanable)this).ResetAmount();
+        SetSetting();
+    }
+
     public void SetSetting()
     {
         Failed = false;

@@ -6,7 +6,7 @@ using UnityEngine;
 /// Burnable fuel: the amount is converted into caloric units that are removed over time, and the
 /// item registers with the AI usable-items manager when enabled.
 /// </summary>
-public class IngredientFuel : Ingredient, IStartable, IAIUsable
+public class IngredientFuel : Ingredient, IStartable, IAIUsable, IInteractable
 {
     [ServiceLocatorComponent] protected PowerManager _powerManager;
     [ServiceLocatorComponent] protected PlayerManager _playerManager;

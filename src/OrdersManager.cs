@@ -523,7 +523,7 @@ public class OrdersManager : MonoBehaviour, IManager, IServiceLocatorComponent, 
 
     private void RemoveReputationForOrder(Order order, bool isFailed = false)
     {
-        if (_reputationManager != null && GeneratedOrders != null)
+        if (_reputationManager != null && GeneratedOrders != null && order != null)
         {
             // Orders without an NPC use the flat rejection penalty. Otherwise, a failure uses the
             // failed-order formula and a rejection uses the rejection formula.
@@ -675,10 +675,8 @@ public class OrdersManager : MonoBehaviour, IManager, IServiceLocatorComponent, 
             foreach (var criticOrder in save.CriticOrders)
             {
                 CriticOrder order = _criticOrders.FirstOrDefault(order => order.OrderLevel == criticOrder.OrderLevel);
-                // A saved critic level with no matching definition stops restoring the remaining
-                // critic flags, the customers that follow in later blocks are unaffected, and the
-                // generated orders below are also skipped because this returns from the method.
-                if (order == null) return;
+                // A saved critic level with no matching definition is skipped.
+                if (order == null) continue;
                 order.IsGenerated = criticOrder.IsGenerated;
             }
         }

@@ -89,10 +89,9 @@ public class PackagingDesignController : BaseDesignController
     public override void OnBack()
     {
         base.OnBack();
-        _createdPackagingDesignUI.SwitchPanels(true);
         if (_createdPackagingDesignUI != null)
         {
-            
+            _createdPackagingDesignUI.SwitchPanels(true);
             _createdPackagingDesignUI.OnBack();
         }
     }
@@ -306,13 +305,13 @@ public class PackagingDesignController : BaseDesignController
         packaging.PackageGuid = _currentPackage.Guid;
         packaging.PaperPattern = _selectedPaperPattern;
 
-        // Iterates direct children of the content only; the first child without a packaging
-        // element ends the save early without storing the layout.
+        // Iterates direct children of the content only; children without a packaging element are
+        // skipped.
         foreach (Transform element in _spawnedDesignObject.Content)
         {
             if (!element.TryGetComponent<PackagingDesignElement>(out var designElement))
             {
-                return;
+                continue;
             }
             
             if (designElement == null)
@@ -337,16 +336,15 @@ public class PackagingDesignController : BaseDesignController
     /// </summary>
     public void LoadElements(PackagingLayoutSaveInfo saveInfo)
     {
-        // The restart uses the package current before the lookup, so the spawned object comes from
-        // that prefab even if the saved guid names another package.
-        RestartDesignObject();
-        
         _currentPackage = _designManager.Packages.FirstOrDefault(item => item.Guid == saveInfo.PackageGuid);
         if (_currentPackage == null)
         {
             Logger?.Log( UnityEngine.LogType.Error, "Packaging Design Controller",this, "Package " + saveInfo.PackageGuid + " not found", "", nameof(LoadElements));
             return;
         }
+        
+        // The restart spawns the saved package's prefab.
+        RestartDesignObject();
         
         if (_spawnedDesignObject.MaterialRenderer != null)
         {

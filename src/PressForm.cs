@@ -144,8 +144,6 @@ public class PressForm : IngredientContainer, ITransformable, ICleanable
                     _notificationsSystem.SendNotificationFailureReasons(FailureReason.MoreThanOneTypeOfChocolate);
                 }
 
-                ((ITransformable)this).ClearIngredients();
-
                 IngredientParameters defectiveChocolateParameters = new(IngredientType.UnusableMass,
                                                                         IngredientUseType.Waste,
                                                                         IngredientQuality.Defective,
@@ -154,6 +152,7 @@ public class PressForm : IngredientContainer, ITransformable, ICleanable
                                                                         IngredientUtilities.GetAverageTemperature(IngredientsParameters),
                                                                         200f,
                                                                         IngredientsParameters, false, true);
+                ((ITransformable)this).ClearIngredients();
                 IngredientsParameters.Add(defectiveChocolateParameters);
 
                 ((ITransformable)this).RefreshAmount();

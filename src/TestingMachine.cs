@@ -107,7 +107,11 @@ public class TestingMachine : Machine
         return false;
     }
 
-    private bool FillMachine(IngredientChocolate chocolate) => true;
+    private bool FillMachine(IngredientChocolate chocolate)
+    {
+        _chocolate = chocolate.IngredientParameters;
+        return true;
+    }
 
     /// <summary>
     /// Empties the machine: the loaded chocolate, hardness, points and progress are all reset

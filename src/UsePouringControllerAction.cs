@@ -69,13 +69,17 @@ public class UsePouringControllerAction : BaseAction
 
 		itemInHand.TryGetServiceLocatorComponent(out ItemDataContainer itemDataContainer, true, true);
 
-		// Syringe controllers also need the target container and pourable before use; the cast
-		// yields null when the fillable is not an IngredientContainer.
+		// Syringe controllers also need the target container and pourable before use, and the
+		// syringe's own pourable and fillable; the cast yields null when the fillable is not an
+		// IngredientContainer.
 		if (itemInHand.TryGetServiceLocatorComponent(out SyringePouringController syringePouringController))
 		{
+			syringePouringController.SetFillable(fillable);
 			syringePouringController.SetIngredientContainer(fillable as IngredientContainer);
 			syringePouringController.SetPourable(pourable);
-			syringePouringController.SetSyringePourableAndFillable(pourable, fillable);
+			itemInHand.TryGetServiceLocatorComponent(out IPourable syringePourable);
+			itemInHand.TryGetServiceLocatorComponent(out IFillable syringeFillable);
+			syringePouringController.SetSyringePourableAndFillable(syringePourable, syringeFillable);
 		}
 
 		controller.StartUseController();

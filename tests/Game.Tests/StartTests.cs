@@ -36,6 +36,17 @@ public class StartTests
         Assert.Equal(4, probe.Calls.Count);
     }
 
+    // S1: the real scene's managers run each frame: the player's state machine walks it backward
+    // on the movement axis, and its gravity keeps it on the floor.
+    [Fact]
+    public void SceneManagersRunEachFrame()
+    {
+        InputPlayer.Play("axis Move Vertical -1", "wait 1", "axis Move Vertical 0");
+        Vector3 position = Object.FindObjectOfType<PlayerStateMachine>().transform.position;
+        Assert.InRange(position.z, -3f, -2f);
+        Assert.InRange(position.y, -0.01f, 0.01f);
+    }
+
     // S1 mistake: a component that already has a locator keeps it.
     [Fact]
     public void ComponentKeepsTheLocatorItAlreadyHas()
