@@ -1,5 +1,6 @@
 // The engine's part: the handbook, its windows and pop-ups, and the design tables, as the scene and their prefabs set them.
 using System.Collections.Generic;
+using System.Linq;
 using Cinemachine;
 using EPOOutline;
 using TMPro;
@@ -8,49 +9,88 @@ using UnityEngine.UI;
 
 public partial class FactoryScene
 {
-    private static readonly Sprite Blank = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+    private static readonly Sprite BookBlank = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
 
     partial void BuildBook()
     {
         BuildDesigner();
         BuildMenuWindows();
+        BuildHandbook();
+        BuildPopUps();
+    }
+
+    private static readonly System.Type[] BookUIParts =
+    {
+        typeof(TextMeshProUGUI), typeof(TMP_Text), typeof(Image), typeof(Button), typeof(Transform), typeof(RectTransform), typeof(Animator),
+        typeof(TMP_Dropdown), typeof(TMP_InputField), typeof(UITooltipTrigger), typeof(Slider), typeof(Toggle), typeof(I2.Loc.Localize),
+        typeof(UIImageMipmap), typeof(ButtonSelector)
+    };
+
+    /// <summary>Gives each serialized label, image, button, panel or container the prefab leaves empty a part of its own, as the prefab holds them.</summary>
+    private static T BookFill<T>(T component) where T : Component
+    {
+        for (System.Type type = component.GetType(); type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+        {
+            foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+            {
+                if (field.GetValue(component) is Object value && value != null)
+                    continue;
+                if (field.FieldType == typeof(GameObject))
+                    field.SetValue(component, BookChild(component.gameObject, field.Name));
+                else if (System.Array.IndexOf(BookUIParts, field.FieldType) >= 0)
+                {
+                    System.Type partType = field.FieldType == typeof(TMP_Text) ? typeof(TextMeshProUGUI) : field.FieldType == typeof(Transform) ? typeof(RectTransform) : field.FieldType;
+                    Component part = BookChild(component.gameObject, field.Name).AddComponent(partType);
+                    if (part is UIImageMipmap mipmap)
+                        Set(mipmap, "_image", mipmap.gameObject.AddComponent<Image>());
+                    field.SetValue(component, part);
+                }
+            }
+        }
+        return component;
     }
 
     /// <summary>Adds a child with the component, as a prefab's part.</summary>
-    private static T Part<T>(GameObject parent, string name) where T : Component
+    private static T BookPart<T>(GameObject parent, string name) where T : Component
     {
-        return Child(parent, name).AddComponent<T>();
+        return BookChild(parent, name).AddComponent<T>();
     }
 
-    private static GameObject Child(GameObject parent, string name)
+    private static GameObject BookChild(GameObject parent, string name)
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent.transform, false);
         return go;
     }
 
-    private static Animator Panel(GameObject parent, string name) => Part<Animator>(parent, name);
+    private static Animator BookPanel(GameObject parent, string name) => BookPart<Animator>(parent, name);
 
     // ---------------------------------------------------------------- design tables
 
+    /// <summary>A button of a prefab whose click calls the method on the target, as the prefab wires it.</summary>
+    private static Button BookButton(GameObject parent, string name, Object target, string method)
+    {
+        var button = BookPart<Button>(parent, name);
+        button.onClick.AddPersistentListener(target, method);
+        return button;
+    }
+
     private void BuildDesigner()
     {
-        GameObject managerObject = Add("DesignerManager");
-        var manager = managerObject.AddComponent<DesignerManager>();
+        var manager = Add("DesignerManager").AddComponent<DesignerManager>();
 
-        // Two base chocolates: the design table spawns the first, the layouts name their shape.
-        var bar = new BaseChocolateShape { ShapeName = "Bar", DesignPrefab = DesignBase("Bar Design", 0.3f, 0.6f), ShapeType = BaseShape.Rectangle, Guid = "base-bar" };
+        // Two base chocolates: the chocolate editor spawns the first; layouts name their shape.
+        var bar = new BaseChocolateShape { ShapeName = "Bar", DesignPrefab = BookDesignBase("Bar Design", new Vector3(0.3f, 0.02f, 0.6f)), ShapeType = BaseShape.Rectangle, Guid = "base-bar" };
         bar.FinalProductPrefab = bar.DesignPrefab;
-        var square = new BaseChocolateShape { ShapeName = "Square", DesignPrefab = DesignBase("Square Design", 0.4f, 0.4f), ShapeType = BaseShape.Square, Guid = "base-square" };
+        var square = new BaseChocolateShape { ShapeName = "Square", DesignPrefab = BookDesignBase("Square Design", new Vector3(0.4f, 0.02f, 0.4f)), ShapeType = BaseShape.Square, Guid = "base-square" };
         square.FinalProductPrefab = square.DesignPrefab;
-
         var shapes = new ShapesStyle
         {
             Style = ChocolateDesignShapeType.Basic,
             DesignShapesInfo = new[]
             {
-                new DesignShapeInfo { ChocolateDesignShapeType = ChocolateDesignShapeType.Basic, ShapePrefab = DesignShape("Star"), Icon = Blank, Guid = "shape-star", PlaceCost = 3 },
-                new DesignShapeInfo { ChocolateDesignShapeType = ChocolateDesignShapeType.Basic, ShapePrefab = DesignShape("Heart"), Icon = Blank, Guid = "shape-heart", PlaceCost = 4 }
+                new DesignShapeInfo { ChocolateDesignShapeType = ChocolateDesignShapeType.Basic, ShapePrefab = BookDesignPiece<ChocolateDesignShape>("Star"), Icon = BookBlank, Guid = "shape-star", PlaceCost = 3 },
+                new DesignShapeInfo { ChocolateDesignShapeType = ChocolateDesignShapeType.Basic, ShapePrefab = BookDesignPiece<ChocolateDesignShape>("Heart"), Icon = BookBlank, Guid = "shape-heart", PlaceCost = 4 }
             }
         };
 
@@ -58,142 +98,272 @@ public partial class FactoryScene
         layouts.ShapeLayouts.Add(new ShapeLayoutSaveInfo { LocalizedName = "Plain Bar", BaseGuid = bar.Guid, BaseShapeType = BaseShape.Rectangle, IsDefault = true });
         layouts.ShapeLayouts.Add(new ShapeLayoutSaveInfo { LocalizedName = "Plain Square", BaseGuid = square.Guid, BaseShapeType = BaseShape.Square, IsDefault = true });
 
+        // Two packages with two papers each, and two stickers.
+        Package Box(string name, PackageType type, Vector3 size) => new Package
+        {
+            PackageName = name, PackageType = type, Guid = "package-" + name, PackagePrefab = BookDesignBase(name, size),
+            PaperMaterials = new[] { new PaperMaterial { MaterialName = "Plain", Material = new Material((Shader)null), Pattern = PaperPattern.Pattern1 }, new PaperMaterial { MaterialName = "Dots", Material = new Material((Shader)null), Pattern = PaperPattern.Pattern2 } }
+        };
+        PackagingElementInfo Sticker(string guid, int cost) => new PackagingElementInfo { DecalMaterial = new Material((Shader)null), Icon = BookBlank, Guid = guid, PlaceCost = cost };
+
         Set(manager, "_baseLayouts", layouts);
         Set(manager, "_designShapesStyles", new[] { shapes });
         Set(manager, "_baseChocolates", new[] { bar, square });
         Set(manager, "_decoratingElementsInfo", new DecoratingElementInfo[0]);
-        Set(manager, "_packages", new Package[0]);
-        Set(manager, "_packagingElementsInfo", new List<PackagingElementInfo>());
-        Set(manager, "_packagesFittings", new[] { new PackageAndChocolateShapeFitting { PackageType = PackageType.Rectangle, Shapes = new[] { BaseShape.Rectangle } } });
+        Set(manager, "_packages", new[] { Box("Bar Box", PackageType.Rectangle, new Vector3(0.35f, 0.02f, 0.65f)), Box("Square Box", PackageType.Square, new Vector3(0.45f, 0.02f, 0.45f)) });
+        Set(manager, "_designElement", BookDesignPiece<PackagingDesignElement>("Sticker"));
+        Set(manager, "_packagingElementsInfo", new List<PackagingElementInfo> { Sticker("sticker-sun", 3), Sticker("sticker-moon", 4) });
+        Set(manager, "_packagesFittings", new[]
+        {
+            new PackageAndChocolateShapeFitting { PackageType = PackageType.Rectangle, Shapes = new[] { BaseShape.Rectangle } },
+            new PackageAndChocolateShapeFitting { PackageType = PackageType.Square, Shapes = new[] { BaseShape.Square } }
+        });
 
-        BuildChocolateDesignTable();
+        // The editors ask the UI's event system whether the pointer is over a window.
+        if (EngineLoop.AllGameObjects().All(item => item.GetComponent<UnityEngine.EventSystems.EventSystem>() == null))
+            Add("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+
+        var chocolate = BookDesignTable<ChocolateDesignController>("ChocolateDesignTable", new Vector3(-3f, 0f, 3f));
+        Set(chocolate, "_chocolateDesignUIPrefab", ChocolateDesignWindow());
+        Set(chocolate, "_defaultMaterial", new Material((Shader)null));
+        chocolate.GetComponent<UseInteractiveElementAction>().OnUseActions.AddListener(chocolate.StartUse);
+
+        var packaging = BookDesignTable<PackagingDesignController>("PackagingDesignTable", new Vector3(-4.1f, 0f, 2.4f));
+        Set(packaging, "_packagingDesignUIPrefab", PackagingDesignWindow());
+        packaging.GetComponent<UseInteractiveElementAction>().OnUseActions.AddListener(packaging.StartUse);
+
+        BuildDecorating(manager, bar);
     }
 
-    /// <summary>The base chocolate the editor spawns: its collider carries the DesignBaseItem the shapes are placed on.</summary>
-    private static DesignBaseItem DesignBase(string name, float width, float depth)
+    /// <summary>
+    /// D3: a pressed bar set on the decorating table opens its editor; confirming takes the sprinkles
+    /// placed on it from the warehouse.
+    /// </summary>
+    private void BuildDecorating(DesignerManager manager, BaseChocolateShape barShape)
+    {
+        ItemData sprinkles = SceneItems.Data("Sprinkles");
+        ItemDatabase.Entries[sprinkles.Guid] = sprinkles;
+        var sprinkle = BookDesignPiece<DecoratingDesignElement>("Sprinkle");
+        sprinkle.Guid = "sprinkle";
+        Set(manager, "_decoratingElementsInfo", new[] { new DecoratingElementInfo { ItemData = sprinkles, DesignElements = new[] { sprinkle }, PlaceCost = 2 } });
+        // A pressed bar lies on the table, its base shape on it as the press leaves it.
+        var barPrefab = Root.GetComponentsInChildren<PressForm>(true).Select(form => (FinalProduct)EngineLoop.GetField(form, "_finalProductPrefab")).FirstOrDefault(prefab => prefab != null);
+        if (barPrefab == null)
+            return;
+        var decorating = BookDesignTable<DecoratingDesignController>("DecoratingDesignTable", new Vector3(-2.2f, 0f, 3.9f), false);
+        FinalProduct sample = Object.Instantiate(barPrefab, Root.transform);
+        sample.name = "Sample Bar";
+        sample.transform.position = new Vector3(-1.7f, 0.93f, 3.7f);
+        Object.Instantiate(barShape.FinalProductPrefab, (Transform)EngineLoop.GetField(sample, "_baseShapeHolder")).name = "Sample Bar Base";
+
+        GameObject table = decorating.gameObject;
+        var drop = table.AddComponent<DropItemOnTargetAction>();
+        drop.OnEndDropAnimation = new UnityEngine.Events.UnityEvent();
+        Set(table.GetComponent<ItemDataContainer>(), "_interactionInfo", SceneItems.Info((SceneItems.Data("All"), SceneItems.Interaction(drop, InteractionType.PrimaryInteraction))));
+        GameObject spot = Add("Decorating Spot", table);
+        spot.transform.localPosition = new Vector3(0f, 0.95f, 0f);
+        var spots = table.AddComponent<AnimationsContainer>();
+        Set(spots, "_targetsForAnimation", new List<TargetsForAnimation> { new TargetsForAnimation { target = spot.transform, item = barPrefab.GetComponent<ItemDataContainer>().ItemData } });
+        var target = table.AddComponent<DropItemTarget>();
+        Set(target, "_itemsAllowed", new List<ItemData> { barPrefab.GetComponent<ItemDataContainer>().ItemData });
+        Set(target, "_animationsContainer", spots);
+        Set(decorating, "_placePoint", spot.transform);
+        Set(decorating, "_success", (I2.Loc.LocalizedString)"Design/DecoratingDone");
+        Set(decorating, "_decoratingDesignUIPrefab", DecoratingDesignWindow());
+    }
+
+    /// <summary>Puts boxes of sprinkles in the warehouse (the warehouse counts what lies in it when the scene starts).</summary>
+    public void StockSprinkles(int count)
+    {
+        WarehouseManager warehouse = Root.GetComponentInChildren<WarehouseManager>(true);
+        Vector3 stock = ((Transform)EngineLoop.GetField(warehouse, "_castPoint")).position;
+        ItemData sprinkles = ItemDatabase.Entries["Sprinkles"];
+        for (int i = 0; i < count; i++)
+        {
+            GameObject box = Add("Sprinkles Box " + (i + 1));
+            box.transform.position = stock + new Vector3(1f + 0.5f * i, -0.8f, 1f);
+            SceneItems.Item(box, sprinkles, SceneItems.Info(), new Vector3(0.2f, 0.2f, 0.2f));
+        }
+    }
+
+    private static DecoratingDesignUI DecoratingDesignWindow()
+    {
+        GameObject prefab = Prefab("Decorating Design Window");
+        var window = prefab.AddComponent<DecoratingDesignUI>();
+        BookEditorWindow(window, prefab);
+        Set(window, "_contentElementsParent", prefab.transform.Find("Placed Pieces"));
+        var item = BookDesignItem<DecoratingDesignItemUI>("Decorating Design Item");
+        Set(item, "_amountText", BookPart<TextMeshProUGUI>(item.gameObject, "Amount"));
+        Set(window, "_decoratingDesignItemPrefab", item);
+        Set(window, "_decoratingElementUIPrefab", BookElementRow<DecoratingDesignElementUI>("Decorating Element Row"));
+        Set(window, "_saveLoadUI", BookSaveLoadWindow<DecoratingDesignLoadItem>("Decorating Save Load Window", null));
+        Set(window, "_noDecorations", (I2.Loc.LocalizedString)"Design/NoDecorations");
+        BookButton(prefab, "Confirm Decorating", window, nameof(DecoratingDesignUI.OnConfirm));
+        return window;
+    }
+
+    /// <summary>The base the editor spawns (a chocolate, a package): its collider carries the DesignBaseItem the pieces are placed on.</summary>
+    private static DesignBaseItem BookDesignBase(string name, Vector3 size)
     {
         GameObject prefab = Prefab(name);
         prefab.layer = LayerMask.NameToLayer("Design Layer");
         var item = prefab.AddComponent<DesignBaseItem>();
-        var box = prefab.AddComponent<BoxCollider>();
-        box.size = new Vector3(width, 0.02f, depth);
-        GameObject content = Child(prefab, "Content");
+        prefab.AddComponent<BoxCollider>().size = size;
+        GameObject content = BookChild(prefab, "Content");
         content.transform.localPosition = new Vector3(0f, 0.01f, 0f);
+        BookChild(content, "Model");
         Set(item, "_content", content.transform);
         Set(item, "_materialRenderer", prefab.AddComponent<MeshRenderer>());
         Set(item, "_grid", new[] { content.transform });
         return item;
     }
 
-    private static ChocolateDesignShape DesignShape(string name)
+    /// <summary>A piece placed in an editor: it checks downward from its raycast point for the base.</summary>
+    private static T BookDesignPiece<T>(string name) where T : BaseDesignElement
     {
         GameObject prefab = Prefab(name);
-        var shape = prefab.AddComponent<ChocolateDesignShape>();
-        Set(shape, "_outline", prefab.AddComponent<Outlinable>());
-        GameObject point = Child(prefab, "Raycast Point");
+        var piece = prefab.AddComponent<T>();
+        Set(piece, "_outline", prefab.AddComponent<Outlinable>());
+        GameObject point = BookChild(prefab, "Raycast Point");
         point.transform.localPosition = new Vector3(0f, 0.05f, 0f);
-        Set(shape, "_raycastPoints", new[] { point.transform });
-        Set(shape, "_layerMask", (LayerMask)LayerMask.GetMask("Design Layer"));
-        return shape;
+        Set(piece, "_raycastPoints", new[] { point.transform });
+        Set(piece, "_layerMask", (LayerMask)LayerMask.GetMask("Design Layer"));
+        if (piece is PackagingDesignElement)
+            Set(piece, "_decalProjector", prefab.AddComponent<UnityEngine.Rendering.HighDefinition.DecalProjector>());
+        return piece;
     }
 
-    private void BuildChocolateDesignTable()
+    /// <summary>A design table the player uses with an empty hand: its button starts the editor, as the scene wires it.</summary>
+    private T BookDesignTable<T>(string name, Vector3 position, bool withButton = true) where T : BaseDesignController
     {
-        GameObject table = Add("ChocolateDesignTable");
-        table.transform.position = new Vector3(-3f, 0f, 3f);
-        var controller = table.AddComponent<ChocolateDesignController>();
-        GameObject spawnPoint = Add("Spawn Point", table);
-        spawnPoint.transform.localPosition = new Vector3(0f, 1f, 0f);
-        var camera = Part<CinemachineFreeLook>(table, "Design Camera");
+        GameObject table = Add(name);
+        table.transform.position = position;
+        InteractionInfo info = SceneItems.Info();
+        if (withButton)
+        {
+            var use = table.AddComponent<UseInteractiveElementAction>();
+            use.OnUseActions = new UnityEngine.Events.UnityEvent();
+            info = SceneItems.Info((SceneItems.Data<EmptyHand>("EmptyHand"), SceneItems.Interaction(use, InteractionType.PrimaryInteraction)));
+        }
+        SceneItems.Item(table, SceneItems.Data(name), info, new Vector3(1f, 0.9f, 0.8f));
+        table.GetComponent<BoxCollider>().center = new Vector3(0f, 0.45f, 0f);
+        GameObject point = Add("Spawn Point", table);
+        point.transform.localPosition = new Vector3(0f, 1f, 0f);
+        var camera = BookPart<CinemachineFreeLook>(table, "Design Camera");
         camera.Priority = 0;
-        Set(controller, "_chocolateDesignUIPrefab", ChocolateDesignWindow());
-        Set(controller, "_spawnPoint", spawnPoint.transform);
-        Set(controller, "_defaultMaterial", new Material((Shader)null));
-        SetDesignController(controller, camera, 10);
-    }
 
-    private static void SetDesignController(BaseDesignController controller, CinemachineVirtualCameraBase camera, int maxSpace)
-    {
+        var controller = table.AddComponent<T>();
+        if (!(controller is DecoratingDesignController))
+            Set(controller, "_spawnPoint", point.transform);
         Set(controller, "_cameraBrain", camera);
         Set(controller, "_cameraClampedX", new ReferenceValue<float>(0f, true, -1f, 1f));
         Set(controller, "_cameraClampedY", new ReferenceValue<float>(1.5f, true, 0.5f, 3f));
         Set(controller, "_cameraClampedZ", new ReferenceValue<float>(-0.5f, true, -2f, 1f));
         Set(controller, "_layerMask", (LayerMask)LayerMask.GetMask("Design Layer"));
-        Set(controller, "_maxSpaceCost", maxSpace);
+        Set(controller, "_maxSpaceCost", 10);
         Set(controller, "_maxSpace", (I2.Loc.LocalizedString)"Design/MaxSpace");
         Set(controller, "_title", (I2.Loc.LocalizedString)"Design/ExitTitle");
         Set(controller, "_description", (I2.Loc.LocalizedString)"Design/ExitDescription");
+        return controller;
     }
 
     private static ChocolateDesignUI ChocolateDesignWindow()
     {
         GameObject prefab = Prefab("Chocolate Design Window");
         var window = prefab.AddComponent<ChocolateDesignUI>();
-        Set(window, "_placeBarGradient", new Gradient());
-        Set(window, "_backButton", Part<Button>(prefab, "Back"));
-        Set(window, "_contentParent", Part<RectTransform>(prefab, "Shapes"));
-        Set(window, "_contentElementsParent", Part<RectTransform>(prefab, "Placed Shapes"));
-
-        GameObject item = Prefab("Chocolate Design Item");
-        var itemUI = item.AddComponent<ChocolateDesignItemUI>();
-        Set(itemUI, "_blocker", Blocker(item));
-        Set(itemUI, "_placeCostText", Part<TextMeshProUGUI>(item, "Cost"));
-        Set(itemUI, "_iconSprite", Part<Image>(item, "Icon"));
-        Set(itemUI, "_name", Part<TextMeshProUGUI>(item, "Name"));
-        Set(window, "_chocolateDesignItemPrefab", itemUI);
-
-        Set(window, "_chocolateDesignShapeUIPrefab", ElementRow<ChocolateDesignShapeUI>("Chocolate Design Shape Row"));
-        Set(window, "_saveLoadShapeUI", SaveLoadWindow<ChocolateDesignLoadShapeItem>("Chocolate Save Load Window", "_shapeType"));
+        BookEditorWindow(window, prefab);
+        Set(window, "_chocolateDesignItemPrefab", BookDesignItem<ChocolateDesignItemUI>("Chocolate Design Item"));
+        Set(window, "_chocolateDesignShapeUIPrefab", BookElementRow<ChocolateDesignShapeUI>("Chocolate Design Shape Row"));
+        Set(window, "_saveLoadShapeUI", BookSaveLoadWindow<ChocolateDesignLoadShapeItem>("Chocolate Save Load Window", "_shapeType"));
         Set(window, "_shapeTypeButtons", new ShapeTypeButton[0]);
-        Set(window, "_shapeTypeDropdown", Part<TMP_Dropdown>(prefab, "Shape Types"));
-        Set(window, "_baseShapesDropdown", Part<TMP_Dropdown>(prefab, "Base Shapes"));
-        SetSpaceBar(window, prefab);
+        BookPart<TMP_Dropdown>(prefab, "Shape Type Dropdown").onValueChanged.AddPersistentListener(window, nameof(ChocolateDesignUI.OnDropdownChange));
+        Set(window, "_shapeTypeDropdown", prefab.transform.Find("Shape Type Dropdown").GetComponent<TMP_Dropdown>());
+        BookPart<TMP_Dropdown>(prefab, "Base Shape Dropdown").onValueChanged.AddPersistentListener(window, nameof(ChocolateDesignUI.OnBaseShapeDropdownValueChange));
+        Set(window, "_baseShapesDropdown", prefab.transform.Find("Base Shape Dropdown").GetComponent<TMP_Dropdown>());
         return window;
     }
 
-    private static void SetSpaceBar(Component window, GameObject prefab)
+    private static PackagingDesignUI PackagingDesignWindow()
     {
-        Set(window, "_spaceBar", Part<Image>(prefab, "Space Bar"));
-        Set(window, "_spaceBarMax", Part<TextMeshProUGUI>(prefab, "Space Max"));
-        Set(window, "_spaceBarCurrent", Part<TextMeshProUGUI>(prefab, "Space Current"));
-        Set(window, "_spaceBarTooltip", Part<UITooltipTrigger>(prefab, "Space Tooltip"));
-        Set(window, "_mainPanel", Panel(prefab, "Main Panel"));
-        Set(window, "_movementPanel", Panel(prefab, "Movement Panel"));
+        GameObject prefab = Prefab("Packaging Design Window");
+        var window = prefab.AddComponent<PackagingDesignUI>();
+        BookEditorWindow(window, prefab);
+        Set(window, "_packagingDesignItemPrefab", BookDesignItem<PackagingDesignItemUI>("Packaging Design Item"));
+        Set(window, "_packagingElementUIPrefab", BookElementRow<PackagingDesignElementUI>("Packaging Element Row"));
+        Set(window, "_saveLoadShapeUI", BookSaveLoadWindow<PackagingDesignLoadItem>("Packaging Save Load Window", "_packageType"));
+        BookPart<TMP_Dropdown>(prefab, "Paper Dropdown").onValueChanged.AddPersistentListener(window, nameof(PackagingDesignUI.OnPaperDropdownValueChange));
+        Set(window, "_paperPatternsDropdown", prefab.transform.Find("Paper Dropdown").GetComponent<TMP_Dropdown>());
+        BookPart<TMP_Dropdown>(prefab, "Package Dropdown").onValueChanged.AddPersistentListener(window, nameof(PackagingDesignUI.OnPackageDropdownValueChange));
+        Set(window, "_packagesDropdown", prefab.transform.Find("Package Dropdown").GetComponent<TMP_Dropdown>());
+        return window;
     }
 
-    private static Blocker Blocker(GameObject parent)
+    /// <summary>The parts every editor window has: back, the piece lists, the space bar, its panels, save/load and rotate buttons.</summary>
+    private static void BookEditorWindow(Component window, GameObject prefab)
     {
-        var blocker = Part<Blocker>(parent, "Blocker");
+        Set(window, "_placeBarGradient", new Gradient());
+        Set(window, "_backButton", BookPart<Button>(prefab, "Back"));
+        Set(window, "_contentParent", BookPart<RectTransform>(prefab, "Pieces"));
+        Set(window, "_contentElementsParent", BookPart<RectTransform>(prefab, "Placed Pieces"));
+        Set(window, "_spaceBar", BookPart<Image>(prefab, "Space Bar"));
+        Set(window, "_spaceBarMax", BookPart<TextMeshProUGUI>(prefab, "Space Max"));
+        Set(window, "_spaceBarCurrent", BookPart<TextMeshProUGUI>(prefab, "Space Current"));
+        Set(window, "_spaceBarTooltip", BookPart<UITooltipTrigger>(prefab, "Space Tooltip"));
+        Set(window, "_mainPanel", BookPanel(prefab, "Main Panel"));
+        Set(window, "_movementPanel", BookPanel(prefab, "Movement Panel"));
+        BookButton(prefab, "Design Save Load", window, "OnOpenSaveLoadWindow");
+        BookButton(prefab, "Rotate Right", window, "OnRotateRight");
+    }
+
+    /// <summary>A piece in the editor's list: its button spawns the piece.</summary>
+    private static T BookDesignItem<T>(string name) where T : BaseDesignItemUI
+    {
+        GameObject item = Prefab(name);
+        var itemUI = item.AddComponent<T>();
+        Set(itemUI, "_blocker", BookBlocker(item));
+        Set(itemUI, "_placeCostText", BookPart<TextMeshProUGUI>(item, "Cost"));
+        Set(itemUI, "_iconSprite", BookPart<Image>(item, "Icon"));
+        Set(itemUI, "_name", BookPart<TextMeshProUGUI>(item, "Name"));
+        BookFill(itemUI);
+        BookButton(item, "Design Spawn", itemUI, "SpawnShape");
+        return itemUI;
+    }
+
+    private static Blocker BookBlocker(GameObject parent)
+    {
+        var blocker = BookPart<Blocker>(parent, "Blocker");
         blocker.gameObject.SetActive(false);
-        Set(blocker, "_reputationBlock", Child(blocker.gameObject, "Reputation Block"));
-        Set(blocker, "_eventBlock", Child(blocker.gameObject, "Event Block"));
-        Set(blocker, "_starsFilling", Part<Image>(blocker.gameObject, "Stars"));
+        Set(blocker, "_reputationBlock", BookChild(blocker.gameObject, "Reputation Block"));
+        Set(blocker, "_eventBlock", BookChild(blocker.gameObject, "Event Block"));
+        Set(blocker, "_starsFilling", BookPart<Image>(blocker.gameObject, "Stars"));
         return blocker;
     }
 
-    private static T ElementRow<T>(string name) where T : BaseDesignElementUI
+    private static T BookElementRow<T>(string name) where T : BaseDesignElementUI
     {
         GameObject prefab = Prefab(name);
         var row = prefab.AddComponent<T>();
-        Set(row, "_name", Part<TextMeshProUGUI>(prefab, "Name"));
-        Set(row, "_iconSprite", Part<Image>(prefab, "Icon"));
-        return row;
+        Set(row, "_name", BookPart<TextMeshProUGUI>(prefab, "Name"));
+        Set(row, "_iconSprite", BookPart<Image>(prefab, "Icon"));
+        return BookFill(row);
     }
 
-    private static DesignSaveLoadUI SaveLoadWindow<T>(string name, string typeLabel) where T : BaseDesignLoadShapeItem
+    private static DesignSaveLoadUI BookSaveLoadWindow<T>(string name, string typeLabel) where T : BaseDesignLoadShapeItem
     {
         GameObject prefab = Prefab(name);
         var window = prefab.AddComponent<DesignSaveLoadUI>();
-        Set(window, "_textInput", Part<TMP_InputField>(prefab, "Name Input"));
-        Set(window, "_content", Part<RectTransform>(prefab, "Layouts"));
+        Set(window, "_textInput", BookPart<TMP_InputField>(prefab, "Layout Name Input"));
+        Set(window, "_content", BookPart<RectTransform>(prefab, "Layouts"));
         Set(window, "newBlueprintName", (I2.Loc.LocalizedString)"New Blueprint");
+        BookButton(prefab, "Design Save", window, nameof(DesignSaveLoadUI.OnSave));
 
         GameObject item = Prefab(name + " Item");
         var loadItem = item.AddComponent<T>();
-        Set(loadItem, "_name", Part<TextMeshProUGUI>(item, "Name"));
-        Set(loadItem, "_deleteButton", Part<Button>(item, "Delete"));
+        Set(loadItem, "_name", BookPart<TextMeshProUGUI>(item, "Name"));
+        Set(loadItem, "_deleteButton", BookButton(item, "Delete", loadItem, "OnDelete"));
         if (typeLabel != null)
-            Set(loadItem, typeLabel, Part<TextMeshProUGUI>(item, "Type"));
+            Set(loadItem, typeLabel, BookPart<TextMeshProUGUI>(item, "Type"));
+        BookButton(item, "Layout Load", loadItem, "OnLoad");
         Set(window, "_loadItemPrefab", loadItem);
         return window;
     }
@@ -201,13 +371,13 @@ public partial class FactoryScene
     // ---------------------------------------------------------------- menu windows, map, radio
 
     /// <summary>The languages the game's localization source holds (the stand-in loads none of its own).</summary>
-    public static readonly List<string> Languages = new List<string> { "Chinese (Simplified)", "English", "German (DE)", "Polish" };
+    public static readonly List<string> BookLanguages = new List<string> { "Chinese (Simplified)", "English", "German (DE)", "Polish" };
 
     private void BuildMenuWindows()
     {
         var loaded = (List<string>)typeof(I2.Loc.LocalizationManager).GetField("_languages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
         loaded.Clear();
-        loaded.AddRange(Languages);
+        loaded.AddRange(BookLanguages);
 
         GameObject menu = Add("Main Menu");
         menu.AddComponent<MainMenuWindow>();
@@ -216,15 +386,15 @@ public partial class FactoryScene
         GameObject general = Add("General Settings", settings);
         general.AddComponent<SettingsWindow>();
         general.AddComponent<SettingsTab>();
-        var language = Part<LanguageSetting>(general, "Language");
-        Set(language, "_dropdown", Part<TMP_Dropdown>(language.gameObject, "Dropdown"));
+        var language = BookPart<LanguageSetting>(general, "Language");
+        Set(language, "_dropdown", BookPart<TMP_Dropdown>(language.gameObject, "Dropdown"));
 
         GameObject welcomeObject = Add("Welcome Window", menu);
         var welcome = welcomeObject.AddComponent<WelcomeWindow>();
-        Set(welcome, "_settingDropdown", Part<TMP_Dropdown>(welcomeObject, "Language Dropdown"));
+        Set(welcome, "_settingDropdown", BookPart<TMP_Dropdown>(welcomeObject, "Language Dropdown"));
         Set(welcome, "_languageSettings", language);
         Set(welcome, "_settingsMenu", settings.GetComponent<SettingsMenuUI>());
-        var accept = Part<Button>(welcomeObject, "Accept");
+        var accept = BookPart<Button>(welcomeObject, "Accept");
         accept.onClick.AddListener(welcome.OnAccept);
 
         GameObject credits = Add("Credits", menu);
@@ -240,18 +410,176 @@ public partial class FactoryScene
         Set(mapManager, "_seampleMap", Add("Map", map));
         Set(mapManager, "_mapDebugger", Add("Map Debugger", map));
 
+        // The radio on the shelf by the design tables: using it changes the station.
         GameObject radio = Add("Radio");
-        radio.transform.position = new Vector3(-3f, 1f, 5f);
-        radio.AddComponent<ServiceLocator>();
-        radio.AddComponent<ItemDetectable>();
-        radio.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.3f, 0.2f);
+        radio.transform.position = new Vector3(-3.6f, 1f, 1.8f);
+        var changeStation = radio.AddComponent<ChangeRadioStation>();
+        SceneItems.Item(radio, SceneItems.Data("Radio"), SceneItems.Info((SceneItems.Data<EmptyHand>("EmptyHand"), SceneItems.Interaction(changeStation, InteractionType.PrimaryInteraction))), new Vector3(0.4f, 0.3f, 0.2f));
         radio.AddComponent<Radio>();
-        radio.AddComponent<ChangeRadioStation>();
         foreach (string station in new[] { "Jazz Station", "News Station" })
         {
             GameObject stationObject = Add(station, radio);
             stationObject.AddComponent<AudioSource>();
             stationObject.AddComponent<RadioStation>();
         }
+    }
+
+    // ---------------------------------------------------------------- the handbook
+
+    private void BuildHandbook()
+    {
+        GameObject bookManagerObject = Add("BookManager");
+        bookManagerObject.AddComponent<AudioPlayer>();
+        var bookManager = bookManagerObject.AddComponent<BookManager>();
+        Set(bookManager, "_fovZPositionCurve", new AnimationCurve(new Keyframe(30f, 0.5f), new Keyframe(90f, 0.3f)));
+        Set(bookManager, "_outlineVolume", Add("Outline Volume", bookManagerObject));
+
+        // The book is held in the player's view: it joins the player's own locator.
+        PlayerServiceLocator player = Root.GetComponentInChildren<PlayerServiceLocator>(true);
+        GameObject bookObject = Add("Handbook", player != null ? player.gameObject : null);
+        var book = BookFill(bookObject.AddComponent<BookUI>());
+        Set(book, "_bookAnimator", bookObject.AddComponent<Animator>());
+
+        // A page whose manager the scene lacks stays out of the book (its bookmark does nothing).
+        bool Has<TManager>() where TManager : Component => Root.GetComponentInChildren<TManager>(true) != null;
+        (string field, System.Type type, bool needed)[] pages =
+        {
+            ("_mainPage", typeof(BookMainPage), true), ("_warehousePage", typeof(BookWarehousePage), Has<WarehouseManager>()),
+            ("_orderPage", typeof(BookOrderPage), Has<OrderSign>()), ("_shopPage", typeof(BookShopPage), Has<ShopManager>()),
+            ("_eventsPage", typeof(BookEventsPage), Has<WorldEventsManager>()), ("_nugatPage", typeof(BookNugatPage), true),
+            ("_recipePage", typeof(BookRecipesPage), Has<Manufacture.RecipeManager>()), ("_statsPage", typeof(BookStatsPage), Has<OrdersManager>()),
+            ("_encyclopediaPage", typeof(EncyclopediaPage), true), ("_progressTreePage", typeof(BookProgressTreePage), Has<ShopManager>() && Has<QuestManager>())
+        };
+        foreach ((string field, System.Type type, bool needed) in pages)
+        {
+            string name = char.ToUpper(field[1]) + field.Substring(2);
+            var bookmark = BookFill(BookPart<ButtonSelector>(book.gameObject, name + " Bookmark"));
+            Set(book, field + "BookMark", bookmark);
+            bookmark.gameObject.AddComponent<Button>().onClick.AddPersistentListener(book, "Open" + name);
+            if (needed)
+                Set(book, field, BookFill((BaseBookPage)BookChild(book.gameObject, name).AddComponent(type)));
+        }
+        Set(EngineLoop.GetField(book, "_mainPage"), "_myFactoryPanel", BookFill(BookPart<PlayerFactorySummary>(book.gameObject, "My Factory")));
+        // The shop page shows the shop's own lists and price label (the shop's area builds them).
+        if (EngineLoop.GetField(book, "_shopPage") is BookShopPage shopPage)
+        {
+            ShopManager shop = Root.GetComponentInChildren<ShopManager>(true);
+            Set(shopPage, "_shopContent", EngineLoop.GetField(shop, "_shopContentParent") ?? shopPage.transform.Find("_shopContent"));
+            Set(shopPage, "_cartContent", EngineLoop.GetField(shop, "_cartContentParent") ?? shopPage.transform.Find("_cartContent"));
+            Set(shopPage, "_finalPriceInfo", EngineLoop.GetField(shop, "_finalPriceInfo") ?? EngineLoop.GetField(shopPage, "_finalPriceInfo"));
+        }
+        if (EngineLoop.GetField(book, "_orderPage") is BookOrderPage orderPage)
+            Set(orderPage, "_orderSign", Root.GetComponentInChildren<OrderSign>(true));
+        if (EngineLoop.GetField(book, "_progressTreePage") is BookProgressTreePage treePage)
+            BuildProgressTreePage(treePage);
+        if (EngineLoop.GetField(book, "_recipePage") is BookRecipesPage recipePage)
+            BuildRecipePage(recipePage);
+    }
+
+    /// <summary>B2: the recipes page lists the recipes; its calculator scales one for 1..8 batches and pins it as a sticky note.</summary>
+    private void BuildRecipePage(BookRecipesPage page)
+    {
+        var recipeManager = Root.GetComponentInChildren<Manufacture.RecipeManager>(true);
+        // The book's rows read how each required ingredient shows: a weight range.
+        foreach (RecipeContainer recipe in recipeManager.GetComponentsInChildren<RecipeContainer>(true))
+            foreach (Ingredient ingredient in recipe.RequiredIngredients.Where(item => item.GetComponent<IngredientRecipeAdditionalInfo>() == null))
+                Set(ingredient.gameObject.AddComponent<IngredientRecipeAdditionalInfo>(), "_unitType", UnitType.Weight);
+
+        GameObject stepPrefab = Prefab("Recipe Step");
+        var step = BookFill(stepPrefab.AddComponent<RecipeBookStep>());
+        GameObject processStep = Prefab("Recipe Process Step");
+        BookFill(processStep.AddComponent<RecipeBookProcessStepUI>());
+
+        GameObject recipeBookPrefab = Prefab("Recipe");
+        var recipeBook = BookFill(recipeBookPrefab.AddComponent<RecipeBook>());
+        recipeBook.IngredientsDatabase = (IngredientsDatabase)EngineLoop.GetField(recipeManager, "_ingredientsDatabase");
+        Set(recipeBook, "_recipeBookStepPrefab", step);
+        Set(recipeBook, "_plusBookStepPrefab", Prefab("Plus"));
+        BookButton(recipeBookPrefab, "Show Recipe", recipeBook, nameof(RecipeBook.OnRecipeClick));
+        Set(page, "_recipeBookPrefab", recipeBook);
+        Set(page, "_layoutGroupFixer", BookPart<RectTransform>(page.gameObject, "Layout Fixer").gameObject.AddComponent<LayoutGroupFixer>());
+        page.GetComponentInChildren<TMP_Dropdown>(true).onValueChanged.AddListener(_ => page.OnDropdownChange());
+
+        var calculator = BookFill(BookPart<RecipeCalculator>(page.gameObject, "Recipe Calculator"));
+        Set(calculator, "_recipeBookStepPrefab", step);
+        Set(calculator, "_recipeBookProcessStepPrefab", processStep.GetComponent<RecipeBookProcessStepUI>());
+        Set(calculator, "_separatorPrefab", Prefab("Separator"));
+        var mass = calculator.transform.Find("_chocolateMassSlider").GetComponent<Slider>();
+        mass.maxValue = 500f;
+        mass.onValueChanged.AddListener(_ => calculator.OnChocolateSliderChange());
+        calculator.transform.Find("_toggle").GetComponent<Toggle>().onValueChanged.AddListener(calculator.OnToggleChange);
+        BookButton(calculator.gameObject, "More Batches", calculator, nameof(RecipeCalculator.AddAmount));
+        BookButton(calculator.gameObject, "Fewer Batches", calculator, nameof(RecipeCalculator.SubtractAmount));
+        Set(page, "_recipeCalculator", calculator);
+
+        GameObject notePrefab = Prefab("Sticky Note");
+        var note = BookFill(notePrefab.AddComponent<StickyNoteUI>());
+        Set(note, "_recipeBookStepPrefab", step);
+        Set(Add("StickyNotesManager").AddComponent<StickyNotesManager>(), "_stickyNoteUIPrefab", note);
+    }
+    private static void BuildProgressTreePage(BookProgressTreePage page)
+    {
+        var button = BookFill(BookPart<ReputationLevelButton>(page.gameObject, "Level 1"));
+        Set(button, "_bookProgressTreePage", page);
+        Set(button, "_level", 1);
+        var tree = BookFill(BookPart<ProgressTree>(page.gameObject, "Level 1 Tree"));
+        Set(tree, "_level", 1);
+        Set(tree, "_questsToUnlock", new QuestToUnlock[0]);
+        Set(tree, "_pagesContoller", BookPart<EncyclopediaPopupPagesController>(tree.gameObject, "Pages"));
+        Set(page, "_progressTrees", new[] { tree });
+        Set(page, "_startButton", button);
+    }
+
+    // ---------------------------------------------------------------- encyclopedia pop-ups
+
+    /// <summary>The more-info pop-up joins the pop-up system's children; two jars on the chocolate design table show it.</summary>
+    private void BuildPopUps()
+    {
+        PopUpSystem system = Root.GetComponentInChildren<PopUpSystem>(true);
+        GameObject popUpObject = BookChild(system != null ? system.gameObject : Root, "More Info PopUp");
+        popUpObject.SetActive(false);
+        var popUp = BookFill(popUpObject.AddComponent<PopUpMoreInfo>());
+        Set(popUp, "pages", new GameObject[0]);
+        BookButton(popUpObject, "Close More Info", popUp, nameof(PopUp.OnExitButton));
+
+        Set(popUp, "_ingridientPagePrefab", Prefab("Ingredient Page"));
+        GameObject field = Prefab("More Info Field");
+        Set(popUp, "_additionalInfoFieldPrefab", BookFill(field.AddComponent<AdditionalInfoField>()));
+        GameObject button = Prefab("Ingredient Button");
+        var ingredientButton = BookFill(button.AddComponent<IngredientButton>());
+        Set(ingredientButton, "_ingredientsDatabase", ScriptableObject.CreateInstance<IngredientsDatabase>());
+        Set(popUp, "_ingredientButtonPrefab", ingredientButton);
+
+        // As the scene's serialized data holds them (no constructor runs).
+        IngredientParameters Ingredient(IngredientType type, int amount, params IngredientParameters[] inside)
+        {
+            var ingredient = (IngredientParameters)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(IngredientParameters));
+            ingredient.Type = type;
+            ingredient.Quality = IngredientQuality.Basic;
+            ingredient.Consistency = Consistency.Whole;
+            ingredient.Amount = new ReferenceValue<int>(amount);
+            ingredient.Temperature = new ReferenceValue<float>(20f, false, 20f, 200f);
+            ingredient.IngredientsInside = new ObservableList<IngredientParameters>();
+            foreach (IngredientParameters item in inside)
+                ingredient.IngredientsInside.Add(item);
+            return ingredient;
+        }
+        BookJar("Cocoa Jar", new Vector3(-2.6f, 1f, 2.7f), Ingredient(IngredientType.Cocoa, 300, Ingredient(IngredientType.Sugar, 50), Ingredient(IngredientType.Vanilla, 10)), Ingredient(IngredientType.Milk, 100));
+        BookJar("Empty Jar", new Vector3(-2.65f, 1f, 3.2f));
+    }
+
+    /// <summary>A jar the player looks at and asks for more info (the Fire action) on what it holds.</summary>
+    private void BookJar(string name, Vector3 position, params IngredientParameters[] ingredients)
+    {
+        GameObject jar = Add(name);
+        jar.transform.position = position;
+        var showMore = jar.AddComponent<ShowMoreContainerInfoAction>();
+        SceneItems.Item(jar, SceneItems.Data(name), SceneItems.Info((SceneItems.Data<EmptyHand>("EmptyHand"), SceneItems.Interaction(showMore, InteractionType.MoreInfo))), new Vector3(0.15f, 0.2f, 0.15f));
+        var container = jar.AddComponent<IngredientContainer>();
+        container.Amount = new ReferenceValue<int>(ingredients.Sum(item => item.Amount.Value), true, 0, 1000);
+        container.IngredientsParameters = new ObservableList<IngredientParameters>();
+        foreach (IngredientParameters ingredient in ingredients)
+            container.IngredientsParameters.Add(ingredient);
+        container.Rigidbody = jar.AddComponent<Rigidbody>();
     }
 }

@@ -25,6 +25,9 @@ public partial class FactoryScene
         Set(services.AddComponent<FundsManager>(), "_availableFunds", 1000);
         services.AddComponent<ReputationManager>();
         services.AddComponent<TutorialManager>();
+        var leaderboard = services.AddComponent<LeaderboardManager>();
+        ((Factory)EngineLoop.GetField(leaderboard, "_myFactory")).Name = "Chocolate Factory";
+        ((Factory)EngineLoop.GetField(leaderboard, "_myFactory")).IsMyFactory = true;
         services.AddComponent<CursorManager>();
         services.AddComponent<GamepadCursorManager>();
         services.AddComponent<CameraManager>();

@@ -10,11 +10,13 @@ public partial class FactoryScene
     /// <summary>
     /// Builds the scene on an inactive root, sets the serialized fields, then activates it, so
     /// every component wakes with its fields set. addObjects may add more objects before that.
+    /// The seed fixes the game's random numbers, so a run can be played again.
     /// Each area of the factory is built by its own part of this class.
     /// </summary>
-    public static FactoryScene Build(Action<FactoryScene> addObjects = null)
+    public static FactoryScene Build(Action<FactoryScene> addObjects = null, int seed = 1)
     {
         EngineLoop.Reset();
+        UnityEngine.Random.InitState(seed);
         var scene = new FactoryScene { Root = new GameObject("Scene") };
         scene.Root.SetActive(false);
         scene.Root.AddComponent<SceneServiceLocator>();

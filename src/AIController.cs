@@ -158,7 +158,7 @@ public class AIController : MonoBehaviour, IServiceLocatorComponent, IStartable,
 
     public AIHand AIHand => _aiInteraction?.AIHand;
 
-    public bool IsHandEmpty => _handItem == null;
+    public bool IsHandEmpty => AIHand == null || AIHand.IsHandEmpty;
     public UpgradeableParts UpgradeableParts { get; private set; }
 
     public AIUpgradeManager AIUpgradeManager => _aiUpgradeManager;
@@ -317,7 +317,7 @@ public class AIController : MonoBehaviour, IServiceLocatorComponent, IStartable,
         
         OnMaintenanceModeChanged += (isInMaintenanceMode, playAnimation) => SetCanMove(!isInMaintenanceMode, playAnimation);
         // Both handlers run on each invoke in this order: movement and animation are switched
-        // first, then the mode flags are written from the same arguments.
+        // first (the switch sets IsInDockingStation once it is done), then the mode flag is written.
         OnMaintenanceModeChanged += UpdateMaintenanceMode;
         
         // The robot stays docked in maintenance mode until the Movement function is unlocked.
@@ -341,10 +341,9 @@ public class AIController : MonoBehaviour, IServiceLocatorComponent, IStartable,
         }
     }
 
-    private void UpdateMaintenanceMode(bool state, bool isInDockingStation)
+    private void UpdateMaintenanceMode(bool state, bool playAnimation)
     {
         IsInMaintenanceMode = state;
-        IsInDockingStation = isInDockingStation;
     }
     
     public void AddCreateCommandAction(Func<bool> action, Trigger trigger = null)
@@ -584,7 +583,7 @@ public class AIController : MonoBehaviour, IServiceLocatorComponent, IStartable,
             return;
         }
         
-        _behaviourController.ResetBehaviourTree();
+        _behaviourController.ResetBehaviourTree(true);
         Actions.ClearAllActions();
     }
 

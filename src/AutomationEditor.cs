@@ -118,7 +118,11 @@ public class AutomationEditor : MonoBehaviour, IServiceLocatorComponent
         }
         else if (_automationTriggerObserver.SelectedTrigger is AutomationFloatTrigger floatTrigger)
         {
-            EditedAutomation.AutomationConfig.AddParameter(new Parameter<float>(ParameterType.TriggerValue, floatTrigger.SliderValue));
+            // A machine's amount is watched as an int, so its trigger value is saved as one.
+            if (_automationTriggerObserver.SelectedTriggerType == TriggerType.CurrentAmount && _automationTriggerObserver.SelectedTriggerObserver is ITriggerObserver<int>)
+                EditedAutomation.AutomationConfig.AddParameter(new Parameter<int>(ParameterType.TriggerValue, (int)floatTrigger.SliderValue));
+            else
+                EditedAutomation.AutomationConfig.AddParameter(new Parameter<float>(ParameterType.TriggerValue, floatTrigger.SliderValue));
         }
 
         // An update is tried first; a config the manager does not know yet is added instead.

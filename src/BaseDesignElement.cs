@@ -55,11 +55,13 @@ public abstract class BaseDesignElement : MonoBehaviour,IServiceLocatorComponent
     public Action OnPlayerUnlocked { get; set; }
 
     /// <summary>
-    /// Outline starts hidden and green. The controller is looked up on the local player, so
-    /// _playerManager must already be filled in here.
+    /// Outline starts hidden and green. The controller is looked up on the local player; a piece
+    /// the editor spawns joins the scene's locator first, which fills _playerManager.
     /// </summary>
     private void Awake()
     {
+        if (MyServiceLocator == null)
+            SceneServiceLocator.Instance.ConnectObject(transform);
         _outline.enabled = false;
         _outline.OutlineParameters.Color = Color.green;
 

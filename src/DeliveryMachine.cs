@@ -187,6 +187,7 @@ public class DeliveryMachine : Machine, IStartable
     {
         Logger?.Log(LogType.Log, "Delivery Machine", this, "Created balloon");
         _createdDeliveryBallon = Instantiate(_deliveryBalloonPrefab, _baloonSpawnPoint.position, Quaternion.identity);
+        MyServiceLocator.ConnectObject(_createdDeliveryBallon.transform);
         foreach (var item in _finalProductsInside)
         {
             // Products are hidden and parented to the balloon, so they leave with it and no longer

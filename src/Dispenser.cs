@@ -34,10 +34,6 @@ public class Dispenser : IngredientContainer, IStartable
     }
     public void CustomStart()
     {
-        if (_dispenserNamePlate == null)
-        {
-            return;
-        }
         IngredientsParameters.OnListChanged += SetNamePlate;
         SetNamePlate();
         

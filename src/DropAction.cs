@@ -29,6 +29,9 @@ public class DropAction : BaseAction
             container.RemoveFromSlot(itemInHand);
 
         itemInHand.transform.parent = null;
+        // Out of the hand's layer, so the dropped item can be looked at again.
+        foreach (Collider collider in itemInHand.GetComponentsInChildren<Collider>(true))
+            collider.gameObject.layer = 0;
 
         if (itemInHand.TryGetServiceLocatorComponent(out ItemInfo itemInfo, false, true))
             itemInfo.ItemPickedUp = false;

@@ -109,6 +109,7 @@ public class FurnaceAshPit : MachinePart, IHasInfo, ICleanable
         }
 
         ServiceLocator ashVisualsInstance = Instantiate(_ashVisualsItemData.Prefab, transform.position, Quaternion.identity);
+        SceneServiceLocator.Instance.ConnectObject(ashVisualsInstance.transform);
 
         if (ashVisualsInstance.TryGetServiceLocatorComponent(out PickupAction pickupAction, false, true) == false)
         {

@@ -98,7 +98,7 @@ public interface IControllableManually : IInteractable
 
         ManualController = controller;
         ManualController.SetControllableManually(this);
-        ManualController.ChangeValue(Progress.NormalizedValue(), changeOverTime: true);
+        ManualController.ChangeValue(Progress.NormalizedValue(), isFirstMove: true);
         AdditionalOperationsOnStartUsing();
     }
 

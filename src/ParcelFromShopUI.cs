@@ -42,6 +42,7 @@ public class ParcelFromShopUI : MonoBehaviour, IWindow
         foreach (ItemData itemData in _itemsInParcel)
         {
             ParcelItem parcelItem = Instantiate(_parcelItemPrefab, _itemsContentParent);
+            SceneServiceLocator.Instance.ConnectObject(parcelItem.transform);
             
             parcelItem.Initialize(itemData, _parcelFromShop);
         }

@@ -57,6 +57,7 @@ public class ParcelItem : MonoBehaviour, IServiceLocatorComponent
         
         // handle taking item
         ServiceLocator createdItem = Instantiate(_itemData.Prefab, _parcelFromShop.transform.position + Vector3.up, Quaternion.identity);
+        SceneServiceLocator.Instance.ConnectObject(createdItem.transform);
 
         if (createdItem.TryGetServiceLocatorComponent(out PickupAction pickupAction))
         {

@@ -3,13 +3,13 @@ using UnityEngine;
 /// <summary>
 /// AI variant where picked items go straight into the AIInventory instead of staying in the hand.
 /// </summary>
-public class PickingUpItemControllerForAI : PickingUpItemController
+public class PickingUpItemControllerForAI : PickingUpItemController, IAwake
 {
     [ServiceLocatorComponent] [SerializeField] private AIHand _aiHand;
 
     private AIInventory _aiInventory;
 
-    private void Awake()
+    public void CustomAwake()
     {
         MyServiceLocator.TryGetServiceLocatorComponent<AIInventory>(out _aiInventory);
     }

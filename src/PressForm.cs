@@ -231,6 +231,7 @@ public class PressForm : IngredientContainer, ITransformable, ICleanable
         ((ITransformable)this).RefreshAmount();
 
         FinalProduct finalProduct = Instantiate(_finalProductPrefab, _spawnPoint.position, _spawnPoint.rotation);
+        SceneServiceLocator.Instance.ConnectObject(finalProduct.transform);
         if (_finalProductDropItemTarget != null && finalProduct.MyServiceLocator.TryGetServiceLocatorComponent(out PickupAction pickupAction, true))
         {
             _finalProductDropItemTarget.TryAttachContainer(finalProduct, pickupAction, false);

@@ -77,13 +77,15 @@ public class QuestTaskValveValue : AQuestTask
     }
 
     /// <summary>
-    /// Only resolves the PowerManager, and returns quietly when the scene has none.
+    /// Resolves the distributor's valve feeding Machine, and returns quietly when the scene has no
+    /// PowerManager.
     /// </summary>
     public override void Initialize()
     {
         SceneServiceLocator.Instance.TryGetServiceLocatorComponent(out _powerManager);
         if (_powerManager == null) return;
-        var obj = _valve;
+        SceneServiceLocator.Instance.TryGetServiceLocatorComponent(out PowerDistributor powerDistributor, false, true);
+        _valve = powerDistributor?.Valves.Find(valve => valve.Machine != null && valve.Machine.GetItemData() == Machine);
     }
 
     public override bool CompareActionStatData(AActionStatData data = null)

@@ -199,7 +199,27 @@ namespace SaveSystem
                     property.PropertyName = member.Name.Substring(1, member.Name.IndexOf('>') - 1);
                 }
 
+                if (member is FieldInfo field && field.FieldType == typeof(Enum))
+                {
+                    property.Converter = new BoxedEnumConverter();
+                }
+
                 return property;
+            }
+
+            /// <summary>
+            /// A serializable class that only enumerates (no collection to add to) is written as its
+            /// fields, as Unity does.
+            /// </summary>
+            protected override JsonContract CreateContract(Type objectType)
+            {
+                if (objectType.IsSerializable && objectType != typeof(string) && typeof(System.Collections.IEnumerable).IsAssignableFrom(objectType)
+                    && !typeof(System.Collections.ICollection).IsAssignableFrom(objectType))
+                {
+                    return CreateObjectContract(objectType);
+                }
+
+                return base.CreateContract(objectType);
             }
 
             protected override JsonObjectContract CreateObjectContract(Type objectType)
@@ -212,6 +232,24 @@ namespace SaveSystem
                 }
 
                 return contract;
+            }
+
+            /// <summary>
+            /// A value kept as System.Enum is written with its enum type, so it reads back as that
+            /// enum.
+            /// </summary>
+            private class BoxedEnumConverter : JsonConverter<Enum>
+            {
+                public override void WriteJson(JsonWriter writer, Enum value, JsonSerializer serializer)
+                {
+                    writer.WriteValue(value == null ? null : $"{value.GetType().AssemblyQualifiedName}|{Convert.ToInt64(value)}");
+                }
+
+                public override Enum ReadJson(JsonReader reader, Type objectType, Enum existingValue, bool hasExistingValue, JsonSerializer serializer)
+                {
+                    string[] saved = (reader.Value as string)?.Split('|');
+                    return saved == null ? null : (Enum)Enum.ToObject(Type.GetType(saved[0]), long.Parse(saved[1]));
+                }
             }
 
             private static bool IsSerialized(FieldInfo field)

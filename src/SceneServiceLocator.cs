@@ -10,6 +10,7 @@ using UnityEngine;
 public class SceneServiceLocator : ServiceLocator
 {
     private static readonly List<IUpdateable> _updateables = new List<IUpdateable>();
+    private static readonly HashSet<Component> _initialized = new HashSet<Component>();
 
     public static SceneServiceLocator Instance { get; private set; }
 
@@ -17,6 +18,7 @@ public class SceneServiceLocator : ServiceLocator
     {
         Instance = this;
         _updateables.Clear();
+        _initialized.Clear();
         List<Component> all = new List<Component>();
         Gather(all);
         // Objects outside this locator's own hierarchy belong to the scene too.
@@ -37,13 +39,28 @@ public class SceneServiceLocator : ServiceLocator
     /// </summary>
     internal static void Initialize(List<Component> components)
     {
+        // An object connected twice is set up once.
+        components = components.Where(component => _initialized.Add(component)).ToList();
         foreach (Component component in components)
             InjectMembers(component);
+        // As with Unity's own messages, one component's exception does not stop the others.
         foreach (IAwake awake in components.OfType<IAwake>())
-            awake.CustomAwake();
+            Run(awake.CustomAwake);
         foreach (IStartable startable in components.OfType<IStartable>())
-            startable.CustomStart();
+            Run(startable.CustomStart);
         _updateables.AddRange(components.OfType<IUpdateable>().Where(item => !_updateables.Contains(item)));
+    }
+
+    private static void Run(System.Action step)
+    {
+        try
+        {
+            step();
+        }
+        catch (System.Exception exception)
+        {
+            Debug.LogException(exception);
+        }
     }
 
     private void Update()
@@ -53,7 +70,7 @@ public class SceneServiceLocator : ServiceLocator
             if (updateable is Object unityObject && unityObject == null)
                 _updateables.Remove(updateable);
             else if (updateable.Enabled)
-                updateable.CustomUpdate();
+                Run(updateable.CustomUpdate);
         }
     }
 }

@@ -179,6 +179,7 @@ public class ShopManager : MonoBehaviour, IServiceLocatorComponent, IStartable, 
       while (_spawnedFields.Count != count)
       {
          var spawnedFields = Instantiate(_shopItemPrefab, _shopContentParent);
+         MyServiceLocator.ConnectObject(spawnedFields.transform);
          
          _spawnedFields.Add(spawnedFields);
       }
@@ -213,6 +214,7 @@ public class ShopManager : MonoBehaviour, IServiceLocatorComponent, IStartable, 
       {
          // Instantiate and initialize the cart item
          cartItem = Instantiate(_cartItemPrefab, _cartContentParent);
+         MyServiceLocator.ConnectObject(cartItem.transform);
          cartItem.Initialize(itemData, price);
          
          // Add it to the cart
@@ -321,6 +323,7 @@ public class ShopManager : MonoBehaviour, IServiceLocatorComponent, IStartable, 
       // Default logic: Parent to null and no rotation
       ParcelFromShop parcel =
           Instantiate(_parcelFromShopPrefab, _zeppelinManager.ShopDropPoint.position, Quaternion.identity);
+      SceneServiceLocator.Instance.ConnectObject(parcel.transform);
 
       // Initialize parcel for the items
       parcel.InitializeParcel(orderItems);

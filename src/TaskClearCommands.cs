@@ -28,9 +28,10 @@ public class TaskClearCommands : NodeTask
         if (!_behaviourTree)
             return NodeState.Failure;
 
-        // The tree is reset with commands cleared, and the node then checks that no command
-        // remains running.
-        _behaviourTree.Controller?.ResetBehaviourTree(true);
-        return !_behaviourTree.IsExecutingCommand ? NodeState.Success : NodeState.Failure;
+        // The commands queued before this one are dropped; this command and those queued after it
+        // stay, so this command finishes and the queue goes on.
+        List<BehaviourNode> commands = ((NodeComposite)Parent.Parent).Children;
+        commands.RemoveRange(0, commands.IndexOf(Parent));
+        return NodeState.Success;
     }
 }

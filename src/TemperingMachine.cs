@@ -132,7 +132,7 @@ public class TemperingMachine : Machine, IPlayAudio
 
         // Without the unlocked controller the barometer always shows the default temperature.
         if (!IsTemperatureControllerUnlocked)
-            UpdateTemperatureBarometer(_defaultTemperature, _maxTemperature);
+            UpdateTemperatureBarometer(Mathf.InverseLerp(_temperatureRange.x, _temperatureRange.y, _defaultTemperature), _maxTemperature);
     }
 
     public override void RefreshAfterUpgrade()

@@ -93,6 +93,7 @@ public class Thermostat : MachinePart, ILogger
         }
 
         _targetTemperatureSelector.Value.OnValueChanged += UpdateTargetTemperatureAndBarometer;
+        _targetTemperatureSelector.Value.OnValueChanged += OnTemperatureSelectionChange;
     }
 
     public void SetHeater(Heater heater)

@@ -25,7 +25,7 @@ namespace DG.Tweening
 
         internal float FullDuration => loops < 0 ? float.PositiveInfinity : duration * loops;
 
-        public void Kill(bool complete = false)
+        internal void KillTween(bool complete)
         {
             if (!active) return;
             if (complete && !completed && loops >= 0) GotoTime(FullDuration);
@@ -34,7 +34,6 @@ namespace DG.Tweening
             TweenRunner.Remove(this);
         }
 
-        public void Pause() => isPlaying = false;
 
         internal int loopIndex;
 

@@ -30,6 +30,8 @@ public class StartTests
         Assert.NotNull(probe.MyServiceLocator);
         InputPlayer.Wait(2 * InputPlayer.FrameLength);
         Assert.Equal(new[] { "awake", "start", "update", "update" }, probe.Calls);
+        // The robot's battery was set up by its CustomAwake and CustomStart.
+        Assert.Equal(100f, Object.FindObjectOfType<AIController>().CurrentEnergy.Value);
 
         probe.Enabled = false;
         InputPlayer.Wait(InputPlayer.FrameLength);
@@ -37,7 +39,7 @@ public class StartTests
     }
 
     // S1: the real scene's managers run each frame: the player's state machine walks it backward
-    // on the movement axis, and its gravity keeps it on the floor.
+    // on the movement axis, its gravity keeps it on the floor, and orders start arriving.
     [Fact]
     public void SceneManagersRunEachFrame()
     {
@@ -45,6 +47,10 @@ public class StartTests
         Vector3 position = Object.FindObjectOfType<PlayerStateMachine>().transform.position;
         Assert.InRange(position.z, -3f, -2f);
         Assert.InRange(position.y, -0.01f, 0.01f);
+
+        // The orders manager's customers call.
+        InputPlayer.Wait(9.5f);
+        Assert.NotEmpty(Object.FindObjectOfType<OrdersManager>().GeneratedOrders);
     }
 
     // S1 mistake: a component that already has a locator keeps it.
