@@ -375,9 +375,7 @@ public partial class FactoryScene
 
     private void BuildMenuWindows()
     {
-        var loaded = (List<string>)typeof(I2.Loc.LocalizationManager).GetField("_languages", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-        loaded.Clear();
-        loaded.AddRange(BookLanguages);
+        I2.Loc.LocalizationManager.SetLanguages(BookLanguages);
 
         GameObject menu = Add("Main Menu");
         menu.AddComponent<MainMenuWindow>();

@@ -24,6 +24,13 @@ namespace I2.Loc
 
         public static List<string> GetAllLanguages(bool SkipDisabled = true) => new List<string>(_languages);
 
+        // Stand-in only (not I2 API): the languages the game's localization source would hold.
+        public static void SetLanguages(IEnumerable<string> languages)
+        {
+            _languages.Clear();
+            _languages.AddRange(languages);
+        }
+
         public static string GetTranslation(string Term) => Term;
     }
 }

@@ -185,6 +185,7 @@ public class BookTests
         var saves = Object.FindObjectOfType<SaveSystem.SaveManager>();
         saves.Save();
         saves.Load();
+        System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, "save.json"));
         InputPlayer.Run(Lines("look ChocolateDesignTable", "press Interaction", "wait 0.2"));
         Click("Design Save Load");
         Assert.Single(Active("Name"), label => label.GetComponent<TMP_Text>().text == "Plain Bar");
