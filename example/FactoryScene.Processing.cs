@@ -301,9 +301,6 @@ public partial class FactoryScene
                 Set(copy, "_cocoaType", EngineLoop.GetField(ingredient, "_cocoaType"));
             if (ingredient is IngredientChocolate)
                 Set(copy, "_chocolateType", EngineLoop.GetField(ingredient, "_chocolateType"));
-            // Its Awake, which puts its kind (cocoa or chocolate type, tempered...) among the
-            // parameters, has run by the time the container takes it in.
-            copy.Initialize();
             contents.Add(copy);
         }
         Set(container, "IngredientsToAddOnStart", contents);

@@ -38,6 +38,8 @@ public partial class FactoryScene
 
         addObjects?.Invoke(scene);
         scene.Root.SetActive(true);
+        // The first frame, in which every object that woke starts.
+        EngineLoop.RunFrame(InputPlayer.FrameLength);
         return scene;
     }
 

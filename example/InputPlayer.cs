@@ -2,7 +2,9 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 public class InputPlayer
 {
@@ -46,6 +48,7 @@ public class InputPlayer
         switch (words[0])
         {
             case "quit":
+                Quit();
                 return false;
             case "wait":
                 Wait(Number(words, 1));
@@ -66,10 +69,92 @@ public class InputPlayer
                 Player.SetAxis(string.Join(" ", words.Skip(1).SkipLast(1)), Number(words, words.Length - 1));
                 EngineLoop.RunFrame(FrameLength);
                 return true;
+            case "click":
+                Click(rest);
+                return true;
+            case "set":
+                Set(string.Join(" ", words.Skip(1).SkipLast(1)), words.Length > 2 ? words[^1] : "");
+                return true;
+            case "type":
+                Type(words.Length > 1 ? words[1] : "", string.Join(" ", words.Skip(2)));
+                return true;
+            case "key":
+                Input.PressKey(Enum.Parse<KeyCode>(rest, true));
+                EngineLoop.RunFrame(FrameLength);
+                return true;
             default:
                 Output.Print($"unknown input: {line}");
                 return true;
         }
+    }
+
+    /// <summary>Ends the game as the engine does: OnApplicationQuit, then the scene is unloaded.</summary>
+    public static void Quit() => EngineLoop.Quit();
+
+    /// <summary>
+    /// The active object with that name; "Parent/Child" names an object under a named parent,
+    /// where several objects share a name.
+    /// </summary>
+    public static GameObject Find(string path)
+    {
+        string[] names = path.Split('/');
+        return EngineLoop.AllGameObjects().FirstOrDefault(item => item.activeInHierarchy && Matches(item.transform, names));
+    }
+
+    private static bool Matches(Transform item, string[] names)
+    {
+        if (item.name != names[^1])
+            return false;
+        int index = names.Length - 2;
+        for (Transform parent = item.parent; parent != null && index >= 0; parent = parent.parent)
+            if (parent.name == names[index])
+                index--;
+        return index < 0;
+    }
+
+    private static T FindUI<T>(string path) where T : Selectable
+    {
+        T ui = Find(path)?.GetComponent<T>();
+        if (ui == null || !ui.isActiveAndEnabled || !ui.interactable)
+        {
+            Output.Print($"nothing to use: {path}");
+            return null;
+        }
+        return ui;
+    }
+
+    /// <summary>The pointer's click on a UI object, as the EventSystem sends it: a button is pressed, a toggle flips.</summary>
+    public static void Click(string path)
+    {
+        Selectable ui = FindUI<Selectable>(path);
+        if (ui is Button button)
+            button.onClick.Invoke();
+        else if (ui is Toggle toggle)
+            toggle.isOn = !toggle.isOn;
+        EngineLoop.RunFrame(FrameLength);
+    }
+
+    /// <summary>Drags a slider to the value, or picks a dropdown entry by its index.</summary>
+    public static void Set(string path, string value)
+    {
+        Selectable ui = FindUI<Selectable>(path);
+        if (ui is Slider slider)
+            slider.value = float.Parse(value, CultureInfo.InvariantCulture);
+        else if (ui is TMP_Dropdown dropdown)
+            dropdown.value = int.Parse(value, CultureInfo.InvariantCulture);
+        EngineLoop.RunFrame(FrameLength);
+    }
+
+    /// <summary>Types the text into an input field and ends the edit.</summary>
+    public static void Type(string path, string text)
+    {
+        TMP_InputField field = FindUI<TMP_InputField>(path);
+        if (field != null)
+        {
+            field.text = text;
+            field.onEndEdit.Invoke(text);
+        }
+        EngineLoop.RunFrame(FrameLength);
     }
 
     private static Rewired.Player Player => Rewired.ReInput.players.GetPlayer(0);
@@ -77,7 +162,7 @@ public class InputPlayer
     /// <summary>Turns the player's camera to the named object, so the game's own selection picks it.</summary>
     public static void Look(string objectName)
     {
-        GameObject target = EngineLoop.AllGameObjects().FirstOrDefault(item => item.name == objectName && item.activeInHierarchy);
+        GameObject target = Find(objectName);
         if (target == null || Camera.main == null)
         {
             Output.Print($"nothing to look at: {objectName}");
@@ -94,7 +179,7 @@ public class InputPlayer
     /// </summary>
     public static void Walk(string objectName)
     {
-        GameObject target = EngineLoop.AllGameObjects().FirstOrDefault(item => item.name == objectName && item.activeInHierarchy);
+        GameObject target = Find(objectName);
         Transform player = UnityEngine.Object.FindObjectOfType<PlayerStateMachine>()?.transform;
         if (target == null || player == null)
         {

@@ -1,6 +1,7 @@
 // The engine's part: starts the factory scene, prints what the game shows and plays the input lines.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public static class Program
@@ -19,9 +20,9 @@ public static class Program
                 lines.Add(line);
         if (lines.Count == 0)
             lines.Add("wait 30");
-        foreach (string line in lines)
-            if (!input.Run(line))
-                break;
+        // The end of the input ends the game as quit does.
+        if (lines.All(input.Run))
+            InputPlayer.Quit();
         Output.Print($"factory stopped at {Time.time:0.##} s");
     }
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 /// Drives one worker's behaviour tree each frame and gives the tree's nodes access to the
 /// notification, upgrade and AI services.
 /// </summary>
-public class BehaviourController : MonoBehaviour, IServiceLocatorComponent, IAwake, ILogger
+public class BehaviourController : MonoBehaviour, IServiceLocatorComponent, ILogger
 {
     #region Fields
 
@@ -40,7 +40,7 @@ public class BehaviourController : MonoBehaviour, IServiceLocatorComponent, IAwa
 
     #region UnityFunctions
 
-    public void CustomAwake()
+    private void Awake()
     {
         ((ILogger)this).TryRegisterLogger();
         if (_behaviourTree == null)

@@ -3,13 +3,13 @@ using UnityEngine;
 /// <summary>
 /// AI variant where picked items go straight into the AIInventory instead of staying in the hand.
 /// </summary>
-public class PickingUpItemControllerForAI : PickingUpItemController, IAwake
+public class PickingUpItemControllerForAI : PickingUpItemController
 {
     [ServiceLocatorComponent] [SerializeField] private AIHand _aiHand;
 
     private AIInventory _aiInventory;
 
-    public void CustomAwake()
+    private void Awake()
     {
         MyServiceLocator.TryGetServiceLocatorComponent<AIInventory>(out _aiInventory);
     }

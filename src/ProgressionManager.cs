@@ -8,7 +8,7 @@ using LogType = ObbeRelLogger.LogType;
 /// Class for managing progression. Has methods to unlock and lock upgrades and updates objects appropriately upon doing so, as well as
 /// working with levels.
 /// </summary>
-public class ProgressionManager : MonoBehaviour, IServiceLocatorComponent, IAwake, ISaveable<SaveData>, ILogger
+public class ProgressionManager : MonoBehaviour, IServiceLocatorComponent, ISaveable<SaveData>, ILogger
 {
     [field: ServiceLocatorComponent(true, false)] public Logger Logger { get; set; }
 
@@ -33,8 +33,7 @@ public class ProgressionManager : MonoBehaviour, IServiceLocatorComponent, IAwak
 
     public ServiceLocator MyServiceLocator { get; set; }
 
-    // Runs before the save is loaded, which unlocks again what was saved.
-    public void CustomAwake()
+    private void Awake()
     {
         ((ILogger)this).TryRegisterLogger();
         

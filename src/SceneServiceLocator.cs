@@ -4,13 +4,15 @@ using UnityEngine;
 
 /// <summary>
 /// The scene's root locator. On Awake it sets up every locator in the scene, fills every
-/// [ServiceLocatorComponent] member, runs CustomAwake on every IAwake and then CustomStart on
-/// every IStartable; each frame it runs CustomUpdate on every enabled IUpdateable.
+/// [ServiceLocatorComponent] member and runs CustomAwake on every IAwake; on Start, when every
+/// object of the scene has had its Awake, it runs CustomStart on every IStartable; each frame
+/// it runs CustomUpdate on every enabled IUpdateable.
 /// </summary>
 public class SceneServiceLocator : ServiceLocator
 {
     private static readonly List<IUpdateable> _updateables = new List<IUpdateable>();
     private static readonly HashSet<Component> _initialized = new HashSet<Component>();
+    private List<Component> _toStart;
 
     public static SceneServiceLocator Instance { get; private set; }
 
@@ -30,14 +32,16 @@ public class SceneServiceLocator : ServiceLocator
             else
                 AdoptLocator(rootLocator, all);
         }
-        Initialize(all);
+        _toStart = Initialize(all, false);
     }
 
+    private void Start() => StartComponents(_toStart);
+
     /// <summary>
-    /// Fills the members of the gathered components, then runs CustomAwake, then CustomStart,
-    /// and from then on CustomUpdate each frame.
+    /// Fills the members of the gathered components, then runs CustomAwake, then (unless start
+    /// is false) CustomStart, and from then on CustomUpdate each frame. Returns the components.
     /// </summary>
-    internal static void Initialize(List<Component> components)
+    internal static List<Component> Initialize(List<Component> components, bool start = true)
     {
         // An object connected twice is set up once.
         components = components.Where(component => _initialized.Add(component)).ToList();
@@ -46,6 +50,13 @@ public class SceneServiceLocator : ServiceLocator
         // As with Unity's own messages, one component's exception does not stop the others.
         foreach (IAwake awake in components.OfType<IAwake>())
             Run(awake.CustomAwake);
+        if (start)
+            StartComponents(components);
+        return components;
+    }
+
+    private static void StartComponents(List<Component> components)
+    {
         foreach (IStartable startable in components.OfType<IStartable>())
             Run(startable.CustomStart);
         _updateables.AddRange(components.OfType<IUpdateable>().Where(item => !_updateables.Contains(item)));

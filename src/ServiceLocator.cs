@@ -15,6 +15,18 @@ public class ServiceLocator : MonoBehaviour
 
     public ServiceLocator ParentLocator { get; private set; }
 
+    // A spawned object's locator gathers its components and fills their members as it wakes,
+    // so their Awake finds them; ConnectObject then runs their CustomAwake and CustomStart.
+    private void Awake()
+    {
+        if (_components.Count > 0)
+            return;
+        List<Component> gathered = new List<Component>();
+        Gather(gathered);
+        foreach (Component component in gathered)
+            InjectMembers(component);
+    }
+
     public bool TryGetServiceLocatorComponent<T>(out T component, bool callInitInterfaces = false, bool searchRecursively = false)
     {
         component = default;

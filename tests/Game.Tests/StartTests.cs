@@ -26,16 +26,17 @@ public class StartTests
         Probe probe = null;
         FactoryScene.Build(scene => probe = scene.Add("Probe").AddComponent<Probe>());
 
-        Assert.Equal(new[] { "awake", "start" }, probe.Calls);
+        // The scene's first frame starts and updates it.
+        Assert.Equal(new[] { "awake", "start", "update" }, probe.Calls);
         Assert.NotNull(probe.MyServiceLocator);
         InputPlayer.Wait(2 * InputPlayer.FrameLength);
-        Assert.Equal(new[] { "awake", "start", "update", "update" }, probe.Calls);
+        Assert.Equal(new[] { "awake", "start", "update", "update", "update" }, probe.Calls);
         // The robot's battery was set up by its CustomAwake and CustomStart.
         Assert.Equal(100f, Object.FindObjectOfType<AIController>().CurrentEnergy.Value);
 
         probe.Enabled = false;
         InputPlayer.Wait(InputPlayer.FrameLength);
-        Assert.Equal(4, probe.Calls.Count);
+        Assert.Equal(5, probe.Calls.Count);
     }
 
     // S1: the real scene's managers run each frame: the player's state machine walks it backward
