@@ -120,6 +120,7 @@ public partial class FactoryScene
         GameObject jug = FuelAndPouringPickable("Jug", new Vector3(-3.5f, 0.9f, -2.2f), jugData).gameObject;
         jug.AddComponent<ShowObjectInfo>();
         IngredientContainer jugContainer = PouringContainer(jug, 500, PouringIngredient(IngredientType.Cocoa, IngredientUseType.BasicIngredient, 200, PhysicalForm.Solid));
+        Set(jug.AddComponent<IngredientContainerSaveService>(), "_guid", "Jug Container");
         PouringController pouring = jug.AddComponent<PouringController>();
         PouringLever(jug, pouring);
         Set(pouring, "_workingRangeAngle", 1);
@@ -152,6 +153,7 @@ public partial class FactoryScene
         bowl.transform.position = position;
         bowl.AddComponent<ShowObjectInfo>();
         IngredientContainer container = PouringContainer(bowl, 300, ingredients);
+        Set(bowl.AddComponent<IngredientContainerSaveService>(), "_guid", name + " Container");
         container.CanStoreMultipleIngredients = ingredients.Length > 1;
         container.IsPourableBySyringe = true;
         var pour = bowl.AddComponent<UsePouringControllerAction>();

@@ -1,4 +1,5 @@
 // The engine's part: the player (camera, hand, selection, interaction, input), a table with a few items, and the garbage can.
+using System;
 using BELMETO.VirtualControllers;
 using Cinemachine;
 using UnityEngine;
@@ -92,6 +93,12 @@ public partial class FactoryScene
 
         BuildGarbageCan(anyItem);
     }
+
+    /// <summary>The scene file of the tutorial: its tutorial manager starts with the tutorial on.</summary>
+    public static void TutorialScene(FactoryScene scene) => Set(scene.Root.GetComponentInChildren<TutorialManager>(true), "IsTutorial", true);
+
+    /// <summary>A scene whose quick access bar has that many slots.</summary>
+    public static Action<FactoryScene> QuickBarSlots(int slots) => scene => Set(scene.Root.GetComponentInChildren<PlayerQuickAccessItemsBar>(true), "_amountOfSlots", slots);
 
     /// <summary>
     /// The garbage can takes any held item; its lid plays a sound on opening and closing.

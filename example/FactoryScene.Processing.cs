@@ -311,7 +311,7 @@ public partial class FactoryScene
         container.NormalizingInterval = 1f;
         container.ChangeAmount = 1f;
         container.Rigidbody = root.AddComponent<Rigidbody>();
-        root.AddComponent<IngredientContainerSaveService>();
+        Set(root.AddComponent<IngredientContainerSaveService>(), "_guid", name + " Container");
         root.AddComponent<ShowObjectInfo>();
         return container;
     }
@@ -330,7 +330,7 @@ public partial class FactoryScene
         Set(element, "_controllerTransform", go.transform);
         Set(element, "_controllerSensitivity", sensitivity);
         Set(element, "_controllerSensitivityForGamepad", 1f);
-        go.AddComponent<MachineElementControllerSaveService>();
+        Set(go.AddComponent<MachineElementControllerSaveService>(), "_guid", name + " Controller");
         return element;
     }
 

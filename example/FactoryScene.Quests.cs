@@ -83,7 +83,7 @@ public partial class FactoryScene
         Set(putCup, "_putAmount", 1);
         Set(putCup, "_showCounter", true);
         QuestRewardReputation reputationReward = ScriptableObject.CreateInstance<QuestRewardReputation>();
-        reputationReward.SetReward(100);
+        Set(reputationReward, "_rewardReputation", 100);
         QuestRewardUnlockUpgrade doorReward = ScriptableObject.CreateInstance<QuestRewardUnlockUpgrade>();
         Set(doorReward, "_upgradeToUnlock", UnlockType.BalconyDoor);
 
@@ -109,7 +109,7 @@ public partial class FactoryScene
             Set(openValve, "_amount", 10);
             Set(openValve, "_showCounter", true);
             QuestRewardReputation valveReward = ScriptableObject.CreateInstance<QuestRewardReputation>();
-            valveReward.SetReward(10);
+            Set(valveReward, "_rewardReputation", 10);
             Quest valveQuest = Quest("Open the steam valve", openValve, valveReward);
             firstQuest.NextQuests.Clear();
             firstQuest.NextQuests.Add(valveQuest);

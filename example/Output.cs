@@ -23,27 +23,47 @@ public static class Output
     }
 
     /// <summary>
-    /// Prints the funds and the reputation when they change, and the info rows of what the
-    /// player looks at when they change.
+    /// Prints the labels the game shows (the handbook's funds, the quest title) and the reputation
+    /// at the start and when they change, and the info rows of what the player looks at when they
+    /// change.
     /// </summary>
     public static void Watch(FactoryScene scene)
     {
         ServiceLocator locator = SceneServiceLocator.Instance;
-        if (locator.TryGetServiceLocatorComponent(out FundsManager funds))
-            funds.OnFundsChanged += total => Print($"[Funds] {total} {funds.Currency}");
-        if (locator.TryGetServiceLocatorComponent(out ReputationManager reputation))
-            reputation.OnReputationChanged += total => Print($"[Reputation] {total}");
+        TMP_Text funds = UnityEngine.Object.FindObjectOfType<BookMainPage>(true)?.ShowFundsText;
+        QuestTitleUI questTitle = UnityEngine.Object.FindObjectOfType<QuestTitleUI>(true);
+        TMP_Text quest = questTitle != null ? (TMP_Text)EngineLoop.GetField(questTitle, "_nameText") : null;
+        locator.TryGetServiceLocatorComponent(out ReputationManager reputation);
+        _watched = new List<(string, Func<string>)>
+        {
+            ("[Funds]", () => funds?.text), ("[Reputation]", () => reputation?.ReputationAmount.ToString()), ("[Quest]", () => quest?.text),
+        };
+        _shownValues.Clear();
+        PrintWatched();
         locator.TryGetServiceLocatorComponent(out _infoPanel);
         _shownRows = string.Empty;
         if (_watching)
             return;
         _watching = true;
         EngineLoop.AfterUpdate += PrintInfoRows;
+        EngineLoop.AfterUpdate += PrintWatched;
     }
 
     private static bool _watching;
     private static AdditionalInfoPanel _infoPanel;
     private static string _shownRows = string.Empty;
+    private static List<(string Prefix, Func<string> Read)> _watched = new List<(string, Func<string>)>();
+    private static readonly Dictionary<string, string> _shownValues = new Dictionary<string, string>();
+
+    private static void PrintWatched()
+    {
+        foreach ((string prefix, Func<string> read) in _watched)
+        {
+            string value = read();
+            if (!string.IsNullOrEmpty(value) && (!_shownValues.TryGetValue(prefix, out string shown) || shown != value))
+                Print($"{prefix} {_shownValues[prefix] = value}");
+        }
+    }
 
     /// <summary>The rows the info panel shows now, one "Title: value" line each.</summary>
     public static List<string> InfoRows()

@@ -1,3 +1,4 @@
+using SaveSystem;
 using UnityEngine;
 
 [RequireComponent(typeof(GoToScene))]
@@ -15,6 +16,8 @@ public class BackToMenu : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.M))
         {
+            // The factory is left, so it is saved first.
+            FindObjectOfType<SaveManager>()?.Save();
             _goToScene.LoadScene();
         }
     }

@@ -1,12 +1,11 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The player's money: adds and takes amounts, tells listeners of each change and shows the total
-/// in the handbook. It also prices products and orders from its calculator values.
+/// The player's money: adds and takes amounts, shows the total in the handbook and keeps it in the
+/// save. It also prices products and orders from its calculator values.
 /// </summary>
-public class FundsManager : MonoBehaviour, IServiceLocatorComponent, IStartable
+public class FundsManager : MonoBehaviour, IServiceLocatorComponent, IStartable, ISaveable<SaveData>
 {
     [ServiceLocatorComponent] private BookMainPage _bookMainPage;
 
@@ -20,11 +19,6 @@ public class FundsManager : MonoBehaviour, IServiceLocatorComponent, IStartable
 
     public ServiceLocator MyServiceLocator { get; set; }
 
-    /// <summary>
-    /// The new total after each change made with notifyListeners set.
-    /// </summary>
-    public event Action<int> OnFundsChanged;
-
     public int AvailableFunds => _availableFunds;
     public string Currency => _currency;
 
@@ -35,7 +29,7 @@ public class FundsManager : MonoBehaviour, IServiceLocatorComponent, IStartable
 
     public void AddAmount(int amount, bool notifyListeners = true)
     {
-        ChangeFunds(amount, notifyListeners);
+        ChangeFunds(amount);
     }
 
     /// <summary>
@@ -43,7 +37,7 @@ public class FundsManager : MonoBehaviour, IServiceLocatorComponent, IStartable
     /// </summary>
     public void SubtractAmount(int amount, bool notifyListeners = true)
     {
-        ChangeFunds(-amount, notifyListeners);
+        ChangeFunds(-amount);
     }
 
     public bool CanBePurchased(int price)
@@ -99,13 +93,25 @@ public class FundsManager : MonoBehaviour, IServiceLocatorComponent, IStartable
         return Mathf.Max(0, Mathf.RoundToInt(score));
     }
 
-    private void ChangeFunds(int amount, bool notifyListeners)
+    private void ChangeFunds(int amount)
     {
         _availableFunds += amount;
         RefreshFundsText();
+    }
 
-        if (notifyListeners)
-            OnFundsChanged?.Invoke(_availableFunds);
+    public SaveData CollectData(SaveData data)
+    {
+        data.AvailableFunds = _availableFunds;
+        return data;
+    }
+
+    public void Initialize(SaveData save)
+    {
+        if (save == null)
+            return;
+
+        _availableFunds = save.AvailableFunds;
+        RefreshFundsText();
     }
 
     private void RefreshFundsText()

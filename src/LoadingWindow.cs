@@ -1,8 +1,9 @@
+using SaveSystem;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// The loading screen shown while the game goes back to the main menu.
+/// The loading screen shown while the game goes back to the main menu; the factory is saved first.
 /// </summary>
 public class LoadingWindow : MonoBehaviour
 {
@@ -14,6 +15,7 @@ public class LoadingWindow : MonoBehaviour
         if (_loadingScreen != null)
             _loadingScreen.SetActive(true);
 
+        FindObjectOfType<SaveManager>()?.Save();
         SceneManager.LoadScene(_mainMenuSceneName);
     }
 }

@@ -7,9 +7,10 @@ using UnityEngine;
 /// <summary>
 /// Keeps the quests in progress. Every recorded stat goes to the active quest's open tasks; when
 /// all its tasks are done the quest completes, its rewards are granted and the quests after it
-/// start. The marker follows the target of the active quest's first open task.
+/// start. The marker follows the target of the active quest's first open task. The save keeps the
+/// completed quests and the active one with its tasks' progress.
 /// </summary>
-public class QuestManager : MonoBehaviour, IServiceLocatorComponent, IQuestManager, IAwake, IUpdateable
+public class QuestManager : MonoBehaviour, IServiceLocatorComponent, IQuestManager, IAwake, IUpdateable, ISaveable<SaveData>
 {
     [ServiceLocatorComponent] private StatsManager _statsManager;
 
@@ -111,6 +112,38 @@ public class QuestManager : MonoBehaviour, IServiceLocatorComponent, IQuestManag
     public bool CheckQuestIsComplete(Quest quest)
     {
         return _completedQuests.Contains(quest);
+    }
+
+    public SaveData CollectData(SaveData data)
+    {
+        data.CompletedQuests = _completedQuests.Select(GetQuestId).ToList();
+        data.ActiveQuest = _activeQuest != null ? GetQuestId(_activeQuest) : null;
+        data.ActiveQuestTasks = _activeQuest != null ? _activeQuest.Tasks.Select(task => task.GetQuestTaskSaveData()).ToList() : new List<ASaveQuestTask>();
+        return data;
+    }
+
+    /// <summary>
+    /// The active quest's tasks take their saved progress before it becomes active again.
+    /// </summary>
+    public void Initialize(SaveData save)
+    {
+        if (save == null || _questsDatabase == null)
+            return;
+
+        _completedQuests.AddRange(save.CompletedQuests.Select(_questsDatabase.GetEntry).Where(quest => quest != null));
+        Quest activeQuest = _questsDatabase.GetEntry(save.ActiveQuest);
+        if (activeQuest == null)
+            return;
+
+        for (int i = 0; i < activeQuest.Tasks.Count && i < save.ActiveQuestTasks.Count; i++)
+            activeQuest.Tasks[i].Initialize(save.ActiveQuestTasks[i]);
+
+        ActivateQuest(activeQuest);
+    }
+
+    private string GetQuestId(Quest quest)
+    {
+        return _questsDatabase.Entries.FirstOrDefault(entry => entry.Value == quest).Key;
     }
 
     private void HandleStatisticAdded(ActionStat actionStat)

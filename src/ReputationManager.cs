@@ -4,9 +4,10 @@ using UnityEngine;
 
 /// <summary>
 /// The factory's reputation: its amount and the level (stars) it has reached, the reputation an
-/// order is worth, its penalties, and the critic level that raises what orders earn.
+/// order is worth, its penalties, and the critic level that raises what orders earn. The amount and
+/// the level are kept in the save.
 /// </summary>
-public class ReputationManager : MonoBehaviour, IServiceLocatorComponent
+public class ReputationManager : MonoBehaviour, IServiceLocatorComponent, ISaveable<SaveData>
 {
     [ServiceLocatorComponent] private NotificationsSystem _notificationsSystem;
 
@@ -42,11 +43,6 @@ public class ReputationManager : MonoBehaviour, IServiceLocatorComponent
     /// </summary>
     public event Action<int> OnLevelUp;
 
-    /// <summary>
-    /// The new amount after each change made with callEventsOnChange set.
-    /// </summary>
-    public event Action<int> OnReputationChanged;
-
     public int ReputationAmount => _reputation.ReputationAmount;
     public int ReputationLevel => _reputationLevel;
     public int ReputationLevelsCount => _maxReputationOnStars.Count;
@@ -72,9 +68,6 @@ public class ReputationManager : MonoBehaviour, IServiceLocatorComponent
             if (callEventsOnChange)
                 OnLevelUp?.Invoke(_reputationLevel);
         }
-
-        if (callEventsOnChange)
-            OnReputationChanged?.Invoke(_reputation.ReputationAmount);
     }
 
     /// <summary>
@@ -113,5 +106,24 @@ public class ReputationManager : MonoBehaviour, IServiceLocatorComponent
     public void IncreaseCriticLevel()
     {
         _criticLevel++;
+    }
+
+    public SaveData CollectData(SaveData data)
+    {
+        data.ReputationAmount = _reputation.ReputationAmount;
+        data.ReputationLevel = _reputationLevel;
+        return data;
+    }
+
+    /// <summary>
+    /// The saved level comes back without level-up events: what it unlocked is saved by the others.
+    /// </summary>
+    public void Initialize(SaveData save)
+    {
+        if (save == null)
+            return;
+
+        _reputation.ReputationAmount = save.ReputationAmount;
+        _reputationLevel = save.ReputationLevel;
     }
 }

@@ -15,6 +15,14 @@ public class SaveData
     public List<CustomerInfoSaveData> Customers = new List<CustomerInfoSaveData>();
     public List<CriticOrderSaveData> CriticOrders = new List<CriticOrderSaveData>();
 
+    public int AvailableFunds;
+    public int ReputationAmount;
+    public int ReputationLevel;
+
+    public string ActiveQuest;
+    [UnityEngine.SerializeReference] public List<ASaveQuestTask> ActiveQuestTasks = new List<ASaveQuestTask>();
+    public List<string> CompletedQuests = new List<string>();
+
     public List<UnlockType> ProgressionUnlocks = new List<UnlockType>();
     public List<AIFunctionType> AIUnlockedFunctions = new List<AIFunctionType>();
 

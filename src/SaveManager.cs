@@ -13,10 +13,11 @@ namespace SaveSystem
 {
     /// <summary>
     /// Saves the game to one JSON file under Application.persistentDataPath: SaveData from every
-    /// ISaveable in the scene and one record from every item save service. On start it reads the
-    /// file back, re-creates saved items the scene lacks and initializes everything (with null when
-    /// there is no save). It sits on the scene's root object, so its CustomStart runs after every
-    /// CustomAwake and before every other CustomStart.
+    /// ISaveable in the scene and one record from every item save service, when the player quits.
+    /// On start it reads the file back, re-creates saved items the scene lacks, removes scene items
+    /// the save has no record of and initializes everything (with null when there is no save). It
+    /// sits on the scene's root object, so its CustomStart runs after every CustomAwake and before
+    /// every other CustomStart.
     /// </summary>
     public class SaveManager : MonoBehaviour, IServiceLocatorComponent, IStartable
     {
@@ -40,6 +41,11 @@ namespace SaveSystem
         public void CustomStart()
         {
             Load();
+        }
+
+        private void OnApplicationQuit()
+        {
+            Save();
         }
 
         public void Save()
@@ -83,7 +89,15 @@ namespace SaveSystem
             List<ItemSaveService> services = FindAll<ItemSaveService>();
             foreach (ItemSaveService service in services)
             {
-                Initialize(service, items.FirstOrDefault(item => item.GUID == service.GUID));
+                ItemSaveData item = items.FirstOrDefault(saved => saved.GUID == service.GUID);
+                // A scene item the save has no record of was gone when the game was saved.
+                if (save != null && item == null)
+                {
+                    Destroy(service.gameObject);
+                    continue;
+                }
+
+                Initialize(service, item);
             }
 
             Recreate(items.Where(item => services.All(service => service.GUID != item.GUID)).ToList());

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ObbeRelLogger;
+using SaveSystem;
 using UnityEngine;
 using LogType = ObbeRelLogger.LogType;
 

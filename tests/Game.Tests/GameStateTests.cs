@@ -35,22 +35,25 @@ public class GameStateTests
         InputPlayer.Wait(InputPlayer.FrameLength);
     }
 
-    // G1: the cup put on the shelf and the unlocks of the first quest are saved; the factory
-    // built again loads them back; with the save file gone it starts new.
+    // G1: run 1 throws the rubbish away, earns money, grinds the mortar, finishes the first quest
+    // and quits; run 2 loads the same funds, reputation, quest and mortar, with no rubbish and no
+    // second reward. With the save gone the factory starts new.
     [Fact]
-    public void SavedGameLoadsBackOnTheNextStart()
+    public void QuittingSavesTheGameAndTheNextStartLoadsIt()
     {
         string saveFile = Path.Combine(Application.persistentDataPath, "save.json");
         try
         {
-            InputPlayer.Play("walk QuestShelf", "look Cup", "press Interaction", "wait 0.3", "look QuestShelf", "press Interaction", "wait 1.5");
-            Vector3 onShelf = Find("Cup").transform.position;
-            Object.FindObjectOfType<SaveManager>().Save();
+            InputPlayer.Play("look Rubbish", "press Interaction", "wait 0.3", "look GarbageCan", "press Interaction", "wait 0.5", "click Money/100",
+                "walk QuestShelf", "look Cup", "press Interaction", "wait 0.3", "look QuestShelf", "press Interaction", "wait 1.5",
+                "walk Mortar", "look Pestle", "axis Look Horizontal 1", "axis Look Vertical 1", "hold Interaction 2.6",
+                "axis Look Horizontal 0", "axis Look Vertical 0", "quit");
 
-            InputPlayer.Play("wait 0.1");
-            Assert.True(Vector3.Distance(onShelf, Find("Cup").transform.position) < 0.01f);
+            InputPlayer.Play("wait 0.5");
+            Assert.Equal(new[] { "[Funds] 1100 $", "[Reputation] 100", "[Quest] Open the steam valve" }, Output.Lines.Where(line => line.StartsWith("[Funds]") || line.StartsWith("[Reputation]") || line.StartsWith("[Quest]")));
+            Assert.Equal(Consistency.Coarse, Object.FindObjectOfType<Mortar>().IngredientsParameters.Single().Consistency);
+            Assert.DoesNotContain(EngineLoop.AllGameObjects(), item => item.name == "Rubbish");
             Assert.True(Find("QuestShelf").GetComponent<DropItemTarget>().IsItemAttached);
-            Assert.True(Find("OpenDoor").activeSelf);
         }
         finally
         {
@@ -58,8 +61,8 @@ public class GameStateTests
         }
 
         InputPlayer.Play("wait 0.1");
-        Assert.True(Vector3.Distance(new Vector3(0.5f, 0.95f, 2f), Find("Cup").transform.position) < 0.01f);
-        Assert.False(Find("OpenDoor").activeSelf);
+        Assert.Contains("[Quest] Stock the shelf", Output.Lines);
+        Assert.Contains(EngineLoop.AllGameObjects(), item => item.name == "Rubbish");
     }
 
     // G2: a decoration put on the shelf sets the achievement and counts in the stat; the cup, of

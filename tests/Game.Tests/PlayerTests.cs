@@ -30,7 +30,7 @@ public class PlayerTests
         InputPlayer.Play("look Spoon", "press Interaction", "wait 0.3", "look Table", "press Interaction", "wait 1.2");
         Assert.Equal("Spoon", Hand.ItemInHand.name);
 
-        FactoryScene.Build(scene => FactoryScene.Set(Object.FindObjectOfType<PlayerQuickAccessItemsBar>(true), "_amountOfSlots", 1));
+        FactoryScene.Build(FactoryScene.QuickBarSlots(1));
         InputPlayer.Run("look Spoon", "press Interaction", "wait 0.3", "look Cup", "press Interaction", "wait 0.3");
         Assert.Equal("Spoon", Hand.ItemInHand.name);
         Assert.True(Vector3.Distance(new Vector3(0.5f, 0.95f, 2f), Find("Cup").transform.position) < 0.01f);
@@ -57,9 +57,8 @@ public class PlayerTests
         Assert.DoesNotContain(EngineLoop.AllGameObjects(), item => item.name == "Rubbish");
         Assert.Equal(new[] { "GarbageCanOpen", "GarbageCanClose" }, Find("Lid").GetComponent<AudioSource>().PlayedClips.Select(clip => clip.name));
 
-        InputPlayer.Play("look Rubbish", "press Interaction", "wait 0.3");
-        Object.FindObjectOfType<TutorialManager>().IsTutorial = true;
-        InputPlayer.Run("look GarbageCan", "press Interaction", "wait 0.5");
+        FactoryScene.Build(FactoryScene.TutorialScene);
+        InputPlayer.Run("look Rubbish", "press Interaction", "wait 0.3", "look GarbageCan", "press Interaction", "wait 0.5");
         Assert.Equal("Rubbish", Hand.ItemInHand.name);
     }
 }
