@@ -1,12 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
-using ConsoleDebugging;
-using SaveSystem;
 using Steamworks;
-using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -24,16 +20,10 @@ public class GameStateTests
         AppDomain.CurrentDomain.ProcessExit += (_, _) => { if (Directory.Exists(folder)) Directory.Delete(folder, true); };
     }
 
-    private static GameObject Find(string name) => EngineLoop.AllGameObjects().First(item => item.name == name);
-
     /// <summary>Clicks the debug panel's button with that label on that card.</summary>
-    public static void PressDebugButton(string card, string label)
-    {
-        Object.FindObjectOfType<DebugManager>().Buttons
-            .First(button => button.transform.parent.name == card && button.transform.Find("Text").GetComponent<TMP_Text>().text == label)
-            .onClick.Invoke();
-        InputPlayer.Wait(InputPlayer.FrameLength);
-    }
+    public static void PressDebugButton(string card, string label) => InputPlayer.Run($"click {card}/{label}");
+
+    private static GameObject Find(string name) => EngineLoop.AllGameObjects().First(item => item.name == name);
 
     // G1: run 1 throws the rubbish away, earns money, grinds the mortar, finishes the first quest
     // and quits; run 2 loads the same funds, reputation, quest and mortar, with no rubbish and no
@@ -90,18 +80,18 @@ public class GameStateTests
         InputPlayer.Play("wait 0.1");
         FundsManager funds = Object.FindObjectOfType<FundsManager>();
         int before = funds.AvailableFunds;
-        PressDebugButton("Money", "100");
+        InputPlayer.Run("click Money/100");
         Assert.Equal(before + 100, funds.AvailableFunds);
 
-        PressDebugButton("Orders", "Level Easy");
+        InputPlayer.Run("click Orders/Level Easy");
         Assert.Single(Object.FindObjectOfType<OrdersManager>().GeneratedOrders);
 
-        PressDebugButton("Reputation", "100");
+        InputPlayer.Run("click Reputation/100");
         Assert.Contains("[Reputation] 100", Output.Lines);
         Assert.True(Find("BalconyLight").activeSelf);
         Assert.False(Find("OpenDoor").activeSelf);
 
-        PressDebugButton("Unlocks", "Unlock All WITHOUT Notifications");
+        InputPlayer.Run("click Unlocks/Unlock All WITHOUT Notifications");
         Assert.True(Find("OpenDoor").activeSelf);
         Assert.False(Find("Boards").activeSelf);
     }

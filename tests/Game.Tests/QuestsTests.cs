@@ -38,7 +38,7 @@ public class QuestsTests
         Assert.True(Find("Boards").activeSelf);
         Assert.Equal("PlanksModule", Object.FindObjectOfType<CharacterHand>().ItemInHand.name);
 
-        GameStateTests.PressDebugButton("Reputation", "1000");
+        InputPlayer.Run("click Reputation/1000");
         InputPlayer.Run("look BalconyPlanks", "press Interaction", "wait 0.3");
         Assert.False(Find("Boards").activeSelf);
     }
