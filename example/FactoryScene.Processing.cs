@@ -201,6 +201,7 @@ public partial class FactoryScene
         SceneItems.Item(root, SceneItems.Data("Melanger"), SceneItems.Info(), new Vector3(0.8f, 0.8f, 0.8f));
         root.GetComponent<BoxCollider>().center = new Vector3(0f, 0.4f, 0f);
         Melanger melanger = root.AddComponent<Melanger>();
+        Set(root.AddComponent<MelangerSaveService>(), "_guid", "Melanger Machine");
         MachineWorkSettings(melanger, 5);
         Set(melanger, "_steamController", root.AddComponent<VisualsController>());
         Set(melanger, "_animatorIdleWork", root.AddComponent<Animator>());
