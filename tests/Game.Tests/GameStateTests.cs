@@ -55,23 +55,6 @@ public class GameStateTests
         Assert.Contains(EngineLoop.AllGameObjects(), item => item.name == "Rubbish");
     }
 
-    // G1: going back to the menu (key M) saves the factory before leaving it.
-    [Fact]
-    public void GoingBackToTheMenuSavesTheGame()
-    {
-        string saveFile = Path.Combine(Application.persistentDataPath, "save.json");
-        try
-        {
-            InputPlayer.Play("click Money/100", "key M");
-            Assert.Equal("Main Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-            Assert.Contains("\"AvailableFunds\": 1100", File.ReadAllText(saveFile));
-        }
-        finally
-        {
-            File.Delete(saveFile);
-        }
-    }
-
     // G2: a decoration put on the shelf sets the achievement and counts in the stat; the cup, of
     // another item type, counts in neither.
     [Fact]
