@@ -13,11 +13,12 @@ namespace SaveSystem
 {
     /// <summary>
     /// Saves the game to one JSON file under Application.persistentDataPath: SaveData from every
-    /// ISaveable in the scene and one record from every item save service, when the player quits.
-    /// On start it reads the file back, re-creates saved items the scene lacks, removes scene items
-    /// the save has no record of and initializes everything (with null when there is no save). It
-    /// sits on the scene's root object, so its CustomStart runs after every CustomAwake and before
-    /// every other CustomStart.
+    /// ISaveable in the scene and one record from every item save service, when the player leaves
+    /// the factory (quitting here, going back to the menu in BackToMenu and LoadingWindow). On start
+    /// it reads the file back, re-creates saved items the scene lacks, removes scene items the save
+    /// has no record of and initializes everything (with null when there is no save). It sits on
+    /// the scene's root object, so its CustomStart runs after every CustomAwake and before every
+    /// other CustomStart.
     /// </summary>
     public class SaveManager : MonoBehaviour, IServiceLocatorComponent, IStartable
     {
