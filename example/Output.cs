@@ -9,13 +9,23 @@ public static class Output
 {
     private static bool _listening;
 
-    public static List<string> Lines { get; } = new List<string>();
+    private static readonly List<string> _lines = new List<string>();
+
+    /// <summary>The lines printed so far; a label the game changed since the last frame is read first.</summary>
+    public static List<string> Lines
+    {
+        get
+        {
+            PrintWatched();
+            return _lines;
+        }
+    }
     public static bool Echo { get; set; }
 
     /// <summary>Starts collecting the game's log lines; clears what was collected before.</summary>
     public static void Start()
     {
-        Lines.Clear();
+        _lines.Clear();
         if (_listening)
             return;
         _listening = true;
@@ -93,7 +103,7 @@ public static class Output
 
     public static void Print(string line)
     {
-        Lines.Add(line);
+        _lines.Add(line);
         if (Echo)
             Console.WriteLine(line);
     }
