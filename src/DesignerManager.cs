@@ -177,14 +177,15 @@ public class DesignerManager : MonoBehaviour, IServiceLocatorComponent, ISaveabl
     }
 
     /// <summary>
-    /// Built-in layouts come first and get localized names. Saved layouts are appended after
-    /// the localization loop, so their stored names are kept. Each call starts the lists afresh.
+    /// Built-in layouts are added first and get localized names. Saved layouts are appended after
+    /// the localization loop, so their stored names are kept. Each call appends again, so running
+    /// this twice duplicates the built-in entries.
     /// </summary>
     public void Initialize(SaveData save)
     {
-        ShapeLayouts = new List<ShapeLayoutSaveInfo>(_baseLayouts.ShapeLayouts);
-        PackagingElementsLayouts = new List<PackagingLayoutSaveInfo>(_baseLayouts.PackagingElementsLayouts);
-        DecoratingElementsLayouts = new List<DecoratingLayoutSaveInfo>(_baseLayouts.DecoratingElementsLayouts);
+        ShapeLayouts.AddRange(_baseLayouts.ShapeLayouts);
+        PackagingElementsLayouts.AddRange(_baseLayouts.PackagingElementsLayouts);
+        DecoratingElementsLayouts.AddRange(_baseLayouts.DecoratingElementsLayouts);
 
         foreach (var shapeLayout in ShapeLayouts)
         {

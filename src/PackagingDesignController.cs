@@ -305,13 +305,13 @@ public class PackagingDesignController : BaseDesignController
         packaging.PackageGuid = _currentPackage.Guid;
         packaging.PaperPattern = _selectedPaperPattern;
 
-        // Iterates direct children of the content only; children without a packaging element are
-        // skipped.
+        // Iterates direct children of the content only; the first child without a packaging
+        // element ends the save early without storing the layout.
         foreach (Transform element in _spawnedDesignObject.Content)
         {
             if (!element.TryGetComponent<PackagingDesignElement>(out var designElement))
             {
-                continue;
+                return;
             }
             
             if (designElement == null)
