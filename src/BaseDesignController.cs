@@ -276,13 +276,14 @@ public abstract class BaseDesignController : MonoBehaviour, IServiceLocatorCompo
             _controller.DesignCancel += OnBack;
         }
 
+        // Each session starts with zero space used and no unsaved changes, before the window
+        // loads a layout the product already has.
+        _currentSpaceCost = 0;
+        _changed = false;
         CreateWindow();
         SetDesignCameraPriority(11);
         BlockMovement = false;
-        // Each session starts with zero space used and no unsaved changes.
-        _currentSpaceCost = 0;
         _inUse = true;
-        _changed = false;
 
         _designManager.StartDesign();
     }

@@ -211,7 +211,8 @@ public class ChocolateDesignUI : MonoBehaviour, IWindow, IServiceLocatorComponen
 
             if (shape == null) { continue; }
 
-            Destroy(shape.DesignElement?.gameObject);
+            // The piece goes at once, so it gives its space back before a load counts the loaded ones.
+            DestroyImmediate(shape.DesignElement?.gameObject);
             Destroy(child.gameObject);
         }
     }

@@ -149,7 +149,8 @@ public class DecoratingDesignUI : MonoBehaviour, IWindow, IServiceLocatorCompone
 
             if (element == null) { continue; }
 
-            Destroy(element.DesignElement?.gameObject);
+            // The piece goes at once, so it gives its space back before a load counts the loaded ones.
+            DestroyImmediate(element.DesignElement?.gameObject);
             Destroy(child.gameObject);
         }
     }
