@@ -172,6 +172,9 @@ public partial class FactoryScene
         Set(decorating, "_decoratingDesignUIPrefab", DecoratingDesignWindow());
     }
 
+    /// <summary>A scene whose designer holds no packages.</summary>
+    public void NoPackages() => Set(Root.GetComponentInChildren<DesignerManager>(true), "_packages", new Package[0]);
+
     /// <summary>Puts boxes of sprinkles in the warehouse (the warehouse counts what lies in it when the scene starts).</summary>
     public void StockSprinkles(int count)
     {
@@ -211,7 +214,7 @@ public partial class FactoryScene
         prefab.AddComponent<BoxCollider>().size = size;
         GameObject content = BookChild(prefab, "Content");
         content.transform.localPosition = new Vector3(0f, 0.01f, 0f);
-        BookChild(content, "Model");
+        BookChild(prefab, "Model");
         Set(item, "_content", content.transform);
         Set(item, "_materialRenderer", prefab.AddComponent<MeshRenderer>());
         Set(item, "_grid", new[] { content.transform });
@@ -352,7 +355,7 @@ public partial class FactoryScene
     {
         GameObject prefab = Prefab(name);
         var window = prefab.AddComponent<DesignSaveLoadUI>();
-        Set(window, "_textInput", BookPart<TMP_InputField>(prefab, "Layout Name Input"));
+        Set(window, "_textInput", BookPart<TMP_InputField>(prefab, "LayoutName"));
         Set(window, "_content", BookPart<RectTransform>(prefab, "Layouts"));
         Set(window, "newBlueprintName", (I2.Loc.LocalizedString)"New Blueprint");
         BookButton(prefab, "Design Save", window, nameof(DesignSaveLoadUI.OnSave));
@@ -377,8 +380,7 @@ public partial class FactoryScene
     {
         I2.Loc.LocalizationManager.SetLanguages(BookLanguages);
 
-        GameObject menu = Add("Main Menu");
-        menu.AddComponent<MainMenuWindow>();
+        GameObject menu = Add("Menu");
         GameObject settings = Add("Settings Menu", menu);
         settings.AddComponent<SettingsMenuUI>();
         GameObject general = Add("General Settings", settings);
@@ -395,9 +397,13 @@ public partial class FactoryScene
         var accept = BookPart<Button>(welcomeObject, "Accept");
         accept.onClick.AddListener(welcome.OnAccept);
 
-        GameObject credits = Add("Credits", menu);
+        // The menu's buttons open its windows through the window manager, as the menu scene wires them.
+        GameObject mainMenu = Prefab("Main Menu");
+        mainMenu.AddComponent<MainMenuWindow>();
+        GameObject credits = Prefab("Credits");
         credits.AddComponent<CreditsWindow>();
-        credits.SetActive(false);
+        BookWindowButton(mainMenu, "Credits Button", credits);
+        BookWindowButton(Add("Pause Menu"), "Main Menu Button", mainMenu);
 
         GameObject backToMenu = Add("Back To Menu");
         Set(backToMenu.AddComponent<GoToScene>(), "SceneName", "Main Menu");
@@ -420,6 +426,13 @@ public partial class FactoryScene
             stationObject.AddComponent<AudioSource>();
             stationObject.AddComponent<RadioStation>();
         }
+    }
+
+    private static void BookWindowButton(GameObject parent, string name, GameObject window)
+    {
+        var creator = BookPart<WindowCreator>(parent, name);
+        Set(creator, "_window", window);
+        creator.gameObject.AddComponent<Button>().onClick.AddPersistentListener(creator, nameof(WindowCreator.CreateWindow));
     }
 
     // ---------------------------------------------------------------- the handbook
@@ -472,6 +485,27 @@ public partial class FactoryScene
             BuildProgressTreePage(treePage);
         if (EngineLoop.GetField(book, "_recipePage") is BookRecipesPage recipePage)
             BuildRecipePage(recipePage);
+        if (EngineLoop.GetField(book, "_statsPage") is BookStatsPage statsPage)
+        {
+            Set(statsPage, "_madeChocolateBars", BookStat<PressForm>("_madeChocolateBars", "Made Chocolate Bars"));
+            Set(statsPage, "_chocomatSolds", BookStat<ChocolateVendingMachine>("_soldChocolatesAchievement", "Chocomat Solds"));
+            Set(statsPage, "_additionalInfoFieldPrefab", BookFill(Prefab("Stats Row").AddComponent<AdditionalInfoField>()));
+        }
+    }
+
+    /// <summary>The stat asset the page counts: the one the machines record, shared by every one of them.</summary>
+    private ActionStat BookStat<T>(string field, string name) where T : Component
+    {
+        T[] owners = Root.GetComponentsInChildren<T>(true);
+        ActionStat stat = owners.Select(owner => (ActionStat)EngineLoop.GetField(owner, field)).FirstOrDefault(item => item != null);
+        if (stat == null)
+        {
+            stat = ScriptableObject.CreateInstance<ActionStat>();
+            stat.name = name;
+        }
+        foreach (T owner in owners.Where(owner => EngineLoop.GetField(owner, field) == null))
+            Set(owner, field, stat);
+        return stat;
     }
 
     /// <summary>B2: the recipes page lists the recipes; its calculator scales one for 1..8 batches and pins it as a sticky note.</summary>
@@ -480,8 +514,13 @@ public partial class FactoryScene
         var recipeManager = Root.GetComponentInChildren<Manufacture.RecipeManager>(true);
         // The book's rows read how each required ingredient shows: a weight range.
         foreach (RecipeContainer recipe in recipeManager.GetComponentsInChildren<RecipeContainer>(true))
+        {
+            // Each recipe's category, as its asset names it: chocolates, fillings, the rest.
+            IngredientType result = recipe.Result.IngredientParameters.Type;
+            Set(recipe, "_recipeCategory", result == IngredientType.Chocolate ? RecipeCategory.Chocolate : result == IngredientType.Caramel ? RecipeCategory.Filling : RecipeCategory.Other);
             foreach (Ingredient ingredient in recipe.RequiredIngredients.Where(item => item.GetComponent<IngredientRecipeAdditionalInfo>() == null))
                 Set(ingredient.gameObject.AddComponent<IngredientRecipeAdditionalInfo>(), "_unitType", UnitType.Weight);
+        }
 
         GameObject stepPrefab = Prefab("Recipe Step");
         var step = BookFill(stepPrefab.AddComponent<RecipeBookStep>());

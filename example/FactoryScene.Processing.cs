@@ -54,9 +54,16 @@ public partial class FactoryScene
         Ingredient burnt = IngredientPrefab<Ingredient>("Burnt Ingredient", IngredientType.BurntIngredient, Consistency.Fine, PhysicalForm.Solid, 0, IngredientUseType.Waste);
         burnt.IngredientParameters.Quality = IngredientQuality.Defective;
 
+        // The recipe book's temperature row: a constant range in degrees.
+        var temperature = Prefab("Temperature").AddComponent<Ingredient>();
+        Set(temperature, "IngredientParameters", Parameters(IngredientType.Temperature, IngredientUseType.BasicIngredient, Consistency.Whole, PhysicalForm.Liquid, 0, 0, 0));
+        var temperatureInfo = temperature.gameObject.AddComponent<IngredientRecipeAdditionalInfo>();
+        Set(temperatureInfo, "_isConstant", true);
+        Set(temperatureInfo, "_unitType", UnitType.Temperature);
+
         var database = ScriptableObject.CreateInstance<IngredientsDatabase>();
         database.name = "Ingredients Database";
-        Set(database, "_ingredients", new List<Ingredient> { cocoaBeans, cocoaMass, sugar, milk, caramel, chocolate, milkChocolate, unusable, burnt });
+        Set(database, "_ingredients", new List<Ingredient> { cocoaBeans, cocoaMass, sugar, milk, caramel, chocolate, milkChocolate, unusable, burnt, temperature });
 
         // The recipes; hierarchy order is their match priority.
         GameObject recipes = Add("Recipes");

@@ -32,8 +32,8 @@ public partial class FactoryScene
         scene.BuildForming();
         scene.BuildOrders();
         scene.BuildRobot();
-        scene.BuildBook();
         scene.BuildQuests();
+        scene.BuildBook();
         scene.BuildGameState();
 
         addObjects?.Invoke(scene);

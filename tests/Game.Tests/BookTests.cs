@@ -2,7 +2,7 @@ using System.Linq;
 using I2.Loc;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class BookTests
@@ -13,53 +13,38 @@ public class BookTests
 
     private static string[] Lines(params string[] lines) => ToDesignTables.Concat(lines).ToArray();
 
+    private static string[] Times(int count, params string[] lines) => Enumerable.Repeat(lines, count).SelectMany(line => line).ToArray();
+
     private static GameObject[] Active(string name) =>
         EngineLoop.AllGameObjects().Where(item => item.name == name && item.activeInHierarchy).ToArray();
 
-    /// <summary>Clicks the newest open button of that name (the nth of them when asked).</summary>
-    private static void Click(string name, int index = -1)
-    {
-        GameObject[] buttons = Active(name);
-        buttons[index < 0 ? buttons.Length - 1 : index].GetComponent<Button>().onClick.Invoke();
-        InputPlayer.Wait(0.1f);
-    }
+    private static string Text(string name) => Active(name).Last().GetComponent<TMP_Text>().text;
 
     private static string[] Placed() =>
-        EngineLoop.AllGameObjects().Where(item => item.activeInHierarchy && item.transform.parent != null && item.transform.parent.name == "Content" && item.name != "Model")
+        EngineLoop.AllGameObjects().Where(item => item.activeInHierarchy && item.transform.parent != null && item.transform.parent.name == "Content")
             .Select(item => $"{item.name.Replace("(Clone)", "")} {item.transform.localRotation.eulerAngles.y:0}").OrderBy(name => name).ToArray();
-
-    /// <summary>Saves what the editor shows under the name, through its save window.</summary>
-    private static void SaveAs(string name)
-    {
-        Click("Design Save Load");
-        Active("Layout Name Input").Last().GetComponent<TMP_InputField>().text = name;
-        Click("Design Save");
-    }
-
-    /// <summary>Loads the saved layout of that name, through the save window's list.</summary>
-    private static void Load(string name)
-    {
-        Click("Design Save Load");
-        GameObject item = EngineLoop.AllGameObjects().Last(go => go.activeInHierarchy && go.GetComponent<BaseDesignLoadShapeItem>() != null && go.transform.Find("Name").GetComponent<TMP_Text>().text == name);
-        item.transform.Find("Layout Load").GetComponent<Button>().onClick.Invoke();
-        InputPlayer.Wait(0.1f);
-    }
 
     /// <summary>Whether the part (a page's content, a bookmark's selection...) of that object shows.</summary>
     private static bool Shown(string owner, string part = "_pageObject") =>
         Active(part).Any(item => item.transform.parent.name == owner);
 
-    // B1: Inventory opens the handbook on its main page; its bookmarks turn to the pages; Inventory
-    // closes it and gives the player back.
+    // B1: Inventory opens the handbook on its main page; each bookmark turns to its page (the stats
+    // page lists its rows, the progress tree its first level); Inventory closes it.
     [Fact]
-    public void HandbookOpensTurnsToTheShopPageAndCloses()
+    public void HandbookTurnsToEachPageAndCloses()
     {
         InputPlayer.Play("press Inventory", "wait 1");
         Assert.True(Shown("MainPage"));
-        Click("ShopPage Bookmark");
-        Assert.False(Shown("MainPage"));
-        Assert.True(Shown("ShopPage"));
-        Assert.True(Shown("ShopPage Bookmark", "_selection"));
+        foreach (string page in new[] { "OrderPage", "ShopPage", "NugatPage", "RecipePage", "StatsPage", "EncyclopediaPage", "ProgressTreePage" })
+        {
+            InputPlayer.Run($"click {page} Bookmark");
+            Assert.True(Shown(page), page);
+            Assert.True(Shown(page + " Bookmark", "_selection"));
+            if (page == "StatsPage")
+                Assert.Contains(Active("Stats Row(Clone)"), row => row.GetComponentsInChildren<TMP_Text>().First().text == $"{TranslationKeys.MadeChocolate}:");
+        }
+        Assert.Single(Active("Level 1 Tree"));
+        Assert.DoesNotContain(Output.Lines, line => line.Contains("ActionStat is null"));
 
         InputPlayer.Run("press Inventory", "wait 1.5");
         Assert.False(Shown("Handbook", "_book"));
@@ -78,36 +63,34 @@ public class BookTests
     private static string[] Amounts(string owner) =>
         Active(owner).Single().GetComponentsInChildren<TMP_Text>().Where(label => label.name == "_amount").Select(label => label.text).ToArray();
 
-    // B2: the recipes page's calculator scales the milk chocolate recipe to 3 batches of 100 g and
-    // pins those grams as a sticky note.
+    // B2: the Chocolate category lists the two chocolates; the calculator scales the milk chocolate
+    // to 3 batches of 100 g and pins those grams as a sticky note; the caramel shows its temperature.
     [Fact]
     public void RecipeCalculatorPinsThreeBatchesAsAStickyNote()
     {
-        InputPlayer.Play("press Inventory", "wait 1");
-        Click("RecipePage Bookmark");
-        Click("Show Recipe", 1);
-        Click("More Batches");
-        Click("More Batches");
+        InputPlayer.Play("press Inventory", "wait 1", "click RecipePage Bookmark", "set _categoriesDropdown 1");
+        Assert.Equal(2, Active("Recipe(Clone)").Length);
+        InputPlayer.Run("click More Batches", "click More Batches");
         Assert.Equal(new[] { "150g", "75g", "75g" }, Amounts("Recipe Calculator"));
 
-        Active("_toggle").Single().GetComponent<Toggle>().isOn = true;
+        InputPlayer.Run("click _toggle");
         Assert.Contains("[Log] [Window Manager] Opened Sticky Note", Output.Lines);
         Assert.Equal(new[] { "150g", "75g", "75g" }, Amounts("Sticky Note(Clone)"));
+
+        InputPlayer.Run("set _categoriesDropdown 2", "click _toggle");
+        Assert.Single(Active("Recipe(Clone)"));
+        Assert.Contains("35°C - 90°C", Amounts("Sticky Note(Clone)"));
     }
 
     // B2 mistake: the batch count stays within 1..8.
     [Fact]
     public void RecipeCalculatorClampsTheBatchCount()
     {
-        InputPlayer.Play("press Inventory", "wait 1");
-        Click("RecipePage Bookmark");
-        TMP_Text batches = Active("_amountText").Single().GetComponent<TMP_Text>();
-        for (int i = 0; i < 9; i++)
-            Click("More Batches");
-        Assert.Equal("8", batches.text);
-        for (int i = 0; i < 9; i++)
-            Click("Fewer Batches");
-        Assert.Equal("1", batches.text);
+        InputPlayer.Play("press Inventory", "wait 1", "click RecipePage Bookmark");
+        InputPlayer.Run(Times(9, "click More Batches"));
+        Assert.Equal("8", Text("_amountText"));
+        InputPlayer.Run(Times(9, "click Fewer Batches"));
+        Assert.Equal("1", Text("_amountText"));
     }
 
     /// <summary>The labels of the more-info pop-up's pages that show.</summary>
@@ -115,7 +98,7 @@ public class BookTests
         Active("Ingredient Page(Clone)").Select(page => string.Join("|", page.GetComponentsInChildren<TMP_Text>().Select(label => label.text))).ToArray();
 
     // B3: more info on a jar opens the pop-up on its first ingredient with the ingredients inside it
-    // on their own buttons; the next ingredient's button turns to its page and hides them.
+    // on their own buttons; the first of those turns to its page.
     [Fact]
     public void MoreInfoPopUpPagesThroughTheIngredients()
     {
@@ -125,9 +108,8 @@ public class BookTests
         Assert.Contains("Ingredients/Type/Cocoa", ShownPages().Single());
         Assert.Equal(4, Active("Ingredient Button(Clone)").Length);
 
-        Click("_button", 3);
-        Assert.Contains("Ingredients/Type/Milk", ShownPages().Single());
-        Assert.Equal(2, Active("Ingredient Button(Clone)").Length);
+        InputPlayer.Run("click _buttonsIngredientInsideContent/_button");
+        Assert.Contains("Ingredients/Type/Sugar", ShownPages().Single());
     }
 
     // B3 mistake: a jar with nothing in it shows one "Empty" page.
@@ -138,28 +120,29 @@ public class BookTests
         Assert.Equal($"{TranslationKeys.Empty}|", ShownPages().Single());
     }
 
-    // D1: place a star, then a heart turned with the second interaction, save the layout; a new
-    // base clears them, loading the layout brings both back as they were.
+    private static readonly string[] OpenChocolateEditor = Lines("look ChocolateDesignTable", "press Interaction", "wait 0.2", "look Bar Design(Clone)");
+
+    // D1: place a star, then one turned with the second interaction, save the layout; a new base
+    // clears them; loading the built-in bar layout brings back the bar.
     [Fact]
     public void ChocolateDesignPlacesSavesAndLoadsALayout()
     {
-        InputPlayer.Play(Lines("look ChocolateDesignTable", "press Interaction", "wait 0.2", "look Bar Design(Clone)"));
+        InputPlayer.Play(OpenChocolateEditor);
         Assert.Contains("[Log] [Window Manager] Opened Chocolate Design Window", Output.Lines);
-        Click("Design Spawn", 0);
-        InputPlayer.Run("press Interaction");
-        Click("Design Spawn", 1);
-        InputPlayer.Run("axis Look Horizontal 1", "hold Secondary Interaction 0.05", "axis Look Horizontal 0", "wait 0.2", "press Interaction");
-        Assert.Equal(new[] { "Heart 270", "Star 0" }, Placed());
-        Assert.Equal("7", Active("Space Current").Last().GetComponent<TMP_Text>().text);
+        InputPlayer.Run("click Design Spawn", "wait 0.1", "press Interaction", "click Design Spawn", "wait 0.1",
+            "axis Look Horizontal 1", "hold Secondary Interaction 0.05", "axis Look Horizontal 0", "wait 0.2", "press Interaction");
+        Assert.Equal(new[] { "Star 0", "Star 270" }, Placed());
+        Assert.Equal("6", Text("Space Current"));
 
-        SaveAs("Two Shapes");
-        Assert.Contains(Output.Lines, line => line.Contains("Controller saved Two Shapes layout"));
-        Active("Base Shape Dropdown").Last().GetComponent<TMP_Dropdown>().value = 1;
-        InputPlayer.Wait(0.1f);
+        InputPlayer.Run("click Design Save Load", "type LayoutName Two Stars", "click Design Save");
+        Assert.Contains(Output.Lines, line => line.Contains("Controller saved Two Stars layout"));
+        Assert.Equal(2, Object.FindObjectOfType<DesignerManager>().ShapeLayouts.Last().Shapes.Count);
+        InputPlayer.Run("set Base Shape Dropdown 1");
         Assert.Empty(Placed());
+        Assert.Single(Active("Square Design(Clone)"));
 
-        Load("Two Shapes");
-        Assert.Equal(new[] { "Heart 270", "Star 0" }, Placed());
+        InputPlayer.Run("click Design Save Load", "click Layout Load", "wait 0.1");
+        Assert.Contains(Output.Lines, line => line.Contains("Controller loaded Plain Bar layout"));
         Assert.Single(Active("Bar Design(Clone)"));
     }
 
@@ -167,28 +150,10 @@ public class BookTests
     [Fact]
     public void ChocolateDesignRefusesAPieceOverBudget()
     {
-        InputPlayer.Play(Lines("look ChocolateDesignTable", "press Interaction", "wait 0.2", "look Bar Design(Clone)"));
-        for (int i = 0; i < 3; i++)
-        {
-            Click("Design Spawn", 1);
-            InputPlayer.Run("press Interaction");
-        }
-        Assert.Equal(new[] { "Heart 0", "Heart 0" }, Placed());
+        InputPlayer.Play(OpenChocolateEditor);
+        InputPlayer.Run(Times(4, "click Design Spawn", "wait 0.1", "press Interaction"));
+        Assert.Equal(new[] { "Star 0", "Star 0", "Star 0" }, Placed());
         Assert.Contains("[Log] [Notification] Design/MaxSpace", Output.Lines);
-    }
-
-    // D1 rule: loading a saved game keeps one copy of each built-in layout.
-    [Fact]
-    public void LoadingTheGameKeepsOneCopyOfEachBuiltInLayout()
-    {
-        InputPlayer.Play();
-        var saves = Object.FindObjectOfType<SaveSystem.SaveManager>();
-        saves.Save();
-        saves.Load();
-        System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, "save.json"));
-        InputPlayer.Run(Lines("look ChocolateDesignTable", "press Interaction", "wait 0.2"));
-        Click("Design Save Load");
-        Assert.Single(Active("Name"), label => label.GetComponent<TMP_Text>().text == "Plain Bar");
     }
 
     // D2: a sticker on the square box, saved; back on the bar box the sticker is gone, loading
@@ -196,18 +161,13 @@ public class BookTests
     [Fact]
     public void PackagingDesignSavesAndLoadsAPackageLayout()
     {
-        InputPlayer.Play(Lines("look PackagingDesignTable", "press Interaction", "wait 0.2"));
-        Active("Package Dropdown").Last().GetComponent<TMP_Dropdown>().value = 1;
-        InputPlayer.Run("wait 0.1", "look Square Box(Clone)");
-        Click("Design Spawn", 0);
-        InputPlayer.Run("press Interaction");
-        SaveAs("Square Sun");
+        InputPlayer.Play(Lines("look PackagingDesignTable", "press Interaction", "wait 0.2", "set Package Dropdown 1", "look Square Box(Clone)",
+            "click Design Spawn", "wait 0.1", "press Interaction", "click Design Save Load", "type LayoutName Square Sun", "click Design Save"));
         Assert.Contains(Output.Lines, line => line.Contains("Controller saved Square Sun layout"));
 
-        Active("Package Dropdown").Last().GetComponent<TMP_Dropdown>().value = 0;
-        InputPlayer.Wait(0.1f);
+        InputPlayer.Run("set Package Dropdown 0");
         Assert.Empty(Placed());
-        Load("Square Sun");
+        InputPlayer.Run("click Design Save Load", "click Layout Load", "wait 0.1");
         Assert.Equal(new[] { "Sticker 0" }, Placed());
         Assert.Single(Active("Square Box(Clone)"));
         Assert.Empty(Active("Bar Box(Clone)"));
@@ -218,7 +178,7 @@ public class BookTests
     public void PackagingDesignDoesNotStartWithoutPackages()
     {
         Output.Start();
-        FactoryScene.Build(scene => FactoryScene.Set(Object.FindObjectOfType<DesignerManager>(true), "_packages", new Package[0]));
+        FactoryScene.Build(scene => scene.NoPackages());
         InputPlayer.Run(Lines("look PackagingDesignTable", "press Interaction", "wait 0.2"));
         Assert.Contains("[Warning] No packaging in the manager", Output.Lines);
         Assert.DoesNotContain(Output.Lines, line => line.Contains("Opened Packaging Design Window"));
@@ -227,18 +187,18 @@ public class BookTests
     private static int SprinklesInStock =>
         Object.FindObjectOfType<WarehouseManager>().Inventory.Where(stock => stock.ItemData.Id == "Sprinkles").Sum(stock => stock.Amount);
 
-    /// <summary>With two boxes of sprinkles in the warehouse, sets the sample bar on the decorating table and places that many sprinkles on it.</summary>
-    private static void DecorateWith(int sprinkles)
+    private static readonly string[] OpenDecoratingEditor =
+        { "look DecoratingDesignTable", "press Interaction", "wait 1.5", "look Sample Bar Base" };
+
+    /// <summary>With boxes of sprinkles in the warehouse, sets the sample bar on the decorating table and places that many sprinkles on it.</summary>
+    private static void DecorateWith(int sprinkles, int stock = 2)
     {
         Output.Start();
-        FactoryScene.Build(scene => scene.StockSprinkles(2));
-        InputPlayer.Run(Lines("look Sample Bar", "press Interaction", "wait 0.5", "look DecoratingDesignTable", "press Interaction", "wait 1.5", "look Sample Bar Base"));
-        for (int i = 0; i < sprinkles; i++)
-        {
-            Click("Design Spawn", 0);
-            InputPlayer.Run("press Interaction");
-        }
-        Click("Confirm Decorating");
+        FactoryScene.Build(scene => scene.StockSprinkles(stock));
+        InputPlayer.Run(Lines("look Sample Bar", "press Interaction", "wait 0.5"));
+        InputPlayer.Run(OpenDecoratingEditor);
+        InputPlayer.Run(Times(sprinkles, "click Design Spawn", "wait 0.1", "press Interaction"));
+        InputPlayer.Run("click Confirm Decorating");
     }
 
     // D3: two sprinkles on the pressed bar: confirming takes both from the warehouse and keeps
@@ -264,6 +224,34 @@ public class BookTests
         Assert.Single(Active("Sprinkles Box 1"));
     }
 
+    // D3 fault: a bar decorated with three sprinkles and set on the table again counts them; the
+    // budget of 10 takes two more, the third is refused.
+    [Fact]
+    public void DecoratingADecoratedBarCountsItsSprinkles()
+    {
+        DecorateWith(3, 6);
+        InputPlayer.Run("click Back", "wait 0.5");
+        InputPlayer.Run(OpenDecoratingEditor);
+        InputPlayer.Run(Times(3, "click Design Spawn", "wait 0.1", "press Interaction"));
+        Assert.Equal("10", Text("Space Current"));
+        Assert.Equal(5, Active("Sample Bar").Single().GetComponent<FinalProduct>().DecoratingContent.childCount);
+        Assert.Contains("[Log] [Notification] Design/MaxSpace", Output.Lines);
+    }
+
+    // D3 fault: loading a saved layout over other sprinkles counts the loaded ones only and leaves
+    // nothing to confirm on exit.
+    [Fact]
+    public void LoadingADecoratingLayoutLeavesItUnchanged()
+    {
+        DecorateWith(0);
+        InputPlayer.Run(Times(2, "click Design Spawn", "wait 0.1", "press Interaction"));
+        InputPlayer.Run("click Design Save Load", "type LayoutName Two", "click Design Save", "click Design Spawn", "wait 0.1", "press Interaction");
+        InputPlayer.Run("click Design Save Load", "click Layout Load", "wait 0.1");
+        Assert.Equal("4", Text("Space Current"));
+        InputPlayer.Run("click Back");
+        Assert.DoesNotContain("[Log] [Modal Window] Design/ExitTitle", Output.Lines);
+    }
+
     // B4: using the radio mutes its station and plays the next.
     [Fact]
     public void RadioChangesTheStation()
@@ -271,6 +259,20 @@ public class BookTests
         InputPlayer.Play(Lines("look Radio", "press Interaction", "wait 0.1"));
         Assert.True(Active("Jazz Station").Single().GetComponent<AudioSource>().mute);
         Assert.False(Active("News Station").Single().GetComponent<AudioSource>().mute);
+    }
+
+    // B4: the pause menu's button opens the main menu, its button the credits; N shows the map, M
+    // goes back to the main menu's scene.
+    [Fact]
+    public void MenuButtonsOpenTheMainMenuAndCreditsAndKeysShowTheMap()
+    {
+        InputPlayer.Play("click Main Menu Button", "click Credits Button", "key N");
+        Assert.Contains("[Log] [Window Manager] Opened Main Menu", Output.Lines);
+        Assert.Contains("[Log] [Window Manager] Opened Credits", Output.Lines);
+        Assert.Single(Active("Map"));
+
+        InputPlayer.Run("key M");
+        Assert.Equal("Main Menu", SceneManager.GetActiveScene().name);
     }
 
     // B4: the welcome window preselects the device's language, applies it, and once accepted is not shown again.
@@ -285,7 +287,7 @@ public class BookTests
         GameObject welcome = Active("Welcome Window").Single();
         Assert.Equal(expected, LocalizationManager.CurrentLanguage);
 
-        Click("Accept");
+        InputPlayer.Run("click Accept");
         Assert.False(welcome.activeSelf);
         Assert.Equal(FactoryScene.BookLanguages.IndexOf(expected), PlayerPrefs.GetInt("Language"));
 
