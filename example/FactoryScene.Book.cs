@@ -465,7 +465,20 @@ public partial class FactoryScene
             Set(shopPage, "_shopContent", EngineLoop.GetField(shop, "_shopContentParent") ?? shopPage.transform.Find("_shopContent"));
             Set(shopPage, "_cartContent", EngineLoop.GetField(shop, "_cartContentParent") ?? shopPage.transform.Find("_cartContent"));
             Set(shopPage, "_finalPriceInfo", EngineLoop.GetField(shop, "_finalPriceInfo") ?? EngineLoop.GetField(shopPage, "_finalPriceInfo"));
+            BookButton(shopPage.gameObject, "Buy", shopPage, nameof(BookShopPage.OnCompleteTransaction));
         }
+        // The warehouse page lists a row per stock, a click on the row shows it in the details;
+        // rows and details carry the robot's fetch buttons.
+        if (EngineLoop.GetField(book, "_warehousePage") is BookWarehousePage warehousePage)
+        {
+            var row = Prefab("Warehouse Item").AddComponent<WarehouseItem>();
+            BookButton(row.gameObject, "Show Details", row, nameof(WarehouseItem.SetItemDetails));
+            Set(warehousePage, "_warehouseItemPrefab", BookFill(row));
+            Set(warehousePage, "_warehouseItemDetails", BookFill(BookPart<WarehouseItem>(warehousePage.gameObject, "Item Details")));
+        }
+        // The events page shows the current event's newspaper page and a row per past event.
+        if (EngineLoop.GetField(book, "_eventsPage") is BookEventsPage eventsPage)
+            Set(eventsPage, "_pastEventItemPrefab", BookFill(Prefab("Past Event").AddComponent<PastEventItem>()));
         if (EngineLoop.GetField(book, "_orderPage") is BookOrderPage orderPage)
             Set(orderPage, "_orderSign", Root.GetComponentInChildren<OrderSign>(true));
         if (EngineLoop.GetField(book, "_progressTreePage") is BookProgressTreePage treePage)

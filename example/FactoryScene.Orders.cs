@@ -247,6 +247,7 @@ public partial class FactoryScene
         item.transform.position = position;
         PickupAction pickup = item.AddComponent<PickupAction>();
         item.AddComponent<DropAction>();
+        item.AddComponent<PutDownAction>();
         Interaction pickupInteraction = SceneItems.Interaction(pickup, InteractionType.PrimaryInteraction);
         item.AddComponent<ItemServiceLocator>();
         ItemDataContainer container = item.AddComponent<ItemDataContainer>();
@@ -310,8 +311,9 @@ public partial class FactoryScene
     }
 
     /// <summary>
-    /// World events: clear skies to start, then a sugar shortage doubling the sugar's price, and
-    /// from the first reputation level stormy skies slowing the zeppelins.
+    /// World events: clear skies to start (listed too, so a save naming it loads back), then a
+    /// sugar shortage doubling the sugar's price or a cocoa blight taking the cocoa beans out of
+    /// the shop, and from the first reputation level stormy skies slowing the zeppelins.
     /// </summary>
     private void BuildWorldEvents()
     {
@@ -324,8 +326,15 @@ public partial class FactoryScene
         Set(shortage, "_priceOperationValue", 2);
         var storm = WorldEvent<ZeppelinAnomaliesWorldEvent>("Stormy Skies", 60, 100, 1);
         Set(storm, "_flyTimeMultiplier", 2f);
+        var blight = WorldEvent<ItemAvailabilityWorldEvent>("Cocoa Blight", 60, 100, 0);
+        Set(blight, "_itemsData", new[] { ItemDatabase.Entries["Cocoa Beans Sack"] });
+        Set(blight, "_availability", false);
         Set(events, "_startEvent", clear);
-        Set(events, "_worldEvents", new BaseWorldEvent[] { shortage, storm });
+        var worldEvents = new BaseWorldEvent[] { clear, shortage, storm, blight };
+        Set(events, "_worldEvents", worldEvents);
+        var newspaperPage = UiPrefab<NewspaperPage>("Newspaper Page");
+        foreach (BaseWorldEvent worldEvent in worldEvents)
+            worldEvent.NewspaperPagePrefab = newspaperPage;
     }
 
     private static T WorldEvent<T>(string name, int time, int weight, int reputationLevel) where T : BaseWorldEvent
@@ -334,6 +343,7 @@ public partial class FactoryScene
         worldEvent.name = name;
         worldEvent.Guid = name;
         worldEvent.EventName = name;
+        worldEvent.EventDescription = name + " Description";
         Set(worldEvent, "_eventTime", time);
         Set(worldEvent, "_weight", weight);
         Set(worldEvent, "_reputationLevel", reputationLevel);

@@ -537,9 +537,9 @@ public class Order : IHasInfo
             return;
         }
 
-        // Chocolate is built from the recipe with its parameters kept, not its contents;
-        // SetWeightOfChocolate later matches these against the recipe components.
-        IngredientParameters chocolate = new IngredientParameters(chocolateRecipe) { IngredientsInside = new ObservableList<IngredientParameters>() };
+        // Chocolate is built from a copy of the recipe, its parameters and components kept;
+        // SetWeightOfChocolate later weighs these components.
+        IngredientParameters chocolate = new IngredientParameters(chocolateRecipe);
         chocolate.TrySetParameterValue(ParameterType.IsCrystallized, true);
         chocolate.TrySetParameterValue(ParameterType.IsTempered, true);
         chocolate.Quality = _quality;

@@ -419,9 +419,9 @@ public class OrdersManager : MonoBehaviour, IManager, IServiceLocatorComponent, 
             
         if (order.NPCInfo == _criticNPCInfo)
         {
-            // Matching is by Difficulty, the same as in SummarizeOrder, so the critic order can be
+            // Matching is by difficulty level, the same as in SummarizeOrder, so the critic order can be
             // generated again later.
-            CriticOrder criticOrder = _criticOrders.FirstOrDefault(x => x.Order.Difficulty == order.Difficulty);
+            CriticOrder criticOrder = _criticOrders.FirstOrDefault(x => x.Order.DifficultyLevel == order.DifficultyLevel);
             if (criticOrder != null)
             {
                 criticOrder.IsGenerated = false;
@@ -523,7 +523,7 @@ public class OrdersManager : MonoBehaviour, IManager, IServiceLocatorComponent, 
 
     private void RemoveReputationForOrder(Order order, bool isFailed = false)
     {
-        if (_reputationManager != null && GeneratedOrders != null && order != null)
+        if (_reputationManager != null && GeneratedOrders != null)
         {
             // Orders without an NPC use the flat rejection penalty. Otherwise, a failure uses the
             // failed-order formula and a rejection uses the rejection formula.
@@ -675,8 +675,10 @@ public class OrdersManager : MonoBehaviour, IManager, IServiceLocatorComponent, 
             foreach (var criticOrder in save.CriticOrders)
             {
                 CriticOrder order = _criticOrders.FirstOrDefault(order => order.OrderLevel == criticOrder.OrderLevel);
-                // A saved critic level with no matching definition is skipped.
-                if (order == null) continue;
+                // A saved critic level with no matching definition stops restoring the remaining
+                // critic flags, the customers that follow in later blocks are unaffected, and the
+                // generated orders below are also skipped because this returns from the method.
+                if (order == null) return;
                 order.IsGenerated = criticOrder.IsGenerated;
             }
         }
@@ -1157,9 +1159,9 @@ public class OrdersManager : MonoBehaviour, IManager, IServiceLocatorComponent, 
         // offering it until it is completed.
         if (CurrentOrder.NPCInfo == _criticNPCInfo)
         {
-            // Critic orders are looked up by Difficulty, so two critic orders sharing a Difficulty
-            // value resolve to the first one.
-            CriticOrder criticOrder = _criticOrders.FirstOrDefault(x => x.Order.Difficulty == CurrentOrder.Difficulty);
+            // Critic orders are looked up by difficulty level, so two critic orders sharing a level
+            // resolve to the first one.
+            CriticOrder criticOrder = _criticOrders.FirstOrDefault(x => x.Order.DifficultyLevel == CurrentOrder.DifficultyLevel);
 
             if (completed)
             {

@@ -18,8 +18,6 @@ public class ShopZeppelin : Zeppelin
         _parcel.SetActive(true);
     }
 
-    public void HideParcel() => _parcel.SetActive(false);
-
     public override void ZeppelinFlewAway()
     {
         _zeppelinManager.ShopZeppelinIsBusy = false;

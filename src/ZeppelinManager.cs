@@ -229,7 +229,6 @@ public class ZeppelinManager : MonoBehaviour, IServiceLocatorComponent, ILogger
             yield return new WaitForSeconds(1);
         }
         // Reached only when the time runs out untaken, so the shop drops the parcel itself.
-        (_shopZeppelin as ShopZeppelin)?.HideParcel();
         _shopManager.SpawnParcel(false);
         Logger?.Log(LogType.Log, "Zeppelin Manager", this, "Parcel dropped automatically");
     }
