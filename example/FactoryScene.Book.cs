@@ -466,6 +466,7 @@ public partial class FactoryScene
             Set(shopPage, "_cartContent", EngineLoop.GetField(shop, "_cartContentParent") ?? shopPage.transform.Find("_cartContent"));
             Set(shopPage, "_finalPriceInfo", EngineLoop.GetField(shop, "_finalPriceInfo") ?? EngineLoop.GetField(shopPage, "_finalPriceInfo"));
             BookButton(shopPage.gameObject, "Buy", shopPage, nameof(BookShopPage.OnCompleteTransaction));
+            ((TMP_InputField)EngineLoop.GetField(shopPage, "_inputField")).onEndEdit.AddPersistentListener(shopPage, nameof(BookShopPage.OnTextFieldChange));
         }
         // The warehouse page lists a row per stock, a click on the row shows it in the details;
         // rows and details carry the robot's fetch buttons.

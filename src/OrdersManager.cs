@@ -523,7 +523,7 @@ public class OrdersManager : MonoBehaviour, IManager, IServiceLocatorComponent, 
 
     private void RemoveReputationForOrder(Order order, bool isFailed = false)
     {
-        if (_reputationManager != null && GeneratedOrders != null)
+        if (_reputationManager != null && GeneratedOrders != null && order != null)
         {
             // Orders without an NPC use the flat rejection penalty. Otherwise, a failure uses the
             // failed-order formula and a rejection uses the rejection formula.

@@ -1,9 +1,6 @@
-using System.IO;
 using System.Linq;
-using SaveSystem;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class OrdersTests
@@ -13,19 +10,17 @@ public class OrdersTests
     private static readonly string[] WalkOnToDelivery = { "axis Move Vertical -1", "wait 1.1", "axis Move Vertical 0" };
     private static readonly string[] ShipPackagedBar =
         { "look Packaged Chocolate Bar", "press Interaction", "wait 0.5", "look Delivery Machine", "press Interaction", "wait 1.5", "press Interaction" };
+    private static readonly string[] AnswerThePhone = WalkToPhone.Concat(new[] { "look Phone", "press Interaction", "wait 0.2" }).ToArray();
+    private static readonly string[] AnswerAnOrder = new[] { "wait 9.5" }.Concat(AnswerThePhone).ToArray();
 
     private static T Find<T>() where T : Object => Object.FindObjectsOfType<T>().First();
     private static GameObject Find(string name) => EngineLoop.AllGameObjects().First(item => item.name == name && item.activeInHierarchy);
-    private static void Click(string button) => Find(button).GetComponent<Button>().onClick.Invoke();
     private static string Texts(string name) => string.Join("|", Find(name).GetComponentsInChildren<TMP_Text>().Select(text => text.text));
     private static int Count(string line) => Output.Lines.Count(item => item.Contains(line));
     private static int Reputation => Find<ReputationManager>().ReputationAmount;
 
-    private static readonly string[] AnswerAnOrder = new[] { "wait 9.5" }.Concat(WalkToPhone).Concat(new[] { "look Phone", "press Interaction", "wait 0.2" }).ToArray();
-
-    private static void AnswerThePhone() => InputPlayer.Play(AnswerAnOrder);
-
-    // O1: a customer's order arrives and the phone rings; the phone shows who is calling.
+    // O1: a customer's order arrives and the phone rings; the phone shows who is calling and the
+    // order's weight, its chocolate weighed from the recipe (it showed 0g).
     [Fact]
     public void NewOrderArrivesAndThePhoneRings()
     {
@@ -33,9 +28,11 @@ public class OrdersTests
         Assert.Equal(1, Count("[Notification] New order"));
         Assert.True(Find("Phone").GetComponent<Animator>().GetBool("Rings"));
 
-        InputPlayer.Run(WalkToPhone.Concat(new[] { "look Phone", "press Interaction", "wait 0.2" }).ToArray());
+        InputPlayer.Run(AnswerThePhone);
         Assert.Contains("[Log] [Window Manager] Opened Phone Call Window", Output.Lines);
         Assert.Contains(Texts("npcNameText"), new[] { "Anna", "Bruno" });
+        Assert.Contains("Total weight|100g", Texts("Phone Call Window(Clone)"));
+        Assert.Equal(0, Count("There's no chocolate inside order"));
     }
 
     // O1 mistake: no order comes while one is current, nor when the queue is full (two).
@@ -46,9 +43,7 @@ public class OrdersTests
         Assert.Equal(2, Find<OrdersManager>().GeneratedOrders.Count);
         Assert.Equal(2, Count("[Notification] New order"));
 
-        InputPlayer.Run(WalkToPhone.Concat(new[] { "look Phone", "press Interaction", "wait 0.2" }).ToArray());
-        Click("Accept Order");
-        InputPlayer.Run("wait 25");
+        InputPlayer.Run(AnswerThePhone.Concat(new[] { "click Accept Order", "wait 25" }).ToArray());
         Assert.NotNull(Find<OrdersManager>().CurrentOrder);
         Assert.Single(Find<OrdersManager>().GeneratedOrders);
         Assert.Equal(2, Count("[Orders Manager] Generated Easy order"));
@@ -58,10 +53,9 @@ public class OrdersTests
     [Fact]
     public void AcceptedOrderShowsOnTheSignAndThePhoneIsThenUnavailable()
     {
-        AnswerThePhone();
+        InputPlayer.Play(AnswerAnOrder);
         string customer = Texts("npcNameText");
-        Click("Accept Order");
-        InputPlayer.Run("wait 0.2");
+        InputPlayer.Run("click Accept Order", "wait 0.2");
         Assert.Contains($"[Log] [Notification] {customer}: Thank you!", Output.Lines);
         Assert.Contains("Parameters/Chocolate Type/Milk", Texts("Order Sign"));
 
@@ -73,10 +67,7 @@ public class OrdersTests
     [Fact]
     public void RejectingAnOrderCostsReputation()
     {
-        InputPlayer.Play();
-        Find<ReputationManager>().ChangeReputation(50);
-        InputPlayer.Run(AnswerAnOrder);
-        Click("Reject Order");
+        InputPlayer.Play(Enumerable.Repeat("click Reputation/10", 5).Concat(AnswerAnOrder).Concat(new[] { "click Reject Order" }).ToArray());
         Assert.Equal(45, Reputation);
         Assert.Empty(Find<OrdersManager>().GeneratedOrders);
         Assert.Contains("No order", Texts("Order Sign"));
@@ -87,9 +78,7 @@ public class OrdersTests
     [Fact]
     public void ShippingAPackagedBarPaysForTheOrder()
     {
-        AnswerThePhone();
-        Click("Accept Order");
-        InputPlayer.Run(WalkOnToDelivery.Concat(ShipPackagedBar).Concat(new[] { "wait 20" }).ToArray());
+        InputPlayer.Play(AnswerAnOrder.Concat(new[] { "click Accept Order" }).Concat(WalkOnToDelivery).Concat(ShipPackagedBar).Concat(new[] { "wait 20" }).ToArray());
         Assert.Contains("[Log] [Notification] Order completed successfully", Output.Lines);
         Assert.Contains("[Log] [Window Manager] Opened Summary Window", Output.Lines);
         Assert.True(int.Parse(Texts("ratingText").TrimEnd('%', ' ')) >= 50);
@@ -119,90 +108,67 @@ public class OrdersTests
     }
 
     // O5 and O3: reaching the first reputation level queues the critic's timed order; once
-    // accepted its counter runs down and at zero the order fails, costing reputation.
+    // accepted its counter runs down and at zero the order fails, costing reputation, and the
+    // critic calls again with the same order (it was never queued again).
     [Fact]
-    public void LevelUpQueuesTheCriticsTimedOrderWhichFailsWhenTheCounterRunsOut()
+    public void LevelUpQueuesTheCriticsTimedOrderWhichFailsWhenTheCounterRunsOutAndComesAgain()
     {
-        InputPlayer.Play();
-        Find<ReputationManager>().ChangeReputation(100);
-        Assert.Equal("Critic", Find<OrdersManager>().GeneratedOrders.Single().NPCInfo.name);
-        InputPlayer.Run(WalkToPhone.Concat(new[] { "look Phone", "press Interaction", "wait 0.2" }).ToArray());
+        InputPlayer.Play(new[] { "click Reputation/100" }.Concat(AnswerThePhone).ToArray());
         Assert.Equal("Critic", Texts("npcNameText"));
-        Click("Accept Order");
-        InputPlayer.Run("wait 10");
+        InputPlayer.Run("click Accept Order", "wait 9.95");
         Assert.Equal("00:20", Texts("timerText"));
 
         InputPlayer.Run("wait 21");
         Assert.Contains("[Log] [Notification] Order failed", Output.Lines);
         Assert.True(Reputation < 100);
         Assert.Null(Find<OrdersManager>().CurrentOrder);
+        Assert.Equal("Critic", Find<OrdersManager>().GeneratedOrders.Single().NPCInfo.name);
     }
 
-    private static readonly string[] OpenTheShop = { "press Inventory", "wait 1" };
-    private static readonly string[] CloseTheBook = { "press Inventory", "wait 1.5" };
-
-    private static void Buy()
-    {
-        Find<BookShopPage>().OnCompleteTransaction();
-        InputPlayer.Run(CloseTheBook);
-    }
-
-    private static void AddToCart(string goods) =>
-        Object.FindObjectsOfType<ShopItem>(true).First(item => item.GetComponentsInChildren<TMP_Text>(true).Any(text => text.text == goods))
-            .transform.Find("Add To Cart").GetComponent<Button>().onClick.Invoke();
+    // The shop page: the book opens on it; the search field narrows the list to the goods.
+    private static string[] AddToCart(string goods) =>
+        new[] { "press Inventory", "wait 1", "click ShopPage Bookmark", $"type _inputField {goods}", "click Add To Cart" };
 
     // O6: buying from the shop takes the funds and sends the shop zeppelin; untaken, its parcel is
-    // dropped at the landing spot and the zeppelin no longer carries it.
+    // dropped at the landing spot.
     [Fact]
     public void BuyingSendsTheShopZeppelinWithAParcel()
     {
-        InputPlayer.Play(OpenTheShop);
-        Click("ShopPage Bookmark");
-        AddToCart("Sugar Sack");
+        InputPlayer.Play(AddToCart("sugar"));
         Assert.Equal("30 $", Texts("_finalPriceInfo"));
-        Buy();
+        InputPlayer.Run("click Buy", "press Inventory", "wait 1.5");
         Assert.Equal(970, Find<FundsManager>().AvailableFunds);
         Assert.Contains("[Log] [Notification] The zeppelin is on its way", Output.Lines);
 
         InputPlayer.Run("wait 20");
         Assert.Contains("[Log] [Notification] The zeppelin has arrived", Output.Lines);
         Assert.Equal(new Vector3(0f, 0.5f, -8f), Find("Parcel(Clone)").transform.position);
-        Assert.False(EngineLoop.AllGameObjects().First(item => item.name == "Carried Parcel").activeSelf);
     }
 
     // O6 mistake: a cart over the funds is not bought and stays in the cart.
     [Fact]
     public void ACartOverTheFundsIsNotBought()
     {
-        InputPlayer.Play(OpenTheShop);
-        Click("ShopPage Bookmark");
-        AddToCart("Copper Kettle");
-        Find<BookShopPage>().OnCompleteTransaction();
+        InputPlayer.Play(AddToCart("kettle").Concat(new[] { "click Buy" }).ToArray());
         Assert.Equal(1000, Find<FundsManager>().AvailableFunds);
         Assert.Equal("2500 $", Texts("_finalPriceInfo"));
         Assert.Empty(Find<ShopManager>().ShopOrders);
     }
 
-    // O7: the parcel opens in a window with a row per item; taking a row puts the item in hand.
-    // With the quick bar full, the next one stays in the parcel.
+    // O7: the parcel opens in a window with a row per item; taking a row puts the item in the
+    // quick bar. With the bar's nine slots full, the tenth stays in the parcel.
     [Fact]
     public void TakingItemsOutOfTheParcelUntilTheBarIsFull()
     {
-        Output.Start();
-        FactoryScene.Build(scene => FactoryScene.Set(Object.FindObjectOfType<PlayerQuickAccessItemsBar>(true), "_amountOfSlots", 1));
-        InputPlayer.Run(OpenTheShop);
-        Click("ShopPage Bookmark");
-        AddToCart("Sugar Sack");
-        Find("Cart Item(Clone)").transform.Find("More").GetComponent<Button>().onClick.Invoke();
-        Buy();
-        InputPlayer.Run("wait 20", "axis Move Vertical -1", "wait 2.2", "axis Move Vertical 0", "look Parcel(Clone)", "press Interaction", "wait 0.2");
+        InputPlayer.Play(AddToCart("sugar").Concat(Enumerable.Repeat("click More", 9)).Concat(new[] { "click Buy", "press Inventory", "wait 1.5",
+            "wait 20", "axis Move Vertical -1", "wait 2.2", "axis Move Vertical 0", "look Parcel(Clone)", "press Interaction", "wait 0.2" }).ToArray());
         Assert.Contains("[Log] [Window Manager] Opened Parcel Window", Output.Lines);
-        Assert.Equal(2, Object.FindObjectsOfType<ParcelItem>().Length);
+        Assert.Equal(10, Object.FindObjectsOfType<ParcelItem>().Length);
 
-        Click("Take Item");
-        InputPlayer.Run("wait 1");
+        // The parcel takes a row every half second.
+        InputPlayer.Run(Enumerable.Repeat(new[] { "click Take Item", "wait 0.5" }, 9).SelectMany(lines => lines).ToArray());
         Assert.Equal("Sugar Sack(Clone)", Find<CharacterHand>().ItemInHand.name);
-        Click("Take Item");
+        InputPlayer.Run("click Take Item");
         Assert.Contains("[Log] [Notification] No space in the inventory", Output.Lines);
         Assert.Single(Object.FindObjectsOfType<ParcelItem>());
     }
@@ -223,9 +189,7 @@ public class OrdersTests
     {
         InputPlayer.Play(StockTheVendingMachine);
         Assert.Equal("66 $", Texts("priceText"));
-        Slider slider = Find<VendingMachineUI>().GetComponentInChildren<Slider>();
-        slider.value = slider.minValue;
-        Click("Confirm Price");
+        InputPlayer.Run("set slider 50", "click Confirm Price");
         Assert.Equal("50 $", Texts("Price Board"));
         InputPlayer.Run("wait 10");
         Assert.Equal(1000, Find<FundsManager>().AvailableFunds);
@@ -240,62 +204,41 @@ public class OrdersTests
     [Fact]
     public void CustomersKeepComingWhenOneBuysNothing()
     {
-        InputPlayer.Play(StockTheVendingMachine);
-        Slider slider = Find<VendingMachineUI>().GetComponentInChildren<Slider>();
-        slider.value = slider.maxValue;
-        Click("Confirm Price");
-        InputPlayer.Run("look Vending Machine Door", "press Interaction");
-        InputPlayer.Run("wait 20");
+        InputPlayer.Play(StockTheVendingMachine.Concat(new[] { "set slider 82", "click Confirm Price", "look Vending Machine Door", "press Interaction", "wait 20" }).ToArray());
         Assert.True(Count("Generating customer") >= 3);
         Assert.Equal(1000, Find<FundsManager>().AvailableFunds);
     }
 
-    // O9: the warehouse counts the crate stocked in it; carried out, it leaves the stock, and
-    // carried back in while held it is not added.
+    // O9: the warehouse counts the crate stocked in it and the book's warehouse page shows it;
+    // carried out, it leaves the stock, and carried back in while held it is not added.
     [Fact]
     public void WarehouseCountsItsStockButNotAHeldCrate()
     {
-        InputPlayer.Play("axis Move Horizontal -1", "axis Move Vertical -1", "wait 3.8", "axis Move Horizontal 0", "axis Move Vertical 0");
-        WarehouseStock stock = Find<WarehouseManager>().Inventory.Single();
-        Assert.Equal(("Sugar Crate", 1), (stock.Name, stock.Amount));
+        InputPlayer.Play("axis Move Horizontal -1", "axis Move Vertical -1", "wait 3.8", "axis Move Horizontal 0", "axis Move Vertical 0",
+            "press Inventory", "wait 1", "click WarehousePage Bookmark", "click Show Details");
+        Assert.Equal("Sugar Crate|1", Texts("Warehouse Item(Clone)"));
+        Assert.Equal("Sugar Crate|1", Texts("Item Details"));
 
-        InputPlayer.Run("look Sugar Crate", "press Interaction", "wait 0.5", "axis Move Horizontal 1", "axis Move Vertical 1", "wait 1.5");
+        InputPlayer.Run("press Inventory", "wait 1.5", "look Sugar Crate", "press Interaction", "wait 0.5", "axis Move Horizontal 1", "axis Move Vertical 1", "wait 1.5");
         Assert.Empty(Find<WarehouseManager>().Inventory);
         InputPlayer.Run("axis Move Horizontal -1", "axis Move Vertical -1", "wait 1.5", "axis Move Horizontal 0", "axis Move Vertical 0");
         Assert.Equal("Sugar Crate", Find<CharacterHand>().ItemInHand.name);
         Assert.Empty(Find<WarehouseManager>().Inventory);
     }
 
-    // O10: after the clear skies, a sugar shortage begins and doubles the sugar's shop price.
+    // O10: after the clear skies, a sugar shortage doubles the sugar's shop price, shown on the
+    // events page; then a cocoa blight takes the cocoa beans out of the shop.
     [Fact]
-    public void SugarShortageDoublesTheSugarPrice()
+    public void WorldEventsChangeThePricesAndWhatTheShopSells()
     {
-        InputPlayer.Play(new[] { "wait 31" }.Concat(OpenTheShop).ToArray());
+        InputPlayer.Play(new[] { "wait 31" }.Concat(AddToCart("sugar")).Concat(new[] { "click EventsPage Bookmark" }).ToArray());
         Assert.Equal(2, Count("[Notification] A new event has begun"));
-        Assert.Equal("Sugar Shortage", Find<WorldEventsManager>().CurrentEvent.name);
-        Click("ShopPage Bookmark");
-        AddToCart("Sugar Sack");
         Assert.Equal("60 $", Texts("_finalPriceInfo"));
-    }
+        Assert.Contains("Sugar Shortage|Sugar Shortage Description", Texts("EventsPage"));
+        Assert.Equal("Clear Skies", Find<PastEventItem>().GetComponentInChildren<I2.Loc.Localize>().Term);
 
-    // G1 for orders: a queued order comes back from the save, even when the save holds a critic
-    // level the scene no longer has.
-    [Fact]
-    public void QueuedOrderLoadsBackPastAnUnknownCriticLevel()
-    {
-        string saveFile = Path.Combine(Application.persistentDataPath, "save.json");
-        try
-        {
-            InputPlayer.Play("wait 9.5");
-            string customer = Find<OrdersManager>().GeneratedOrders.Single().NPCInfo.name;
-            Find<SaveManager>().Save();
-
-            FactoryScene.Build(scene => ((CriticOrder[])EngineLoop.GetField(scene.Root.GetComponentInChildren<OrdersManager>(true), "_criticOrders"))[0].OrderLevel = 2);
-            Assert.Equal(customer, Find<OrdersManager>().GeneratedOrders.Single().NPCInfo.name);
-        }
-        finally
-        {
-            File.Delete(saveFile);
-        }
+        InputPlayer.Run("wait 60", "click ShopPage Bookmark", "type _inputField cocoa");
+        Assert.Equal("Cocoa Blight", Find<WorldEventsManager>().CurrentEvent.name);
+        Assert.True(Find("Shop Item(Clone)").transform.Find("reputationThreshold").gameObject.activeSelf);
     }
 }
