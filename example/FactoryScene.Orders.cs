@@ -123,7 +123,7 @@ public partial class FactoryScene
         // Delivery machine: the shipping spot takes final products, pressing the machine ships them.
         GameObject machine = Machine("Delivery Machine", new Vector3(-2f, 0.5f, -6f), new Vector3(1f, 1f, 0.8f));
         var delivery = machine.AddComponent<DeliveryMachine>();
-        delivery.IsUnlocked = true;
+        FromStart(machine);
         var spot = machine.AddComponent<FinalProductDropItemTarget>();
         Set(spot, "_checkPackaging", true);
         Set(spot, "_canAttachMultipleItems", true);
@@ -269,7 +269,7 @@ public partial class FactoryScene
     {
         GameObject machine = Machine("Vending Machine", new Vector3(4f, 0.9f, -7f), new Vector3(1.2f, 1.8f, 0.8f));
         var vending = machine.AddComponent<ChocolateVendingMachine>();
-        vending.IsUnlocked = true;
+        FromStart(machine);
         Set(vending, "_minMaxMultiplier", 0.25f);
         var customers = machine.AddComponent<ChocolateVendingMachineCustomerController>();
         Set(customers, "_chocolateVendingMachine", vending);
@@ -287,7 +287,7 @@ public partial class FactoryScene
         GameObject shelfObject = Add("Vending Shelf", machine);
         shelfObject.transform.position = new Vector3(4f, 1f, -7f);
         var shelf = shelfObject.AddComponent<ChocolateVendingMachineShelf>();
-        shelf.IsUnlocked = true;
+        FromStart(shelfObject);
         GameObject slot = Add("Vending Slot", shelfObject);
         var slotTarget = slot.AddComponent<FinalProductDropItemTarget>();
         Set(slotTarget, "_dropTarget", slot.transform);
@@ -485,6 +485,15 @@ public partial class FactoryScene
         list.Add(interaction);
     }
 
+    /// <summary>The object's unlockable, available from reputation level 0: the game unlocks it at the start.</summary>
+    private static void FromStart(GameObject go)
+    {
+        var unlockable = go.AddComponent<Unlockable>();
+        Set(unlockable, "_unlockType", UnlockType.None);
+        Set(unlockable, "_availableFromLevel", 0);
+        Set(unlockable, "_showRewardNotification", false);
+    }
+
     private Transform Point(string name, Vector3 position, GameObject parent)
     {
         GameObject go = Add(name, parent);
@@ -497,7 +506,7 @@ public partial class FactoryScene
     {
         go.AddComponent<AudioSpaceVent>();
         var door = go.AddComponent<DoorInfo>();
-        door.IsUnlocked = true;
+        FromStart(go);
         var settings = new DoorSettings { Opened = new ReferenceValue<bool>(false), Root = go.transform, AnimationDuration = 0.5f };
         Set(door, "_doorsSettings", new List<DoorSettings> { settings });
         var action = go.AddComponent<OpenCloseDoorAction>();

@@ -6,7 +6,7 @@ using UnityEngine;
 /// The factory's reputation: its amount and the level (stars) it has reached, the reputation an
 /// order is worth, its penalties, and the critic level that raises what orders earn.
 /// </summary>
-public class ReputationManager : MonoBehaviour, IServiceLocatorComponent
+public class ReputationManager : MonoBehaviour, IServiceLocatorComponent, IStartable
 {
     [ServiceLocatorComponent] private NotificationsSystem _notificationsSystem;
 
@@ -54,6 +54,12 @@ public class ReputationManager : MonoBehaviour, IServiceLocatorComponent
     public float BaseOrderFailedPenaltyMultiplier => _baseOrderFailedPenaltyMultiplier;
     public float TimedOrderFailedPenaltyMultiplier => _timedOrderFailedPenaltyMultiplier;
     public int OrderRejectionPenalty => _orderRejectionPenalty;
+
+    /// <summary>
+    /// The level the factory starts at is announced once, so what it has reached unlocks (at a new
+    /// game, what is available from level 0).
+    /// </summary>
+    public void CustomStart() => OnLevelUp?.Invoke(_reputationLevel);
 
     /// <summary>
     /// Reputation never drops below 0, and a level once reached is kept. Without events the
