@@ -139,7 +139,8 @@ public partial class FactoryScene
         Set(spot, "_animationsContainer", spots);
         ItemData bar = SceneItems.Data("Milk Chocolate Bar");
         ItemDatabase.Entries[bar.Guid] = bar;
-        Set(spot, "_itemsAllowed", new List<ItemData> { packagedBar, bar });
+        // The bars of the press and the packaging machine ship too.
+        Set(spot, "_itemsAllowed", new List<ItemData> { packagedBar, bar, _packedBarData, _barData });
         ChocolateBar("Packaged Chocolate Bar", new Vector3(-0.6f, 0.9f, -4.6f), packagedBar, true);
         ChocolateBar("Unpackaged Chocolate Bar", new Vector3(0.6f, 0.9f, -4.6f), bar, false);
         var sell = machine.AddComponent<SellProductsAction>();
@@ -292,7 +293,7 @@ public partial class FactoryScene
         var slotTarget = slot.AddComponent<FinalProductDropItemTarget>();
         Set(slotTarget, "_dropTarget", slot.transform);
         Set(slotTarget, "_priceText", Add("Price Board", slot).AddComponent<TextMeshProUGUI>());
-        Set(slotTarget, "_itemsAllowed", new List<ItemData> { ItemDatabase.Entries["Packaged Milk Chocolate Bar"] });
+        Set(slotTarget, "_itemsAllowed", new List<ItemData> { ItemDatabase.Entries["Packaged Milk Chocolate Bar"], _packedBarData });
         var spots = slot.AddComponent<AnimationsContainer>();
         Set(spots, "_targetsForAnimation", new List<TargetsForAnimation> { new TargetsForAnimation { target = slot.transform, item = AnyItem } });
         Set(slotTarget, "_animationsContainer", spots);
