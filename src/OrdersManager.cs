@@ -419,8 +419,8 @@ public class OrdersManager : MonoBehaviour, IManager, IServiceLocatorComponent, 
             
         if (order.NPCInfo == _criticNPCInfo)
         {
-            // Matching is by difficulty level, the same as in SummarizeOrder, so the critic order can be
-            // generated again later.
+            // Matching is by difficulty level, the same as in SummarizeOrder, so the critic order
+            // can be generated again later.
             CriticOrder criticOrder = _criticOrders.FirstOrDefault(x => x.Order.DifficultyLevel == order.DifficultyLevel);
             if (criticOrder != null)
             {
