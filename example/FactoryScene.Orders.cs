@@ -123,7 +123,7 @@ public partial class FactoryScene
         // Delivery machine: the shipping spot takes final products, pressing the machine ships them.
         GameObject machine = Machine("Delivery Machine", new Vector3(-2f, 0.5f, -6f), new Vector3(1f, 1f, 0.8f));
         var delivery = machine.AddComponent<DeliveryMachine>();
-        delivery.IsUnlocked = true;
+        FromStart(machine);
         var spot = machine.AddComponent<FinalProductDropItemTarget>();
         Set(spot, "_checkPackaging", true);
         Set(spot, "_canAttachMultipleItems", true);
@@ -139,7 +139,8 @@ public partial class FactoryScene
         Set(spot, "_animationsContainer", spots);
         ItemData bar = SceneItems.Data("Milk Chocolate Bar");
         ItemDatabase.Entries[bar.Guid] = bar;
-        Set(spot, "_itemsAllowed", new List<ItemData> { packagedBar, bar });
+        // The bars of the press and the packaging machine ship too.
+        Set(spot, "_itemsAllowed", new List<ItemData> { packagedBar, bar, _packedBarData, _barData });
         ChocolateBar("Packaged Chocolate Bar", new Vector3(-0.6f, 0.9f, -4.6f), packagedBar, true);
         ChocolateBar("Unpackaged Chocolate Bar", new Vector3(0.6f, 0.9f, -4.6f), bar, false);
         var sell = machine.AddComponent<SellProductsAction>();
@@ -247,6 +248,7 @@ public partial class FactoryScene
         item.transform.position = position;
         PickupAction pickup = item.AddComponent<PickupAction>();
         item.AddComponent<DropAction>();
+        item.AddComponent<PutDownAction>();
         Interaction pickupInteraction = SceneItems.Interaction(pickup, InteractionType.PrimaryInteraction);
         item.AddComponent<ItemServiceLocator>();
         ItemDataContainer container = item.AddComponent<ItemDataContainer>();
@@ -268,7 +270,7 @@ public partial class FactoryScene
     {
         GameObject machine = Machine("Vending Machine", new Vector3(4f, 0.9f, -7f), new Vector3(1.2f, 1.8f, 0.8f));
         var vending = machine.AddComponent<ChocolateVendingMachine>();
-        vending.IsUnlocked = true;
+        FromStart(machine);
         Set(vending, "_minMaxMultiplier", 0.25f);
         var customers = machine.AddComponent<ChocolateVendingMachineCustomerController>();
         Set(customers, "_chocolateVendingMachine", vending);
@@ -286,12 +288,12 @@ public partial class FactoryScene
         GameObject shelfObject = Add("Vending Shelf", machine);
         shelfObject.transform.position = new Vector3(4f, 1f, -7f);
         var shelf = shelfObject.AddComponent<ChocolateVendingMachineShelf>();
-        shelf.IsUnlocked = true;
+        FromStart(shelfObject);
         GameObject slot = Add("Vending Slot", shelfObject);
         var slotTarget = slot.AddComponent<FinalProductDropItemTarget>();
         Set(slotTarget, "_dropTarget", slot.transform);
         Set(slotTarget, "_priceText", Add("Price Board", slot).AddComponent<TextMeshProUGUI>());
-        Set(slotTarget, "_itemsAllowed", new List<ItemData> { ItemDatabase.Entries["Packaged Milk Chocolate Bar"] });
+        Set(slotTarget, "_itemsAllowed", new List<ItemData> { ItemDatabase.Entries["Packaged Milk Chocolate Bar"], _packedBarData });
         var spots = slot.AddComponent<AnimationsContainer>();
         Set(spots, "_targetsForAnimation", new List<TargetsForAnimation> { new TargetsForAnimation { target = slot.transform, item = AnyItem } });
         Set(slotTarget, "_animationsContainer", spots);
@@ -310,8 +312,9 @@ public partial class FactoryScene
     }
 
     /// <summary>
-    /// World events: clear skies to start, then a sugar shortage doubling the sugar's price, and
-    /// from the first reputation level stormy skies slowing the zeppelins.
+    /// World events: clear skies to start (listed too, so a save naming it loads back), then a
+    /// sugar shortage doubling the sugar's price or a cocoa blight taking the cocoa beans out of
+    /// the shop, and from the first reputation level stormy skies slowing the zeppelins.
     /// </summary>
     private void BuildWorldEvents()
     {
@@ -324,8 +327,15 @@ public partial class FactoryScene
         Set(shortage, "_priceOperationValue", 2);
         var storm = WorldEvent<ZeppelinAnomaliesWorldEvent>("Stormy Skies", 60, 100, 1);
         Set(storm, "_flyTimeMultiplier", 2f);
+        var blight = WorldEvent<ItemAvailabilityWorldEvent>("Cocoa Blight", 60, 100, 0);
+        Set(blight, "_itemsData", new[] { ItemDatabase.Entries["Cocoa Beans Sack"] });
+        Set(blight, "_availability", false);
         Set(events, "_startEvent", clear);
-        Set(events, "_worldEvents", new BaseWorldEvent[] { shortage, storm });
+        var worldEvents = new BaseWorldEvent[] { clear, shortage, storm, blight };
+        Set(events, "_worldEvents", worldEvents);
+        var newspaperPage = UiPrefab<NewspaperPage>("Newspaper Page");
+        foreach (BaseWorldEvent worldEvent in worldEvents)
+            worldEvent.NewspaperPagePrefab = newspaperPage;
     }
 
     private static T WorldEvent<T>(string name, int time, int weight, int reputationLevel) where T : BaseWorldEvent
@@ -334,6 +344,7 @@ public partial class FactoryScene
         worldEvent.name = name;
         worldEvent.Guid = name;
         worldEvent.EventName = name;
+        worldEvent.EventDescription = name + " Description";
         Set(worldEvent, "_eventTime", time);
         Set(worldEvent, "_weight", weight);
         Set(worldEvent, "_reputationLevel", reputationLevel);
@@ -475,6 +486,15 @@ public partial class FactoryScene
         list.Add(interaction);
     }
 
+    /// <summary>The object's unlockable, available from reputation level 0: the game unlocks it at the start.</summary>
+    private static void FromStart(GameObject go)
+    {
+        var unlockable = go.AddComponent<Unlockable>();
+        Set(unlockable, "_unlockType", UnlockType.None);
+        Set(unlockable, "_availableFromLevel", 0);
+        Set(unlockable, "_showRewardNotification", false);
+    }
+
     private Transform Point(string name, Vector3 position, GameObject parent)
     {
         GameObject go = Add(name, parent);
@@ -487,7 +507,7 @@ public partial class FactoryScene
     {
         go.AddComponent<AudioSpaceVent>();
         var door = go.AddComponent<DoorInfo>();
-        door.IsUnlocked = true;
+        FromStart(go);
         var settings = new DoorSettings { Opened = new ReferenceValue<bool>(false), Root = go.transform, AnimationDuration = 0.5f };
         Set(door, "_doorsSettings", new List<DoorSettings> { settings });
         var action = go.AddComponent<OpenCloseDoorAction>();

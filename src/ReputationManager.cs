@@ -7,7 +7,7 @@ using UnityEngine;
 /// order is worth, its penalties, and the critic level that raises what orders earn. The amount and
 /// the level are kept in the save.
 /// </summary>
-public class ReputationManager : MonoBehaviour, IServiceLocatorComponent, ISaveable<SaveData>
+public class ReputationManager : MonoBehaviour, IServiceLocatorComponent, IStartable, ISaveable<SaveData>
 {
     [ServiceLocatorComponent] private NotificationsSystem _notificationsSystem;
 
@@ -50,6 +50,12 @@ public class ReputationManager : MonoBehaviour, IServiceLocatorComponent, ISavea
     public float BaseOrderFailedPenaltyMultiplier => _baseOrderFailedPenaltyMultiplier;
     public float TimedOrderFailedPenaltyMultiplier => _timedOrderFailedPenaltyMultiplier;
     public int OrderRejectionPenalty => _orderRejectionPenalty;
+
+    /// <summary>
+    /// The level the factory starts at is announced once, so what it has reached unlocks (at a new
+    /// game, what is available from level 0).
+    /// </summary>
+    public void CustomStart() => OnLevelUp?.Invoke(_reputationLevel);
 
     /// <summary>
     /// Reputation never drops below 0, and a level once reached is kept. Without events the
