@@ -53,7 +53,13 @@ public partial class FactoryScene
         Set(furnace, "_airFlowController", airVent);
         Set(furnace, "_ashPit", BuildFurnaceAshPit(ashData));
         Set(furnace, "_barometerController", barometer);
+        AudioPlayer furnaceAudioPlayer = furnaceObject.AddComponent<AudioPlayer>();
+        AudioSource furnaceAudioSource = furnaceObject.AddComponent<AudioSource>();
+        Set(furnace, "_audioPlayerAddingFuel", furnaceAudioPlayer);
+        Set(furnace, "_audioSourceAddingFuel", furnaceAudioSource);
         Set(furnace, "_audioStorageAddingFuel", SceneItems.Sound(furnaceObject, "FurnaceAddingFuel"));
+        Set(furnace, "_audioPlayerAddingFuelNoFire", furnaceAudioPlayer);
+        Set(furnace, "_audioSourceAddingFuelNoFire", furnaceAudioSource);
         Set(furnace, "_audioStorageAddingFuelNoFire", SceneItems.Sound(furnaceObject, "FurnaceAddingFuelNoFire"));
 
         // Adding fuel lights the furnace; with the door closed the fuel refuses to go in.
@@ -265,6 +271,7 @@ public partial class FactoryScene
         Set(controller, "_vertical", true);
         Set(controller, "_canBeInvertFromSettings", false);
         Set(controller, "_controllerSensitivity", 1f);
+        Set(controller, "_backToPosition", true);
     }
 
     private static IngredientContainer PouringContainer(GameObject owner, int capacity, params IngredientParameters[] ingredients) =>
@@ -293,6 +300,7 @@ public partial class FactoryScene
         var ingredient = (IngredientParameters)RuntimeHelpers.GetUninitializedObject(typeof(IngredientParameters));
         ingredient.Type = type;
         ingredient.UseType = useType;
+        ingredient.Quality = IngredientQuality.Basic;
         ingredient.PhysicalForm = form;
         ingredient.Consistency = Consistency.Whole;
         ingredient.Amount = new ReferenceValue<int>(amount);

@@ -259,7 +259,7 @@ public class IngredientContainer : MonoBehaviour, IFillable, IPourable, IHasInfo
         }
 
         ItemDataActionStatData data = new ItemDataActionStatData(itemDataContainer.ItemData.Guid);
-        _statsManager.AddStat(_emptyStat, data);
+        _ = _statsManager.AddStat(_emptyStat, data);
     }
 
     protected virtual void OnDisable()
@@ -791,10 +791,10 @@ public class IngredientContainer : MonoBehaviour, IFillable, IPourable, IHasInfo
             containerContent.UpdateContentVisuals();
 
             CheckIfShouldRegulateTemperature();
-
-            // Subclass hook, called only after loading from a save.
-            AdditionalOperationsOnInitialization();
         }
+
+        // Subclass hook, called for a fresh item and after loading from a save.
+        AdditionalOperationsOnInitialization();
     }
 
     #endregion ISaveLoadHandler

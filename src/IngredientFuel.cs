@@ -104,10 +104,8 @@ public class IngredientFuel : Ingredient, IStartable, IAIUsable, IInteractable
         _caloricAmount -= amount;
         combustionWaste = _combustionWaste;
 
-        // Lowers the amount only when the remaining calories land exactly on a multiple, so
-        // removing more than one unit at a time can skip decrements.
-        if (_caloricAmount % _caloricModifier == 0)
-            IngredientParameters.Amount.Value -= 1;
+        // The amount follows the calories left, one unit per started multiple of the modifier.
+        IngredientParameters.Amount.Value = Mathf.CeilToInt((float)_caloricAmount / _caloricModifier);
 
         return _caloricAmount <= 0;
     }

@@ -77,6 +77,9 @@ public class MelangerBowl : IngredientContainer, ITransformable, IUnlockable
         {
             CheckForAvailableTransformation(out _availableRecipe, out _transformationFailureReasons, out _, true);
         };
+
+        // The preview made before the melanger was known is made again with its settings.
+        CheckForAvailableTransformation(out _availableRecipe, out _transformationFailureReasons, out _, true);
     }
 
     /// <summary>
@@ -276,11 +279,11 @@ public class MelangerBowl : IngredientContainer, ITransformable, IUnlockable
             return false;
         }
 
-        // Power level defaults to Optimal without a melanger, but the two lines below still call
-        // into it.
+        // Without a melanger (before it registers) power level, consistency and temperature take
+        // their defaults.
         PowerLevelStatus powerLevelStatus = _melanger != null ? _melanger.CurrentPowerLevelStatus : PowerLevelStatus.Optimal;
-        Consistency machineConsistency = _melanger.GetConsistency(log: true);
-        float machineTemperature = _melanger.GetTemperature(log: true);
+        Consistency machineConsistency = _melanger != null ? _melanger.GetConsistency(log: true) : Consistency.Unlimited;
+        float machineTemperature = _melanger != null ? _melanger.GetTemperature(log: true) : -1f;
 
         // Machine consistency and temperature are passed only when checking against machine
         // settings; Unlimited and -1 are passed otherwise.

@@ -344,7 +344,7 @@ public class PouringController : LeverController
     /// </summary>
     private IEnumerator PouringCoroutine()
     {
-        if (_onCooldown) yield break;
+        while (_onCooldown) yield return null;
         if (!_canPour) yield break;
         if (_isPouring) yield break;
 

@@ -18,12 +18,12 @@ public class StatsManager : MonoBehaviour, IServiceLocatorComponent, IStatsManag
 
     /// <summary>
     /// Every call adds one entry, null data included, so an entry list's count is how often the
-    /// stat was recorded. A null stat records nothing.
+    /// stat was recorded. A null stat records nothing and returns false.
     /// </summary>
-    public void AddStat(ActionStat stat, AActionStatData statData = null)
+    public bool AddStat(ActionStat stat, AActionStatData statData = null)
     {
         if (stat == null)
-            return;
+            return false;
 
         stat.Data = statData;
 
@@ -45,5 +45,8 @@ public class StatsManager : MonoBehaviour, IServiceLocatorComponent, IStatsManag
         }
 
         OnStatisticAdded?.Invoke(stat);
+        return true;
     }
+
+    void IStatsManager.AddStat(ActionStat stat, AActionStatData statData) => AddStat(stat, statData);
 }
