@@ -119,7 +119,7 @@ public partial class FactoryScene
 
     private void BuildPouringArea()
     {
-        ItemData jugData = FuelAndPouringItem("Jug");
+        ItemData jugData = JugData;
         ItemData syringeData = FuelAndPouringItem("Syringe");
 
         // The jug pours its cocoa through its own pouring lever while the player holds Interaction.
@@ -188,6 +188,17 @@ public partial class FactoryScene
         Set(refill, "_title", (I2.Loc.LocalizedString)"Refill the dispenser?");
         SceneItems.Item(dispenserObject, FuelAndPouringItem("Dispenser"), FuelOffers((SceneItems.Data<EmptyHand>("EmptyHand"), refill)), new Vector3(0.4f, 0.6f, 0.4f));
 
+        // The nameplate on its front shows the ingredient inside, or "Empty".
+        DispenserNamePlate namePlate = Add("DispenserNamePlate", dispenserObject).AddComponent<DispenserNamePlate>();
+        GameObject namePlateText = Add("DispenserNamePlateText", namePlate.gameObject);
+        namePlateText.AddComponent<I2.Loc.Localize>();
+        Set(namePlate, "_namePlateText", namePlateText.AddComponent<TextMeshProUGUI>());
+        GameObject namePlateIcon = Add("DispenserNamePlateIcon", namePlate.gameObject);
+        namePlateIcon.AddComponent<UnityEngine.UI.Image>();
+        Set(namePlate, "_icon", namePlateIcon.AddComponent<UIImageMipmap>());
+        Set(namePlate, "_database", _ingredientsDatabase);
+        Set(dispenser, "_dispenserNamePlate", namePlate);
+
         // The dispenser's tap pours into a mug set on the spot under it while the player holds it open.
         GameObject tap = Add("DispenserTap", dispenserObject);
         tap.transform.localPosition = new Vector3(0f, -0.35f, 0.2f);
@@ -251,6 +262,10 @@ public partial class FactoryScene
     }
 
     private static ItemData FuelAndPouringItem(string id) => SceneItems.Data(id);
+
+    private ItemData _jugData;
+    /// <summary>The jug's item asset, which the pouring targets of every area offer their pour for.</summary>
+    private ItemData JugData => _jugData ??= FuelAndPouringItem("Jug");
 
     private static ActionTooltip FuelAndPouringTooltip(string name, int priority)
     {

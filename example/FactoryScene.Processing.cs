@@ -17,6 +17,7 @@ public partial class FactoryScene
 
     private EmptyHand _processingEmptyHand;
     private ItemData _processingAnyItem;
+    private IngredientsDatabase _ingredientsDatabase;
 
     partial void BuildProcessing()
     {
@@ -54,7 +55,7 @@ public partial class FactoryScene
         Ingredient burnt = IngredientPrefab<Ingredient>("Burnt Ingredient", IngredientType.BurntIngredient, Consistency.Fine, PhysicalForm.Solid, 0, IngredientUseType.Waste);
         burnt.IngredientParameters.Quality = IngredientQuality.Defective;
 
-        var database = ScriptableObject.CreateInstance<IngredientsDatabase>();
+        IngredientsDatabase database = _ingredientsDatabase = ScriptableObject.CreateInstance<IngredientsDatabase>();
         database.name = "Ingredients Database";
         Set(database, "_ingredients", new List<Ingredient> { cocoaBeans, cocoaMass, sugar, milk, caramel, chocolate, milkChocolate, unusable, burnt });
 
@@ -253,8 +254,37 @@ public partial class FactoryScene
         Set(barometer, "_maxValue", 100f);
         Set(machine, "_temperatureBarometer", barometer);
 
+        // Each power level works the batch for its own time.
+        Set(machine, "_powerLevelModifiers", new EnumValueList<PowerLevelStatus, float>(0f)
+        {
+            { PowerLevelStatus.Suboptimal, 1.5f }, { PowerLevelStatus.Optimal, 1f }, { PowerLevelStatus.Overload, 0.8f }, { PowerLevelStatus.Critical, 0.6f },
+        });
+        Set(machine, "_temperatureRange", new Vector2(20f, 60f));
+
         TemperingBowl bowl = ContainerItem<TemperingBowl>("Tempering Bowl", new Vector3(5.8f, 0.95f, 4.4f), new Vector3(0.4f, 0.2f, 0.4f), 2000, Ingredients["Chocolate"]);
         Set(machine, "_temperingMachineBowl", bowl);
+        // A held jug pours into the bowl; the bowl takes chocolate only.
+        UsePouringControllerAction pourIn = bowl.gameObject.AddComponent<UsePouringControllerAction>();
+        bowl.GetComponent<ItemDataContainer>().InteractionInfo.Interactions[JugData] =
+            new List<Interaction> { SceneItems.Interaction(pourIn, InteractionType.PrimaryInteraction) };
+
+        // The power-level lever (four steps) and the temperature valve are upgrades, locked at start.
+        LeverController power = ElementItem<LeverController>("Tempering Machine Power Lever", root, new Vector3(-0.25f, 0.6f, -0.5f), 1f);
+        Set(power, "_workingRangeAngle", 20);
+        Set(power, "_hasSteps", true);
+        Set(power, "_stepsCount", 4);
+        Set(power, "Value", new NobleConnection.ClampedValues.ClampedValue(0f, 1f, 1f / 3f));
+        Set(machine, "_powerController", power);
+        Unlockable powerUpgrade = power.gameObject.AddComponent<Unlockable>();
+        Set(powerUpgrade, "_unlockType", UnlockType.TemperingMachinePowerLevel);
+        Set(machine, "_powerLevelUnlockable", powerUpgrade);
+        ValveController temperature = ElementItem<ValveController>("Tempering Machine Temperature Valve", root, new Vector3(0f, 0.6f, -0.5f), 1f);
+        Set(temperature, "_workingRangeAngle", 36);
+        Set(temperature, "Value", new NobleConnection.ClampedValues.ClampedValue(0f, 1f, 0.275f));
+        Set(machine, "_temperatureController", temperature);
+        Unlockable temperatureUpgrade = temperature.gameObject.AddComponent<Unlockable>();
+        Set(temperatureUpgrade, "_unlockType", UnlockType.TemperingMachineTemperature);
+        Set(machine, "_temperatureUnlockable", temperatureUpgrade);
 
         LeverController lever = ElementItem<LeverController>("Tempering Machine Lever", root, new Vector3(0.25f, 0.6f, -0.5f), 1f);
         Set(lever, "_workingRangeAngle", 20);

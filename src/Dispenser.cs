@@ -34,6 +34,10 @@ public class Dispenser : IngredientContainer, IStartable
     }
     public void CustomStart()
     {
+        if (_dispenserNamePlate == null)
+        {
+            return;
+        }
         IngredientsParameters.OnListChanged += SetNamePlate;
         SetNamePlate();
         
