@@ -24,8 +24,11 @@ public partial class FactoryScene
         _processingEmptyHand = SceneItems.Data<EmptyHand>("EmptyHand");
         _processingAnyItem = SceneItems.Data("All");
         BuildIngredientsAndRecipes();
-        BuildMortar();
-        BuildBowl();
+        BuildMortar("Mortar", new Vector3(4f, 0.9f, 2.5f), Ingredients["Cocoa Beans"]);
+        BuildBowl("Bowl", new Vector3(5f, 0.9f, 3f), Ingredients["Cocoa Mass"], Ingredients["Sugar"]);
+        // Spare vessels on the shelf in front, empty.
+        BuildMortar("Spare Mortar", new Vector3(4f, 0.9f, 0.8f));
+        BuildBowl("Spare Bowl", new Vector3(5f, 0.9f, 0.8f));
         BuildHeater();
         BuildMelanger();
         BuildTemperingMachine();
@@ -76,10 +79,10 @@ public partial class FactoryScene
         Set(recipeManager, "_recipesParent", containers);
     }
 
-    /// <summary>M1: a mortar of cocoa beans with its pestle, on the left of the area.</summary>
-    private void BuildMortar()
+    /// <summary>M1: a mortar (of cocoa beans, on the left of the area) with its pestle.</summary>
+    private void BuildMortar(string name, Vector3 position, params Ingredient[] startWith)
     {
-        Mortar mortar = ContainerItem<Mortar>("Mortar", new Vector3(4f, 0.9f, 2.5f), new Vector3(0.4f, 0.2f, 0.4f), 1000, Ingredients["Cocoa Beans"]);
+        Mortar mortar = ContainerItem<Mortar>(name, position, new Vector3(0.4f, 0.2f, 0.4f), 1000, startWith);
         mortar.RotationRange = new Vector2(30f, 30f);
         Set(mortar, "_particleController", mortar.gameObject.AddComponent<ParticleController>());
 
@@ -96,10 +99,10 @@ public partial class FactoryScene
         pestle.OnChangeValue.AddListener(mortar.UpdateProgress);
     }
 
-    /// <summary>M2: a bowl of cocoa mass and sugar with its spatula.</summary>
-    private void BuildBowl()
+    /// <summary>M2: a bowl (of cocoa mass and sugar) with its spatula.</summary>
+    private void BuildBowl(string name, Vector3 position, params Ingredient[] startWith)
     {
-        Bowl bowl = ContainerItem<Bowl>("Bowl", new Vector3(5f, 0.9f, 3f), new Vector3(0.4f, 0.2f, 0.4f), 1000, Ingredients["Cocoa Mass"], Ingredients["Sugar"]);
+        Bowl bowl = ContainerItem<Bowl>(name, position, new Vector3(0.4f, 0.2f, 0.4f), 1000, startWith);
         bowl.RotationRange = new Vector2(30f, 30f);
         Set(bowl, "_checkForAvailableTransformation", true);
 

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class FuelAndPouringTests
@@ -19,16 +18,13 @@ public class FuelAndPouringTests
 
     private static string[] Lines(params string[][] parts) => parts.SelectMany(part => part).ToArray();
 
-    /// <summary>A fresh factory whose furnace has the air flow and ash pit upgrade installed.</summary>
-    private static void PlayWithAshPit(params string[] lines)
-    {
-        InputPlayer.Play();
-        Find("AirFlowAndAshPitUpgrade").GetComponent<Unlockable>().Unlock();
-        InputPlayer.Run(lines);
-    }
+    /// <summary>A fresh factory whose furnace has the air flow and ash pit upgrade installed (from the debug panel).</summary>
+    private static void PlayWithAshPit(params string[] lines) =>
+        InputPlayer.Play(lines.Prepend("click Unlocks/Unlock All WITHOUT Notifications").ToArray());
 
-    // M7: coal goes into the open furnace, which lights: each burn tick publishes power, shows the
-    // fuel on its gauge and, with the upgrade installed, drops the coal's waste into the ash pit.
+    // M7 and G4: coal goes into the open furnace with its sound, and the furnace lights: each
+    // burn tick publishes power, shows the fuel on its gauge and, with the upgrade installed,
+    // drops the coal's waste into the ash pit.
     [Fact]
     public void CoalBurnsInTheFurnaceGivingPowerAndAsh()
     {
@@ -38,7 +34,8 @@ public class FuelAndPouringTests
         Assert.DoesNotContain(EngineLoop.AllGameObjects(), item => item.name == "Coal");
         Assert.Contains("[Log] [Notification] Ingredients/Type/Coal added to the furnace", Output.Lines);
         Assert.Contains("[Log] [Notification] The furnace has started", Output.Lines);
-        Assert.Equal("4.0", Find("FurnaceBarometer").GetComponent<TMPro.TextMeshPro>().text);
+        Assert.Equal(new[] { "FurnaceAddingFuelNoFire" }, Find("Furnace").GetComponent<AudioSource>().PlayedClips.Select(clip => clip.name));
+        Assert.Equal("3.6", Find("FurnaceBarometer").GetComponent<TMPro.TextMeshPro>().text);
         Assert.True(Object.FindObjectOfType<PowerManager>().CurrentPowerAmount > 0f);
         InputPlayer.Run("look AshPit");
         Assert.Equal(new[] { "Fill level: 30 %" }, Output.InfoRows());
@@ -71,6 +68,16 @@ public class FuelAndPouringTests
         Assert.Equal(0f, Object.FindObjectOfType<PowerManager>().CurrentPowerAmount);
     }
 
+    // Fault: the only coal burnt out left the furnace at 6/30 and it never said it was out of
+    // fuel (the coal's amount fell only at exact multiples of its calories).
+    [Fact]
+    public void BurntOutCoalLeavesTheFurnaceEmpty()
+    {
+        InputPlayer.Play(Lines(Take("Coal"), Use("Furnace", 40f)));
+        Assert.Equal(0, Furnace.Amount.Value);
+        Assert.Contains("[Log] [Notification] The furnace is out of fuel", Output.Lines);
+    }
+
     // M8: emptying the ash pit puts the ash in the player's hand and leaves the pit at 0%; below
     // 1% there is nothing to empty and the hand stays empty.
     [Fact]
@@ -85,21 +92,36 @@ public class FuelAndPouringTests
     }
 
     // M9: holding Interaction and tipping the jug pours its cocoa into the bowl, one gram a tick;
-    // a bowl holding sugar refuses the cocoa.
+    // the lever springs back, so a second pour adds more. A bowl holding sugar refuses the cocoa.
     [Fact]
-    public void JugPoursCocoaIntoABowlButNotOntoSugar()
+    public void JugPoursCocoaIntoABowlTwiceButNotOntoSugar()
     {
-        InputPlayer.Play(Lines(Take("Jug"), Tip("PouringBowl", 0.5f)));
+        InputPlayer.Play(Lines(Take("Jug"), Tip("PouringBowl", 0.5f), new[] { "wait 2" }));
+        int first = Amount("PouringBowl");
+        InputPlayer.Run(Tip("PouringBowl", 0.5f));
         int poured = Amount("PouringBowl");
-        Assert.InRange(poured, 5, 20);
+        Assert.InRange(first, 5, 20);
+        Assert.InRange(poured - first, 5, 20);
         Assert.Equal(200 - poured, Amount("Jug"));
         Assert.Contains($"[Info] Ingredients/Type/Cocoa: {poured}g", Output.Lines);
 
-        InputPlayer.Run(Tip("SugarBowl", 0.5f));
+        Output.Lines.Clear();
+        InputPlayer.Run(Lines(new[] { "wait 2" }, Tip("SugarBowl", 0.5f), new[] { "look PouringBowl", "look SugarBowl" }));
+        Assert.Contains("[Log] [Pouring Controller] Jug start pouring", Output.Lines);
         Assert.Equal(200 - poured, Amount("Jug"));
-        InputPlayer.Run("look PouringBowl", "look SugarBowl");
         Assert.Contains("Weight: 50g", Output.InfoRows());
-        Assert.DoesNotContain("Ingredient type: Ingredients/Type/Cocoa", Output.InfoRows());
+        Assert.Contains("Quality: Ingredients/Quality/Basic", Output.InfoRows());
+    }
+
+    // Fault: a pour started within the 1.5 s cooldown after the last one poured nothing for that
+    // whole use; it starts once the cooldown is over.
+    [Fact]
+    public void PourInTheCooldownStartsWhenItEnds()
+    {
+        InputPlayer.Play(Lines(Take("Jug"), Tip("PouringBowl", 0.5f)));
+        int first = Amount("PouringBowl");
+        InputPlayer.Run(Tip("PouringBowl", 0.5f, 2.5f));
+        Assert.True(Amount("PouringBowl") > first);
     }
 
     // M10: the syringe draws caramel from its bowl (look input up) and dispenses it into another
@@ -122,32 +144,36 @@ public class FuelAndPouringTests
         Assert.Equal(50, Amount("MixedBowl"));
     }
 
-    // M11: the dispenser's tap drains its sugar into a mug set under it; with an empty hand the
-    // player asks to refill the emptied dispenser, and on Yes it is filled to the top and charged.
+    // M11: the dispenser's tap, opened twice, drains its sugar into a mug set under it; with an
+    // empty hand the player asks to refill the emptied dispenser, and on Yes it is filled to the
+    // top and charged. Its nameplate names the sugar.
     [Fact]
     public void EmptiedDispenserIsRefilledAndCharged()
     {
-        InputPlayer.Play(Lines(Take("Mug"), Use("DispenserSpot", 1.2f), Tip("DispenserTap", 0.5f, 2.5f), Use("Dispenser", 0.2f)));
+        InputPlayer.Play(Lines(Take("Mug"), Use("DispenserSpot", 1.2f), Tip("DispenserTap", 0.5f, 1f)));
+        int first = Amount("Mug");
+        InputPlayer.Run(Lines(Tip("DispenserTap", 0.5f, 2.5f), Use("Dispenser", 0.2f)));
+        Assert.InRange(first, 1, 39);
         Assert.Equal(40, Amount("Mug"));
         Assert.Contains("[Log] [Modal Window] Refill the dispenser?", Output.Lines);
 
-        Find("Yes").GetComponent<Button>().onClick.Invoke();
-        InputPlayer.Run("look Mug", "look Dispenser");
-        Assert.Contains("[Funds] 990 $", Output.Lines);
+        InputPlayer.Run("click Yes", "look Mug", "look Dispenser");
+        Assert.Equal(990, Object.FindObjectOfType<FundsManager>().AvailableFunds);
         Assert.Contains("Ingredient type: Ingredients/Type/Sugar", Output.InfoRows());
         Assert.Contains("Weight: 100g", Output.InfoRows());
+        Assert.Equal("Ingredients/Type/Sugar", Find("DispenserNamePlateText").GetComponent<TMPro.TMP_Text>().text);
     }
 
-    // M11 mistake: a full dispenser refuses an empty hand: no question is asked, nothing charged.
+    // M11 mistake: once refilled, the full dispenser refuses an empty hand: no question is asked,
+    // nothing more is charged.
     [Fact]
     public void FullDispenserRefusesAnEmptyHand()
     {
-        InputPlayer.Play(Use("Dispenser", 0.2f));
-        Find("Yes").GetComponent<Button>().onClick.Invoke();
+        InputPlayer.Play(Lines(Use("Dispenser", 0.2f), new[] { "click Yes" }));
         Output.Lines.Clear();
         InputPlayer.Run("wait 0.1", "press Interaction", "wait 0.2");
         Assert.DoesNotContain("[Log] [Modal Window] Refill the dispenser?", Output.Lines);
-        Assert.DoesNotContain(Output.Lines, line => line.StartsWith("[Funds]"));
+        Assert.Equal(990, Object.FindObjectOfType<FundsManager>().AvailableFunds);
         Assert.Contains("[Warning] [Ingredient Container] Dispenser can't be interacted with because: IsFull", Output.Lines);
     }
 }

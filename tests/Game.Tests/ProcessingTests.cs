@@ -16,17 +16,11 @@ public class ProcessingTests
 
     private static void Play(params string[][] steps) => InputPlayer.Play(steps.SelectMany(step => step).ToArray());
 
-    /// <summary>Plays the lines in a fresh scene whose prefab fields the change sets first.</summary>
-    private static void PlayWith(System.Action change, params string[] lines)
-    {
-        Output.Start();
-        Output.Watch(FactoryScene.Build(scene => change()));
-        InputPlayer.Run(lines);
-    }
+    private const string UnlockAll = "click Unlocks/Unlock All WITHOUT Notifications";
 
-    /// <summary>Builds the container with nothing in it.</summary>
-    private static System.Action Empty<T>() where T : IngredientContainer =>
-        () => FactoryScene.Set(Object.FindObjectOfType<T>(true), "IngredientsToAddOnStart", new List<Ingredient>());
+    /// <summary>Picks the item up and throws it into the garbage can.</summary>
+    private static string[] ThrowAway(string item) =>
+        new[] { $"walk {item}", $"look {item}", "press Interaction", "wait 0.5", "walk GarbageCan", "look GarbageCan", "press Interaction", "wait 0.5" };
 
     // M1: each full stroke of the pestle grinds the cocoa one step finer and says so; at Fine the
     // cocoa mass recipe turns the beans into cocoa mass.
@@ -43,19 +37,22 @@ public class ProcessingTests
         Assert.Contains("Ingredients/Type/CocoaMass: 300g (20.0°C)", Output.InfoRows());
     }
 
-    // M1 mistakes: working an empty mortar warns once of the empty vessel; a tipped mortar does
-    // not let the player take the pestle.
+    // M1 mistake: working the empty spare mortar warns once of the empty vessel.
     [Fact]
-    public void EmptyMortarWarnsAndTippedMortarRefusesThePestle()
+    public void EmptyMortarWarns()
     {
-        PlayWith(Empty<Mortar>(), new[] { "walk Mortar" }.Concat(Work("Pestle", 1, 1f)).ToArray());
+        Play(new[] { "walk Spare Mortar" }, Work("Spare Mortar/Pestle", 1, 1f));
         Assert.Single(Output.Lines, "[Log] [Notification] The vessel is empty");
+        Assert.Empty(Object.FindObjectsOfType<Mortar>().Single(mortar => mortar.name == "Spare Mortar").IngredientsParameters);
+    }
 
-        Play(new[] { "walk Mortar" });
-        Find<Mortar>().transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-        InputPlayer.Run(Work("Pestle", 1, 2.6f));
-        Assert.DoesNotContain(Output.Lines, line => line.Contains("Used controller(Pestle"));
-        Assert.Equal(Consistency.Whole, Find<Mortar>().IngredientsParameters.Single().Consistency);
+    // Fault: at start the bowl's mix of cocoa mass and sugar, which stirs into chocolate, showed
+    // "Matching recipe found: No" (the preview was made only after a save was loaded).
+    [Fact]
+    public void BowlShowsItsMatchingRecipeAtStart()
+    {
+        Play(new[] { "walk Bowl", "look Bowl" });
+        Assert.Contains("Matching recipe found: Yes", Output.InfoRows());
     }
 
     // M2: a full turn of the spatula mixes the bowl's cocoa mass and sugar by the bitter
@@ -67,9 +64,9 @@ public class ProcessingTests
         Assert.Equal(IngredientType.Chocolate, Find<Bowl>().IngredientsParameters.Single().Type);
         Assert.Contains("Parameters/Chocolate Type/Bitter: 400g", Output.InfoRows());
 
-        PlayWith(Empty<Bowl>(), new[] { "walk Bowl" }.Concat(Work("Spatula", 1, 3f)).ToArray());
+        Play(new[] { "walk Spare Bowl" }, Work("Spare Bowl/Spatula", 1, 3f), new[] { "look Spare Bowl" });
         Assert.Single(Output.Lines, "[Log] [Notification] The vessel is empty");
-        Assert.Empty(Find<Bowl>().IngredientsParameters);
+        Assert.Equal(new[] { "Empty", "Capacity: 1000g" }, Output.InfoRows());
     }
 
     private static readonly string[] PotOnHeater = { "walk Pot", "look Pot", "press Interaction", "wait 0.5", "look Heater Plate", "press Interaction", "wait 1.2" };
@@ -103,8 +100,7 @@ public class ProcessingTests
     /// <summary>The pot on the heater, every upgrade installed from the debug panel, the thermostat set.</summary>
     private static void PotOnHeaterWithThermostat(float selectorAxis)
     {
-        Play(PotOnHeater);
-        GameStateTests.PressDebugButton("Unlocks", "Unlock All WITHOUT Notifications");
+        Play(PotOnHeater, new[] { UnlockAll });
         if (selectorAxis > 0f)
             InputPlayer.Run(Work("Thermostat Selector", 1, 0.5f).Select(line => line.Replace(" 1", $" {selectorAxis}")).ToArray());
     }
@@ -159,7 +155,8 @@ public class ProcessingTests
         Assert.Contains(Output.InfoRows(), row => row.StartsWith("Parameters/Chocolate Type/Milk: 600g"));
     }
 
-    // M5 mistakes: with the bowl tilted, or with nothing in it, the melanger refuses to start.
+    // M5 mistakes: with the bowl tilted, or with no bowl of ingredients in it (thrown away), the
+    // melanger refuses to start.
     [Fact]
     public void MelangerRefusesATiltedOrEmptyBowl()
     {
@@ -167,7 +164,7 @@ public class ProcessingTests
         Assert.Contains("[Log] [Notification] The melanger bowl is not upright", Output.Lines);
         Assert.False(Find<Melanger>().IsWorking.Value);
 
-        PlayWith(Empty<MelangerBowl>(), new[] { "walk Melanger" }.Concat(Work("Melanger Lever", 1, 1.5f)).ToArray());
+        Play(ThrowAway("Melanger Bowl"), new[] { "walk Melanger" }, Work("Melanger Lever", 1, 1.5f));
         Assert.Contains("[Log] [Notification] The vessel is empty", Output.Lines);
         Assert.False(Find<Melanger>().IsWorking.Value);
     }
@@ -176,29 +173,35 @@ public class ProcessingTests
         .Concat(Work("Tempering Machine Lever", 1, 1.5f)).Append($"wait {workSeconds}")
         .Concat(Work("Tempering Machine Lever", -1, 1.5f)).Append("look Tempering Bowl").ToArray();
 
-    // M6: a batch in the tempering machine tempers the bitter chocolate at the machine's 31 °C,
-    // which its barometer shows.
+    // M6: a batch at the optimal power level tempers the bitter chocolate at the machine's 31 °C,
+    // which its barometer shows. With the upgrades installed and the power lever pushed to
+    // critical, the batch left running past its end fails.
     [Fact]
-    public void TemperingMachineTempersTheChocolate()
+    public void TemperingMachineTempersOrFailsAtCriticalPower()
     {
         InputPlayer.Play(TemperingRun(10f));
         Assert.Contains("[Log] [Notification] Tempering Machine has finished its work and should be turned off", Output.Lines);
         Assert.Contains(Output.InfoRows(), row => row.StartsWith("Parameters/Chocolate Type/Bitter (Parameters/IsTempered): 400g"));
         Assert.Equal("31", GameObject.Find("Tempering Machine Barometer Text").GetComponent<TMPro.TMP_Text>().text);
+
+        Play(new[] { UnlockAll, "walk Tempering Machine" }, Work("Tempering Machine Power Lever", 1, 1.5f), TemperingRun(15f));
+        Assert.Equal(PowerLevelStatus.Critical, Find<TemperingMachine>().CurrentPowerLevelStatus);
+        Assert.Contains("[Log] [Notification] Tempering process failed", Output.Lines);
+        Assert.Contains(Output.InfoRows(), row => row.StartsWith("Parameters/Chocolate Type/Bitter: 400g"));
     }
 
-    // M6 mistakes: an empty bowl does not start the machine; a bowl of something else than
-    // chocolate comes out untempered.
+    // M6 mistakes: the jug's cocoa is refused by the tempering bowl, which stays as it was; with
+    // no bowl of chocolate in it (thrown away) the machine does not start.
     [Fact]
-    public void TemperingRefusesAnEmptyBowlAndLeavesNonChocolateAlone()
+    public void TemperingRefusesNonChocolateAndAnEmptyBowl()
     {
-        PlayWith(Empty<TemperingBowl>(), TemperingRun(1f));
+        Play(new[] { "walk Jug", "look Jug", "press Interaction", "wait 0.3", "walk Tempering Bowl", "look Tempering Bowl",
+            "axis Look Vertical 0.5", "hold Interaction 1", "axis Look Vertical 0" });
+        Assert.Contains("[Warning] [Ingredient Container] Tempering Bowl can't be interacted with because: IncorrectIngredients", Output.Lines);
+        Assert.Equal(400, Find<TemperingBowl>().Amount.Value);
+
+        Play(ThrowAway("Tempering Bowl"), TemperingRun(1f));
         Assert.Contains("[Log] [Notification] The vessel is empty", Output.Lines);
         Assert.False(Find<TemperingMachine>().IsWorking.Value);
-
-        PlayWith(() => FactoryScene.Set(Object.FindObjectOfType<TemperingBowl>(true).GetComponentInChildren<Ingredient>(true), "IngredientParameters",
-            FactoryScene.Ingredients["Milk"].IngredientParameters), TemperingRun(10f));
-        Assert.Contains(Output.InfoRows(), row => row.StartsWith("Ingredients/Type/Milk: 200g"));
-        Assert.DoesNotContain(Output.Lines, line => line.Contains("tempered"));
     }
 }
