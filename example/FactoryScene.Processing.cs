@@ -24,11 +24,11 @@ public partial class FactoryScene
         _processingEmptyHand = SceneItems.Data<EmptyHand>("EmptyHand");
         _processingAnyItem = SceneItems.Data("All");
         BuildIngredientsAndRecipes();
-        BuildMortar("Mortar", new Vector3(4f, 0.9f, 2.5f), Ingredients["Cocoa Beans"]);
-        BuildBowl("Bowl", new Vector3(5f, 0.9f, 3f), Ingredients["Cocoa Mass"], Ingredients["Sugar"]);
+        BuildMortar("Mortar", "Pestle", new Vector3(4f, 0.9f, 2.5f), Ingredients["Cocoa Beans"]);
+        BuildBowl("Bowl", "Spatula", new Vector3(5f, 0.9f, 3f), Ingredients["Cocoa Mass"], Ingredients["Sugar"]);
         // Spare vessels on the shelf in front, empty.
-        BuildMortar("Spare Mortar", new Vector3(4f, 0.9f, 0.8f));
-        BuildBowl("Spare Bowl", new Vector3(5f, 0.9f, 0.8f));
+        BuildMortar("Spare Mortar", "Spare Pestle", new Vector3(4f, 0.9f, 0.8f));
+        BuildBowl("Spare Bowl", "Spare Spatula", new Vector3(5f, 0.9f, 0.8f));
         BuildHeater();
         BuildMelanger();
         BuildTemperingMachine();
@@ -58,7 +58,7 @@ public partial class FactoryScene
         Ingredient burnt = IngredientPrefab<Ingredient>("Burnt Ingredient", IngredientType.BurntIngredient, Consistency.Fine, PhysicalForm.Solid, 0, IngredientUseType.Waste);
         burnt.IngredientParameters.Quality = IngredientQuality.Defective;
 
-        IngredientsDatabase database = _ingredientsDatabase = ScriptableObject.CreateInstance<IngredientsDatabase>();
+        var database = ScriptableObject.CreateInstance<IngredientsDatabase>();
         database.name = "Ingredients Database";
         Set(database, "_ingredients", new List<Ingredient> { cocoaBeans, cocoaMass, sugar, milk, caramel, chocolate, milkChocolate, unusable, burnt });
 
@@ -75,18 +75,19 @@ public partial class FactoryScene
         // Caramel forms between 35 and 90 °C.
         caramel.IngredientParameters.Temperature = new ReferenceValue<float>(20f, false, 35f, 90f);
         Set(recipeManager, "_ingredientsDatabase", database);
+        _ingredientsDatabase = database;
         Set(recipeManager, "_defaultRecipe", fallback);
         Set(recipeManager, "_recipesParent", containers);
     }
 
     /// <summary>M1: a mortar (of cocoa beans, on the left of the area) with its pestle.</summary>
-    private void BuildMortar(string name, Vector3 position, params Ingredient[] startWith)
+    private void BuildMortar(string name, string pestleName, Vector3 position, params Ingredient[] startWith)
     {
         Mortar mortar = ContainerItem<Mortar>(name, position, new Vector3(0.4f, 0.2f, 0.4f), 1000, startWith);
         mortar.RotationRange = new Vector2(30f, 30f);
         Set(mortar, "_particleController", mortar.gameObject.AddComponent<ParticleController>());
 
-        PestleController pestle = ElementItem<PestleController>("Pestle", mortar.gameObject, new Vector3(0f, 0.35f, 0f), 1f);
+        PestleController pestle = ElementItem<PestleController>(pestleName, mortar.gameObject, new Vector3(0f, 0.35f, 0f), 1f);
         GameObject tip = Add("Pestle Tip", pestle.gameObject);
         tip.transform.localPosition = new Vector3(0f, -0.2f, 0f);
         Set(pestle, "_mortar", mortar);
@@ -100,13 +101,13 @@ public partial class FactoryScene
     }
 
     /// <summary>M2: a bowl (of cocoa mass and sugar) with its spatula.</summary>
-    private void BuildBowl(string name, Vector3 position, params Ingredient[] startWith)
+    private void BuildBowl(string name, string spatulaName, Vector3 position, params Ingredient[] startWith)
     {
         Bowl bowl = ContainerItem<Bowl>(name, position, new Vector3(0.4f, 0.2f, 0.4f), 1000, startWith);
         bowl.RotationRange = new Vector2(30f, 30f);
         Set(bowl, "_checkForAvailableTransformation", true);
 
-        SpatulaController spatula = ElementItem<SpatulaController>("Spatula", bowl.gameObject, new Vector3(0f, 0.3f, 0f), 1f);
+        SpatulaController spatula = ElementItem<SpatulaController>(spatulaName, bowl.gameObject, new Vector3(0f, 0.3f, 0f), 1f);
         Set(spatula, "_transformableObject", bowl.gameObject);
         Set(spatula, "_tiltAngle", 45f);
         Set(spatula, "_progressControllerValue", 1f);

@@ -41,7 +41,7 @@ public class ProcessingTests
     [Fact]
     public void EmptyMortarWarns()
     {
-        Play(new[] { "walk Spare Mortar" }, Work("Spare Mortar/Pestle", 1, 1f));
+        Play(new[] { "walk Spare Mortar" }, Work("Spare Pestle", 1, 1f));
         Assert.Single(Output.Lines, "[Log] [Notification] The vessel is empty");
         Assert.Empty(Object.FindObjectsOfType<Mortar>().Single(mortar => mortar.name == "Spare Mortar").IngredientsParameters);
     }
@@ -64,7 +64,7 @@ public class ProcessingTests
         Assert.Equal(IngredientType.Chocolate, Find<Bowl>().IngredientsParameters.Single().Type);
         Assert.Contains("Parameters/Chocolate Type/Bitter: 400g", Output.InfoRows());
 
-        Play(new[] { "walk Spare Bowl" }, Work("Spare Bowl/Spatula", 1, 3f), new[] { "look Spare Bowl" });
+        Play(new[] { "walk Spare Bowl" }, Work("Spare Spatula", 1, 3f), new[] { "look Spare Bowl" });
         Assert.Single(Output.Lines, "[Log] [Notification] The vessel is empty");
         Assert.Equal(new[] { "Empty", "Capacity: 1000g" }, Output.InfoRows());
     }
