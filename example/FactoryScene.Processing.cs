@@ -272,19 +272,18 @@ public partial class FactoryScene
         bowl.GetComponent<ItemDataContainer>().InteractionInfo.Interactions[JugData] =
             new List<Interaction> { SceneItems.Interaction(pourIn, InteractionType.PrimaryInteraction) };
 
-        // The power-level lever (four steps) and the temperature valve are upgrades, locked at start.
+        // The power-level lever (four steps) and the temperature valve are upgrades, locked at start;
+        // once installed they start at zero (suboptimal power, 20 °C) until the player sets them.
         LeverController power = ElementItem<LeverController>("Tempering Machine Power Lever", root, new Vector3(-0.25f, 0.6f, -0.5f), 1f);
         Set(power, "_workingRangeAngle", 20);
         Set(power, "_hasSteps", true);
         Set(power, "_stepsCount", 4);
-        Set(power, "Value", new NobleConnection.ClampedValues.ClampedValue(0f, 1f, 1f / 3f));
         Set(machine, "_powerController", power);
         Unlockable powerUpgrade = power.gameObject.AddComponent<Unlockable>();
         Set(powerUpgrade, "_unlockType", UnlockType.TemperingMachinePowerLevel);
         Set(machine, "_powerLevelUnlockable", powerUpgrade);
         ValveController temperature = ElementItem<ValveController>("Tempering Machine Temperature Valve", root, new Vector3(0f, 0.6f, -0.5f), 1f);
         Set(temperature, "_workingRangeAngle", 36);
-        Set(temperature, "Value", new NobleConnection.ClampedValues.ClampedValue(0f, 1f, 0.275f));
         Set(machine, "_temperatureController", temperature);
         Unlockable temperatureUpgrade = temperature.gameObject.AddComponent<Unlockable>();
         Set(temperatureUpgrade, "_unlockType", UnlockType.TemperingMachineTemperature);
