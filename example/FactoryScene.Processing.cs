@@ -234,7 +234,8 @@ public partial class FactoryScene
 
     /// <summary>
     /// M6: the tempering machine with its bowl of bitter chocolate, its lever, its temperature
-    /// barometer and its crystal funnel (a locked upgrade), at the back right of the area.
+    /// barometer, and its crystal funnel, power-level lever and temperature valve (locked
+    /// upgrades), at the back right of the area.
     /// </summary>
     private void BuildTemperingMachine()
     {
