@@ -53,7 +53,13 @@ public partial class FactoryScene
         Set(furnace, "_airFlowController", airVent);
         Set(furnace, "_ashPit", BuildFurnaceAshPit(ashData));
         Set(furnace, "_barometerController", barometer);
+        AudioPlayer furnaceAudioPlayer = furnaceObject.AddComponent<AudioPlayer>();
+        AudioSource furnaceAudioSource = furnaceObject.AddComponent<AudioSource>();
+        Set(furnace, "_audioPlayerAddingFuel", furnaceAudioPlayer);
+        Set(furnace, "_audioSourceAddingFuel", furnaceAudioSource);
         Set(furnace, "_audioStorageAddingFuel", SceneItems.Sound(furnaceObject, "FurnaceAddingFuel"));
+        Set(furnace, "_audioPlayerAddingFuelNoFire", furnaceAudioPlayer);
+        Set(furnace, "_audioSourceAddingFuelNoFire", furnaceAudioSource);
         Set(furnace, "_audioStorageAddingFuelNoFire", SceneItems.Sound(furnaceObject, "FurnaceAddingFuelNoFire"));
 
         // Adding fuel lights the furnace; with the door closed the fuel refuses to go in.
@@ -113,7 +119,7 @@ public partial class FactoryScene
 
     private void BuildPouringArea()
     {
-        ItemData jugData = FuelAndPouringItem("Jug");
+        ItemData jugData = JugData;
         ItemData syringeData = FuelAndPouringItem("Syringe");
 
         // The jug pours its cocoa through its own pouring lever while the player holds Interaction.
@@ -184,6 +190,17 @@ public partial class FactoryScene
         Set(refill, "_title", (I2.Loc.LocalizedString)"Refill the dispenser?");
         SceneItems.Item(dispenserObject, FuelAndPouringItem("Dispenser"), FuelOffers((SceneItems.Data<EmptyHand>("EmptyHand"), refill)), new Vector3(0.4f, 0.6f, 0.4f));
 
+        // The nameplate on its front shows the ingredient inside, or "Empty".
+        DispenserNamePlate namePlate = Add("DispenserNamePlate", dispenserObject).AddComponent<DispenserNamePlate>();
+        GameObject namePlateText = Add("DispenserNamePlateText", namePlate.gameObject);
+        namePlateText.AddComponent<I2.Loc.Localize>();
+        Set(namePlate, "_namePlateText", namePlateText.AddComponent<TextMeshProUGUI>());
+        GameObject namePlateIcon = Add("DispenserNamePlateIcon", namePlate.gameObject);
+        namePlateIcon.AddComponent<UnityEngine.UI.Image>();
+        Set(namePlate, "_icon", namePlateIcon.AddComponent<UIImageMipmap>());
+        Set(namePlate, "_database", _ingredientsDatabase);
+        Set(dispenser, "_dispenserNamePlate", namePlate);
+
         // The dispenser's tap pours into a mug set on the spot under it while the player holds it open.
         GameObject tap = Add("DispenserTap", dispenserObject);
         tap.transform.localPosition = new Vector3(0f, -0.35f, 0.2f);
@@ -248,6 +265,10 @@ public partial class FactoryScene
 
     private static ItemData FuelAndPouringItem(string id) => SceneItems.Data(id);
 
+    private ItemData _jugData;
+    /// <summary>The jug's item asset, which the pouring targets of every area offer their pour for.</summary>
+    private ItemData JugData => _jugData ??= FuelAndPouringItem("Jug");
+
     private static ActionTooltip FuelAndPouringTooltip(string name, int priority)
     {
         var tooltip = ScriptableObject.CreateInstance<ActionTooltip>();
@@ -267,6 +288,7 @@ public partial class FactoryScene
         Set(controller, "_vertical", true);
         Set(controller, "_canBeInvertFromSettings", false);
         Set(controller, "_controllerSensitivity", 1f);
+        Set(controller, "_backToPosition", true);
     }
 
     private static IngredientContainer PouringContainer(GameObject owner, int capacity, params IngredientParameters[] ingredients) =>
@@ -295,6 +317,7 @@ public partial class FactoryScene
         var ingredient = (IngredientParameters)RuntimeHelpers.GetUninitializedObject(typeof(IngredientParameters));
         ingredient.Type = type;
         ingredient.UseType = useType;
+        ingredient.Quality = IngredientQuality.Basic;
         ingredient.PhysicalForm = form;
         ingredient.Consistency = Consistency.Whole;
         ingredient.Amount = new ReferenceValue<int>(amount);
