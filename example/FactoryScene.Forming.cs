@@ -49,6 +49,17 @@ public partial class FactoryScene
         BuildTestingMachine();
     }
 
+    /// <summary>A scene variant whose progression list lacks that upgrade from the start.</summary>
+    public void WithoutUpgrade(UnlockType type) =>
+        ((HashSet<UnlockType>)EngineLoop.GetField(Root.GetComponentsInChildren<ProgressionManager>(true).First(), "_unlockedUpgrades")).Remove(type);
+
+    /// <summary>A scene variant whose icing container holds that much icing.</summary>
+    public void WithIcing(int grams)
+    {
+        var container = Root.GetComponentsInChildren<IcingContainer>(true).First();
+        container.Amount.Value = container.IngredientsParameters[0].Amount.Value = grams;
+    }
+
     private GameObject FormingPart(string name, Vector3 position, Vector3 size, GameObject parent = null)
     {
         GameObject go = Add(name, parent);
@@ -185,7 +196,10 @@ public partial class FactoryScene
         Set(product, "IngredientParameters", FormingIngredient(IngredientType.ChocolateBar, IngredientUseType.FinalProduct, 0));
         Set(product, "_itemDataContainer", container);
         Set(product, "_itemDatas", new List<EnumObjectState<ChocolateType, ItemData, bool>>
-            { new EnumObjectState<ChocolateType, ItemData, bool>(default, data, false), new EnumObjectState<ChocolateType, ItemData, bool>(default, packed, true) });
+        {
+            new EnumObjectState<ChocolateType, ItemData, bool>(default, data, false), new EnumObjectState<ChocolateType, ItemData, bool>(default, packed, true),
+            new EnumObjectState<ChocolateType, ItemData, bool>(ChocolateType.Milk, data, false), new EnumObjectState<ChocolateType, ItemData, bool>(ChocolateType.Milk, packed, true)
+        });
         product.Rigidbody = prefab.AddComponent<Rigidbody>();
         foreach (string part in new[] { "_models", "_shapesContent", "_baseShapeHolder", "_decoratingContent", "_packageContent" })
         {
@@ -228,10 +242,14 @@ public partial class FactoryScene
         Set(shape, "_baseShape", BaseShape.Rectangle);
         Set(shape, "_unlockType", UnlockType.PressFormShapeRectangle);
         Set(shape, "_pressFormsParent", formsObject.transform);
+        ItemData jugData = SceneItems.Data("Chocolate Jug");
         for (int i = 0; i < 2; i++)
         {
-            GameObject formObject = FormingPart($"PressForm{i + 1}", new Vector3(-0.35f + 0.7f * i, 1.3f, 6.3f), new Vector3(0.5f, 0.1f, 0.4f), formsObject);
-            formObject.AddComponent<ServiceLocator>();
+            // The jug held over a form pours into it, as over a pouring bowl.
+            GameObject formObject = Add($"PressForm{i + 1}", formsObject);
+            formObject.transform.position = new Vector3(-0.35f + 0.7f * i, 1.3f, 6.3f);
+            var pour = formObject.AddComponent<UsePouringControllerAction>();
+            SceneItems.Item(formObject, SceneItems.Data($"PressForm{i + 1}"), SceneItems.Info((jugData, SceneItems.Interaction(pour, InteractionType.PrimaryInteraction))), new Vector3(0.5f, 0.1f, 0.4f));
             formObject.AddComponent<FinalProductDropItemTarget>();
             formObject.AddComponent<ShowObjectInfo>();
             var form = formObject.AddComponent<PressForm>();
@@ -246,13 +264,25 @@ public partial class FactoryScene
         Set(press, "_unlockableShapes", new List<UnlockableFormShape> { shape });
 
         // A jug of melted chocolate to fill the forms from.
-        ServiceLocator jug = FormingPickable("Chocolate Jug", new Vector3(-0.8f, 0.95f, 5.4f), SceneItems.Data("Chocolate Jug"));
+        // Tipped over a form while Interaction is held, it pours through its lever, which springs back when let go.
+        ServiceLocator jug = FormingPickable("Chocolate Jug", new Vector3(-0.8f, 0.95f, 5.4f), jugData);
         var jugContainer = jug.gameObject.AddComponent<IngredientContainer>();
         FormingContainer(jugContainer, 500);
-        jugContainer.IngredientsParameters.Add(FormingIngredient(IngredientType.Chocolate, IngredientUseType.BasicIngredient, 300));
+        IngredientParameters chocolate = FormingIngredient(IngredientType.Chocolate, IngredientUseType.BasicIngredient, 300);
+        Set(chocolate, "Parameters", new IParameter[] { new Parameter<ChocolateType>(ParameterType.ChocolateType, ChocolateType.Milk) });
+        jugContainer.IngredientsParameters.Add(chocolate);
         jugContainer.Amount.Value = 300;
         jugContainer.Rigidbody = jug.gameObject.AddComponent<Rigidbody>();
         jug.gameObject.AddComponent<ShowObjectInfo>();
+        PouringController pouring = jug.gameObject.AddComponent<PouringController>();
+        PouringLever(jug.gameObject, pouring);
+        Set(pouring, "_backToPosition", true);
+        Set(pouring, "_workingRangeAngle", 1);
+        Set(pouring, "_dependsOnFillPercentage", false);
+        Set(jugContainer, "PouringController", pouring);
+        // A stand beside the press where the jug and the syringe are set down.
+        ItemData syringeData = EngineLoop.AllGameObjects().FirstOrDefault(item => item.name == "Syringe")?.GetComponent<ItemDataContainer>()?.ItemData ?? _formingAnyItem;
+        Set(FormingDropTarget<DropItemTarget>("Tool Stand", new Vector3(-1.4f, 0.85f, 5.4f), new Vector3(0.3f, 0.1f, 0.3f), pressObject, jugData, syringeData), "_canAttachMultipleItems", true);
     }
 
     /// <summary>A selection window prefab with its item prefab, whose button loads the entry.</summary>
@@ -292,8 +322,11 @@ public partial class FactoryScene
         var useSyringe = spotObject.AddComponent<UsePouringControllerAction>();
         Set(useSyringe, "_canUseWhenFull", true);
         ItemData syringeData = EngineLoop.AllGameObjects().FirstOrDefault(item => item.name == "Syringe")?.GetComponent<ItemDataContainer>()?.ItemData ?? _formingAnyItem;
-        SceneItems.Item(spotObject, SceneItems.Data("Forming Press Filling Spot"),
-            SceneItems.Info((syringeData, SceneItems.Interaction(useSyringe, InteractionType.PrimaryInteraction))), new Vector3(0.3f, 0.3f, 0.3f));
+        // With an empty hand the spot is cleaned, as a dirty form is.
+        var clean = spotObject.AddComponent<CleanAction>();
+        clean.OnCleaned = new UnityEngine.Events.UnityEvent();
+        SceneItems.Item(spotObject, SceneItems.Data("Forming Press Filling Spot"), SceneItems.Info((syringeData, SceneItems.Interaction(useSyringe, InteractionType.PrimaryInteraction)),
+            (_formingEmptyHand, SceneItems.Interaction(clean, InteractionType.PrimaryInteraction))), new Vector3(0.3f, 0.3f, 0.3f));
         spotObject.AddComponent<ShowObjectInfo>();
         var spot = spotObject.AddComponent<FormingPressFillingSpot>();
         FormingContainer(spot, 20);

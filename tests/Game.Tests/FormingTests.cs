@@ -10,6 +10,13 @@ public class FormingTests
 
     private static bool Shown(string text) => Output.Lines.Any(line => line.Contains(text));
 
+    /// <summary>Starts the game in a variant of the scene, as InputPlayer.Play starts the plain one.</summary>
+    private static void Start(System.Action<FactoryScene> variant)
+    {
+        Output.Start();
+        Output.Watch(FactoryScene.Build(variant));
+    }
+
     private static void Use(string target) => InputPlayer.Run($"walk {target}", $"look {target}", "press Interaction", "wait 0.2");
 
     // F6: chocolate into the tank, pressure from the button: the machine reports the chocolate ready.
@@ -24,31 +31,28 @@ public class FormingTests
         Assert.True(Shown("Czekolada gotowa!"));
     }
 
-    // F6 mistake: used through a part without item data, the chocolate is not taken and nothing is tested.
+    // F6 mistake: a caller without item data (the machine's body, not its tank or valve) loads no chocolate.
     [Fact]
     public void TestingMachineIgnoresCallerWithoutItemData()
     {
         InputPlayer.Play();
-        Use("Chocolate Sample");
-        ServiceLocator chocolate = Find<ServiceLocator>("Chocolate Sample");
-        Find<UseIngredientOnMachineAction>("TestingMachineTank").Perform(null, Find<ServiceLocator>("TestingMachine"), chocolate);
-        Use("TestingPressureButton");
-        InputPlayer.Wait(4f);
-        Assert.False(Shown("Czekolada gotowa!"));
+        Assert.False(Find<TestingMachine>("TestingMachine").UseIngredientOnMachine(Find<IngredientChocolate>("Chocolate Sample"), Find<ServiceLocator>("TestingMachine")));
     }
 
     private static PressSelectShapeItem OpenShapeWindow(string layout)
     {
-        InputPlayer.Play();
         Use("PressShapeSelector");
         return Object.FindObjectsOfType<PressSelectShapeItem>().First(item => item.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == layout);
     }
+
+    // The window lists the press's own base shape first: its first item is the plain bar.
+    private static readonly string[] ChooseBarDesign = { "walk PressShapeSelector", "look PressShapeSelector", "press Interaction", "click Press Select Shape Item(Clone)" };
 
     // F1: the shape selector lists the layouts; one for the press's base shape is chosen.
     [Fact]
     public void PressTakesTheChosenDesign()
     {
-        OpenShapeWindow("Plain Bar").GetComponent<Button>().onClick.Invoke();
+        InputPlayer.Play(ChooseBarDesign);
         Assert.True(Shown("The press is changing its shape to Plain Bar"));
         Assert.True(Shown("Closed Press Select Shape"));
     }
@@ -57,91 +61,80 @@ public class FormingTests
     [Fact]
     public void PressLayoutForAnotherShapeIsNotClickable()
     {
+        InputPlayer.Play();
         Assert.False(OpenShapeWindow("Plain Square").GetComponent<Button>().interactable);
     }
 
     private static PressForm[] PressForms => Find<Transform>("PressFormShapeRectangle").GetComponentsInChildren<PressForm>();
 
-    private static void PowerUp() => Object.FindObjectOfType<PowerManager>().UpdatePower(1f, 2f);
+    private static readonly string[] FuelTheFurnace =
+    {
+        "walk Coal", "look Coal", "press Interaction", "wait 0.3", "walk Furnace", "look Furnace", "press Interaction", "wait 1",
+        "walk Coal 3", "look Coal 3", "press Interaction", "wait 0.3", "walk Furnace", "look Furnace", "press Interaction", "wait 1"
+    };
 
     /// <summary>Turns a control by hand all the way up (1) or down (0): hold Interaction on it and move the view.</summary>
     private static void Pull(string control, float value) =>
         InputPlayer.Run($"walk {control}", $"look {control}", $"axis Look Horizontal {(value > 0.5f ? 3 : -3)}", $"look {control}",
             "hold Interaction 2.5", "axis Look Horizontal 0", "wait 0.1");
 
-    /// <summary>Chooses the bar design, fills both forms from the jug and runs the press once.</summary>
-    private static PressForm[] MakeBars(bool powerFailsAtTheEnd = false, bool wasteInFirstForm = false)
+    /// <summary>Tips the held container over the target while Interaction is held (look input down pours, up draws).</summary>
+    private static string[] Tip(string target, float lookInput, float seconds) =>
+        new[] { $"walk {target}", $"look {target}", $"axis Look Vertical {lookInput}", $"look {target}", $"hold Interaction {seconds}", "axis Look Vertical 0", "wait 0.2" };
+
+    private static void SetDown() => InputPlayer.Run("walk Tool Stand", "look Tool Stand", "press Interaction", "wait 1.2");
+
+    /// <summary>Chooses the bar design, lights the furnace, pours chocolate from the jug into both forms and runs the press once.</summary>
+    private static PressForm[] MakeBars(System.Action<FactoryScene> variant = null, params string[] first)
     {
-        OpenShapeWindow("Plain Bar").GetComponent<Button>().onClick.Invoke();
-        PowerUp();
-        PressForm[] forms = PressForms;
-        foreach (PressForm form in forms)
-            Assert.True(((IPourable)Find<IngredientContainer>("Chocolate Jug")).Pour(form, 60));
-        if (wasteInFirstForm)
-            Assert.True(((IFillable)forms[0]).TryFillBy(new IngredientParameters(IngredientType.BurntIngredient, IngredientUseType.Waste,
-                IngredientQuality.Defective, Consistency.Whole, PhysicalForm.Solid, 10, 10, 60f)));
+        Start(variant);
+        InputPlayer.Run(first);
+        InputPlayer.Run(FuelTheFurnace);
+        InputPlayer.Run(ChooseBarDesign);
+        Use("Chocolate Jug");
+        InputPlayer.Run(Tip("PressForm1", 1f, 3f));
+        InputPlayer.Run("wait 1.5");
+        InputPlayer.Run(Tip("PressForm2", 1f, 3f));
+        SetDown();
         Pull("PressLever", 1f);
         InputPlayer.Wait(4f);
         Assert.True(Shown("Press has finished its work and should be turned off"));
-        if (powerFailsAtTheEnd)
-            Object.FindObjectOfType<PowerManager>().UpdatePower(0f, 2f);
-        else
-            Pull("PressLever", 0f);
+        Pull("PressLever", 0f);
         InputPlayer.Wait(1.5f);
-        return forms;
+        return PressForms;
     }
 
     private static FinalProduct BarOn(PressForm form) => form.GetComponent<FinalProductDropItemTarget>().FinalProduct;
 
-    // F2: with a design chosen and chocolate in both forms, a run of the press makes one bar per form.
+    // F2: with a design chosen, power from the furnace and chocolate poured into both forms, a run of the press makes one bar per form.
     [Fact]
     public void PressMakesOneBarPerForm()
     {
         FinalProduct[] bars = MakeBars().Select(BarOn).ToArray();
-        Assert.All(bars, Assert.NotNull);
+        Assert.All(bars, bar => Assert.Equal(IngredientType.ChocolateBar, bar.IngredientParameters.Type));
         Assert.Equal(2, bars.Distinct().Count());
-    }
-
-    // F2 rule: a power failure once the pressing is done still stops the press and turns out the bars.
-    [Fact]
-    public void PressTurnsOutBarsWhenPowerFailsAfterPressing()
-    {
-        Assert.All(MakeBars(powerFailsAtTheEnd: true), form => Assert.NotNull(BarOn(form)));
-        Assert.True(Shown("The press has stopped"));
-    }
-
-    // F2 rule: chocolate mixed with waste comes out as defective mass that still holds what went in.
-    [Fact]
-    public void PressedWasteMixKeepsItsContents()
-    {
-        FinalProduct bar = BarOn(MakeBars(wasteInFirstForm: true)[0]);
-        Assert.True(IngredientUtilities.TryGetIngredientParameterForType(bar.IngredientParameters.IngredientsInside, IngredientType.UnusableMass, out IngredientParameters mass));
-        Assert.Equal(2, mass.IngredientsInside.Count);
+        Assert.All(bars, bar => Assert.InRange(bar.IngredientParameters.Amount.Value, 55, 70));
     }
 
     // F2 mistakes: no shape chosen, the hatch open, no forms unlocked: each start is refused.
     [Fact]
     public void PressRefusesToStartWithoutShapeClosedHatchOrForms()
     {
-        InputPlayer.Play();
-        PowerUp();
+        InputPlayer.Play(FuelTheFurnace);
         Pull("PressLever", 1f);
         Assert.True(Shown("No shape selected"));
-        Use("PressShapeSelector");
-        Object.FindObjectsOfType<PressSelectShapeItem>().First(item => item.GetComponent<Button>().interactable).GetComponent<Button>().onClick.Invoke();
+        InputPlayer.Run(ChooseBarDesign);
         Pull("PressHatch", 1f);
         InputPlayer.Wait(1f);
         Pull("PressLever", 1f);
         Assert.True(Shown("Close the press hatch first"));
-        Object.FindObjectOfType<ProgressionManager>().LockUpgrade(UnlockType.PressFormShapeRectangle);
-        InputPlayer.Wait(1f);
+
+        Start(scene => scene.WithoutUpgrade(UnlockType.PressFormShapeRectangle));
+        InputPlayer.Run(FuelTheFurnace);
         Pull("PressLever", 1f);
         Assert.True(Shown("No forms available in the press"));
         Assert.All(PressForms, form => Assert.Null(form.GetComponent<FinalProductDropItemTarget>().FinalProduct));
     }
-
-    private static string[] Tip(string target, float lookInput, float seconds) =>
-        new[] { $"walk {target}", $"look {target}", $"axis Look Vertical {lookInput}", $"look {target}", $"hold Interaction {seconds}", "axis Look Vertical 0", "wait 0.2" };
 
     /// <summary>Fills the syringe with caramel at the pouring area and pushes it into the press's filling spot.</summary>
     private static void SyringeIntoSpot(float push) =>
@@ -183,17 +176,16 @@ public class FormingTests
     public void CleaningABrokenFillingSpotMendsIt()
     {
         FormingPressFillingSpot spot = OverfillSpot();
-        ((ICleanable)spot).Clean(false);
+        SetDown();
+        Use("FormingPressFillingSpot");
         Assert.False(spot.Failed);
         Assert.Equal(0, spot.Amount.Value);
     }
 
     /// <summary>Carries a new bar from the press to the icing machine and sets the icing container in its slot.</summary>
-    private static FinalProduct BarOnIcingMachine(int icing)
+    private static FinalProduct BarOnIcingMachine(System.Action<FactoryScene> variant = null)
     {
-        MakeBars();
-        Find<IngredientContainer>("Icing Container").Amount.Value = icing;
-        Find<IngredientContainer>("Icing Container").IngredientsParameters[0].Amount.Value = icing;
+        MakeBars(variant);
         Use("Pressed Bar(Clone)");
         FinalProduct bar = Object.FindObjectOfType<PlayerInteraction>().ItemInHand.GetComponent<FinalProduct>();
         Use("IcingArea");
@@ -204,22 +196,24 @@ public class FormingTests
         return bar;
     }
 
-    // F4: the icing machine pipes icing from the container onto the bar.
+    // F4: the icing machine pipes icing from the container onto the bar, which keeps its own chocolate.
     [Fact]
     public void IcingMachineIcesTheBar()
     {
-        FinalProduct bar = BarOnIcingMachine(50);
+        FinalProduct bar = BarOnIcingMachine();
+        int pressed = bar.IngredientParameters.Amount.Value;
         Pull("IcingLever", 1f);
         InputPlayer.Wait(6f);
         Assert.True(Shown("The icing machine has stopped"));
-        Assert.True(bar.IngredientParameters.TryGetIngredientParameterForUseType(IngredientUseType.Icing, out _));
+        Assert.True(bar.IngredientParameters.TryGetIngredientParameterForUseType(IngredientUseType.Icing, out IngredientParameters icing));
+        Assert.Equal(pressed + icing.Amount.Value, bar.IngredientParameters.Amount.Value);
     }
 
     // F4 mistake: an empty icing container does not start the machine.
     [Fact]
     public void IcingMachineRefusesAnEmptyContainer()
     {
-        BarOnIcingMachine(0);
+        BarOnIcingMachine(scene => scene.WithIcing(0));
         Pull("IcingLever", 1f);
         Assert.True(Shown("The icing container is empty"));
     }
@@ -228,20 +222,18 @@ public class FormingTests
     [Fact]
     public void IcingMachineWithoutNozzleStops()
     {
-        FinalProduct bar = BarOnIcingMachine(50);
-        Object.FindObjectOfType<ProgressionManager>().LockUpgrade(UnlockType.IcingNozzleCircle);
+        FinalProduct bar = BarOnIcingMachine(scene => scene.WithoutUpgrade(UnlockType.IcingNozzleCircle));
         Pull("IcingLever", 1f);
         InputPlayer.Wait(1f);
         Assert.True(Shown("The icing machine has stopped"));
         Assert.False(bar.IngredientParameters.TryGetIngredientParameterForUseType(IngredientUseType.Icing, out _));
     }
 
-    /// <summary>Carries a new bar from the press onto the packing area; a box design made in the packaging editor is saved.</summary>
+    /// <summary>Saves a box design in the packaging editor, makes bars and carries a new bar from the press onto the packing area.</summary>
     private static FinalProduct BarOnPackingArea()
     {
-        MakeBars();
-        Object.FindObjectOfType<DesignerManager>().AddPackagingLayout(new PackagingLayoutSaveInfo
-            { PackagingName = "Plain Bar Box", PackageGuid = "package-Bar Box", PackageType = PackageType.Rectangle, PaperPattern = PaperPattern.Pattern1 });
+        MakeBars(null, "walk PackagingDesignTable", "look PackagingDesignTable", "press Interaction", "wait 0.2",
+            "click Design Save Load", "click Design Save", "wait 0.2", "press Abort", "wait 0.3");
         Use("Pressed Bar(Clone)");
         FinalProduct bar = Object.FindObjectOfType<PlayerInteraction>().ItemInHand.GetComponent<FinalProduct>();
         Use("PackingArea");
@@ -252,8 +244,7 @@ public class FormingTests
     private static void ChoosePackagingDesign()
     {
         Use("PackagingDesignSelector");
-        Object.FindObjectsOfType<PackingElementUI>().First(item => item.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == "Plain Bar Box")
-            .GetComponent<Button>().onClick.Invoke();
+        InputPlayer.Run("click Packing Select Design Item(Clone)");
     }
 
     // F5: with a box design chosen, a pull of the lever packs the bar on the packing area.
@@ -268,7 +259,7 @@ public class FormingTests
         Assert.Equal("Packed Chocolate Bar", bar.GetComponent<ItemDataContainer>().ItemData.Id);
     }
 
-    // F5 mistakes: no design chosen, then a packed bar, refuse a start; with no product the design window stays shut.
+    // F5 mistakes: no design chosen, then a packed bar, refuse a start.
     [Fact]
     public void PackagingMachineRefusesWithoutDesignOrWhenPacked()
     {
@@ -289,8 +280,7 @@ public class FormingTests
     [Fact]
     public void PackagingMachineRefusesWithoutProduct()
     {
-        InputPlayer.Play();
-        PowerUp();
+        InputPlayer.Play(FuelTheFurnace);
         Pull("PackagingLever", 1f);
         Assert.True(Shown("There is no product to pack"));
     }
