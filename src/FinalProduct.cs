@@ -200,7 +200,11 @@ public class FinalProduct : Ingredient, IDroppableOnTarget, IInteractable, IRigi
         }
 
         ingredient.PortionSize = portionSize;
+        int chocolateAmount = chocolate.Amount.Value;
         chocolate.AddToIngredientsInside(ingredient, true);
+        // The chocolate's own mass is not one of its children, so their sum drops it: it keeps
+        // its mass plus the portion.
+        chocolate.UpdateAmount(chocolateAmount + portionSize);
         IngredientParameters.UpdateAmount(-1);
 
         // Later portions only add to the amount. The nozzle index and the decal stay as the first
