@@ -94,6 +94,17 @@ public class PowerAndUpkeepTests
         Assert.StartsWith("Technical status: General/Operational", Output.InfoRows().First());
     }
 
+    // F8: the wrench tightens one screw, then the next (a tight screw has no wear left).
+    [Fact]
+    public void OneWrenchTightensOneScrewThenTheNext()
+    {
+        InputPlayer.Play("walk Wrench", "look Wrench", "press Interaction", "wait 0.3");
+        InputPlayer.Run(Turn("Heater Screw A", -5f, 3.5f));
+        InputPlayer.Run(Turn("Heater Screw B", -5f, 3.5f));
+
+        Assert.All(new[] { "Heater Screw A", "Heater Screw B" }, screw => Assert.Equal(0f, Find(screw).GetComponent<MaintenanceElement>().Value.Value));
+    }
+
     // F8 mistake: a screw of the working heater cannot be tightened.
     [Fact]
     public void ScrewOfTheWorkingHeaterCannotBeTightened()
