@@ -40,6 +40,9 @@ public class PopUpManager : MonoBehaviour, IServiceLocatorComponent, IAwake, IUp
 
     public void AddPopUpToBlockingQueue(PopupType popupType, bool checkUnique = true, bool queueBlock = true)
     {
+        // None names no pop-up (the more-info pop-up has no type of its own).
+        if (popupType == PopupType.None)
+            return;
         PopUp popUp = PopUps?.FirstOrDefault(item => item.PopupType == popupType);
         AddPopUpToBlockingQueue(popUp, doDirectly: !queueBlock, mandatory: !checkUnique);
     }

@@ -118,8 +118,8 @@ public class PowerAndUpkeepTests
         Assert.DoesNotContain("[Log] [MachineElementController] Start use Wrench", Output.Lines);
     }
 
-    // F10: the module used on the heater installs its analog thermometer; used again it is
-    // refused, as that upgrade is already installed.
+    // F10: the module used on the heater installs its analog thermometer, with no pop-up (the
+    // module names none); used again it is refused, as that upgrade is already installed.
     [Fact]
     public void ModuleInstallsTheThermometerOnceOnly()
     {
@@ -131,6 +131,7 @@ public class PowerAndUpkeepTests
         Assert.Contains("[Info] Unlocks/HeaterDigitalThermometer: General/Installed", Output.InfoRows().Select(row => "[Info] " + row));
         InputPlayer.Run("look Steam Heater", "press Interaction", "wait 0.5");
         Assert.Single(Output.Lines, "[Log] [Notification] Unlocks/HeaterDigitalThermometer");
+        Assert.DoesNotContain("[Log] [Window Manager] Opened More Info PopUp", Output.Lines);
     }
 
     // F9: cleaning the spare form takes out the chocolate left in it.
