@@ -47,9 +47,10 @@ public class CustomizationMachine : Machine
         // Subscribes before starting so the end event is caught. EndCustomization unsubscribes,
         // and the machine can then start again.
         _customizationManager.OnEndCustomization += EndCustomization;
+        // The restore point is recorded before the window's selector previews a style.
+        _customizationManager.StartCustomization();
         OnLayoutSelectorUse();
         _machineIsOn = true;
-        _customizationManager.StartCustomization();
 		Logger?.Log(LogType.Log, "Customization Machine", this, $"The customization machine is start working");
     }
 

@@ -178,9 +178,21 @@ public class PowerAndUpkeepTests
         InputPlayer.Play(PullTheCustomizationHandle);
         Assert.Contains("[Log] [Window Manager] Opened Customization Window", Output.Lines);
         Assert.Equal("300", Label("Price"));
-        Button("Accept").onClick.Invoke();
+        InputPlayer.Run("click Customization Window(Clone)/Accept");
 
         Assert.Contains(Output.Lines, line => line.StartsWith("[Funds] 700"));
+        Assert.Equal(MaterialType.Style1, Find("Customizable Wall").GetComponent<Customizable>().CurrentMaterialType);
+    }
+
+    // F11: the bought style stays when the window is opened again and left with Back.
+    [Fact]
+    public void ReopenedCustomizationKeepsTheBoughtStyle()
+    {
+        InputPlayer.Play(PullTheCustomizationHandle);
+        InputPlayer.Run("click Customization Window(Clone)/Accept", "wait 0.5");
+        InputPlayer.Run(PullTheCustomizationHandle);
+        InputPlayer.Run("click Customization Window(Clone)/Back", "wait 0.5");
+
         Assert.Equal(MaterialType.Style1, Find("Customizable Wall").GetComponent<Customizable>().CurrentMaterialType);
     }
 
@@ -189,7 +201,7 @@ public class PowerAndUpkeepTests
     public void StyleOverTheFundsBlocksAccept()
     {
         InputPlayer.Play(PullTheCustomizationHandle);
-        Button("Right").onClick.Invoke();
+        InputPlayer.Run("click Customization Window(Clone)/Right");
 
         Assert.Equal("5000", Label("Price"));
         Assert.False(Button("Accept").interactable);
