@@ -306,11 +306,11 @@ public class IcingMachine : Machine
         }
 
         // Total icing to pour is one portion per product counted at start; the loop ends when this
-        // reaches zero, IsWorking turns false or no nozzle is unlocked. Example: portion size 10 with 3 products gives
+        // reaches zero or IsWorking turns false. Example: portion size 10 with 3 products gives
         // 30, so at 3 units per tick the loop runs 10 times.
         int icingAmountLeft = _icingPortionSize * _finalProductsInMachine;
 
-        while (IsWorking.Value && icingAmountLeft > 0 && IsAnyNozzleUnlocked)
+        while (IsWorking.Value && icingAmountLeft > 0)
         {
             TransferIcingFromContainerToFinalProduct(ref icingAmountLeft);
 

@@ -218,14 +218,14 @@ public class FormingTests
         Assert.True(Shown("The icing container is empty"));
     }
 
-    // F4 rule: with no nozzle fitted the machine stops at once and applies nothing, rather than running on.
+    // F4 rule: with no nozzle fitted the machine applies nothing and runs on until it is turned off.
     [Fact]
-    public void IcingMachineWithoutNozzleStops()
+    public void IcingMachineWithoutNozzleAppliesNothing()
     {
         FinalProduct bar = BarOnIcingMachine(scene => scene.WithoutUpgrade(UnlockType.IcingNozzleCircle));
         Pull("IcingLever", 1f);
-        InputPlayer.Wait(1f);
-        Assert.True(Shown("The icing machine has stopped"));
+        InputPlayer.Wait(6f);
+        Assert.False(Shown("The icing machine has stopped"));
         Assert.False(bar.IngredientParameters.TryGetIngredientParameterForUseType(IngredientUseType.Icing, out _));
     }
 
