@@ -141,7 +141,7 @@ public partial class FactoryScene
         GameObject screws = Add("Screws", go);
         Set(maintenance, "_maintenanceElementsParent", screws);
         Set(maintenance, "_damageInterval", 1f);
-        Set(maintenance, "_damageModifier", 0.25f);
+        Set(maintenance, "_damageModifier", 0.5f);
         Set(maintenance, "_powerLevelModifiers", new EnumValueList<PowerLevelStatus, float>(0f) { { PowerLevelStatus.Optimal, 1f } });
         var wrenchData = PuItemData("Wrench");
         var screwObjects = new List<GameObject>();
@@ -151,7 +151,7 @@ public partial class FactoryScene
             screw.transform.localPosition = new Vector3(x, 1.2f, 0.6f);
             screw.AddComponent<ServiceLocator>();
             var element = screw.AddComponent<MaintenanceElement>();
-            element.Value = new ClampedValue(0f, 1f, 0.5f);
+            element.Value = new ClampedValue(0f, 1f, 0f);
             Set(element, "_pivot", Add("Pivot", screw).transform);
             Set(element, "_boxCollider", PuBox(screw, new Vector3(0.15f, 0.15f, 0.15f)));
             element.AnimationTarget = screw.transform;

@@ -111,9 +111,6 @@ public class MaintenanceController : MonoBehaviour, IServiceLocatorComponent
 			return;
 		}
 
-		// The wear the elements start with counts from the first frame, not from their first change.
-		UpdateDamageLevel();
-
 		// Each element that reaches zero wear records the repair stat once per crossing, with this
 		// controller as the stat data.
 		if (_repairStat != null)

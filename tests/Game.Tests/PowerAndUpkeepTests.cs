@@ -68,17 +68,17 @@ public class PowerAndUpkeepTests
         Assert.DoesNotContain("[Log] [MachineElementController] Start use Heater Lever", Output.Lines);
     }
 
-    // F8: the heater shows its half-loose screws from the start; three seconds of work wear them
-    // through; closed and opened again it asks for repair and stays off. The wrench turned on a
-    // screw tightens it: the heater is operational.
+    // F8: the heater starts with tight screws; four seconds of work wear them through; closed
+    // and opened again it asks for repair and stays off. The wrench tightens one screw, then the
+    // next (a tight screw has no wear left): the heater is operational.
     [Fact]
-    public void WornHeaterRefusesToStartUntilAScrewIsTightened()
+    public void WornHeaterRefusesToStartUntilItsScrewsAreTightened()
     {
         InputPlayer.Play(FuelTheFurnace);
         InputPlayer.Run("walk Steam Heater", "look Steam Heater");
-        Assert.Equal("Technical status: General/Operational (50%)", Output.InfoRows().First());
+        Assert.Equal("Technical status: General/Operational (100%)", Output.InfoRows().First());
         InputPlayer.Run(Turn("Steam Valve", 3f, 1f));
-        InputPlayer.Run("wait 3.5");
+        InputPlayer.Run("wait 4.5");
         InputPlayer.Run(Turn("Steam Valve", -3f, 1f));
         Assert.False(Heater.IsWorking.Value);
         Output.Lines.Clear();
@@ -89,20 +89,10 @@ public class PowerAndUpkeepTests
         InputPlayer.Run(Turn("Steam Valve", -3f, 1f));
         InputPlayer.Run("walk Wrench", "look Wrench", "press Interaction", "wait 0.3");
         InputPlayer.Run(Turn("Heater Screw A", -5f, 3.5f));
-        Assert.Contains("[Info] Tightened", Output.Lines);
-        InputPlayer.Run("look Steam Heater");
-        Assert.StartsWith("Technical status: General/Operational", Output.InfoRows().First());
-    }
-
-    // F8: the wrench tightens one screw, then the next (a tight screw has no wear left).
-    [Fact]
-    public void OneWrenchTightensOneScrewThenTheNext()
-    {
-        InputPlayer.Play("walk Wrench", "look Wrench", "press Interaction", "wait 0.3");
-        InputPlayer.Run(Turn("Heater Screw A", -5f, 3.5f));
         InputPlayer.Run(Turn("Heater Screw B", -5f, 3.5f));
-
         Assert.All(new[] { "Heater Screw A", "Heater Screw B" }, screw => Assert.Equal(0f, Find(screw).GetComponent<MaintenanceElement>().Value.Value));
+        InputPlayer.Run("look Steam Heater");
+        Assert.Equal("Technical status: General/Operational (100%)", Output.InfoRows().First());
     }
 
     // F8 mistake: a screw of the working heater cannot be tightened.
@@ -111,6 +101,7 @@ public class PowerAndUpkeepTests
     {
         InputPlayer.Play(FuelTheFurnace);
         InputPlayer.Run(Turn("Steam Valve", 3f, 1f));
+        InputPlayer.Run("wait 2");
         InputPlayer.Run("walk Wrench", "look Wrench", "press Interaction", "wait 0.3");
         InputPlayer.Run(Turn("Heater Screw A", -5f, 1f));
 
