@@ -84,7 +84,7 @@ public class LeverController : MachineElementController
         // to the lever's arc.
         if (Rewired.ReInput.controllers.GetLastActiveController().type != Rewired.ControllerType.Joystick)
         {
-            if (_invertAxisBasedOnPlayerAngle && MoveAxis == MoveAxis.Horizontal)  //Invert when player is looking from the side
+            if (_invertAxisBasedOnPlayerAngle && MoveAxis == MoveAxis.Horizontal)  //Invert when player is looking from the back
             {
                 var right = _swapAxes ? -controller.Mouse.y : controller.Mouse.y;
                 // Example: sensitivity 0.5, working angle 90, mouse y 3 adds 3 * 0.5 / 90 ≈ 0.0167
@@ -108,7 +108,7 @@ public class LeverController : MachineElementController
         }
         else
         {
-            if (_invertAxisBasedOnPlayerAngle && MoveAxis == MoveAxis.Horizontal)  //Invert when player is looking from the side
+            if (_invertAxisBasedOnPlayerAngle && MoveAxis == MoveAxis.Horizontal)  //Invert when player is looking from the back
             {
                 var right = _swapAxes ? -controller.Mouse.y : controller.Mouse.y;
                 this.Value += right * _movementSettings.GamepadRotationSpeedMultiplier / _workingRangeAngle;
