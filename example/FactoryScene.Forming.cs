@@ -416,7 +416,6 @@ public partial class FactoryScene
         GameObject machineObject = FormingPart("TestingMachine", new Vector3(6f, 0.6f, 6.2f), new Vector3(1f, 1.2f, 1f), tank);
         machineObject.AddComponent<ServiceLocator>();
         var machine = machineObject.AddComponent<TestingMachine>();
-        machine.IsUnlocked = true;
         Set(machine, "_minPowerConsumption", 0f);
         Set(machine, "_minProcessTime", 2);
         Set(machine, "_maxProcessTime", 8);
