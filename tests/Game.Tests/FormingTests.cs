@@ -78,7 +78,7 @@ public class FormingTests
         InputPlayer.Run($"walk {control}", $"look {control}", $"axis Look Horizontal {(value > 0.5f ? 3 : -3)}", $"look {control}",
             "hold Interaction 2.5", "axis Look Horizontal 0", "wait 0.1");
 
-    /// <summary>Tips the held container over the target while Interaction is held (look input down pours, up draws).</summary>
+    /// <summary>Holds Interaction on the target while the vertical look input moves the held container's pouring lever.</summary>
     private static string[] Tip(string target, float lookInput, float seconds) =>
         new[] { $"walk {target}", $"look {target}", $"axis Look Vertical {lookInput}", $"look {target}", $"hold Interaction {seconds}", "axis Look Vertical 0", "wait 0.2" };
 
