@@ -183,6 +183,7 @@ public partial class FactoryScene
         prefab.AddComponent<PutDownAction>();
         prefab.AddComponent<DropAction>();
         prefab.AddComponent<ItemDetectable>();
+        prefab.AddComponent<ShowObjectInfo>();
         prefab.AddComponent<EPOOutline.Outlinable>();
         Set(prefab.AddComponent<VisualItemService>(), "_model", prefab);
         var data = _barData = SceneItems.Data("Chocolate Bar");
