@@ -68,17 +68,17 @@ public class PowerAndUpkeepTests
         Assert.DoesNotContain("[Log] [MachineElementController] Start use Heater Lever", Output.Lines);
     }
 
-    // F8: the heater shows its half-loose screws from the start; three seconds of work wear them
-    // through; closed and opened again it asks for repair and stays off. The wrench turned on a
-    // screw tightens it: the heater is operational.
+    // F8: the heater starts with tight screws; four seconds of work wear them through; closed
+    // and opened again it asks for repair and stays off. The wrench tightens one screw, then the
+    // next (a tight screw has no wear left): the heater is operational.
     [Fact]
-    public void WornHeaterRefusesToStartUntilAScrewIsTightened()
+    public void WornHeaterRefusesToStartUntilItsScrewsAreTightened()
     {
         InputPlayer.Play(FuelTheFurnace);
         InputPlayer.Run("walk Steam Heater", "look Steam Heater");
-        Assert.Equal("Technical status: General/Operational (50%)", Output.InfoRows().First());
+        Assert.Equal("Technical status: General/Operational (100%)", Output.InfoRows().First());
         InputPlayer.Run(Turn("Steam Valve", 3f, 1f));
-        InputPlayer.Run("wait 3.5");
+        InputPlayer.Run("wait 4.5");
         InputPlayer.Run(Turn("Steam Valve", -3f, 1f));
         Assert.False(Heater.IsWorking.Value);
         Output.Lines.Clear();
@@ -89,9 +89,10 @@ public class PowerAndUpkeepTests
         InputPlayer.Run(Turn("Steam Valve", -3f, 1f));
         InputPlayer.Run("walk Wrench", "look Wrench", "press Interaction", "wait 0.3");
         InputPlayer.Run(Turn("Heater Screw A", -5f, 3.5f));
-        Assert.Contains("[Info] Tightened", Output.Lines);
+        InputPlayer.Run(Turn("Heater Screw B", -5f, 3.5f));
+        Assert.All(new[] { "Heater Screw A", "Heater Screw B" }, screw => Assert.Equal(0f, Find(screw).GetComponent<MaintenanceElement>().Value.Value));
         InputPlayer.Run("look Steam Heater");
-        Assert.StartsWith("Technical status: General/Operational", Output.InfoRows().First());
+        Assert.Equal("Technical status: General/Operational (100%)", Output.InfoRows().First());
     }
 
     // F8 mistake: a screw of the working heater cannot be tightened.
@@ -100,6 +101,7 @@ public class PowerAndUpkeepTests
     {
         InputPlayer.Play(FuelTheFurnace);
         InputPlayer.Run(Turn("Steam Valve", 3f, 1f));
+        InputPlayer.Run("wait 2");
         InputPlayer.Run("walk Wrench", "look Wrench", "press Interaction", "wait 0.3");
         InputPlayer.Run(Turn("Heater Screw A", -5f, 1f));
 
@@ -107,8 +109,8 @@ public class PowerAndUpkeepTests
         Assert.DoesNotContain("[Log] [MachineElementController] Start use Wrench", Output.Lines);
     }
 
-    // F10: the module used on the heater installs its analog thermometer; used again it is
-    // refused, as that upgrade is already installed.
+    // F10: the module used on the heater installs its analog thermometer, with no pop-up (the
+    // module names none); used again it is refused, as that upgrade is already installed.
     [Fact]
     public void ModuleInstallsTheThermometerOnceOnly()
     {
@@ -120,6 +122,7 @@ public class PowerAndUpkeepTests
         Assert.Contains("[Info] Unlocks/HeaterDigitalThermometer: General/Installed", Output.InfoRows().Select(row => "[Info] " + row));
         InputPlayer.Run("look Steam Heater", "press Interaction", "wait 0.5");
         Assert.Single(Output.Lines, "[Log] [Notification] Unlocks/HeaterDigitalThermometer");
+        Assert.DoesNotContain("[Log] [Window Manager] Opened More Info PopUp", Output.Lines);
     }
 
     // F9: cleaning the spare form takes out the chocolate left in it.
@@ -166,9 +169,21 @@ public class PowerAndUpkeepTests
         InputPlayer.Play(PullTheCustomizationHandle);
         Assert.Contains("[Log] [Window Manager] Opened Customization Window", Output.Lines);
         Assert.Equal("300", Label("Price"));
-        Button("Accept").onClick.Invoke();
+        InputPlayer.Run("click Customization Window(Clone)/Accept");
 
         Assert.Contains(Output.Lines, line => line.StartsWith("[Funds] 700"));
+        Assert.Equal(MaterialType.Style1, Find("Customizable Wall").GetComponent<Customizable>().CurrentMaterialType);
+    }
+
+    // F11: the bought style stays when the window is opened again and left with Back.
+    [Fact]
+    public void ReopenedCustomizationKeepsTheBoughtStyle()
+    {
+        InputPlayer.Play(PullTheCustomizationHandle);
+        InputPlayer.Run("click Customization Window(Clone)/Accept", "wait 0.5");
+        InputPlayer.Run(PullTheCustomizationHandle);
+        InputPlayer.Run("click Customization Window(Clone)/Back", "wait 0.5");
+
         Assert.Equal(MaterialType.Style1, Find("Customizable Wall").GetComponent<Customizable>().CurrentMaterialType);
     }
 
@@ -177,7 +192,7 @@ public class PowerAndUpkeepTests
     public void StyleOverTheFundsBlocksAccept()
     {
         InputPlayer.Play(PullTheCustomizationHandle);
-        Button("Right").onClick.Invoke();
+        InputPlayer.Run("click Customization Window(Clone)/Right");
 
         Assert.Equal("5000", Label("Price"));
         Assert.False(Button("Accept").interactable);
