@@ -30,6 +30,7 @@ public static class Output
             return;
         _listening = true;
         Application.logMessageReceived += (condition, stackTrace, type) => Print($"[{type}] {condition}");
+        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => Print($"[Scene] {scene.name} loaded");
     }
 
     /// <summary>
@@ -44,9 +45,12 @@ public static class Output
         QuestTitleUI questTitle = UnityEngine.Object.FindObjectOfType<QuestTitleUI>(true);
         TMP_Text quest = questTitle != null ? (TMP_Text)EngineLoop.GetField(questTitle, "_nameText") : null;
         locator.TryGetServiceLocatorComponent(out ReputationManager reputation);
+        MapManager mapManager = UnityEngine.Object.FindObjectOfType<MapManager>(true);
+        GameObject map = mapManager != null ? (GameObject)EngineLoop.GetField(mapManager, "_seampleMap") : null;
         _watched = new List<(string, Func<string>)>
         {
             ("[Funds]", () => funds?.text), ("[Reputation]", () => reputation?.ReputationAmount.ToString()), ("[Quest]", () => quest?.text),
+            ("[Map]", () => map == null ? null : map.activeSelf ? "shown" : "hidden"),
         };
         _shownValues.Clear();
         PrintWatched();

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.SceneManagement (Unity engine): records which scene the game asked to load and tells sceneLoaded; no scene file is read.
+// Stand-in for UnityEngine.SceneManagement (Unity engine): records which scene the game asked to load, unloads the open one and tells sceneLoaded; no scene file is read.
+using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
@@ -18,8 +19,10 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => _active;
 
+        // The scene that was open is unloaded at the end of the frame, as a single load does.
         public static void LoadScene(string sceneName)
         {
+            foreach (GameObject root in EngineLoop.AllGameObjects().Where(item => item.transform.parent == null)) Object.Destroy(root);
             _active = new Scene { name = sceneName };
             sceneLoaded?.Invoke(_active, LoadSceneMode.Single);
         }
