@@ -85,7 +85,7 @@ public partial class FactoryScene
         var location = storage.AddComponent<LocationSettings>();
         Set(location, "LocationInfo", info);
         Set(location, "_itemDropPointsManager", points);
-        location.IsUnlocked = true;
+        RobotUnlockable(storage);
 
         GameObject sack = Add("Cocoa Sack");
         sack.transform.position = new Vector3(9f, 0.1f, 1.5f);
@@ -209,7 +209,17 @@ public partial class FactoryScene
         var menu = window.AddComponent<AdditionalActions>();
         Set(menu, "_objectPoolUtility", pool);
         Set(menu, "_contentParent", content.transform);
-        Set(menu, "_animator", window.AddComponent<Animator>());
+        // Its animations tell the window when they end, as the clips' animation events do: the
+        // opening one builds the buttons, the hiding one closes the window.
+        var animator = window.AddComponent<Animator>();
+        AnimationClip Clip(string name, string animationEvent)
+        {
+            var clip = new AnimationClip { name = name, length = 0.05f };
+            clip.events = new[] { new AnimationEvent { functionName = animationEvent, time = 0.05f } };
+            return clip;
+        }
+        Set(animator, "_controller", new RuntimeAnimatorController { animationClips = new[] { Clip("Show", "WindowOpened"), Clip("Hide", "OnDeleteWindow") } });
+        Set(menu, "_animator", animator);
         Set(menu, "_sliderPrefab", Prefab("Robot Command Slider").AddComponent<Slider>());
         Set(menu, "_textPrefab", Prefab("Robot Command Text").AddComponent<TextMeshProUGUI>());
         return menu;
@@ -224,16 +234,43 @@ public partial class FactoryScene
         silo.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
         silo.AddComponent<ItemDataContainer>().ItemData = SceneItems.Data("Cocoa Silo");
         var machine = silo.AddComponent<MachineTriggerable>();
-        machine.IsUnlocked = true;
-        GameObject lever = Add("Cocoa Silo Lever", silo);
-        lever.transform.localPosition = new Vector3(-0.7f, 1f, 0f);
+        RobotUnlockable(silo);
+        LeverController control = RobotHandLever("Cocoa Silo Lever", silo, machine, new Vector3(-0.7f, 1f, 0f));
+        control.IsUsableByAI = true;
+        control.IsControllableByAI = true;
+    }
+
+    /// <summary>An Unlockable of no upgrade type: the place opens with the first reputation star, silently.</summary>
+    private static void RobotUnlockable(GameObject owner)
+    {
+        var unlockable = owner.AddComponent<Unlockable>();
+        Set(unlockable, "_unlockType", UnlockType.None);
+        Set(unlockable, "_showRewardNotification", false);
+    }
+
+    /// <summary>
+    /// A lever the player pulls by hand (hold Interaction and move the view), built as
+    /// FormingHandControl's levers are. It stays inside its machine's locator, so the machine's
+    /// interaction data (the use action for an empty hand) is what the player and the robot use
+    /// on it.
+    /// </summary>
+    private LeverController RobotHandLever(string name, GameObject machineObject, Machine machine, Vector3 local)
+    {
+        GameObject lever = Add(name, machineObject);
+        lever.transform.localPosition = local;
         lever.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.4f, 0.2f);
+        lever.AddComponent<ItemDetectable>();
         var control = lever.AddComponent<LeverController>();
         control.Value = new NobleConnection.ClampedValues.ClampedValue(0f, 1f);
         Set(control, "_machine", machine);
-        control.IsUsableByAI = true;
-        control.IsControllableByAI = true;
+        Set(control, "_controllerTransform", Add("Handle", lever).transform);
+        Set(control, "_controllerSensitivity", 1f);
+        Set(control, "_workingRangeAngle", 45);
+        var use = lever.AddComponent<UseMachineElementAction>();
+        Set(machineObject.GetComponent<ItemDataContainer>(), "_interactionInfo",
+            SceneItems.Info((SceneItems.Data<EmptyHand>("EmptyHand"), SceneItems.Interaction(use, InteractionType.PrimaryInteraction))));
         machine.MainController = control;
+        return control;
     }
 
     private static RichAI BuildRobotPrefab(NPCInfo npc, ItemData energyCell, ItemData module)
@@ -292,9 +329,9 @@ public partial class FactoryScene
         var wall = station.AddComponent<BoxCollider>();
         wall.size = new Vector3(1.2f, 2f, 0.3f);
         wall.center = new Vector3(0f, 1f, -0.6f);
+        station.AddComponent<ItemDetectable>();
         station.AddComponent<ItemDataContainer>().ItemData = SceneItems.Data("Docking Station");
         var dock = station.AddComponent<AIDockingStation>();
-        dock.IsUnlocked = true;
         Set(dock, "_animator", station.AddComponent<Animator>());
         Transform Point(string name, Vector3 local)
         {
@@ -306,13 +343,10 @@ public partial class FactoryScene
         Set(dock, "_callPoint", Point("Robot Call Point", Vector3.zero));
         Set(dock, "_rotationPoint", Point("Robot Rotation Point", new Vector3(0f, 0f, 1f)));
 
-        GameObject lever = Add("Docking Station Lever", station);
-        lever.transform.localPosition = new Vector3(0.8f, 1f, -0.6f);
-        lever.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.4f, 0.2f);
-        var control = lever.AddComponent<LeverController>();
-        control.Value = new NobleConnection.ClampedValues.ClampedValue(0f, 1f);
-        Set(control, "_machine", dock);
-        dock.MainController = control;
-        Set(station.AddComponent<Unlockable>(), "_unlockType", UnlockType.DockingStation);
+        RobotHandLever("Docking Station Lever", station, dock, new Vector3(0.8f, 1f, -0.6f));
+        // The station comes with the first reputation star.
+        var unlockable = station.AddComponent<Unlockable>();
+        Set(unlockable, "_unlockType", UnlockType.DockingStation);
+        Set(unlockable, "_unlockByReputation", true);
     }
 }

@@ -98,7 +98,10 @@ public class InputPlayer
     public static GameObject Find(string path)
     {
         string[] names = path.Split('/');
-        return EngineLoop.AllGameObjects().FirstOrDefault(item => item.activeInHierarchy && Matches(item.transform, names));
+        return EngineLoop.AllGameObjects().FirstOrDefault(item => item.activeInHierarchy && Matches(item.transform, names))
+            // A button the game labels at run time (a pooled menu entry) is found by the label the player reads.
+            ?? EngineLoop.AllGameObjects().FirstOrDefault(item => item.activeInHierarchy && item.GetComponent<Selectable>() != null &&
+                item.GetComponentInChildren<TMP_Text>()?.text == path);
     }
 
     private static bool Matches(Transform item, string[] names)

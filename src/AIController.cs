@@ -129,6 +129,7 @@ public class AIController : MonoBehaviour, IServiceLocatorComponent, IStartable,
     private Coroutine _robotCanMovementSwitchCoroutine;
     private IVirtualController _virtualController;
     private bool _onCloseAIMenuButtonRegistered;
+    private AdditionalActions _closeButtonWindow;
 
     public RichAI RichAI { get; private set; }
 
@@ -317,7 +318,7 @@ public class AIController : MonoBehaviour, IServiceLocatorComponent, IStartable,
         
         OnMaintenanceModeChanged += (isInMaintenanceMode, playAnimation) => SetCanMove(!isInMaintenanceMode, playAnimation);
         // Both handlers run on each invoke in this order: movement and animation are switched
-        // first (the switch sets IsInDockingStation once it is done), then the mode flag is written.
+        // first, then the mode flags are written from the same arguments.
         OnMaintenanceModeChanged += UpdateMaintenanceMode;
         
         // The robot stays docked in maintenance mode until the Movement function is unlocked.
@@ -341,9 +342,10 @@ public class AIController : MonoBehaviour, IServiceLocatorComponent, IStartable,
         }
     }
 
-    private void UpdateMaintenanceMode(bool state, bool playAnimation)
+    private void UpdateMaintenanceMode(bool state, bool isInDockingStation)
     {
         IsInMaintenanceMode = state;
+        IsInDockingStation = isInDockingStation;
     }
     
     public void AddCreateCommandAction(Func<bool> action, Trigger trigger = null)
@@ -584,6 +586,8 @@ public class AIController : MonoBehaviour, IServiceLocatorComponent, IStartable,
         }
         
         _behaviourController.ResetBehaviourTree(true);
+        // Commands still waiting to be built are dropped too, so none runs after the cancel.
+        _toProcessQueue.Clear();
         Actions.ClearAllActions();
     }
 
@@ -776,13 +780,6 @@ public class AIController : MonoBehaviour, IServiceLocatorComponent, IStartable,
     
     private void RegisterOnCloseButton(AdditionalActions actionsWindow)
     {
-        // The close input is bound only once, to the first window opened. Later windows are not
-        // bound again.
-        if (_onCloseAIMenuButtonRegistered)
-        {
-            return;
-        }
-        
         if (_virtualController == null)
         {
             return;
@@ -793,7 +790,14 @@ public class AIController : MonoBehaviour, IServiceLocatorComponent, IStartable,
             return;
         }
         
+        // The close input goes to the newest window only; the window before it is closed already.
+        if (_onCloseAIMenuButtonRegistered)
+        {
+            _virtualController.OnCloseAIMenuPerformed -= _closeButtonWindow.OnCloseButton;
+        }
+
         _virtualController.OnCloseAIMenuPerformed += actionsWindow.OnCloseButton;
+        _closeButtonWindow = actionsWindow;
         _onCloseAIMenuButtonRegistered = true;
     }
     

@@ -164,8 +164,6 @@ public class AdditionalActions : MonoBehaviour, IServiceLocatorComponent, IWindo
         }
     }
 
-    private void Start() => WindowOpened();
-
     private void WindowOpened()
     {
         CreateButtons(_aiMenuItems);

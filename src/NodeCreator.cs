@@ -55,7 +55,9 @@ public static class NodeCreator
 
     public static TaskUseItemOnItem<T> TaskUseItemOnItem<T>(ItemDataContainer itemDataContainer, T valueToPass, Type actionToPerform, InteractionType interactionType = InteractionType.PrimaryInteraction) where T : IComparable<T>
     {
-        TaskUseItemOnItem<T> task = ScriptableObject.CreateInstance<TaskUseItemOnItem<T>>();
+        // The tree holds closed types only: the int, float or bool task, chosen by the value's type.
+        Type taskType = valueToPass switch { int => typeof(TaskUseItemOnItemInt), float => typeof(TaskUseItemOnItemFloat), _ => typeof(TaskUseItemOnItemBool) };
+        var task = (TaskUseItemOnItem<T>)ScriptableObject.CreateInstance(taskType);
         // The held item is used on the target, which may be an item or a machine.
         task.SetupNode(itemDataContainer, AIAnimationType.UseMachine, valueToPass, actionToPerform, interactionType, true, new List<AIFunctionType> { AIFunctionType.ItemInteraction, AIFunctionType.MachineInteraction });
 
@@ -64,7 +66,8 @@ public static class NodeCreator
 
     public static TaskUseItem<T> TaskUseItem<T>(T valueToPass, IUsableByAI usableByAI)
     {
-        TaskUseItem<T> task = ScriptableObject.CreateInstance<TaskUseItem<T>>();
+        Type taskType = valueToPass switch { int => typeof(TaskUseItemInt), float => typeof(TaskUseItemFloat), _ => typeof(TaskUseItemBool) };
+        var task = (TaskUseItem<T>)ScriptableObject.CreateInstance(taskType);
         task.SetupNode(valueToPass, AIAnimationType.UseMachine, usableByAI, true, new List<AIFunctionType> { AIFunctionType.MachineInteraction });
 
         return task;

@@ -1,11 +1,28 @@
-// Stand-in for UnityEngine.Animator, AnimatorStateInfo and AnimationClip (Unity engine): parameters and the state each layer plays, moved by Play and cross-fades on the loop's clock.
+// Stand-in for UnityEngine.Animator, AnimatorStateInfo, AnimationClip, AnimationEvent and RuntimeAnimatorController (Unity engine): parameters and the state each layer plays, moved by Play and cross-fades on the loop's clock; a controller's clips send their animation events.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
     public class AnimationClip : Object
     {
         public float length { get; set; }
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+    }
+
+    public class AnimationEvent
+    {
+        public string functionName;
+        public float time;
+    }
+
+    /// <summary>
+    /// The stand-in's controller: its clips are its states. The first is the entry state, played
+    /// once the animator's object is active; a trigger plays the clip of the same name.
+    /// </summary>
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
     }
 
     public struct AnimatorStateInfo
@@ -24,8 +41,33 @@ namespace UnityEngine
         private readonly Dictionary<int, object> _parameters = new Dictionary<int, object>();
         private readonly Dictionary<int, Layer> _layers = new Dictionary<int, Layer>();
         [SerializeField] private float _speed = 1f;
+        [SerializeField] private RuntimeAnimatorController _controller;
+        private AnimationClip _clip;
+        private float _clipTime;
+        private bool _entered;
 
         public float speed { get => _speed; set => _speed = value; }
+        public RuntimeAnimatorController runtimeAnimatorController { get => _controller; set => _controller = value; }
+
+        public Animator() => EngineLoop.AfterUpdate += PlayClip;
+
+        /// <summary>
+        /// Moves the playing clip on by the frame's time and sends each animation event it passes
+        /// to the scripts on the animator's object, as Unity does.
+        /// </summary>
+        private void PlayClip()
+        {
+            if (gameObject == null) { EngineLoop.AfterUpdate -= PlayClip; return; }
+            if (_controller == null || !isActiveAndEnabled || gameObject.IsAsset) return;
+            if (!_entered) { _entered = true; _clip = _controller.animationClips.FirstOrDefault(); _clipTime = 0f; }
+            AnimationClip clip = _clip;
+            if (clip == null) return;
+            float from = _clipTime;
+            _clipTime += Time.deltaTime * _speed;
+            foreach (AnimationEvent animationEvent in clip.events.Where(e => e.time >= from && e.time < _clipTime))
+                if (gameObject != null) gameObject.SendMessage(animationEvent.functionName);
+            if (_clip == clip && _clipTime > clip.length) _clip = null;
+        }
 
         // FNV-1a: a stable id per name.
         public static int StringToHash(string name)
@@ -39,7 +81,12 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
-        public void SetTrigger(int id) => _parameters[id] = true;
+        public void SetTrigger(int id)
+        {
+            _parameters[id] = true;
+            AnimationClip clip = _controller?.animationClips.FirstOrDefault(c => StringToHash(c.name) == id);
+            if (clip != null) { _entered = true; _clip = clip; _clipTime = 0f; }
+        }
         public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
         public void ResetTrigger(int id) => _parameters[id] = false;
         public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);

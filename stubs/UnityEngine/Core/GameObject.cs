@@ -32,6 +32,12 @@ namespace UnityEngine
         internal bool IsAsset => transform.root.gameObject.IsAssetRoot;
         public bool CompareTag(string t) => tag == t;
 
+        /// <summary>Calls the method of that name on every script of the object, as SendMessage does.</summary>
+        public void SendMessage(string methodName)
+        {
+            foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>()) EngineLoop.Call(mb, methodName);
+        }
+
         public void SetActive(bool value)
         {
             if (_activeSelf == value) return;
