@@ -472,6 +472,14 @@ public partial class FactoryScene
             BuildProgressTreePage(treePage);
         if (EngineLoop.GetField(book, "_recipePage") is BookRecipesPage recipePage)
             BuildRecipePage(recipePage);
+        // The robot's (Nugat) page adds automations into the robot's automation editor.
+        if (EngineLoop.GetField(book, "_nugatPage") is BookNugatPage nugatPage && Root.GetComponentInChildren<AutomationEditor>(true) is { } automationEditor)
+        {
+            Set(nugatPage, "_automationEditor", automationEditor);
+            Set(nugatPage, "_automationItemPrefab", AutomationItemPrefab);
+            Set(nugatPage, "_spawnContent", AutomationList);
+            BookButton(nugatPage.gameObject, "Add Automation", nugatPage, nameof(BookNugatPage.OnAddNewAutomation));
+        }
     }
 
     /// <summary>B2: the recipes page lists the recipes; its calculator scales one for 1..8 batches and pins it as a sticky note.</summary>

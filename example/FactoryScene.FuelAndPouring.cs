@@ -26,6 +26,8 @@ public partial class FactoryScene
         GameObject furnaceObject = Add("Furnace");
         furnaceObject.transform.position = new Vector3(-6f, 0.75f, 4f);
         furnaceObject.AddComponent<ShowObjectInfo>();
+        // The machine comes before its door on the prefab, so its Unlockable unlocks the machine.
+        Furnace furnace = furnaceObject.AddComponent<Furnace>();
 
         GameObject door = Add("FurnaceDoor", furnaceObject);
         door.transform.localPosition = new Vector3(0.6f, 0f, 0f);
@@ -43,7 +45,6 @@ public partial class FactoryScene
         Set(barometer, "_indicator", Add("FurnaceBarometerNeedle", barometerLabel.gameObject).transform);
         Set(barometer, "_decimalPlaces", DecimalPlaces.One);
 
-        Furnace furnace = furnaceObject.AddComponent<Furnace>();
         Set(furnace, "Amount", new ReferenceValue<int>(0, true, 0, 30));
         Set(furnace, "_minPowerConsumption", 0f);
         Set(furnace, "_furnaceDoor", doorInfo);

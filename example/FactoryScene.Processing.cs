@@ -171,6 +171,33 @@ public partial class FactoryScene
         Set(thermostat, "_temperatureBarometer", barometer);
         Set(heater, "_thermostat", thermostat);
 
+        // Its screws, laid out as the heater prefab holds them: the maintenance controller and the
+        // screws share one locator, so the robot's "Tighten the screws" finds the controller from
+        // a screw; the wrench tightens them by hand. One starts half loose.
+        GameObject screws = Add("Heater Screws", root);
+        screws.AddComponent<ServiceLocator>();
+        MaintenanceController maintenance = screws.AddComponent<MaintenanceController>();
+        Set(maintenance, "_maintenanceElementsParent", screws);
+        UseManualControllerAction tighten = screws.AddComponent<UseManualControllerAction>();
+        tighten.AvailableAction = new UnityEngine.Events.UnityEvent<ReferenceValue<bool>>();
+        tighten.OnUseActions = new UnityEngine.Events.UnityEvent();
+        screws.AddComponent<ItemDataContainer>().ItemData = SceneItems.Data("Heater Screws");
+        Set(screws.GetComponent<ItemDataContainer>(), "_interactionInfo", SceneItems.Info((SceneItems.Data("Wrench"), SceneItems.Interaction(tighten, InteractionType.PrimaryInteraction))));
+        foreach (var (name, x, value) in new[] { ("Heater Screw A", -0.3f, 0.5f), ("Heater Screw B", 0.3f, 0f) })
+        {
+            GameObject screw = Add(name, screws);
+            screw.transform.localPosition = new Vector3(x, 0.6f, -0.45f);
+            screw.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
+            screw.AddComponent<ItemDetectable>();
+            MaintenanceElement element = screw.AddComponent<MaintenanceElement>();
+            element.Value = new NobleConnection.ClampedValues.ClampedValue(0f, 1f, value);
+            element.IsUsableByAI = true;
+            Set(element, "_pivot", Add("Pivot", screw).transform);
+            Set(element, "_boxCollider", screw.GetComponent<BoxCollider>());
+            element.AnimationTarget = screw.transform;
+        }
+        Set(heater, "_maintenanceController", maintenance);
+
         // The thermometer and the thermostat are upgrades: the progression manager unlocks them
         // and, through the machines manager, hands the thermostat its heater.
         if (Root.GetComponentsInChildren<ProgressionManager>(true).Length == 0)

@@ -61,6 +61,23 @@ public partial class FactoryScene
         BuildAutomationEditor();
         BuildStorage(menu);
 
+        // The coal's prefab offers the robot's menu (secondary interaction), and the furnace's
+        // prefab lets the robot use items on it: "Use it on a machine".
+        foreach (IngredientCoal coal in Root.GetComponentsInChildren<IngredientCoal>(true))
+        {
+            var coalMenu = coal.gameObject.AddComponent<AIShowMoreActions>();
+            coalMenu.IsUsableByAI = true;
+            Set(coalMenu, "_actionsWindowPrefab", menu);
+            Set(coalMenu, "_actions", new List<AIBaseAction>());
+            InteractionInfo info = (InteractionInfo)EngineLoop.GetField(coal.GetComponent<ItemDataContainer>(), "_interactionInfo");
+            info.Interactions.First(entry => entry.Key is EmptyHand).Value.Add(SceneItems.Interaction(coalMenu, InteractionType.SecondaryInteraction));
+        }
+        foreach (Furnace furnace in Root.GetComponentsInChildren<Furnace>(true))
+        {
+            furnace.IsUsableByAI = true;
+            RobotUnlockable(furnace.gameObject);
+        }
+
         // The robot's menu lists every machine by its item data, as each machine prefab holds one.
         foreach (Machine machine in Root.GetComponentsInChildren<Machine>(true))
             if (machine.GetComponentInParent<ServiceLocator>(true) is { } locator && locator.GetComponentsInChildren<ItemDataContainer>(true).Length == 0)
@@ -186,7 +203,10 @@ public partial class FactoryScene
         item.AddComponent<DropAction>();
         Interaction interaction = SceneItems.Interaction(pickup, InteractionType.PrimaryInteraction);
         ItemDatabase.Entries[data.Guid] = data;
-        ServiceLocator locator = SceneItems.Item(item, data, SceneItems.Info((SceneItems.Data<EmptyHand>("EmptyHand"), interaction), (SceneItems.Data("All"), interaction)), Vector3.one * 0.2f);
+        // The additive interaction sends the robot to pick it up, as the sack's does.
+        Interaction robotPickUp = SceneItems.Interaction(item.AddComponent<AIPickUpItemAction>(), InteractionType.AdditiveInteraction);
+        ServiceLocator locator = SceneItems.Item(item, data, SceneItems.Info((SceneItems.Data<EmptyHand>("EmptyHand"), interaction),
+            (SceneItems.Data<EmptyHand>("EmptyHand"), robotPickUp), (SceneItems.Data("All"), interaction)), Vector3.one * 0.2f);
         item.AddComponent<Rigidbody>();
         return locator;
     }
@@ -232,6 +252,7 @@ public partial class FactoryScene
         silo.transform.position = new Vector3(11f, 0f, 1f);
         silo.AddComponent<ServiceLocator>();
         silo.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
+        silo.AddComponent<ItemDetectable>();
         silo.AddComponent<ItemDataContainer>().ItemData = SceneItems.Data("Cocoa Silo");
         var machine = silo.AddComponent<MachineTriggerable>();
         RobotUnlockable(silo);
@@ -240,7 +261,7 @@ public partial class FactoryScene
         control.IsControllableByAI = true;
     }
 
-    /// <summary>An Unlockable of no upgrade type: the place opens with the first reputation star, silently.</summary>
+    /// <summary>An Unlockable of no upgrade type: the place or machine opens to the robot with the first reputation star, silently.</summary>
     private static void RobotUnlockable(GameObject owner)
     {
         var unlockable = owner.AddComponent<Unlockable>();
@@ -284,6 +305,7 @@ public partial class FactoryScene
             (energyCell, SceneItems.Interaction(robot.AddComponent<UseConsumableOnRobotAction>(), InteractionType.PrimaryInteraction)),
             (module, SceneItems.Interaction(robot.AddComponent<UseUpgradeModuleAction>(), InteractionType.PrimaryInteraction))));
         robot.AddComponent<ItemDetectable>();
+        robot.AddComponent<ShowObjectInfo>();
         var agent = robot.AddComponent<RichAI>();
         robot.AddComponent<Seeker>();
         robot.AddComponent<Pathfinding.RVO.RVOSquareObstacle>();
@@ -330,6 +352,8 @@ public partial class FactoryScene
         wall.size = new Vector3(1.2f, 2f, 0.3f);
         wall.center = new Vector3(0f, 1f, -0.6f);
         station.AddComponent<ItemDetectable>();
+        // Looking at the station shows its rows (battery, maintenance mode).
+        station.AddComponent<ShowObjectInfo>();
         station.AddComponent<ItemDataContainer>().ItemData = SceneItems.Data("Docking Station");
         var dock = station.AddComponent<AIDockingStation>();
         Set(dock, "_animator", station.AddComponent<Animator>());
@@ -343,7 +367,8 @@ public partial class FactoryScene
         Set(dock, "_callPoint", Point("Robot Call Point", Vector3.zero));
         Set(dock, "_rotationPoint", Point("Robot Rotation Point", new Vector3(0f, 0f, 1f)));
 
-        RobotHandLever("Docking Station Lever", station, dock, new Vector3(0.8f, 1f, -0.6f));
+        // The station's lever springs back once let go; the station takes the next pull after that.
+        Set(RobotHandLever("Docking Station Lever", station, dock, new Vector3(0.8f, 1f, -0.6f)), "_backToPosition", true);
         // The station comes with the first reputation star.
         var unlockable = station.AddComponent<Unlockable>();
         Set(unlockable, "_unlockType", UnlockType.DockingStation);

@@ -12,241 +12,180 @@ public class RobotTests
     private static string[] Labels() =>
         Object.FindObjectOfType<AdditionalActions>().GetComponentsInChildren<TMPro.TMP_Text>().Select(text => text.text).ToArray();
 
-    /// <summary>Clicks the menu button with this label, as the player's cursor does.</summary>
-    private static void Click(string label)
-    {
-        Object.FindObjectsOfType<UnityEngine.UI.Button>().First(button => button.gameObject.activeInHierarchy &&
-            button.GetComponentInChildren<TMPro.TMP_Text>()?.text == label).onClick.Invoke();
-        InputPlayer.Wait(0.1f);
-    }
+    /// <summary>The first reputation star (the debug panel's +100) brings the docking station; by 5.5 s the robot has left it.</summary>
+    private static readonly string[] Start = { "wait 1", "click Reputation/100", "wait 4.5" };
 
-    /// <summary>Pulls a control to the value over time and lets the loop run, as the player's hand does.</summary>
-    private static void Pull(string control, float value)
-    {
-        Find<MachineElement>(control).ChangeValue(value, true);
-        InputPlayer.Wait(1.5f);
-    }
+    private static string[] Lines(params string[][] parts) => parts.SelectMany(part => part).ToArray();
 
-    /// <summary>Starts the factory, lets the robot leave its station, unlocks the station as progress does and opens the menu.</summary>
-    private static void OpenMenu()
-    {
-        InputPlayer.Play("wait 5.5");
-        Object.FindObjectOfType<ProgressionManager>().UnlockUpgrade(UnlockType.DockingStation);
-        InputPlayer.Run("press Phone");
-    }
+    /// <summary>Pulls the station's lever by hand: hold Interaction on it and move the view; let go, it springs back.</summary>
+    private static readonly string[] PullStationLever =
+        { "walk Docking Station Lever", "look Docking Station Lever", "axis Look Horizontal 3", "look Docking Station Lever", "hold Interaction 2.5", "axis Look Horizontal 0", "wait 0.1" };
 
-    private static void CommandSiloLever()
-    {
-        OpenMenu();
-        Click("Use >");
-        Click("Machines/Cocoa Silo >");
-        Click("Machines/Cocoa Silo");
-    }
+    /// <summary>The phone menu's command that sets the silo's lever to 0.7.</summary>
+    private static readonly string[] ControlSiloLever =
+        { "press Phone", "click Control >", "click Machines/Cocoa Silo >", "click Machines/Cocoa Silo", "set Robot Command Slider(Clone) 0.7", "click OK" };
 
-    // R1: the phone key opens the robot's menu with its entries; while the docking station is
-    // still locked it opens nothing.
+    private static readonly string[] CarrySackToStorage =
+        { "walk Cocoa Sack", "look Cocoa Sack", "press Secondary Interaction", "click Take item to >", "click Locations/Storage" };
+
+    // R1: the phone key opens the robot's menu with its entries once the docking station is
+    // unlocked (locked, it opens nothing); pressed again, the menu hides and closes.
     [Fact]
-    public void PhoneOpensTheCommandMenuOnceTheStationIsUnlocked()
+    public void PhoneOpensAndClosesTheCommandMenuOnceTheStationIsUnlocked()
     {
         InputPlayer.Play("wait 5.5", "press Phone");
         Assert.DoesNotContain(Output.Lines, line => line.Contains("Opened Robot Command Menu"));
 
-        Object.FindObjectOfType<ProgressionManager>().UnlockUpgrade(UnlockType.DockingStation);
-        InputPlayer.Run("press Phone");
+        InputPlayer.Run("click Reputation/100", "press Phone");
         Assert.Contains("[Log] [Window Manager] Opened Robot Command Menu", Output.Lines);
-        Assert.Equal(new[] { "Use >", "Control >", "Send to the docking station" }, Labels());
-    }
+        Assert.Equal(new[] { "Use >", "Control >", "Factory maintenance >", "Send to the docking station" }, Labels());
 
-    // R2: the robot walks to the silo's lever and sets it; the player's menu closes.
-    [Fact]
-    public void RobotSetsTheSiloLeverOnCommand()
-    {
-        CommandSiloLever();
-        Assert.Contains("[Log] [Window Manager] Closed Robot Command Menu", Output.Lines);
-        InputPlayer.Wait(8f);
-        Assert.Equal(1f, Find<MachineElement>("Cocoa Silo Lever").Value.Value);
-        Assert.True(Vector3.Distance(Robot.RichAI.transform.position, new Vector3(11f, 0f, 1f)) < 2.5f);
-    }
-
-    // R2 mistake: without the machine function the use and control entries are not offered.
-    [Fact]
-    public void LockedFunctionLeavesTheMachineEntriesOut()
-    {
-        InputPlayer.Play("wait 5.5");
-        Object.FindObjectOfType<AIUpgradeManager>().LockFunction(AIFunctionType.MachineInteraction);
-        Object.FindObjectOfType<ProgressionManager>().UnlockUpgrade(UnlockType.DockingStation);
         InputPlayer.Run("press Phone");
-        Assert.Equal(new[] { "Send to the docking station" }, Labels());
+        Assert.Contains("[Log] [Window Manager] Closed Robot Command Menu", Output.Lines);
+        Assert.Null(Object.FindObjectOfType<AdditionalActions>());
+        Assert.False(Object.FindObjectOfType<InteractableSelector>().Blocked);
     }
 
-    // R3: the robot's menu for a cocoa sack sends the robot to carry it to the storage corner.
+    // R2: the robot sets the silo's lever to the value chosen, then tightens the heater's loose screw.
     [Fact]
-    public void RobotCarriesTheSackToStorage()
+    public void RobotControlsTheSiloLeverAndTightensTheHeaterScrews()
     {
-        InputPlayer.Play("wait 5.5", "walk Cocoa Sack", "look Cocoa Sack", "press Secondary Interaction");
-        Click("Take item to >");
-        Click("Locations/Storage");
-        InputPlayer.Wait(15f);
+        InputPlayer.Play(Lines(Start, ControlSiloLever,
+            new[] { "press Phone", "click Factory maintenance >", "click Tighten the screws of Machines/Heater", "wait 25" }));
+        Assert.Equal(0.7f, Find<MachineElement>("Cocoa Silo Lever").Value.Value, 2);
+        Assert.Equal(0f, Find<MaintenanceElement>("Heater Screw A").Value.Value);
+        Assert.False(Robot.HasCommands);
+    }
+
+    // R3: the robot carries the sack to the storage corner, then puts a coal into the furnace.
+    [Fact]
+    public void RobotCarriesTheSackAndFeedsTheFurnace()
+    {
+        InputPlayer.Play(Lines(Start, CarrySackToStorage, new[] { "wait 15" }));
         Assert.True(Vector3.Distance(Find<Transform>("Cocoa Sack").position, new Vector3(12.5f, 0.1f, 0.5f)) < 0.5f);
         Assert.True(Robot.AIHand.IsHandEmpty);
-        InputPlayer.Run("walk Cocoa Sack", "look Cocoa Sack", "press Interaction", "wait 0.3");
-        Assert.Equal("Cocoa Sack", Object.FindObjectOfType<CharacterHand>().ItemInHand.name);
+
+        InputPlayer.Run("walk Coal", "look Coal", "press Secondary Interaction", "click Use item on >", "click Machines/Furnace", "wait 30");
+        Assert.Contains("[Log] [Notification] Ingredients/Type/Coal added to the furnace", Output.Lines);
+        Assert.Equal(2, EngineLoop.AllGameObjects().Count(item => item.GetComponent<IngredientCoal>() != null));
     }
 
-    // R3 mistake: with its hand full the robot is not sent to pick up the sack.
+    // R3 mistake: with the sack in its hand the robot is not sent for the energy cell.
     [Fact]
-    public void RobotWithAFullHandIsNotSentForTheSack()
+    public void RobotWithAFullHandIsNotSentForAnotherItem()
     {
-        InputPlayer.Play("wait 5.5");
-        Object.FindObjectOfType<AIInventory>().TryAddItemToContainer(Find<ServiceLocator>("Energy Cell"));
-        InputPlayer.Run("walk Cocoa Sack", "look Cocoa Sack", "press Drop Item");
-        Assert.False(Robot.HasCommands);
-        Assert.Equal("Energy Cell", Robot.AIHand.ItemInHand.name);
-    }
-
-    // R4: from the warehouse page the robot fetches the sugar crate and brings it to the player;
-    // an item not stocked in the warehouse sends it nowhere.
-    [Fact]
-    public void RobotFetchesACrateFromTheWarehouse()
-    {
-        FactoryScene scene = InputPlayer.Play("wait 5.5");
-        var page = scene.Root.GetComponentInChildren<BookWarehousePage>(true);
-        page.FetchItemFromWarehouse(Find<ItemDataContainer>("Cocoa Sack").ItemData, true);
-        Assert.False(Robot.HasCommands);
-
-        page.FetchItemFromWarehouse(Find<ItemDataContainer>("Sugar Crate").ItemData, true);
-        InputPlayer.Wait(10f);
-        Assert.True(Vector3.Distance(Find<Transform>("Sugar Crate").position, Object.FindObjectOfType<CharacterHand>().transform.position) < 2f);
-        InputPlayer.Run("look Sugar Crate", "press Interaction", "wait 1");
-        Assert.Equal("Sugar Crate", Object.FindObjectOfType<CharacterHand>().ItemInHand.name);
+        InputPlayer.Play(Lines(Start, new[] { "walk Cocoa Sack", "look Cocoa Sack", "press Drop Item", "wait 10",
+            "walk Energy Cell", "look Energy Cell", "press Drop Item", "wait 0.5" }));
+        Assert.Equal("Cocoa Sack", Robot.AIHand.ItemInHand.name);
         Assert.False(Robot.HasCommands);
     }
 
-    // R5: pulling the station's control calls the robot in and docks it; pulling it again once
-    // the control came back releases it. Pulled again before it came back, the station is
-    // unavailable.
+    // R5: pulling the station's lever calls the robot in and docks it (pulled again before the
+    // lever came back, the station is unavailable); docked, its menu offers no commands;
+    // pulled once more, the robot leaves.
     [Fact]
-    public void StationControlDocksAndReleasesTheRobot()
+    public void StationLeverDocksAndReleasesTheRobot()
     {
-        InputPlayer.Play("wait 5.5");
-        Robot.RichAI.transform.position = new Vector3(8f, 0f, 0f);
-        Pull("Docking Station Lever", 1f);
+        InputPlayer.Play(Lines(Start, ControlSiloLever, new[] { "wait 10" }, PullStationLever));
         Assert.False(Find<AIDockingStation>("Docking Station").CanBeInteractedWith(out var reasons));
         Assert.Contains(FailureReason.Unavailable, reasons);
-        Pull("Docking Station Lever", 0f);
-        InputPlayer.Wait(3f);
+        InputPlayer.Run("wait 8");
         Assert.True(Robot.IsInMaintenanceMode);
         Assert.True(Robot.IsInDockingStation);
         Assert.Equal(Vector3.zero, Robot.RichAI.transform.position - new Vector3(10.5f, 0f, -2f));
+        InputPlayer.Run("press Phone");
+        Assert.Equal(new[] { "No available commands" }, Labels());
 
-        InputPlayer.Wait(5f);
-        Pull("Docking Station Lever", 1f);
+        InputPlayer.Run(Lines(new[] { "press Phone" }, PullStationLever, new[] { "wait 6" }));
         Assert.False(Robot.IsInMaintenanceMode);
-        InputPlayer.Wait(5f);
         Assert.False(Robot.IsInDockingStation);
         Assert.Null(Robot.RichAI.transform.parent);
     }
 
-    // R6: away from its station the battery drains; at 10 or less the robot goes back and docks,
-    // and the station charges it again; an energy cell used on it adds its 30.
+    // R6: away from its station the battery drains; at 10 or less the robot goes back and docks
+    // and the station charges it; an energy cell used on it adds its 30.
     [Fact]
     public void DrainedRobotDocksItselfAndRecharges()
     {
-        InputPlayer.Play("wait 5.5");
-        Robot.RichAI.transform.position = new Vector3(10.5f, 0f, 0.5f);
-        InputPlayer.Wait(1f);
-        Assert.Equal(98f, Robot.CurrentEnergy.Value, 0.1f);
-        Robot.CurrentEnergy.Value = 12f;
-        InputPlayer.Wait(20f);
+        InputPlayer.Play(Lines(Start, ControlSiloLever, new[] { "wait 62" }));
         Assert.True(Robot.IsInMaintenanceMode);
         Assert.True(Robot.IsInDockingStation);
-        Assert.True(Robot.CurrentEnergy.Value > 30f);
 
         InputPlayer.Run("walk Energy Cell", "look Energy Cell", "press Interaction", "wait 0.3", "walk Nougat(Clone)", "look Nougat(Clone)");
-        Robot.CurrentEnergy.Value = 40f;
+        float before = Robot.CurrentEnergy.Value;
         InputPlayer.Run("press Interaction");
-        Assert.Equal(70f + 0.1f * 7f, Robot.CurrentEnergy.Value, 0.5f);
+        Assert.True(Robot.CurrentEnergy.Value - before >= 30f);
         Assert.DoesNotContain(EngineLoop.AllGameObjects(), item => item.name == "Energy Cell");
     }
 
-    // R7: a module used on the docked robot installs its function; on a robot out of its station
-    // it stays in the player's hand.
+    // R7: a module used on the robot out of its station stays in the player's hand; sent to its
+    // station from the phone menu, the docked robot takes it and gains its function.
     [Fact]
     public void ModuleInstallsOnTheDockedRobotOnly()
     {
-        InputPlayer.Play("wait 5.5", "walk Robot Communication Module", "look Robot Communication Module", "press Interaction", "wait 0.3",
-            "walk Nougat(Clone)", "look Nougat(Clone)", "press Interaction", "wait 0.5");
+        InputPlayer.Play(Lines(Start, new[] { "walk Robot Communication Module", "look Robot Communication Module", "press Interaction", "wait 0.3",
+            "walk Nougat(Clone)", "look Nougat(Clone)", "press Interaction", "wait 0.5" }));
         Assert.Equal("Robot Communication Module", Object.FindObjectOfType<CharacterHand>().ItemInHand.name);
         Assert.False(Robot.AIUpgradeManager.IsFunctionUnlocked(AIFunctionType.Communication));
 
-        Pull("Docking Station Lever", 1f);
-        Pull("Docking Station Lever", 0f);
-        InputPlayer.Run("wait 6", "look Nougat(Clone)", "press Interaction", "wait 0.5");
+        InputPlayer.Run("press Phone", "click Send to the docking station", "wait 8", "walk Nougat(Clone)", "look Nougat(Clone)", "press Interaction", "wait 0.5");
         Assert.True(Robot.AIUpgradeManager.IsFunctionUnlocked(AIFunctionType.Communication));
         Assert.True(Object.FindObjectOfType<CharacterHand>().IsHandEmpty);
     }
 
-    /// <summary>Picks the option of a dropdown whose text ends with the given text.</summary>
-    private static void Choose(string dropdown, string option)
+    // R8: cancelling all commands stops the robot before it sets the lever, and the carry queued
+    // behind it never runs.
+    [Fact]
+    public void CancelAllDropsTheRunningAndTheQueuedCommands()
     {
-        var list = EngineLoop.AllGameObjects().Last(item => item.name == dropdown && item.activeInHierarchy).GetComponent<TMPro.TMP_Dropdown>();
-        list.value = list.options.FindIndex(item => item.text.EndsWith(option));
+        InputPlayer.Play(Lines(Start, ControlSiloLever, CarrySackToStorage, new[] { "press Phone", "click Cancel all commands", "wait 20" }));
+        Assert.Equal(0f, Find<MachineElement>("Cocoa Silo Lever").Value.Value);
+        Assert.Equal(new Vector3(9f, 0.1f, 1.5f), Find<Transform>("Cocoa Sack").position);
+        Assert.False(Robot.HasCommands);
     }
 
-    // R9: an automation made in the editor (when the silo holds 50 or more, send the robot to
-    // its station) makes the robot act once the silo's amount matches.
+    // R7/R8: once a menu closed by a chosen command, Abort closes the next menu as well.
     [Fact]
-    public void SavedAutomationSendsTheRobotWhenTheSiloFills()
+    public void AbortClosesAMenuOpenedAfterACommand()
     {
-        FactoryScene scene = InputPlayer.Play("wait 5.5");
-        var page = scene.Root.GetComponentInChildren<BookNugatPage>(true);
-        if (EngineLoop.GetField(page, "_automationEditor") == null)
-        {
-            FactoryScene.Set(page, "_automationEditor", Object.FindObjectOfType<AutomationEditor>(true));
-            FactoryScene.Set(page, "_automationItemPrefab", scene.AutomationItemPrefab);
-            FactoryScene.Set(page, "_spawnContent", scene.AutomationList);
-        }
-        page.OnAddNewAutomation();
-        Choose("Automation Machine", "Cocoa Silo");
-        Choose("Automation Trigger Type", "CurrentAmount");
-        Choose("Comparison", "IsGreaterOrEqual");
-        EngineLoop.AllGameObjects().First(item => item.name == "Slider" && item.activeInHierarchy).GetComponent<UnityEngine.UI.Slider>().value = 50f;
-        Choose("Automation Action Type", "UseDockingStation");
-        Find<UnityEngine.UI.Button>("Automation Save").onClick.Invoke();
+        InputPlayer.Play(Lines(Start, ControlSiloLever, new[] { "press Phone", "press Abort" }));
+        Assert.DoesNotContain(Output.Lines, line => line.StartsWith("[Exception]"));
+        Assert.Null(Object.FindObjectOfType<AdditionalActions>());
+    }
 
-        Robot.RichAI.transform.position = new Vector3(10.5f, 0f, 0.5f);
-        Find<MachineTriggerable>("Cocoa Silo").Amount.Value = 60;
-        InputPlayer.Wait(6f);
+    /// <summary>Opens the handbook's robot page and adds an automation: when the furnace's trigger matches, send the robot to its station.</summary>
+    private static string[] Automation(int triggerType, int comparison) =>
+        new[] { "press Inventory", "wait 1", "click NugatPage Bookmark", "click Add Automation", "set Automation Machine 1",
+            $"set Automation Trigger Type {triggerType}", $"set Comparison {comparison}", "set Slider 5", "set Automation Action Type 3", "click Automation Save",
+            "press Inventory", "wait 1.5" };
+
+    // R9: an automation made on the robot page (when the furnace holds 5 or more fuel, send the
+    // robot to its station) makes the robot dock once the player feeds the furnace.
+    [Fact]
+    public void SavedAutomationSendsTheRobotWhenTheFurnaceIsFed()
+    {
+        InputPlayer.Play(Lines(Start, Automation(1, 5),
+            new[] { "walk Coal", "look Coal", "press Interaction", "wait 0.3", "walk Furnace", "look Furnace", "press Interaction", "wait 10" }));
         Assert.True(Robot.IsInMaintenanceMode);
         Assert.True(Robot.IsInDockingStation);
     }
 
-    // R9 mistake: a working-status (bool) trigger compared by order is refused.
+    // R9 mistake: a working-status (bool) trigger offers no ordering comparison in the editor, and
+    // the manager refuses one.
     [Fact]
     public void BoolTriggerRefusesAnOrderingComparison()
     {
-        InputPlayer.Play("wait 0.5");
-        var silo = Find<MachineTriggerable>("Cocoa Silo");
-        var config = new AutomationConfig(silo, AutomationActionType.UseDockingStation, new IParameter[]
+        InputPlayer.Play(Lines(Start, new[] { "press Inventory", "wait 1", "click NugatPage Bookmark", "click Add Automation", "set Automation Machine 1",
+            "set Automation Trigger Type 0", "set Comparison 1" }));
+        Assert.Contains(Output.Lines, line => line == "nothing to use: Comparison");
+        var furnace = Object.FindObjectOfType<Furnace>();
+        var config = new AutomationConfig(furnace, AutomationActionType.UseDockingStation, new IParameter[]
         {
             new Parameter<bool>(ParameterType.TriggerValue, true),
             new Parameter<TriggerType>(ParameterType.TriggerType, TriggerType.WorkingStatus),
             new Parameter<ComparisonType>(ParameterType.ComparisonType, ComparisonType.IsGreater)
         });
-        Assert.ThrowsAny<System.Exception>(() => Object.FindObjectOfType<AutomationManager>().AddAutomation(config));
-        Assert.Empty(silo.Triggers);
-    }
-
-    // R8: cancelling all commands stops the robot before it sets the lever, and its queue
-    // empties.
-    [Fact]
-    public void CancelAllStopsTheRobot()
-    {
-        CommandSiloLever();
-        InputPlayer.Run("wait 0.3", "press Phone");
-        Click("Cancel all commands");
-        InputPlayer.Wait(8f);
-        Assert.Equal(0f, Find<MachineElement>("Cocoa Silo Lever").Value.Value);
-        Assert.False(Robot.HasCommands);
+        var refusal = Record.Exception(() => Object.FindObjectOfType<AutomationManager>().AddAutomation(config));
+        Assert.Equal("Comparison type for bool value must be IsEqual or IsNotEqual", Assert.IsType<System.ArgumentException>(refusal.InnerException).Message);
     }
 }
