@@ -54,7 +54,13 @@ public partial class FactoryScene
         Set(furnace, "_airFlowController", airVent);
         Set(furnace, "_ashPit", BuildFurnaceAshPit(ashData));
         Set(furnace, "_barometerController", barometer);
+        AudioPlayer furnaceAudioPlayer = furnaceObject.AddComponent<AudioPlayer>();
+        AudioSource furnaceAudioSource = furnaceObject.AddComponent<AudioSource>();
+        Set(furnace, "_audioPlayerAddingFuel", furnaceAudioPlayer);
+        Set(furnace, "_audioSourceAddingFuel", furnaceAudioSource);
         Set(furnace, "_audioStorageAddingFuel", SceneItems.Sound(furnaceObject, "FurnaceAddingFuel"));
+        Set(furnace, "_audioPlayerAddingFuelNoFire", furnaceAudioPlayer);
+        Set(furnace, "_audioSourceAddingFuelNoFire", furnaceAudioSource);
         Set(furnace, "_audioStorageAddingFuelNoFire", SceneItems.Sound(furnaceObject, "FurnaceAddingFuelNoFire"));
 
         // Adding fuel lights the furnace; with the door closed the fuel refuses to go in.
@@ -114,13 +120,14 @@ public partial class FactoryScene
 
     private void BuildPouringArea()
     {
-        ItemData jugData = FuelAndPouringItem("Jug");
+        ItemData jugData = JugData;
         ItemData syringeData = FuelAndPouringItem("Syringe");
 
         // The jug pours its cocoa through its own pouring lever while the player holds Interaction.
         GameObject jug = FuelAndPouringPickable("Jug", new Vector3(-3.5f, 0.9f, -2.2f), jugData).gameObject;
         jug.AddComponent<ShowObjectInfo>();
         IngredientContainer jugContainer = PouringContainer(jug, 500, PouringIngredient(IngredientType.Cocoa, IngredientUseType.BasicIngredient, 200, PhysicalForm.Solid));
+        Set(jug.AddComponent<IngredientContainerSaveService>(), "_guid", "Jug Container");
         PouringController pouring = jug.AddComponent<PouringController>();
         PouringLever(jug, pouring);
         Set(pouring, "_workingRangeAngle", 1);
@@ -153,6 +160,7 @@ public partial class FactoryScene
         bowl.transform.position = position;
         bowl.AddComponent<ShowObjectInfo>();
         IngredientContainer container = PouringContainer(bowl, 300, ingredients);
+        Set(bowl.AddComponent<IngredientContainerSaveService>(), "_guid", name + " Container");
         container.CanStoreMultipleIngredients = ingredients.Length > 1;
         container.IsPourableBySyringe = true;
         var pour = bowl.AddComponent<UsePouringControllerAction>();
@@ -182,6 +190,17 @@ public partial class FactoryScene
         Set(refill, "_tooltip", FuelAndPouringTooltip("Refill", 1));
         Set(refill, "_title", (I2.Loc.LocalizedString)"Refill the dispenser?");
         SceneItems.Item(dispenserObject, FuelAndPouringItem("Dispenser"), FuelOffers((SceneItems.Data<EmptyHand>("EmptyHand"), refill)), new Vector3(0.4f, 0.6f, 0.4f));
+
+        // The nameplate on its front shows the ingredient inside, or "Empty".
+        DispenserNamePlate namePlate = Add("DispenserNamePlate", dispenserObject).AddComponent<DispenserNamePlate>();
+        GameObject namePlateText = Add("DispenserNamePlateText", namePlate.gameObject);
+        namePlateText.AddComponent<I2.Loc.Localize>();
+        Set(namePlate, "_namePlateText", namePlateText.AddComponent<TextMeshProUGUI>());
+        GameObject namePlateIcon = Add("DispenserNamePlateIcon", namePlate.gameObject);
+        namePlateIcon.AddComponent<UnityEngine.UI.Image>();
+        Set(namePlate, "_icon", namePlateIcon.AddComponent<UIImageMipmap>());
+        Set(namePlate, "_database", _ingredientsDatabase);
+        Set(dispenser, "_dispenserNamePlate", namePlate);
 
         // The dispenser's tap pours into a mug set on the spot under it while the player holds it open.
         GameObject tap = Add("DispenserTap", dispenserObject);
@@ -247,6 +266,10 @@ public partial class FactoryScene
 
     private static ItemData FuelAndPouringItem(string id) => SceneItems.Data(id);
 
+    private ItemData _jugData;
+    /// <summary>The jug's item asset, which the pouring targets of every area offer their pour for.</summary>
+    private ItemData JugData => _jugData ??= FuelAndPouringItem("Jug");
+
     private static ActionTooltip FuelAndPouringTooltip(string name, int priority)
     {
         var tooltip = ScriptableObject.CreateInstance<ActionTooltip>();
@@ -266,6 +289,7 @@ public partial class FactoryScene
         Set(controller, "_vertical", true);
         Set(controller, "_canBeInvertFromSettings", false);
         Set(controller, "_controllerSensitivity", 1f);
+        Set(controller, "_backToPosition", true);
     }
 
     private static IngredientContainer PouringContainer(GameObject owner, int capacity, params IngredientParameters[] ingredients) =>
@@ -294,6 +318,7 @@ public partial class FactoryScene
         var ingredient = (IngredientParameters)RuntimeHelpers.GetUninitializedObject(typeof(IngredientParameters));
         ingredient.Type = type;
         ingredient.UseType = useType;
+        ingredient.Quality = IngredientQuality.Basic;
         ingredient.PhysicalForm = form;
         ingredient.Consistency = Consistency.Whole;
         ingredient.Amount = new ReferenceValue<int>(amount);

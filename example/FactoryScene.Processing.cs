@@ -17,14 +17,18 @@ public partial class FactoryScene
 
     private EmptyHand _processingEmptyHand;
     private ItemData _processingAnyItem;
+    private IngredientsDatabase _ingredientsDatabase;
 
     partial void BuildProcessing()
     {
         _processingEmptyHand = SceneItems.Data<EmptyHand>("EmptyHand");
         _processingAnyItem = SceneItems.Data("All");
         BuildIngredientsAndRecipes();
-        BuildMortar();
-        BuildBowl();
+        BuildMortar("Mortar", "Pestle", new Vector3(4f, 0.9f, 2.5f), Ingredients["Cocoa Beans"]);
+        BuildBowl("Bowl", "Spatula", new Vector3(5f, 0.9f, 3f), Ingredients["Cocoa Mass"], Ingredients["Sugar"]);
+        // Spare vessels on the shelf in front, empty.
+        BuildMortar("Spare Mortar", "Spare Pestle", new Vector3(4f, 0.9f, 0.8f));
+        BuildBowl("Spare Bowl", "Spare Spatula", new Vector3(5f, 0.9f, 0.8f));
         BuildHeater();
         BuildMelanger();
         BuildTemperingMachine();
@@ -54,9 +58,16 @@ public partial class FactoryScene
         Ingredient burnt = IngredientPrefab<Ingredient>("Burnt Ingredient", IngredientType.BurntIngredient, Consistency.Fine, PhysicalForm.Solid, 0, IngredientUseType.Waste);
         burnt.IngredientParameters.Quality = IngredientQuality.Defective;
 
+        // The recipe book's temperature row: a constant range in degrees.
+        var temperature = Prefab("Temperature").AddComponent<Ingredient>();
+        Set(temperature, "IngredientParameters", Parameters(IngredientType.Temperature, IngredientUseType.BasicIngredient, Consistency.Whole, PhysicalForm.Liquid, 0, 0, 0));
+        var temperatureInfo = temperature.gameObject.AddComponent<IngredientRecipeAdditionalInfo>();
+        Set(temperatureInfo, "_isConstant", true);
+        Set(temperatureInfo, "_unitType", UnitType.Temperature);
+
         var database = ScriptableObject.CreateInstance<IngredientsDatabase>();
         database.name = "Ingredients Database";
-        Set(database, "_ingredients", new List<Ingredient> { cocoaBeans, cocoaMass, sugar, milk, caramel, chocolate, milkChocolate, unusable, burnt });
+        Set(database, "_ingredients", new List<Ingredient> { cocoaBeans, cocoaMass, sugar, milk, caramel, chocolate, milkChocolate, unusable, burnt, temperature });
 
         // The recipes; hierarchy order is their match priority.
         GameObject recipes = Add("Recipes");
@@ -71,18 +82,19 @@ public partial class FactoryScene
         // Caramel forms between 35 and 90 °C.
         caramel.IngredientParameters.Temperature = new ReferenceValue<float>(20f, false, 35f, 90f);
         Set(recipeManager, "_ingredientsDatabase", database);
+        _ingredientsDatabase = database;
         Set(recipeManager, "_defaultRecipe", fallback);
         Set(recipeManager, "_recipesParent", containers);
     }
 
-    /// <summary>M1: a mortar of cocoa beans with its pestle, on the left of the area.</summary>
-    private void BuildMortar()
+    /// <summary>M1: a mortar (of cocoa beans, on the left of the area) with its pestle.</summary>
+    private void BuildMortar(string name, string pestleName, Vector3 position, params Ingredient[] startWith)
     {
-        Mortar mortar = ContainerItem<Mortar>("Mortar", new Vector3(4f, 0.9f, 2.5f), new Vector3(0.4f, 0.2f, 0.4f), 1000, Ingredients["Cocoa Beans"]);
+        Mortar mortar = ContainerItem<Mortar>(name, position, new Vector3(0.4f, 0.2f, 0.4f), 1000, startWith);
         mortar.RotationRange = new Vector2(30f, 30f);
         Set(mortar, "_particleController", mortar.gameObject.AddComponent<ParticleController>());
 
-        PestleController pestle = ElementItem<PestleController>("Pestle", mortar.gameObject, new Vector3(0f, 0.35f, 0f), 1f);
+        PestleController pestle = ElementItem<PestleController>(pestleName, mortar.gameObject, new Vector3(0f, 0.35f, 0f), 1f);
         GameObject tip = Add("Pestle Tip", pestle.gameObject);
         tip.transform.localPosition = new Vector3(0f, -0.2f, 0f);
         Set(pestle, "_mortar", mortar);
@@ -95,14 +107,14 @@ public partial class FactoryScene
         pestle.OnChangeValue.AddListener(mortar.UpdateProgress);
     }
 
-    /// <summary>M2: a bowl of cocoa mass and sugar with its spatula.</summary>
-    private void BuildBowl()
+    /// <summary>M2: a bowl (of cocoa mass and sugar) with its spatula.</summary>
+    private void BuildBowl(string name, string spatulaName, Vector3 position, params Ingredient[] startWith)
     {
-        Bowl bowl = ContainerItem<Bowl>("Bowl", new Vector3(5f, 0.9f, 3f), new Vector3(0.4f, 0.2f, 0.4f), 1000, Ingredients["Cocoa Mass"], Ingredients["Sugar"]);
+        Bowl bowl = ContainerItem<Bowl>(name, position, new Vector3(0.4f, 0.2f, 0.4f), 1000, startWith);
         bowl.RotationRange = new Vector2(30f, 30f);
         Set(bowl, "_checkForAvailableTransformation", true);
 
-        SpatulaController spatula = ElementItem<SpatulaController>("Spatula", bowl.gameObject, new Vector3(0f, 0.3f, 0f), 1f);
+        SpatulaController spatula = ElementItem<SpatulaController>(spatulaName, bowl.gameObject, new Vector3(0f, 0.3f, 0f), 1f);
         Set(spatula, "_transformableObject", bowl.gameObject);
         Set(spatula, "_tiltAngle", 45f);
         Set(spatula, "_progressControllerValue", 1f);
@@ -228,6 +240,7 @@ public partial class FactoryScene
         SceneItems.Item(root, SceneItems.Data("Melanger"), SceneItems.Info(), new Vector3(0.8f, 0.8f, 0.8f));
         root.GetComponent<BoxCollider>().center = new Vector3(0f, 0.4f, 0f);
         Melanger melanger = root.AddComponent<Melanger>();
+        Set(root.AddComponent<MelangerSaveService>(), "_guid", "Melanger Machine");
         MachineWorkSettings(melanger, 5);
         Set(melanger, "_steamController", root.AddComponent<VisualsController>());
         Set(melanger, "_animatorIdleWork", root.AddComponent<Animator>());
@@ -256,7 +269,8 @@ public partial class FactoryScene
 
     /// <summary>
     /// M6: the tempering machine with its bowl of bitter chocolate, its lever, its temperature
-    /// barometer and its crystal funnel (a locked upgrade), at the back right of the area.
+    /// barometer, and its crystal funnel, power-level lever and temperature valve (locked
+    /// upgrades), at the back right of the area.
     /// </summary>
     private void BuildTemperingMachine()
     {
@@ -280,8 +294,36 @@ public partial class FactoryScene
         Set(barometer, "_maxValue", 100f);
         Set(machine, "_temperatureBarometer", barometer);
 
+        // Each power level works the batch for its own time.
+        Set(machine, "_powerLevelModifiers", new EnumValueList<PowerLevelStatus, float>(0f)
+        {
+            { PowerLevelStatus.Suboptimal, 1.5f }, { PowerLevelStatus.Optimal, 1f }, { PowerLevelStatus.Overload, 0.8f }, { PowerLevelStatus.Critical, 0.6f },
+        });
+        Set(machine, "_temperatureRange", new Vector2(20f, 60f));
+
         TemperingBowl bowl = ContainerItem<TemperingBowl>("Tempering Bowl", new Vector3(5.8f, 0.95f, 4.4f), new Vector3(0.4f, 0.2f, 0.4f), 2000, Ingredients["Chocolate"]);
         Set(machine, "_temperingMachineBowl", bowl);
+        // A held jug pours into the bowl; the bowl takes chocolate only.
+        UsePouringControllerAction pourIn = bowl.gameObject.AddComponent<UsePouringControllerAction>();
+        bowl.GetComponent<ItemDataContainer>().InteractionInfo.Interactions[JugData] =
+            new List<Interaction> { SceneItems.Interaction(pourIn, InteractionType.PrimaryInteraction) };
+
+        // The power-level lever (four steps) and the temperature valve are upgrades, locked at start;
+        // once installed they start at zero (suboptimal power, 20 °C) until the player sets them.
+        LeverController power = ElementItem<LeverController>("Tempering Machine Power Lever", root, new Vector3(-0.25f, 0.6f, -0.5f), 1f);
+        Set(power, "_workingRangeAngle", 20);
+        Set(power, "_hasSteps", true);
+        Set(power, "_stepsCount", 4);
+        Set(machine, "_powerController", power);
+        Unlockable powerUpgrade = power.gameObject.AddComponent<Unlockable>();
+        Set(powerUpgrade, "_unlockType", UnlockType.TemperingMachinePowerLevel);
+        Set(machine, "_powerLevelUnlockable", powerUpgrade);
+        ValveController temperature = ElementItem<ValveController>("Tempering Machine Temperature Valve", root, new Vector3(0f, 0.6f, -0.5f), 1f);
+        Set(temperature, "_workingRangeAngle", 36);
+        Set(machine, "_temperatureController", temperature);
+        Unlockable temperatureUpgrade = temperature.gameObject.AddComponent<Unlockable>();
+        Set(temperatureUpgrade, "_unlockType", UnlockType.TemperingMachineTemperature);
+        Set(machine, "_temperatureUnlockable", temperatureUpgrade);
 
         LeverController lever = ElementItem<LeverController>("Tempering Machine Lever", root, new Vector3(0.25f, 0.6f, -0.5f), 1f);
         Set(lever, "_workingRangeAngle", 20);
@@ -338,7 +380,7 @@ public partial class FactoryScene
         container.NormalizingInterval = 1f;
         container.ChangeAmount = 1f;
         container.Rigidbody = root.AddComponent<Rigidbody>();
-        root.AddComponent<IngredientContainerSaveService>();
+        Set(root.AddComponent<IngredientContainerSaveService>(), "_guid", name + " Container");
         root.AddComponent<ShowObjectInfo>();
         return container;
     }
@@ -357,7 +399,7 @@ public partial class FactoryScene
         Set(element, "_controllerTransform", go.transform);
         Set(element, "_controllerSensitivity", sensitivity);
         Set(element, "_controllerSensitivityForGamepad", 1f);
-        go.AddComponent<MachineElementControllerSaveService>();
+        Set(go.AddComponent<MachineElementControllerSaveService>(), "_guid", name + " Controller");
         return element;
     }
 
