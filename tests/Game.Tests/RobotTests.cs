@@ -80,6 +80,22 @@ public class RobotTests
         Assert.False(Robot.HasCommands);
     }
 
+    // R4: from the handbook's warehouse page the robot fetches the sugar crate to the player; with
+    // the crate in the player's hand the warehouse holds none, so a second fetch sends it nowhere.
+    [Fact]
+    public void RobotFetchesTheCrateFromTheWarehouse()
+    {
+        string[] fetch = { "press Inventory", "wait 1", "click WarehousePage Bookmark", "click Warehouse Item(Clone)/_fetchToPlayerButton" };
+        InputPlayer.Play(Lines(Start, fetch, new[] { "press Inventory", "wait 15" }));
+        Assert.True(Vector3.Distance(Find<Transform>("Sugar Crate").position, Object.FindObjectOfType<CharacterHand>().transform.position) < 2f);
+        InputPlayer.Run("look Sugar Crate", "press Interaction", "wait 1");
+        Assert.Equal("Sugar Crate", Object.FindObjectOfType<CharacterHand>().ItemInHand.name);
+
+        InputPlayer.Run(fetch);
+        Assert.False(Robot.HasCommands);
+        Assert.Equal("Sugar Crate", Object.FindObjectOfType<CharacterHand>().ItemInHand.name);
+    }
+
     // R5: pulling the station's lever calls the robot in and docks it (pulled again before the
     // lever came back, the station is unavailable); docked, its menu offers no commands;
     // pulled once more, the robot leaves.
