@@ -195,7 +195,7 @@ public partial class FactoryScene
         tighten.OnUseActions = new UnityEngine.Events.UnityEvent();
         screws.AddComponent<ItemDataContainer>().ItemData = SceneItems.Data("Heater Screws");
         Set(screws.GetComponent<ItemDataContainer>(), "_interactionInfo", SceneItems.Info((SceneItems.Data("Wrench"), SceneItems.Interaction(tighten, InteractionType.PrimaryInteraction))));
-        foreach (var (name, x, value) in new[] { ("Heater Screw A", -0.3f, 0.5f), ("Heater Screw B", 0.3f, 0f) })
+        foreach (var (name, x, value) in new[] { ("Heater Screw Left", -0.3f, 0.5f), ("Heater Screw Right", 0.3f, 0f) })
         {
             GameObject screw = Add(name, screws);
             screw.transform.localPosition = new Vector3(x, 0.6f, -0.45f);

@@ -53,7 +53,7 @@ public class RobotTests
         InputPlayer.Play(Lines(Start, ControlSiloLever,
             new[] { "press Phone", "click Factory maintenance >", "click Tighten the screws of Machines/Heater", "wait 25" }));
         Assert.Equal(0.7f, Find<MachineElement>("Cocoa Silo Lever").Value.Value, 2);
-        Assert.Equal(0f, Find<MaintenanceElement>("Heater Screw A").Value.Value);
+        Assert.Equal(0f, Find<MaintenanceElement>("Heater Screw Left").Value.Value);
         Assert.False(Robot.HasCommands);
     }
 
