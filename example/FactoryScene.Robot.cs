@@ -288,6 +288,7 @@ public partial class FactoryScene
         Set(control, "_controllerSensitivity", 1f);
         Set(control, "_workingRangeAngle", 45);
         var use = lever.AddComponent<UseMachineElementAction>();
+        Set(lever.AddComponent<ShowControllerInfo>(), "_controller", control);
         Set(machineObject.GetComponent<ItemDataContainer>(), "_interactionInfo",
             SceneItems.Info((SceneItems.Data<EmptyHand>("EmptyHand"), SceneItems.Interaction(use, InteractionType.PrimaryInteraction))));
         machine.MainController = control;
