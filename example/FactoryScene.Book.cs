@@ -499,6 +499,14 @@ public partial class FactoryScene
             BuildProgressTreePage(treePage);
         if (EngineLoop.GetField(book, "_recipePage") is BookRecipesPage recipePage)
             BuildRecipePage(recipePage);
+        // The robot's (Nugat) page adds automations into the robot's automation editor.
+        if (EngineLoop.GetField(book, "_nugatPage") is BookNugatPage nugatPage && Root.GetComponentInChildren<AutomationEditor>(true) is { } automationEditor)
+        {
+            Set(nugatPage, "_automationEditor", automationEditor);
+            Set(nugatPage, "_automationItemPrefab", AutomationItemPrefab);
+            Set(nugatPage, "_spawnContent", AutomationList);
+            BookButton(nugatPage.gameObject, "Add Automation", nugatPage, nameof(BookNugatPage.OnAddNewAutomation));
+        }
         if (EngineLoop.GetField(book, "_statsPage") is BookStatsPage statsPage)
         {
             Set(statsPage, "_madeChocolateBars", BookStat<PressForm>("_madeChocolateBars", "Made Chocolate Bars"));

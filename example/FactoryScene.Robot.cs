@@ -61,6 +61,23 @@ public partial class FactoryScene
         BuildAutomationEditor();
         BuildStorage(menu);
 
+        // The coal's prefab offers the robot's menu (secondary interaction), and the furnace's
+        // prefab lets the robot use items on it: "Use it on a machine".
+        foreach (IngredientCoal coal in Root.GetComponentsInChildren<IngredientCoal>(true))
+        {
+            var coalMenu = coal.gameObject.AddComponent<AIShowMoreActions>();
+            coalMenu.IsUsableByAI = true;
+            Set(coalMenu, "_actionsWindowPrefab", menu);
+            Set(coalMenu, "_actions", new List<AIBaseAction>());
+            InteractionInfo info = (InteractionInfo)EngineLoop.GetField(coal.GetComponent<ItemDataContainer>(), "_interactionInfo");
+            info.Interactions.First(entry => entry.Key is EmptyHand).Value.Add(SceneItems.Interaction(coalMenu, InteractionType.SecondaryInteraction));
+        }
+        foreach (Furnace furnace in Root.GetComponentsInChildren<Furnace>(true))
+        {
+            furnace.IsUsableByAI = true;
+            RobotUnlockable(furnace.gameObject);
+        }
+
         // The robot's menu lists every machine by its item data, as each machine prefab holds one.
         foreach (Machine machine in Root.GetComponentsInChildren<Machine>(true))
             if (machine.GetComponentInParent<ServiceLocator>(true) is { } locator && locator.GetComponentsInChildren<ItemDataContainer>(true).Length == 0)
@@ -85,7 +102,7 @@ public partial class FactoryScene
         var location = storage.AddComponent<LocationSettings>();
         Set(location, "LocationInfo", info);
         Set(location, "_itemDropPointsManager", points);
-        location.IsUnlocked = true;
+        RobotUnlockable(storage);
 
         GameObject sack = Add("Cocoa Sack");
         sack.transform.position = new Vector3(9f, 0.1f, 1.5f);
@@ -186,7 +203,10 @@ public partial class FactoryScene
         item.AddComponent<DropAction>();
         Interaction interaction = SceneItems.Interaction(pickup, InteractionType.PrimaryInteraction);
         ItemDatabase.Entries[data.Guid] = data;
-        ServiceLocator locator = SceneItems.Item(item, data, SceneItems.Info((SceneItems.Data<EmptyHand>("EmptyHand"), interaction), (SceneItems.Data("All"), interaction)), Vector3.one * 0.2f);
+        // The additive interaction sends the robot to pick it up, as the sack's does.
+        Interaction robotPickUp = SceneItems.Interaction(item.AddComponent<AIPickUpItemAction>(), InteractionType.AdditiveInteraction);
+        ServiceLocator locator = SceneItems.Item(item, data, SceneItems.Info((SceneItems.Data<EmptyHand>("EmptyHand"), interaction),
+            (SceneItems.Data<EmptyHand>("EmptyHand"), robotPickUp), (SceneItems.Data("All"), interaction)), Vector3.one * 0.2f);
         item.AddComponent<Rigidbody>();
         return locator;
     }
@@ -209,7 +229,17 @@ public partial class FactoryScene
         var menu = window.AddComponent<AdditionalActions>();
         Set(menu, "_objectPoolUtility", pool);
         Set(menu, "_contentParent", content.transform);
-        Set(menu, "_animator", window.AddComponent<Animator>());
+        // Its animations tell the window when they end, as the clips' animation events do: the
+        // opening one builds the buttons, the hiding one closes the window.
+        var animator = window.AddComponent<Animator>();
+        AnimationClip Clip(string name, string animationEvent)
+        {
+            var clip = new AnimationClip { name = name, length = 0.05f };
+            clip.events = new[] { new AnimationEvent { functionName = animationEvent, time = 0.05f } };
+            return clip;
+        }
+        Set(animator, "_controller", new RuntimeAnimatorController { animationClips = new[] { Clip("Show", "WindowOpened"), Clip("Hide", "OnDeleteWindow") } });
+        Set(menu, "_animator", animator);
         Set(menu, "_sliderPrefab", Prefab("Robot Command Slider").AddComponent<Slider>());
         Set(menu, "_textPrefab", Prefab("Robot Command Text").AddComponent<TextMeshProUGUI>());
         return menu;
@@ -222,18 +252,47 @@ public partial class FactoryScene
         silo.transform.position = new Vector3(11f, 0f, 1f);
         silo.AddComponent<ServiceLocator>();
         silo.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
+        silo.AddComponent<ItemDetectable>();
         silo.AddComponent<ItemDataContainer>().ItemData = SceneItems.Data("Cocoa Silo");
         var machine = silo.AddComponent<MachineTriggerable>();
-        machine.IsUnlocked = true;
-        GameObject lever = Add("Cocoa Silo Lever", silo);
-        lever.transform.localPosition = new Vector3(-0.7f, 1f, 0f);
+        RobotUnlockable(silo);
+        LeverController control = RobotHandLever("Cocoa Silo Lever", silo, machine, new Vector3(-0.7f, 1f, 0f));
+        control.IsUsableByAI = true;
+        control.IsControllableByAI = true;
+    }
+
+    /// <summary>An Unlockable of no upgrade type: the place or machine opens to the robot with the first reputation star, silently.</summary>
+    private static void RobotUnlockable(GameObject owner)
+    {
+        var unlockable = owner.AddComponent<Unlockable>();
+        Set(unlockable, "_unlockType", UnlockType.None);
+        Set(unlockable, "_showRewardNotification", false);
+    }
+
+    /// <summary>
+    /// A lever the player pulls by hand (hold Interaction and move the view), built as
+    /// FormingHandControl's levers are. It stays inside its machine's locator, so the machine's
+    /// interaction data (the use action for an empty hand) is what the player and the robot use
+    /// on it.
+    /// </summary>
+    private LeverController RobotHandLever(string name, GameObject machineObject, Machine machine, Vector3 local)
+    {
+        GameObject lever = Add(name, machineObject);
+        lever.transform.localPosition = local;
         lever.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.4f, 0.2f);
+        lever.AddComponent<ItemDetectable>();
         var control = lever.AddComponent<LeverController>();
         control.Value = new NobleConnection.ClampedValues.ClampedValue(0f, 1f);
         Set(control, "_machine", machine);
-        control.IsUsableByAI = true;
-        control.IsControllableByAI = true;
+        Set(control, "_controllerTransform", Add("Handle", lever).transform);
+        Set(control, "_controllerSensitivity", 1f);
+        Set(control, "_workingRangeAngle", 45);
+        var use = lever.AddComponent<UseMachineElementAction>();
+        Set(lever.AddComponent<ShowControllerInfo>(), "_controller", control);
+        Set(machineObject.GetComponent<ItemDataContainer>(), "_interactionInfo",
+            SceneItems.Info((SceneItems.Data<EmptyHand>("EmptyHand"), SceneItems.Interaction(use, InteractionType.PrimaryInteraction))));
         machine.MainController = control;
+        return control;
     }
 
     private static RichAI BuildRobotPrefab(NPCInfo npc, ItemData energyCell, ItemData module)
@@ -247,6 +306,7 @@ public partial class FactoryScene
             (energyCell, SceneItems.Interaction(robot.AddComponent<UseConsumableOnRobotAction>(), InteractionType.PrimaryInteraction)),
             (module, SceneItems.Interaction(robot.AddComponent<UseUpgradeModuleAction>(), InteractionType.PrimaryInteraction))));
         robot.AddComponent<ItemDetectable>();
+        robot.AddComponent<ShowObjectInfo>();
         var agent = robot.AddComponent<RichAI>();
         robot.AddComponent<Seeker>();
         robot.AddComponent<Pathfinding.RVO.RVOSquareObstacle>();
@@ -292,9 +352,11 @@ public partial class FactoryScene
         var wall = station.AddComponent<BoxCollider>();
         wall.size = new Vector3(1.2f, 2f, 0.3f);
         wall.center = new Vector3(0f, 1f, -0.6f);
+        station.AddComponent<ItemDetectable>();
+        // Looking at the station shows its rows (battery, maintenance mode).
+        station.AddComponent<ShowObjectInfo>();
         station.AddComponent<ItemDataContainer>().ItemData = SceneItems.Data("Docking Station");
         var dock = station.AddComponent<AIDockingStation>();
-        dock.IsUnlocked = true;
         Set(dock, "_animator", station.AddComponent<Animator>());
         Transform Point(string name, Vector3 local)
         {
@@ -306,13 +368,11 @@ public partial class FactoryScene
         Set(dock, "_callPoint", Point("Robot Call Point", Vector3.zero));
         Set(dock, "_rotationPoint", Point("Robot Rotation Point", new Vector3(0f, 0f, 1f)));
 
-        GameObject lever = Add("Docking Station Lever", station);
-        lever.transform.localPosition = new Vector3(0.8f, 1f, -0.6f);
-        lever.AddComponent<BoxCollider>().size = new Vector3(0.2f, 0.4f, 0.2f);
-        var control = lever.AddComponent<LeverController>();
-        control.Value = new NobleConnection.ClampedValues.ClampedValue(0f, 1f);
-        Set(control, "_machine", dock);
-        dock.MainController = control;
-        Set(station.AddComponent<Unlockable>(), "_unlockType", UnlockType.DockingStation);
+        // The station's lever springs back once let go; the station takes the next pull after that.
+        Set(RobotHandLever("Docking Station Lever", station, dock, new Vector3(0.8f, 1f, -0.6f)), "_backToPosition", true);
+        // The station comes with the first reputation star.
+        var unlockable = station.AddComponent<Unlockable>();
+        Set(unlockable, "_unlockType", UnlockType.DockingStation);
+        Set(unlockable, "_unlockByReputation", true);
     }
 }
