@@ -276,8 +276,7 @@ public abstract class BaseDesignController : MonoBehaviour, IServiceLocatorCompo
             _controller.DesignCancel += OnBack;
         }
 
-        // Each session starts with zero space used and no unsaved changes, before the window
-        // loads a layout the product already has.
+        // Each session starts with zero space used and no unsaved changes.
         _currentSpaceCost = 0;
         _changed = false;
         CreateWindow();

@@ -70,7 +70,7 @@ public class BookRecipesPage : BaseBookPage
 
     public void Initialize(RecipeCategory recipeCategory)
     {
-        // All stands for all visible recipes rather than a category of its own.
+        // None stands for all visible recipes rather than a category of its own.
         if (recipeCategory == RecipeCategory.All)
         {
             Initialize(_allRecipes);

@@ -297,8 +297,8 @@ public static class CommandCreator
             return null;
         }
 
-        // Machines get their own interaction distance and a longer interaction time than
-        // an item; both use the primary interaction.
+        // Machines get their own interaction distance and time, and a long interaction instead of
+        // a click.
         bool isMachine = itemDataContainer.MyServiceLocator.TryGetServiceLocatorComponent(out Machine machine, true, true);
 
         float minInteractionDistance =

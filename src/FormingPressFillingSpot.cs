@@ -388,7 +388,7 @@ public class FormingPressFillingSpot : IngredientContainer, ICleanable
         ServiceLocator itemInHand = null,
         ServiceLocator itemInInteraction = null)
     {
-        base.CanBeInteractedWith(out failureReasons, caller, itemInHand, itemInInteraction);
+        base.CanBeInteractedWith(out failureReasons, itemInHand, itemInInteraction);
 
         // A broken spot rejects a syringe that is not in use.
         if(itemInHand != null && itemInHand.TryGetServiceLocatorComponent<SyringePouringController>(out var syringePouringController, callInitInterfaces: true) 

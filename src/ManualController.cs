@@ -32,10 +32,8 @@ public abstract class ManualController : MachineElementController
     {
         base.CustomAwake();
 
-        // Value is normalized to 0..1; derived controllers compare against its bounds. The same
-        // instance is kept, so what base.CustomAwake and others connected to it stays connected.
-        Value.SetMinMax(0, 1);
-        Value.Value = 0;
+        // Value is normalized to 0..1; derived controllers compare against its bounds.
+        Value = new ClampedValue(0, 1, 0);
         // Starts at 1 so the first input after wake adds _startValue into progress; ControlObject
         // then sets it to 0 for later frames.
         _controlReset = 1;

@@ -379,7 +379,7 @@ public class MelangerBowl : IngredientContainer, ITransformable, IUnlockable
         ingredientParameters.Quality = IngredientUtilities.GetAverageQuality(IngredientsParameters);
 
         // Quality starts as the average of the inputs, then moves one step: down on failure unless
-        // already Defective, up when power level exceeds 3.
+        // already VeryBad, up when power level exceeds 3.
         if (shouldFail && ingredientParameters.Quality > IngredientQuality.Defective)
         {
             ingredientParameters.Quality--;
@@ -466,7 +466,9 @@ public class MelangerBowl : IngredientContainer, ITransformable, IUnlockable
     public override bool CanBeInteractedWith(out HashSet<FailureReason> failureReasons, ServiceLocator caller = null,
         ServiceLocator itemInHand = null, ServiceLocator itemInInteraction = null)
     {
-        base.CanBeInteractedWith(out failureReasons, caller, itemInHand, itemInInteraction);
+        // The base call does not receive caller, and itemInHand is passed first; the final
+        // argument is null.
+        base.CanBeInteractedWith(out failureReasons, itemInHand, itemInInteraction, null);
 
         if (_melanger != null && _melanger.IsWorking)
         {

@@ -84,7 +84,7 @@ public static class NodeCreator
     public static TaskWait TaskWait(float waitTime, bool turnOnMaintenanceMode = false, Func<bool> conditionCheck = null)
     {
         TaskWait task = ScriptableObject.CreateInstance<TaskWait>();
-        // It cannot interrupt by failure and keeps its own functions; only the wait time, the maintenance
+        // turnOffWhenDone is false and onItemPutDown is null; only the wait time, the maintenance
         // flag and the condition come from the caller.
         task.SetupNode(waitTime, canInterruptByFail: false, requiredFeatures: null, turnOnMaintenanceMode, conditionCheck);
 

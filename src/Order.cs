@@ -422,7 +422,7 @@ public class Order : IHasInfo
             return;
         }
 
-        if (reputationManager == null && _reputationManager == null)
+        if (reputationManager == null && _ordersManager == null)
         {
             _logger?.Log(ObbeRelLogger.LogType.Error, "Order", this, "Reputation Manager is null while creating order");
             return;

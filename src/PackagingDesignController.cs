@@ -89,9 +89,10 @@ public class PackagingDesignController : BaseDesignController
     public override void OnBack()
     {
         base.OnBack();
+        _createdPackagingDesignUI.SwitchPanels(true);
         if (_createdPackagingDesignUI != null)
         {
-            _createdPackagingDesignUI.SwitchPanels(true);
+            
             _createdPackagingDesignUI.OnBack();
         }
     }

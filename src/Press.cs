@@ -357,7 +357,7 @@ public class Press : MachineTriggerable,  ITransformable, IPlayAudio
                 if (CheckAvailablePower() == false)
                 {
                     _turnMachineLeverController.Emergency();
-                    break;
+                    yield break;
                 }
 
                 // Once a failure is rolled it stays set, and later intervals no longer roll.

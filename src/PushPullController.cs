@@ -65,8 +65,8 @@ public class PushPullController : MachineElementController
 
     protected override void SetStartParameters()
     {
-        // Clamps to 0..1 while keeping the current value and its listeners.
-        Value.SetMinMax(0, 1);
+        // Clamps to 0..1 while keeping the current value.
+        Value = new(0, 1, Value.Value);
     }
 
     protected override void SetCrosshairArrows()

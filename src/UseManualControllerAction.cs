@@ -44,8 +44,8 @@ public class UseManualControllerAction : BaseAction
 		// A true result stops the action before the controller is started.
 		if (controllableManually.CheckController(controller, itemInInteractionServiceLocator)) return;
 		
-		// The controller is linked to the target before its use starts (the minigame state's Enter
-		// starts the linked target) and before the tween, so the link exists for the whole animation.
+		// The controller is linked to the target before the tween, so the link exists for the
+		// whole animation.
 		controller.SetControllableManually(controllableManually);
 		controller.StartUseController();
 
