@@ -271,7 +271,12 @@ public class BookTests
         Assert.Contains("[Log] [Window Manager] Opened Credits", Output.Lines);
         Assert.Single(Active("Map"));
 
+        // Leaving the factory saves it; the save is removed so no later test starts from it.
+        string saveFile = System.IO.Path.Combine(Application.persistentDataPath, "save.json");
         InputPlayer.Run("key M");
+        Assert.True(System.IO.File.Exists(saveFile));
+        System.IO.File.Delete(saveFile);
+        Assert.Contains("[Scene] Main Menu loaded", Output.Lines);
         Assert.Equal("Main Menu", SceneManager.GetActiveScene().name);
     }
 
