@@ -16,8 +16,9 @@ public partial class FactoryScene
         AdditionalInfoField infoFieldPrefab = UiPrefab<AdditionalInfoField>("Info Field");
 
         // Orders: two customers, the critic, difficulty settings, the phone and the order sign.
-        NPCInfo anna = Customer("Anna", ChocolateType.Milk, 0.5f);
-        NPCInfo bruno = Customer("Bruno", ChocolateType.Milk, 0.5f);
+        // The customers take a bar rated 30%: a packed milk bar of the press, untempered and light.
+        NPCInfo anna = Customer("Anna", ChocolateType.Milk, 0.3f);
+        NPCInfo bruno = Customer("Bruno", ChocolateType.Milk, 0.3f);
         NPCInfo critic = Customer("Critic", ChocolateType.Bitter, 0.8f);
         // Order rows are coloured by the visuals manager; added here unless another area has one.
         if (Root.GetComponentInChildren<VisualsManager>(true) == null)
@@ -132,17 +133,11 @@ public partial class FactoryScene
         Set(delivery, "_baloonSpawnPoint", Point("Balloon Spawn", new Vector3(-2f, 1.2f, -6f), machine));
         Set(delivery, "_flapDoorLeft", Point("Flap Left", new Vector3(-2.3f, 1f, -6f), machine));
         Set(delivery, "_flapDoorRight", Point("Flap Right", new Vector3(-1.7f, 1f, -6f), machine));
-        ItemData packagedBar = SceneItems.Data("Packaged Milk Chocolate Bar");
-        ItemDatabase.Entries[packagedBar.Guid] = packagedBar;
         var spots = machine.AddComponent<AnimationsContainer>();
         Set(spots, "_targetsForAnimation", new List<TargetsForAnimation> { new TargetsForAnimation { target = EngineLoop.GetField(spot, "_dropTarget") as Transform, item = AnyItem } });
         Set(spot, "_animationsContainer", spots);
-        ItemData bar = SceneItems.Data("Milk Chocolate Bar");
-        ItemDatabase.Entries[bar.Guid] = bar;
-        // The bars of the press and the packaging machine ship too.
-        Set(spot, "_itemsAllowed", new List<ItemData> { packagedBar, bar, _packedBarData, _barData });
-        ChocolateBar("Packaged Chocolate Bar", new Vector3(-0.6f, 0.9f, -4.6f), packagedBar, true);
-        ChocolateBar("Unpackaged Chocolate Bar", new Vector3(0.6f, 0.9f, -4.6f), bar, false);
+        // The bars of the press and the packaging machine ship.
+        Set(spot, "_itemsAllowed", new List<ItemData> { _packedBarData, _barData });
         var sell = machine.AddComponent<SellProductsAction>();
         var dropOnSpot = machine.AddComponent<DropItemOnTargetAction>();
         Offer(machine, null, InteractionType.PrimaryInteraction, sell);
@@ -293,7 +288,7 @@ public partial class FactoryScene
         var slotTarget = slot.AddComponent<FinalProductDropItemTarget>();
         Set(slotTarget, "_dropTarget", slot.transform);
         Set(slotTarget, "_priceText", Add("Price Board", slot).AddComponent<TextMeshProUGUI>());
-        Set(slotTarget, "_itemsAllowed", new List<ItemData> { ItemDatabase.Entries["Packaged Milk Chocolate Bar"], _packedBarData });
+        Set(slotTarget, "_itemsAllowed", new List<ItemData> { _packedBarData });
         var spots = slot.AddComponent<AnimationsContainer>();
         Set(spots, "_targetsForAnimation", new List<TargetsForAnimation> { new TargetsForAnimation { target = slot.transform, item = AnyItem } });
         Set(slotTarget, "_animationsContainer", spots);
@@ -352,48 +347,6 @@ public partial class FactoryScene
     }
 
     // ---- helpers of this part ----
-
-    /// <summary>
-    /// A milk chocolate bar as the press and the packaging machine leave it (helper "forming"
-    /// makes real ones): a pickable final product, packaged or not.
-    /// </summary>
-    private FinalProduct ChocolateBar(string name, Vector3 position, ItemData data, bool packaged)
-    {
-        GameObject item = Add(name);
-        item.transform.position = position;
-        PickupAction pickup = item.AddComponent<PickupAction>();
-        item.AddComponent<DropAction>();
-        Interaction pickupInteraction = SceneItems.Interaction(pickup, InteractionType.PrimaryInteraction);
-        SceneItems.Item(item, data, SceneItems.Info((EmptyHandData, pickupInteraction), (AnyItem, pickupInteraction)), new Vector3(0.2f, 0.05f, 0.1f));
-        var product = item.AddComponent<FinalProduct>();
-        Set(product, "_finalProductType", FinalProductType.ChocolateBar);
-        Set(product, "_itemDataContainer", item.GetComponent<ItemDataContainer>());
-        Set(product, "Rigidbody", item.AddComponent<Rigidbody>());
-        IngredientParameters bar = Parameters(IngredientType.ChocolateBar, IngredientUseType.FinalProduct, 100);
-        IngredientParameters chocolate = Parameters(IngredientType.Chocolate, IngredientUseType.BasicIngredient, 100);
-        chocolate.AddParameter(ParameterType.ChocolateType, ChocolateType.Milk);
-        chocolate.AddParameter(ParameterType.IsCrystallized, true);
-        chocolate.AddParameter(ParameterType.IsTempered, true);
-        bar.IngredientsInside.Add(chocolate);
-        Set(product, "IngredientParameters", bar);
-        Set(product, "IsPackaged", packaged);
-        return product;
-    }
-
-    /// <summary>Ingredient parameters as an asset holds them (Unity's loading runs no constructor).</summary>
-    private static IngredientParameters Parameters(IngredientType type, IngredientUseType useType, int amount)
-    {
-        var parameters = (IngredientParameters)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(IngredientParameters));
-        parameters.Type = type;
-        parameters.UseType = useType;
-        parameters.Quality = IngredientQuality.Basic;
-        parameters.Consistency = Consistency.VeryFine;
-        parameters.PhysicalForm = PhysicalForm.Solid;
-        parameters.Amount = new ReferenceValue<int>(amount);
-        parameters.Temperature = new ReferenceValue<float>(20f, min: 20f, max: 200f);
-        parameters.IngredientsInside = new ObservableList<IngredientParameters>();
-        return parameters;
-    }
 
     /// <summary>The item data that stands for any item in hand.</summary>
     private static readonly ItemData AnyItem = MakeAnyItem();

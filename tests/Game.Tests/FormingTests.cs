@@ -17,7 +17,7 @@ public class FormingTests
         Output.Watch(FactoryScene.Build(variant));
     }
 
-    private static void Use(string target) => InputPlayer.Run($"walk {target}", $"look {target}", "press Interaction", "wait 0.2");
+    private static void Use(string target) => InputPlayer.Run(Making.Use(target));
 
     // F6: chocolate into the tank, pressure from the button: the machine reports the chocolate ready.
     [Fact]
@@ -45,14 +45,11 @@ public class FormingTests
         return Object.FindObjectsOfType<PressSelectShapeItem>().First(item => item.GetComponentInChildren<TMPro.TextMeshProUGUI>().text == layout);
     }
 
-    // The window lists the press's own base shape first: its first item is the plain bar.
-    private static readonly string[] ChooseBarDesign = { "walk PressShapeSelector", "look PressShapeSelector", "press Interaction", "click Press Select Shape Item(Clone)" };
-
     // F1: the shape selector lists the layouts; one for the press's base shape is chosen.
     [Fact]
     public void PressTakesTheChosenDesign()
     {
-        InputPlayer.Play(ChooseBarDesign);
+        InputPlayer.Play(Making.ChooseBarDesign);
         Assert.True(Shown("The press is changing its shape to Plain Bar"));
         Assert.True(Shown("Closed Press Select Shape"));
     }
@@ -67,40 +64,16 @@ public class FormingTests
 
     private static PressForm[] PressForms => Find<Transform>("PressFormShapeRectangle").GetComponentsInChildren<PressForm>();
 
-    private static readonly string[] FuelTheFurnace =
-    {
-        "walk Coal", "look Coal", "press Interaction", "wait 0.3", "walk Furnace", "look Furnace", "press Interaction", "wait 1",
-        "walk Coal 3", "look Coal 3", "press Interaction", "wait 0.3", "walk Furnace", "look Furnace", "press Interaction", "wait 1"
-    };
-
-    /// <summary>Turns a control by hand all the way up (1) or down (0): hold Interaction on it and move the view.</summary>
-    private static void Pull(string control, float value) =>
-        InputPlayer.Run($"walk {control}", $"look {control}", $"axis Look Horizontal {(value > 0.5f ? 3 : -3)}", $"look {control}",
-            "hold Interaction 2.5", "axis Look Horizontal 0", "wait 0.1");
-
-    /// <summary>Holds Interaction on the target while the vertical look input moves the held container's pouring lever.</summary>
-    private static string[] Tip(string target, float lookInput, float seconds) =>
-        new[] { $"walk {target}", $"look {target}", $"axis Look Vertical {lookInput}", $"look {target}", $"hold Interaction {seconds}", "axis Look Vertical 0", "wait 0.2" };
-
-    private static void SetDown() => InputPlayer.Run("walk Tool Stand", "look Tool Stand", "press Interaction", "wait 1.2");
+    private static void Pull(string control, float value) => InputPlayer.Run(Making.Pull(control, value));
 
     /// <summary>Chooses the bar design, lights the furnace, pours chocolate from the jug into both forms and runs the press once.</summary>
     private static PressForm[] MakeBars(System.Action<FactoryScene> variant = null, params string[] first)
     {
         Start(variant);
         InputPlayer.Run(first);
-        InputPlayer.Run(FuelTheFurnace);
-        InputPlayer.Run(ChooseBarDesign);
-        Use("Chocolate Jug");
-        InputPlayer.Run(Tip("PressForm1", 1f, 3f));
-        InputPlayer.Run("wait 1.5");
-        InputPlayer.Run(Tip("PressForm2", 1f, 3f));
-        SetDown();
-        Pull("PressLever", 1f);
-        InputPlayer.Wait(4f);
+        InputPlayer.Run(Making.RunThePress);
         Assert.True(Shown("Press has finished its work and should be turned off"));
-        Pull("PressLever", 0f);
-        InputPlayer.Wait(1.5f);
+        InputPlayer.Run(Making.StopThePress);
         return PressForms;
     }
 
@@ -120,17 +93,17 @@ public class FormingTests
     [Fact]
     public void PressRefusesToStartWithoutShapeClosedHatchOrForms()
     {
-        InputPlayer.Play(FuelTheFurnace);
+        InputPlayer.Play(Making.FuelTheFurnace);
         Pull("PressLever", 1f);
         Assert.True(Shown("No shape selected"));
-        InputPlayer.Run(ChooseBarDesign);
+        InputPlayer.Run(Making.ChooseBarDesign);
         Pull("PressHatch", 1f);
         InputPlayer.Wait(1f);
         Pull("PressLever", 1f);
         Assert.True(Shown("Close the press hatch first"));
 
         Start(scene => scene.WithoutUpgrade(UnlockType.PressFormShapeRectangle));
-        InputPlayer.Run(FuelTheFurnace);
+        InputPlayer.Run(Making.FuelTheFurnace);
         Pull("PressLever", 1f);
         Assert.True(Shown("No forms available in the press"));
         Assert.All(PressForms, form => Assert.Null(form.GetComponent<FinalProductDropItemTarget>().FinalProduct));
@@ -138,7 +111,7 @@ public class FormingTests
 
     /// <summary>Fills the syringe with caramel at the pouring area and pushes it into the press's filling spot.</summary>
     private static void SyringeIntoSpot(float push) =>
-        InputPlayer.Run(Tip("CaramelBowl", 0.3f, 0.6f).Concat(Tip("FormingPressFillingSpot", push, 0.3f)).ToArray());
+        InputPlayer.Run(Making.Tip("CaramelBowl", 0.3f, 0.6f).Concat(Making.Tip("FormingPressFillingSpot", push, 0.3f)).ToArray());
 
     private static FormingPressFillingSpot OverfillSpot()
     {
@@ -176,7 +149,7 @@ public class FormingTests
     public void CleaningABrokenFillingSpotMendsIt()
     {
         FormingPressFillingSpot spot = OverfillSpot();
-        SetDown();
+        InputPlayer.Run(Making.SetDown);
         Use("FormingPressFillingSpot");
         Assert.False(spot.Failed);
         Assert.Equal(0, spot.Amount.Value);
@@ -232,8 +205,7 @@ public class FormingTests
     /// <summary>Saves a box design in the packaging editor, makes bars and carries a new bar from the press onto the packing area.</summary>
     private static FinalProduct BarOnPackingArea()
     {
-        MakeBars(null, "walk PackagingDesignTable", "look PackagingDesignTable", "press Interaction", "wait 0.2",
-            "click Design Save Load", "click Design Save", "wait 0.2", "press Abort", "wait 0.3");
+        MakeBars(null, Making.SavePackagingDesign);
         Use("Pressed Bar(Clone)");
         FinalProduct bar = Object.FindObjectOfType<PlayerInteraction>().ItemInHand.GetComponent<FinalProduct>();
         Use("PackingArea");
@@ -241,11 +213,7 @@ public class FormingTests
         return bar;
     }
 
-    private static void ChoosePackagingDesign()
-    {
-        Use("PackagingDesignSelector");
-        InputPlayer.Run("click Packing Select Design Item(Clone)");
-    }
+    private static void ChoosePackagingDesign() => InputPlayer.Run(Making.ChoosePackagingDesign);
 
     // F5: with a box design chosen, a pull of the lever packs the bar on the packing area.
     [Fact]
@@ -280,7 +248,7 @@ public class FormingTests
     [Fact]
     public void PackagingMachineRefusesWithoutProduct()
     {
-        InputPlayer.Play(FuelTheFurnace);
+        InputPlayer.Play(Making.FuelTheFurnace);
         Pull("PackagingLever", 1f);
         Assert.True(Shown("There is no product to pack"));
     }

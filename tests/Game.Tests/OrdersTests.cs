@@ -5,11 +5,12 @@ using Xunit;
 
 public class OrdersTests
 {
-    // The phone stands 2 m right and 3 m back of the player; the delivery machine 2 m left and 6 m back.
+    // The phone stands 2 m right and 3 m back of the player.
     private static readonly string[] WalkToPhone = { "axis Move Vertical -1", "wait 0.6", "axis Move Vertical 0" };
-    private static readonly string[] WalkOnToDelivery = { "axis Move Vertical -1", "wait 1.1", "axis Move Vertical 0" };
-    private static readonly string[] ShipPackagedBar =
-        { "look Packaged Chocolate Bar", "press Interaction", "wait 0.5", "look Delivery Machine", "press Interaction", "wait 1.5", "press Interaction" };
+    // Carries the first pressed bar (the packed one while it lies on the packing area, then the
+    // unpackaged one left on the press's form) to the delivery machine and ships.
+    private static readonly string[] ShipABar =
+        Making.Use("Pressed Bar(Clone)").Concat(Making.Use("Delivery Machine")).Concat(new[] { "wait 1.3", "press Interaction" }).ToArray();
     private static readonly string[] AnswerThePhone = WalkToPhone.Concat(new[] { "look Phone", "press Interaction", "wait 0.2" }).ToArray();
     private static readonly string[] AnswerAnOrder = new[] { "wait 9.5" }.Concat(AnswerThePhone).ToArray();
 
@@ -63,28 +64,28 @@ public class OrdersTests
         Assert.Equal(1, Count("Opened Phone Call Window"));
     }
 
-    // O2: rejecting an order costs reputation (penalty x threshold x difficulty: -10 x 0.5 x 1).
+    // O2: rejecting an order costs reputation (penalty x threshold x difficulty: -10 x 0.3 x 1).
     [Fact]
     public void RejectingAnOrderCostsReputation()
     {
         InputPlayer.Play(Enumerable.Repeat("click Reputation/10", 5).Concat(AnswerAnOrder).Concat(new[] { "click Reject Order" }).ToArray());
-        Assert.Equal(45, Reputation);
+        Assert.Equal(47, Reputation);
         Assert.Empty(Find<OrdersManager>().GeneratedOrders);
         Assert.Contains("No order", Texts("Order Sign"));
     }
 
-    // O4: a packaged bar shipped for the accepted order goes up with the balloon; the zeppelin
-    // collects it, funds and reputation rise by its score and the summary window opens.
+    // O4: a bar made and packed, shipped for the accepted order, goes up with the balloon; the
+    // zeppelin collects it, funds and reputation rise by its score and the summary window opens.
     [Fact]
     public void ShippingAPackagedBarPaysForTheOrder()
     {
-        InputPlayer.Play(AnswerAnOrder.Concat(new[] { "click Accept Order" }).Concat(WalkOnToDelivery).Concat(ShipPackagedBar).Concat(new[] { "wait 20" }).ToArray());
+        InputPlayer.Play(Making.PackABar.Concat(Making.Use("Phone")).Append("click Accept Order").Concat(ShipABar).Append("wait 20").ToArray());
         Assert.Contains("[Log] [Notification] Order completed successfully", Output.Lines);
         Assert.Contains("[Log] [Window Manager] Opened Summary Window", Output.Lines);
-        Assert.True(int.Parse(Texts("ratingText").TrimEnd('%', ' ')) >= 50);
+        Assert.Equal("30 %", Texts("ratingText"));
         Assert.True(Find<FundsManager>().AvailableFunds > 1000);
         Assert.True(Reputation > 0);
-        Assert.DoesNotContain(EngineLoop.AllGameObjects(), item => item.name == "Packaged Chocolate Bar" && item.activeInHierarchy);
+        Assert.DoesNotContain(Object.FindObjectsOfType<FinalProduct>(), bar => bar.IsPackaged);
     }
 
     // O4 mistakes: an empty machine has nothing to ship; with the hatch open shipping is
@@ -93,18 +94,18 @@ public class OrdersTests
     [Fact]
     public void ShippingIsRefusedEmptyOrWithTheHatchOpenAndAnUnpackagedBarIsNotTaken()
     {
-        InputPlayer.Play(WalkToPhone.Concat(WalkOnToDelivery).Concat(new[] { "look Delivery Machine", "press Interaction", "wait 0.2" }).ToArray());
+        InputPlayer.Play(Making.PackABar.Concat(Making.Use("Delivery Machine")).ToArray());
         Assert.Contains("[Log] [Notification] There is no product for sale", Output.Lines);
 
         InputPlayer.Run("look Delivery Machine Hatch", "press Interaction", "wait 1", "look Delivery Machine", "press Interaction", "wait 0.2");
         Assert.Contains("[Log] [Notification] Close the door first", Output.Lines);
 
-        InputPlayer.Run(new[] { "look Delivery Machine Hatch", "press Interaction", "wait 1" }.Concat(ShipPackagedBar).Concat(new[] { "wait 28" }).ToArray());
+        InputPlayer.Run(new[] { "look Delivery Machine Hatch", "press Interaction", "wait 1" }.Concat(ShipABar).Append("wait 28").ToArray());
         Assert.Contains("[Log] [Notification] Order failed", Output.Lines);
         Assert.False(Find<ZeppelinManager>().OrderZeppelinIsBusy);
 
-        InputPlayer.Run("look Unpackaged Chocolate Bar", "press Interaction", "wait 0.5", "look Delivery Machine", "press Interaction", "wait 1.5");
-        Assert.Equal("Unpackaged Chocolate Bar", Find<CharacterHand>().ItemInHand.name);
+        InputPlayer.Run(Making.Use("Pressed Bar(Clone)").Concat(Making.Use("Delivery Machine")).Append("wait 1.3").ToArray());
+        Assert.Equal("Pressed Bar(Clone)", Find<CharacterHand>().ItemInHand?.name);
     }
 
     // O5 and O3: reaching the first reputation level queues the critic's timed order; once
@@ -173,13 +174,9 @@ public class OrdersTests
         Assert.Single(Object.FindObjectsOfType<ParcelItem>());
     }
 
-    // The vending machine stands 4 m right and 7 m back; the bar is picked up on the way.
-    private static readonly string[] StockTheVendingMachine =
-    {
-        "axis Move Vertical -1", "wait 1.7", "axis Move Vertical 0", "look Packaged Chocolate Bar", "press Interaction", "wait 0.5",
-        "axis Move Horizontal 1", "axis Move Vertical -1", "wait 1", "axis Move Horizontal 0", "axis Move Vertical 0",
-        "look Vending Machine Door", "press Interaction", "wait 1", "look Vending Machine", "press Interaction", "wait 1"
-    };
+    // A bar is made and packed, then carried to the vending machine and set on its shelf.
+    private static readonly string[] StockTheVendingMachine = Making.PackABar.Concat(Making.Use("Pressed Bar(Clone)"))
+        .Concat(new[] { "walk Vending Machine Door", "look Vending Machine Door", "press Interaction", "wait 1", "look Vending Machine", "press Interaction", "wait 1" }).ToArray();
 
     // O8: a bar set on the shelf gets a price on the slider (suggested 66, 50 to 82); while the
     // door stays open no customer comes; once it is closed a customer buys the bar and the funds
@@ -196,7 +193,7 @@ public class OrdersTests
 
         InputPlayer.Run("look Vending Machine Door", "press Interaction", "wait 8");
         Assert.Equal(1050, Find<FundsManager>().AvailableFunds);
-        Assert.DoesNotContain(EngineLoop.AllGameObjects(), item => item.name == "Packaged Chocolate Bar");
+        Assert.DoesNotContain(Object.FindObjectsOfType<FinalProduct>(), bar => bar.IsPackaged);
     }
 
     // The customer cycle: a customer who finds the price too high buys nothing and the next one
