@@ -55,8 +55,8 @@ public abstract class BaseDesignElement : MonoBehaviour,IServiceLocatorComponent
     public Action OnPlayerUnlocked { get; set; }
 
     /// <summary>
-    /// Outline starts hidden and green. The controller is looked up on the local player; a piece
-    /// the editor spawns joins the scene's locator first, which fills _playerManager.
+    /// Outline starts hidden and green. The controller is looked up on the local player, so
+    /// _playerManager must already be filled in here.
     /// </summary>
     private void Awake()
     {

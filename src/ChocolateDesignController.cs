@@ -89,10 +89,10 @@ public class ChocolateDesignController : BaseDesignController
     public override void OnBack()
     {
         base.OnBack();
+        _createdChocolateDesignUI.SwitchPanels(true);
 
         if (_createdChocolateDesignUI != null)
         {
-            _createdChocolateDesignUI.SwitchPanels(true);
             _createdChocolateDesignUI.OnBack();
         }
     }

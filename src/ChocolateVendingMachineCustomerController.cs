@@ -137,8 +137,6 @@ public class ChocolateVendingMachineCustomerController : MonoBehaviour, IService
             yield break;
         }
 
-        _isWaiting = true;
-
         if (_debug)
         {
             Debug.Log("Chocolate Vending Machine || Waiting before next shopping");
@@ -160,6 +158,8 @@ public class ChocolateVendingMachineCustomerController : MonoBehaviour, IService
             Debug.Log("Chocolate Vending Machine || Waiting ended");
         }
 
+        // If this customer buys nothing, no next wait is scheduled here. The cycle only resumes
+        // through a later StartShopping call, such as the next door close.
         TryShopForChocolate();
     }
 
@@ -182,10 +182,13 @@ public class ChocolateVendingMachineCustomerController : MonoBehaviour, IService
 
         GenerateCustomer();
 
-        // A customer who buys nothing lets the next one come.
-        if (!TryCreateList(_chocolateVendingMachine.FinalProductsWithPrice) || !TryBuyChocolate())
+        if (!TryCreateList(_chocolateVendingMachine.FinalProductsWithPrice))
         {
-            StartShopping();
+            return;
+        }
+
+        if (!TryBuyChocolate())
+        {
             return;
         }
 

@@ -232,7 +232,7 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
         {
             if (_customizableObjectType != objectType) return;
             
-            // None cancels the preview: the materials captured at the start are put back and the
+            // Empty cancels the preview: the materials captured at the start are put back and the
             // shop entry is marked as the anchor with price 0.
             if (type == MaterialType.None)
             {

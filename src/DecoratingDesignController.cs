@@ -68,16 +68,14 @@ public class DecoratingDesignController : BaseDesignController
         _selectedElement = null;
 
         // The product is returned only if the player has a free quick access slot; otherwise the
-        // method returns early and the product and layer stay as they are.
+        // method returns early and the product, layer and input block stay as they are.
         if (!_playerManager.LocalPlayer.TryGetServiceLocatorComponent<PickingUpItemControllerForPlayer>(out var pickingUpItemControllerForPlayer, false, true))
         {
-            _windowOpener.UnblockPlayer();
             return;
         }
 
         if (!pickingUpItemControllerForPlayer.QuickAccessItemBar.IsAnySlotEmpty())
         {
-            _windowOpener.UnblockPlayer();
             return;
         }
         
@@ -100,9 +98,10 @@ public class DecoratingDesignController : BaseDesignController
     public override void OnBack()
     {
         base.OnBack();
+        // This runs before the null check below, so a null _createdDesignUI throws here.
+        _createdDesignUI.SwitchPanels(true);
         if (_createdDesignUI != null)
         {
-            _createdDesignUI.SwitchPanels(true);
             _createdDesignUI.OnBack();
         }
     }

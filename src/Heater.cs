@@ -287,7 +287,7 @@ public class Heater : Machine
     
     public override bool CanBeInteractedWith(out HashSet<FailureReason> failureReasons, ServiceLocator caller = null, ServiceLocator itemInHand = null, ServiceLocator itemInInteraction = null)
     {
-        base.CanBeInteractedWith(out failureReasons, caller, itemInHand, itemInInteraction);
+        base.CanBeInteractedWith(out failureReasons, itemInHand, itemInInteraction);
 
         // A thermostat upgrade is refused until a thermometer is unlocked.
         if (itemInHand != null && itemInHand.TryGetServiceLocatorComponent(out UpgradeModuleForMachine upgrade, true) &&

@@ -60,7 +60,7 @@ public abstract class Machine : MonoBehaviour, IAwake, IHasInfo, IUnlockable, IU
     [SerializeField] [Range(.001f, 5f)] protected float _failChanceModifier = .1f;
 
     /// <summary>
-    /// These chances are read as percent against a roll scaled by the modifier in CheckIfShouldFail; the min..max
+    /// These chances are read as percent against 100 × modifier in CheckIfShouldFail; the min..max
     /// band is the range the percentage modifier is drawn from.
     /// </summary>
     [SerializeField]
@@ -275,7 +275,7 @@ public abstract class Machine : MonoBehaviour, IAwake, IHasInfo, IUnlockable, IU
 
         foreach (var unlockable in _unlockables)
         {
-            // UnlockType.None and hidden upgrades never appear as possible upgrades in the info
+            // UnlockType.none and hidden upgrades never appear as possible upgrades in the info
             // panel.
             if (unlockable.UnlockType == UnlockType.None)
                 continue;
@@ -839,10 +839,10 @@ public abstract class Machine : MonoBehaviour, IAwake, IHasInfo, IUnlockable, IU
             return false;
         }
 
-        // A roll of 0..99 scaled by the modifier is compared with the stored chance. Example:
-        // Critical power chance 50 fails on half the rolls with modifier 1; a smaller modifier
-        // makes a failure likelier.
-        if (UnityEngine.Random.Range(0, 100) * failChanceModifier > chance)
+        // A stored chance is compared against 100 × modifier, so with the default modifier 1 any
+        // chance below 100 returns false here. Example: Critical power chance 50 < 100 means no
+        // fail; a modifier of 0.4 gives 40, so a chance of 50 passes on to the modifier roll.
+        if (100 * failChanceModifier > chance)
         {
             return false;
         }

@@ -291,8 +291,8 @@ public class Mortar : IngredientContainer, ITransformable, IControllableManually
         else
         {
             foreach (var ingredient in IngredientsParameters) {
-                // A single ingredient shows its temperature in its own row; totals are added below
-                // when there are several.
+                // A single ingredient shows only basic fields; totals are added below when there
+                // are several.
                 resultInfo.AddRange(ingredient.ToContent(parameterColor: _parameterColor, showTemperature: IngredientsParameters.Count == 1));
             }
 

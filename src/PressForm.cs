@@ -144,6 +144,8 @@ public class PressForm : IngredientContainer, ITransformable, ICleanable
                     _notificationsSystem.SendNotificationFailureReasons(FailureReason.MoreThanOneTypeOfChocolate);
                 }
 
+                ((ITransformable)this).ClearIngredients();
+
                 IngredientParameters defectiveChocolateParameters = new(IngredientType.UnusableMass,
                                                                         IngredientUseType.Waste,
                                                                         IngredientQuality.Defective,
@@ -152,7 +154,6 @@ public class PressForm : IngredientContainer, ITransformable, ICleanable
                                                                         IngredientUtilities.GetAverageTemperature(IngredientsParameters),
                                                                         200f,
                                                                         IngredientsParameters, false, true);
-                ((ITransformable)this).ClearIngredients();
                 IngredientsParameters.Add(defectiveChocolateParameters);
 
                 ((ITransformable)this).RefreshAmount();

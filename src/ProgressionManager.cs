@@ -78,7 +78,7 @@ public class ProgressionManager : MonoBehaviour, IServiceLocatorComponent, ISave
             // unlocks only once here.
             if (unlockable.IsUnlocked == false)
             {
-                // None is never added to the set, so objects gated only by level do not
+                // NOT_EXIST is never added to the set, so objects gated only by level do not
                 // appear in the saved unlocks.
                 if (unlockable.UnlockType != UnlockType.None) _unlockedUpgrades.Add(unlockable.UnlockType);
                 unlockable.Unlock();

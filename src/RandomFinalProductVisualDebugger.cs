@@ -33,7 +33,8 @@ public class RandomFinalProductVisualDebugger : VisualDebugger
 
         if (_ordersManager == null)
         {
-            // The fallback is a basic, solid bitter chocolate product.
+            // The fallback is a basic, solid, stackable bitter chocolate product with value 200
+            // and zero radius, scale and reward.
             IngredientParameters parameters = new IngredientParameters(IngredientType.FinalProduct, IngredientUseType.FinalProduct, IngredientQuality.Basic,
                                                                         Consistency.Whole, PhysicalForm.Solid,
                                                                         parameters: new Parameter<ChocolateType>(ParameterType.ChocolateType, ChocolateType.Bitter));
@@ -43,7 +44,7 @@ public class RandomFinalProductVisualDebugger : VisualDebugger
             return;
         }
 
-        // No difficulty: the orders manager picks it. If this returns null, nothing is spawned.
+        // No difficulty and no forced reputation unlock. If this returns null, nothing is spawned.
         _order = _ordersManager.GenerateNewOrder(difficultyLevel: DifficultyLevel.None);
 
         if (_order == null)

@@ -199,13 +199,15 @@ public class OrdersTests
         Assert.DoesNotContain(EngineLoop.AllGameObjects(), item => item.name == "Packaged Chocolate Bar");
     }
 
-    // The customer cycle: a customer who finds the price too high buys nothing and the next one
-    // still comes.
+    // The customer cycle: a customer who finds the price too high buys nothing, and the next one
+    // comes only when the door is closed again.
     [Fact]
-    public void CustomersKeepComingWhenOneBuysNothing()
+    public void NextCustomerComesAtTheNextDoorCloseWhenOneBuysNothing()
     {
         InputPlayer.Play(StockTheVendingMachine.Concat(new[] { "set slider 82", "click Confirm Price", "look Vending Machine Door", "press Interaction", "wait 20" }).ToArray());
-        Assert.True(Count("Generating customer") >= 3);
+        Assert.Equal(1, Count("Generating customer"));
+        InputPlayer.Run("look Vending Machine Door", "press Interaction", "wait 1", "press Interaction", "wait 20");
+        Assert.Equal(2, Count("Generating customer"));
         Assert.Equal(1000, Find<FundsManager>().AvailableFunds);
     }
 
