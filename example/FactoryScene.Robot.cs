@@ -8,6 +8,10 @@ using UnityEngine.UI;
 
 public partial class FactoryScene
 {
+    /// <summary>A scene variant whose robot comes without that function installed.</summary>
+    public void RobotWithout(AIFunctionType function) =>
+        ((List<AIFunctionType>)EngineLoop.GetField(Root.GetComponentInChildren<AIUpgradeManager>(true), "_unlockedFunctions")).Remove(function);
+
     partial void BuildRobot()
     {
         // The pathfinder wakes before the scene's scripts, as its execution order has it, so

@@ -57,6 +57,16 @@ public class RobotTests
         Assert.False(Robot.HasCommands);
     }
 
+    // R2 mistake: without its machine-interaction function the robot is given no command.
+    [Fact]
+    public void RobotWithoutTheFunctionGetsNoCommand()
+    {
+        FactoryScene.Build(scene => scene.RobotWithout(AIFunctionType.MachineInteraction));
+        InputPlayer.Run(Lines(Start, ControlSiloLever, new[] { "wait 10" }));
+        Assert.Equal(0f, Find<MachineElement>("Cocoa Silo Lever").Value.Value);
+        Assert.False(Robot.HasCommands);
+    }
+
     // R3: the robot carries the sack to the storage corner, then puts a coal into the furnace.
     [Fact]
     public void RobotCarriesTheSackAndFeedsTheFurnace()
