@@ -9,23 +9,13 @@ public static class Output
 {
     private static bool _listening;
 
-    private static readonly List<string> _lines = new List<string>();
-
-    /// <summary>The lines printed so far; a label the game changed since the last frame is read first.</summary>
-    public static List<string> Lines
-    {
-        get
-        {
-            PrintWatched();
-            return _lines;
-        }
-    }
+    public static List<string> Lines { get; } = new List<string>();
     public static bool Echo { get; set; }
 
     /// <summary>Starts collecting the game's log lines; clears what was collected before.</summary>
     public static void Start()
     {
-        _lines.Clear();
+        Lines.Clear();
         if (_listening)
             return;
         _listening = true;
@@ -35,8 +25,8 @@ public static class Output
 
     /// <summary>
     /// Prints the labels the game shows (the handbook's funds, the quest title), the reputation,
-    /// the handbook's open page and the map at the start and when they change, and the info rows of what the player looks at when they
-    /// change.
+    /// the handbook's open page and the map at the start and when they change, and the info rows
+    /// of what the player looks at when they change.
     /// </summary>
     public static void Watch(FactoryScene scene)
     {
@@ -113,7 +103,7 @@ public static class Output
 
     public static void Print(string line)
     {
-        _lines.Add(line);
+        Lines.Add(line);
         if (Echo)
             Console.WriteLine(line);
     }

@@ -25,10 +25,13 @@ namespace UnityEngine
         }
 
         public static bool GetKeyDown(KeyCode key) => _pressedOnFrame.TryGetValue(key, out int frame) && frame == Time.frameCount;
-        public static bool GetKey(KeyCode key) => GetKeyDown(key);
 
-        // Stand-in only: a new scene starts with no key pressed.
-        internal static void Reset() => _pressedOnFrame.Clear();
+        // Stand-in only: a new scene starts with no key pressed and the pointer at the centre.
+        internal static void Reset()
+        {
+            _pressedOnFrame.Clear();
+            _mousePosition = null;
+        }
 
         // Stand-in only: the key goes down in the next frame the loop runs.
         public static void PressKey(KeyCode key) => _pressedOnFrame[key] = Time.frameCount + 1;
