@@ -9,12 +9,11 @@ public class FuelAndPouringTests
     private static int Amount(string name) => Find(name).GetComponent<IngredientContainer>().Amount.Value;
     private static Furnace Furnace => Find("Furnace").GetComponent<Furnace>();
 
-    private static string[] Take(string item) => new[] { $"walk {item}", $"look {item}", "press Interaction", "wait 0.3" };
-    private static string[] Use(string target, float seconds) => new[] { $"walk {target}", $"look {target}", "press Interaction", $"wait {seconds}" };
+    private static string[] Take(string item) => Making.Use(item, 0.3f);
+    private static string[] Use(string target, float seconds) => Making.Use(target, seconds);
 
     /// <summary>Holds Interaction on the object while tipping the held container (look input up draws, down pours).</summary>
-    private static string[] Tip(string target, float lookInput, float seconds = 0.6f) =>
-        new[] { $"walk {target}", $"look {target}", $"axis Look Vertical {lookInput}", $"look {target}", $"hold Interaction {seconds}", "axis Look Vertical 0", "wait 0.2" };
+    private static string[] Tip(string target, float lookInput, float seconds = 0.6f) => Making.Tip(target, lookInput, seconds);
 
     private static string[] Lines(params string[][] parts) => parts.SelectMany(part => part).ToArray();
 

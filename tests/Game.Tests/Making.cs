@@ -1,9 +1,9 @@
 using System.Linq;
 
-/// <summary>Input lines that make bars at the press and pack one, played by the forming and the orders tests.</summary>
+/// <summary>Input lines that use, tip and pull things, and that make bars at the press and pack one, played by the pouring, forming and orders tests.</summary>
 public static class Making
 {
-    public static string[] Use(string target) => new[] { $"walk {target}", $"look {target}", "press Interaction", "wait 0.2" };
+    public static string[] Use(string target, float seconds = 0.2f) => new[] { $"walk {target}", $"look {target}", "press Interaction", $"wait {seconds}" };
 
     /// <summary>Turns a control by hand all the way up (1) or down (0): hold Interaction on it and move the view.</summary>
     public static string[] Pull(string control, float value) =>
