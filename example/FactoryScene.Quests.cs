@@ -76,7 +76,7 @@ public partial class FactoryScene
         Set(balcony, "_unlockByReputation", true);
         Set(balcony, "_visualsToActivate", new List<GameObject> { Add("BalconyLight", balcony.gameObject) });
 
-        // Quest assets: the targets are scene transforms handed over by variables.
+        // Quest assets: the targets are scene transforms handed over by variables that the targets set.
         QuestTaskPutItemOnMachineSpot putCup = Asset<QuestTaskPutItemOnMachineSpot>("Put the cup on the shelf", spotStat, Finder(shelf.transform));
         Set(putCup, "_itemData", ItemDatabase.GetEntry("Cup"));
         Set(putCup, "_machineData", shelfData);
@@ -163,7 +163,7 @@ public partial class FactoryScene
     private static AQuestTargetFinder Finder(Transform target)
     {
         TransformVariable variable = ScriptableObject.CreateInstance<TransformVariable>();
-        variable.Value = target;
+        Set(target.gameObject.AddComponent<TransformVariableSetter>(), "_transformVariable", variable);
         QuestTargetFinderTransformVariable finder = ScriptableObject.CreateInstance<QuestTargetFinderTransformVariable>();
         Set(finder, "_transformVariable", variable);
         return finder;

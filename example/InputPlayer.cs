@@ -1,5 +1,6 @@
 // The engine's part: plays the player's input device from text lines, one step per line.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using TMPro;
@@ -76,7 +77,10 @@ public class InputPlayer
                 Set(string.Join(" ", words.Skip(1).SkipLast(1)), words.Length > 2 ? words[^1] : "");
                 return true;
             case "type":
-                Type(words.Length > 1 ? words[1] : "", string.Join(" ", words.Skip(2)));
+                // The object's name is the longest run of leading words that names an input field.
+                int nameLength = Enumerable.Range(1, Math.Max(words.Length - 1, 1)).Reverse()
+                    .FirstOrDefault(length => Find(string.Join(" ", words.Skip(1).Take(length)))?.GetComponent<TMP_InputField>() != null, 1);
+                Type(string.Join(" ", words.Skip(1).Take(nameLength)), string.Join(" ", words.Skip(1 + nameLength)));
                 return true;
             case "key":
                 Input.PressKey(Enum.Parse<KeyCode>(rest, true));
@@ -93,15 +97,29 @@ public class InputPlayer
 
     /// <summary>
     /// The active object with that name; "Parent/Child" names an object under a named parent,
-    /// where several objects share a name.
+    /// where several objects share a name, and "Button/Label" a button by the label on or beside it.
     /// </summary>
     public static GameObject Find(string path)
     {
         string[] names = path.Split('/');
         return EngineLoop.AllGameObjects().FirstOrDefault(item => item.activeInHierarchy && Matches(item.transform, names))
+            ?? EngineLoop.AllGameObjects().FirstOrDefault(item => item.activeInHierarchy && names.Length > 1 && item.GetComponent<Selectable>() != null &&
+                Matches(item.transform, names[..^1]) && Labels(item.transform).Contains(names[^1]))
             // A button the game labels at run time (a pooled menu entry) is found by the label the player reads.
             ?? EngineLoop.AllGameObjects().FirstOrDefault(item => item.activeInHierarchy && item.GetComponent<Selectable>() != null &&
                 item.GetComponentInChildren<TMP_Text>()?.text == path);
+    }
+
+    /// <summary>The labels on a button or beside it: under its parent, and not on another control.</summary>
+    private static IEnumerable<string> Labels(Transform button) =>
+        (button.parent ?? button).GetComponentsInChildren<TMP_Text>()
+            .Where(label => !Ancestors(label.transform).TakeWhile(item => item != button.parent).Any(item => item != button && item.GetComponent<Selectable>() != null))
+            .Select(label => label.text);
+
+    private static IEnumerable<Transform> Ancestors(Transform item)
+    {
+        for (; item != null; item = item.parent)
+            yield return item;
     }
 
     private static bool Matches(Transform item, string[] names)
@@ -126,16 +144,42 @@ public class InputPlayer
         return ui;
     }
 
-    /// <summary>The pointer's click on a UI object, as the EventSystem sends it: a button is pressed, a toggle flips.</summary>
+    /// <summary>
+    /// The pointer's click on a UI object, as the EventSystem sends it: a button is pressed, a toggle
+    /// flips; a graphic drawn over the object takes the click instead.
+    /// </summary>
     public static void Click(string path)
     {
         Selectable ui = FindUI<Selectable>(path);
-        if (ui is Button button)
+        Graphic cover = ui != null ? Cover(ui.transform) : null;
+        if (cover != null)
+            Output.Print($"{path} is covered by {cover.name}");
+        else if (ui is Button button)
             button.onClick.Invoke();
         else if (ui is Toggle toggle)
             toggle.isOn = !toggle.isOn;
         EngineLoop.RunFrame(FrameLength);
     }
+
+    /// <summary>
+    /// The graphic that takes the pointer over a UI object: one that takes raycasts, stretches over
+    /// a parent of the object and is drawn after it (later in that parent's hierarchy).
+    /// </summary>
+    private static Graphic Cover(Transform ui) =>
+        UnityEngine.Object.FindObjectsOfType<Graphic>().FirstOrDefault(graphic => graphic.raycastTarget && !graphic.transform.IsChildOf(ui) &&
+            Stretched(graphic.transform) is var area && area != graphic.transform && ui.IsChildOf(area) &&
+            Drawn(area).ToList() is var order && order.IndexOf(graphic.transform) > order.IndexOf(ui));
+
+    /// <summary>The parent that a rect covers: it stretches over its parent, and on up while each stretches.</summary>
+    private static Transform Stretched(Transform rect)
+    {
+        while (rect is RectTransform { anchorMin: { x: 0f, y: 0f }, anchorMax: { x: 1f, y: 1f } } && rect.parent != null)
+            rect = rect.parent;
+        return rect;
+    }
+
+    private static IEnumerable<Transform> Drawn(Transform root) =>
+        new[] { root }.Concat(Enumerable.Range(0, root.childCount).SelectMany(index => Drawn(root.GetChild(index))));
 
     /// <summary>Drags a slider to the value, or picks a dropdown entry by its index.</summary>
     public static void Set(string path, string value)

@@ -25,7 +25,7 @@ public static class Output
 
     /// <summary>
     /// Prints the labels the game shows (the handbook's funds, the quest title), the reputation,
-    /// the handbook's open page and the map at the start and when they change, and the info rows
+    /// the handbook's open page, the map and where the quest marker stands at the start and when they change, and the info rows
     /// of what the player looks at when they change.
     /// </summary>
     public static void Watch(FactoryScene scene)
@@ -37,6 +37,8 @@ public static class Output
         locator.TryGetServiceLocatorComponent(out ReputationManager reputation);
         MapManager mapManager = UnityEngine.Object.FindObjectOfType<MapManager>(true);
         GameObject map = mapManager != null ? (GameObject)EngineLoop.GetField(mapManager, "_seampleMap") : null;
+        QuestManager questManager = UnityEngine.Object.FindObjectOfType<QuestManager>(true);
+        Transform marker = questManager != null ? (Transform)EngineLoop.GetField(questManager, "_targetMarker") : null;
         BookUI book = UnityEngine.Object.FindObjectOfType<BookUI>(true);
         GameObject bookObject = book != null ? (GameObject)EngineLoop.GetField(book, "_book") : null;
         string[] pages = { "_mainPage", "_warehousePage", "_orderPage", "_shopPage", "_eventsPage", "_nugatPage", "_recipePage", "_statsPage", "_encyclopediaPage", "_progressTreePage" };
@@ -47,6 +49,7 @@ public static class Output
                     .FirstOrDefault(page => page != null && ((GameObject)EngineLoop.GetField(page, "_pageObject"))?.activeInHierarchy == true)?.name ?? "open"),
             ("[Funds]", () => funds?.text), ("[Reputation]", () => reputation?.ReputationAmount.ToString()), ("[Quest]", () => quest?.text),
             ("[Map]", () => map == null ? null : map.activeSelf ? "shown" : "hidden"),
+            ("[Marker]", () => marker == null ? null : marker.gameObject.activeSelf ? marker.position.ToString() : "hidden"),
         };
         _shownValues.Clear();
         PrintWatched();

@@ -33,15 +33,17 @@ public class BookWarehousePage : BaseBookPage, IAwake
         base.OpenPage();
 
         List<WarehouseStock> availableStock = _warehouseManager.Inventory;
-        // With empty stock the page returns early, so rows and details from an earlier open stay
-        // as they were.
+        // With empty stock the rows and details of an earlier open are hidden.
         if (availableStock == null || availableStock.Count <= 0)
         {
+            PoolFields(0);
+            _warehouseItemDetails.gameObject.SetActive(false);
             return;
         }
 
         ShowInventory();
         // Details always reset to the first stock entry on open.
+        _warehouseItemDetails.gameObject.SetActive(true);
         SetItemDetails(_warehouseManager.Inventory[0]);
     }
 

@@ -16,7 +16,7 @@ public class WindowCreator : MonoBehaviour, IServiceLocatorComponent {
         // Only a prefab with an IWindow component is opened, at pause-menu priority; anything else
         // is ignored.
         if(_window.TryGetComponent(out IWindow window)) {
-            _windowManager.CreateWindow(window, WindowManager.PauseMenuBasePriority);
+            _currentWindow = _windowManager.CreateWindow(window, WindowManager.PauseMenuBasePriority);
         }
     }
 }

@@ -181,17 +181,18 @@ public class RobotTests
 
     /// <summary>Opens the handbook's robot page and adds an automation: when the furnace's trigger matches, send the robot to its station.</summary>
     private static string[] Automation(int triggerType, int comparison) =>
-        new[] { "press Inventory", "wait 1", "click NugatPage Bookmark", "click Add Automation", "set Automation Machine 1",
+        new[] { "press Inventory", "wait 1", "click NugatPage Bookmark", "click Add Automation", "type Automation Name Feed Dock", "set Automation Machine 1",
             $"set Automation Trigger Type {triggerType}", $"set Comparison {comparison}", "set Slider 5", "set Automation Action Type 3", "click Automation Save",
             "press Inventory", "wait 1.5" };
 
-    // R9: an automation made on the robot page (when the furnace holds 5 or more fuel, send the
-    // robot to its station) makes the robot dock once the player feeds the furnace.
+    // R9: an automation named and made on the robot page (when the furnace holds 5 or more fuel,
+    // send the robot to its station) makes the robot dock once the player feeds the furnace.
     [Fact]
     public void SavedAutomationSendsTheRobotWhenTheFurnaceIsFed()
     {
         InputPlayer.Play(Lines(Start, Automation(1, 5),
             new[] { "walk Coal", "look Coal", "press Interaction", "wait 0.3", "walk Furnace", "look Furnace", "press Interaction", "wait 10" }));
+        Assert.Equal("Feed Dock", InputPlayer.Find("Automation Item Name")?.GetComponent<TMPro.TMP_Text>().text);
         Assert.True(Robot.IsInMaintenanceMode);
         Assert.True(Robot.IsInDockingStation);
     }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.RectTransform (Unity UI): the transform of a UI object, holding its size; its anchored position is its local x and y.
+// Stand-in for UnityEngine.RectTransform (Unity UI): the transform of a UI object, holding its size and anchors; its anchored position is its local x and y.
 using System.Linq;
 
 namespace UnityEngine
@@ -6,8 +6,13 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         [SerializeField] private Vector2 m_SizeDelta;
+        [SerializeField] private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
+        [SerializeField] private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
 
         public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
+        // Anchors at (0,0) and (1,1) stretch the rect over its parent's.
+        public Vector2 anchorMin { get => m_AnchorMin; set => m_AnchorMin = value; }
+        public Vector2 anchorMax { get => m_AnchorMax; set => m_AnchorMax = value; }
         // Anchors are taken to sit at the parent's pivot, where the anchored position is the local position.
         public Vector2 anchoredPosition
         {
