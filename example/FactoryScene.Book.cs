@@ -201,6 +201,8 @@ public partial class FactoryScene
         Set(window, "_decoratingElementUIPrefab", BookElementRow<DecoratingDesignElementUI>("Decorating Element Row"));
         Set(window, "_saveLoadUI", BookSaveLoadWindow<DecoratingDesignLoadItem>("Decorating Save Load Window", null));
         Set(window, "_noDecorations", (I2.Loc.LocalizedString)"Design/NoDecorations");
+        Set(window, "_modalTitle", (I2.Loc.LocalizedString)"Design/AlreadyDecoratedTitle");
+        Set(window, "_modalDescription", (I2.Loc.LocalizedString)"Design/AlreadyDecoratedDescription");
         BookButton(prefab, "Confirm Decorating", window, nameof(DecoratingDesignUI.OnConfirm));
         return window;
     }

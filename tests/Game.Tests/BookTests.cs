@@ -225,7 +225,7 @@ public class BookTests
     }
 
     // D3 fault: a bar decorated with three sprinkles and set on the table again counts them; the
-    // budget of 10 takes two more, the third is refused.
+    // budget of 10 takes two more, the third is refused; confirming asks first, with a title.
     [Fact]
     public void DecoratingADecoratedBarCountsItsSprinkles()
     {
@@ -236,6 +236,8 @@ public class BookTests
         Assert.Equal("10", Text("Space Current"));
         Assert.Equal(5, Active("Sample Bar").Single().GetComponent<FinalProduct>().DecoratingContent.childCount);
         Assert.Contains("[Log] [Notification] Design/MaxSpace", Output.Lines);
+        InputPlayer.Run("click Confirm Decorating");
+        Assert.Contains("[Log] [Modal Window] Design/AlreadyDecoratedTitle", Output.Lines);
     }
 
     // D3 fault: loading a saved layout over other sprinkles counts the loaded ones only and leaves
