@@ -565,6 +565,10 @@ public partial class FactoryScene
         Set(calculator, "_recipeBookStepPrefab", step);
         Set(calculator, "_recipeBookProcessStepPrefab", processStep.GetComponent<RecipeBookProcessStepUI>());
         Set(calculator, "_separatorPrefab", Prefab("Separator"));
+        // The tempering labels lie under the temperatures object the calculator switches off.
+        Transform temperatures = ((GameObject)EngineLoop.GetField(calculator, "_temperaturesObject")).transform;
+        calculator.transform.Find("_temperingTemperature").SetParent(temperatures, false);
+        calculator.transform.Find("_crystalizedTemperature").SetParent(temperatures, false);
         var mass = calculator.transform.Find("_chocolateMassSlider").GetComponent<Slider>();
         mass.maxValue = 500f;
         mass.onValueChanged.AddListener(_ => calculator.OnChocolateSliderChange());

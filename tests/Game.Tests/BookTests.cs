@@ -64,12 +64,14 @@ public class BookTests
         Active(owner).Single().GetComponentsInChildren<TMP_Text>().Where(label => label.name == "_amount").Select(label => label.text).ToArray();
 
     // B2: the Chocolate category lists the two chocolates; the calculator scales the milk chocolate
-    // to 3 batches of 100 g and pins those grams as a sticky note; the caramel shows its temperature.
+    // to 3 batches of 100 g and pins those grams as a sticky note; the caramel shows its temperature
+    // and no tempering labels (they showed the chocolate's).
     [Fact]
     public void RecipeCalculatorPinsThreeBatchesAsAStickyNote()
     {
         InputPlayer.Play("press Inventory", "wait 1", "click RecipePage Bookmark", "set _categoriesDropdown 1");
         Assert.Equal(2, Active("Recipe(Clone)").Length);
+        Assert.Equal("27°C - 32°C", Text("_temperingTemperature"));
         InputPlayer.Run("click More Batches", "click More Batches");
         Assert.Equal(new[] { "150g", "75g", "75g" }, Amounts("Recipe Calculator"));
 
@@ -80,6 +82,7 @@ public class BookTests
         InputPlayer.Run("set _categoriesDropdown 2", "click _toggle");
         Assert.Single(Active("Recipe(Clone)"));
         Assert.Contains("35°C - 90°C", Amounts("Sticky Note(Clone)"));
+        Assert.DoesNotContain(Active("_temperingTemperature"), label => label.GetComponentInParent<RecipeCalculator>() != null);
     }
 
     // B2 mistake: the batch count stays within 1..8.
