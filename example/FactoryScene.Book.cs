@@ -597,10 +597,25 @@ public partial class FactoryScene
 
     // ---------------------------------------------------------------- encyclopedia pop-ups
 
-    /// <summary>The more-info pop-up joins the pop-up system's children; two jars on the chocolate design table show it.</summary>
+    /// <summary>
+    /// The pop-ups join the pop-up system's children: one per type the game queues (a blank page and
+    /// a close button each), and the more-info pop-up, which two jars on the chocolate design table show.
+    /// </summary>
     private void BuildPopUps()
     {
         PopUpSystem system = Root.GetComponentInChildren<PopUpSystem>(true);
+        foreach (PopupType type in new[] { PopupType.BurntIngredient, PopupType.UnusableMassCreated, PopupType.MixedChocolateTypes, PopupType.HandcraftedIngredients, PopupType.CriticOrders })
+        {
+            GameObject typed = BookChild(system != null ? system.gameObject : Root, type + " PopUp");
+            typed.SetActive(false);
+            var typedPopUp = typed.AddComponent<PopUp>();
+            Set(typedPopUp, "_popupType", type);
+            Set(typedPopUp, "_encyclopediaEntryTitle", (I2.Loc.LocalizedString)("PopUps/" + type));
+            var page = BookPart<Image>(typed, "Page");
+            page.sprite = BookBlank;
+            Set(typedPopUp, "pages", new[] { page.gameObject });
+            BookButton(typed, "Close PopUp", typedPopUp, nameof(PopUp.OnExitButton));
+        }
         GameObject popUpObject = BookChild(system != null ? system.gameObject : Root, "More Info PopUp");
         popUpObject.SetActive(false);
         var popUp = BookFill(popUpObject.AddComponent<PopUpMoreInfo>());
@@ -625,6 +640,7 @@ public partial class FactoryScene
             ingredient.Amount = new ReferenceValue<int>(amount);
             ingredient.Temperature = new ReferenceValue<float>(20f, false, 20f, 200f);
             ingredient.IngredientsInside = new ObservableList<IngredientParameters>();
+            Set(ingredient, "Parameters", new IParameter[0]);
             foreach (IngredientParameters item in inside)
                 ingredient.IngredientsInside.Add(item);
             return ingredient;
@@ -646,5 +662,8 @@ public partial class FactoryScene
         foreach (IngredientParameters ingredient in ingredients)
             container.IngredientsParameters.Add(ingredient);
         container.Rigidbody = jar.AddComponent<Rigidbody>();
+        container.DefaultTemperature = 20f;
+        Set(container, "IngredientsToAddOnStart", new List<Ingredient>());
+        Set(jar.AddComponent<IngredientContainerSaveService>(), "_guid", name + " Container");
     }
 }

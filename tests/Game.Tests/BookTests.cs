@@ -101,7 +101,8 @@ public class BookTests
         Active("Ingredient Page(Clone)").Select(page => string.Join("|", page.GetComponentsInChildren<TMP_Text>().Select(label => label.text))).ToArray();
 
     // B3: more info on a jar opens the pop-up on its first ingredient with the ingredients inside it
-    // on their own buttons; the first of those turns to its page.
+    // on their own buttons; the first of those turns to its page; the save keeps the jar's two
+    // ingredients. Caramel burnt in the pot shows its pop-up, which closes.
     [Fact]
     public void MoreInfoPopUpPagesThroughTheIngredients()
     {
@@ -113,6 +114,24 @@ public class BookTests
 
         InputPlayer.Run("click _buttonsIngredientInsideContent/_button");
         Assert.Contains("Ingredients/Type/Sugar", ShownPages().Single());
+
+        string saveFile = System.IO.Path.Combine(Application.persistentDataPath, "save.json");
+        try
+        {
+            InputPlayer.Run("quit");
+            var items = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(saveFile))["Items"];
+            Assert.Equal(2, items.Single(item => (string)item["GUID"] == "Cocoa Jar Container")["IngredientsSaveData"].Count());
+        }
+        finally
+        {
+            System.IO.File.Delete(saveFile);
+        }
+
+        InputPlayer.Play("walk Pot", "look Pot", "press Interaction", "wait 0.5", "look Heater Plate", "press Interaction", "wait 1.2", "look Heater Valve",
+            "axis Look Horizontal 1", "axis Look Vertical 1", "hold Interaction 2", "axis Look Horizontal 0", "axis Look Vertical 0", "wait 20");
+        Assert.Contains("[Log] [Window Manager] Opened BurntIngredient PopUp", Output.Lines);
+        InputPlayer.Run("click Close PopUp");
+        Assert.Contains("[Log] [Window Manager] Closed BurntIngredient PopUp", Output.Lines);
     }
 
     // B3 mistake: a jar with nothing in it shows one "Empty" page.
