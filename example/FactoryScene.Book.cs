@@ -201,6 +201,8 @@ public partial class FactoryScene
         Set(window, "_decoratingElementUIPrefab", BookElementRow<DecoratingDesignElementUI>("Decorating Element Row"));
         Set(window, "_saveLoadUI", BookSaveLoadWindow<DecoratingDesignLoadItem>("Decorating Save Load Window", null));
         Set(window, "_noDecorations", (I2.Loc.LocalizedString)"Design/NoDecorations");
+        Set(window, "_modalTitle", (I2.Loc.LocalizedString)"Design/AlreadyDecoratedTitle");
+        Set(window, "_modalDescription", (I2.Loc.LocalizedString)"Design/AlreadyDecoratedDescription");
         BookButton(prefab, "Confirm Decorating", window, nameof(DecoratingDesignUI.OnConfirm));
         return window;
     }
@@ -563,6 +565,10 @@ public partial class FactoryScene
         Set(calculator, "_recipeBookStepPrefab", step);
         Set(calculator, "_recipeBookProcessStepPrefab", processStep.GetComponent<RecipeBookProcessStepUI>());
         Set(calculator, "_separatorPrefab", Prefab("Separator"));
+        // The tempering labels lie under the temperatures object the calculator switches off.
+        Transform temperatures = ((GameObject)EngineLoop.GetField(calculator, "_temperaturesObject")).transform;
+        calculator.transform.Find("_temperingTemperature").SetParent(temperatures, false);
+        calculator.transform.Find("_crystalizedTemperature").SetParent(temperatures, false);
         var mass = calculator.transform.Find("_chocolateMassSlider").GetComponent<Slider>();
         mass.maxValue = 500f;
         mass.onValueChanged.AddListener(_ => calculator.OnChocolateSliderChange());
@@ -591,10 +597,25 @@ public partial class FactoryScene
 
     // ---------------------------------------------------------------- encyclopedia pop-ups
 
-    /// <summary>The more-info pop-up joins the pop-up system's children; two jars on the chocolate design table show it.</summary>
+    /// <summary>
+    /// The pop-ups join the pop-up system's children: one per type the game queues (a blank page and
+    /// a close button each), and the more-info pop-up, which two jars on the chocolate design table show.
+    /// </summary>
     private void BuildPopUps()
     {
         PopUpSystem system = Root.GetComponentInChildren<PopUpSystem>(true);
+        foreach (PopupType type in new[] { PopupType.BurntIngredient, PopupType.UnusableMassCreated, PopupType.MixedChocolateTypes, PopupType.HandcraftedIngredients, PopupType.CriticOrders })
+        {
+            GameObject typed = BookChild(system != null ? system.gameObject : Root, type + " PopUp");
+            typed.SetActive(false);
+            var typedPopUp = typed.AddComponent<PopUp>();
+            Set(typedPopUp, "_popupType", type);
+            Set(typedPopUp, "_encyclopediaEntryTitle", (I2.Loc.LocalizedString)("PopUps/" + type));
+            var page = BookPart<Image>(typed, "Page");
+            page.sprite = BookBlank;
+            Set(typedPopUp, "pages", new[] { page.gameObject });
+            BookButton(typed, "Close PopUp", typedPopUp, nameof(PopUp.OnExitButton));
+        }
         GameObject popUpObject = BookChild(system != null ? system.gameObject : Root, "More Info PopUp");
         popUpObject.SetActive(false);
         var popUp = BookFill(popUpObject.AddComponent<PopUpMoreInfo>());
@@ -619,6 +640,7 @@ public partial class FactoryScene
             ingredient.Amount = new ReferenceValue<int>(amount);
             ingredient.Temperature = new ReferenceValue<float>(20f, false, 20f, 200f);
             ingredient.IngredientsInside = new ObservableList<IngredientParameters>();
+            Set(ingredient, "Parameters", new IParameter[0]);
             foreach (IngredientParameters item in inside)
                 ingredient.IngredientsInside.Add(item);
             return ingredient;
@@ -640,5 +662,8 @@ public partial class FactoryScene
         foreach (IngredientParameters ingredient in ingredients)
             container.IngredientsParameters.Add(ingredient);
         container.Rigidbody = jar.AddComponent<Rigidbody>();
+        container.DefaultTemperature = 20f;
+        Set(container, "IngredientsToAddOnStart", new List<Ingredient>());
+        Set(jar.AddComponent<IngredientContainerSaveService>(), "_guid", name + " Container");
     }
 }

@@ -64,12 +64,14 @@ public class BookTests
         Active(owner).Single().GetComponentsInChildren<TMP_Text>().Where(label => label.name == "_amount").Select(label => label.text).ToArray();
 
     // B2: the Chocolate category lists the two chocolates; the calculator scales the milk chocolate
-    // to 3 batches of 100 g and pins those grams as a sticky note; the caramel shows its temperature.
+    // to 3 batches of 100 g and pins those grams as a sticky note; the caramel shows its temperature
+    // and no tempering labels (they showed the chocolate's).
     [Fact]
     public void RecipeCalculatorPinsThreeBatchesAsAStickyNote()
     {
         InputPlayer.Play("press Inventory", "wait 1", "click RecipePage Bookmark", "set _categoriesDropdown 1");
         Assert.Equal(2, Active("Recipe(Clone)").Length);
+        Assert.Equal("27°C - 32°C", Text("_temperingTemperature"));
         InputPlayer.Run("click More Batches", "click More Batches");
         Assert.Equal(new[] { "150g", "75g", "75g" }, Amounts("Recipe Calculator"));
 
@@ -80,6 +82,7 @@ public class BookTests
         InputPlayer.Run("set _categoriesDropdown 2", "click _toggle");
         Assert.Single(Active("Recipe(Clone)"));
         Assert.Contains("35°C - 90°C", Amounts("Sticky Note(Clone)"));
+        Assert.DoesNotContain(Active("_temperingTemperature"), label => label.GetComponentInParent<RecipeCalculator>() != null);
     }
 
     // B2 mistake: the batch count stays within 1..8.
@@ -98,7 +101,8 @@ public class BookTests
         Active("Ingredient Page(Clone)").Select(page => string.Join("|", page.GetComponentsInChildren<TMP_Text>().Select(label => label.text))).ToArray();
 
     // B3: more info on a jar opens the pop-up on its first ingredient with the ingredients inside it
-    // on their own buttons; the first of those turns to its page.
+    // on their own buttons; the first of those turns to its page; the save keeps the jar's two
+    // ingredients. Caramel burnt in the pot shows its pop-up, which closes.
     [Fact]
     public void MoreInfoPopUpPagesThroughTheIngredients()
     {
@@ -110,6 +114,24 @@ public class BookTests
 
         InputPlayer.Run("click _buttonsIngredientInsideContent/_button");
         Assert.Contains("Ingredients/Type/Sugar", ShownPages().Single());
+
+        string saveFile = System.IO.Path.Combine(Application.persistentDataPath, "save.json");
+        try
+        {
+            InputPlayer.Run("quit");
+            var items = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(saveFile))["Items"];
+            Assert.Equal(2, items.Single(item => (string)item["GUID"] == "Cocoa Jar Container")["IngredientsSaveData"].Count());
+        }
+        finally
+        {
+            System.IO.File.Delete(saveFile);
+        }
+
+        InputPlayer.Play("walk Pot", "look Pot", "press Interaction", "wait 0.5", "look Heater Plate", "press Interaction", "wait 1.2", "look Heater Valve",
+            "axis Look Horizontal 1", "axis Look Vertical 1", "hold Interaction 2", "axis Look Horizontal 0", "axis Look Vertical 0", "wait 20");
+        Assert.Contains("[Log] [Window Manager] Opened BurntIngredient PopUp", Output.Lines);
+        InputPlayer.Run("click Close PopUp");
+        Assert.Contains("[Log] [Window Manager] Closed BurntIngredient PopUp", Output.Lines);
     }
 
     // B3 mistake: a jar with nothing in it shows one "Empty" page.
@@ -225,7 +247,7 @@ public class BookTests
     }
 
     // D3 fault: a bar decorated with three sprinkles and set on the table again counts them; the
-    // budget of 10 takes two more, the third is refused.
+    // budget of 10 takes two more, the third is refused; confirming asks first, with a title.
     [Fact]
     public void DecoratingADecoratedBarCountsItsSprinkles()
     {
@@ -236,6 +258,8 @@ public class BookTests
         Assert.Equal("10", Text("Space Current"));
         Assert.Equal(5, Active("Sample Bar").Single().GetComponent<FinalProduct>().DecoratingContent.childCount);
         Assert.Contains("[Log] [Notification] Design/MaxSpace", Output.Lines);
+        InputPlayer.Run("click Confirm Decorating");
+        Assert.Contains("[Log] [Modal Window] Design/AlreadyDecoratedTitle", Output.Lines);
     }
 
     // D3 fault: loading a saved layout over other sprinkles counts the loaded ones only and leaves
