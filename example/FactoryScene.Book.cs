@@ -331,6 +331,8 @@ public partial class FactoryScene
         Set(itemUI, "_name", BookPart<TextMeshProUGUI>(item, "Name"));
         BookFill(itemUI);
         BookButton(item, "Design Spawn", itemUI, "SpawnShape");
+        // The blocker is drawn over the whole row, its button included.
+        item.transform.Find("Blocker").SetAsLastSibling();
         return itemUI;
     }
 
@@ -338,10 +340,28 @@ public partial class FactoryScene
     {
         var blocker = BookPart<Blocker>(parent, "Blocker");
         blocker.gameObject.SetActive(false);
-        Set(blocker, "_reputationBlock", BookChild(blocker.gameObject, "Reputation Block"));
-        Set(blocker, "_eventBlock", BookChild(blocker.gameObject, "Event Block"));
+        BookStretched(blocker.gameObject);
+        Set(blocker, "_reputationBlock", BookShade(blocker.gameObject, "Reputation Block"));
+        Set(blocker, "_eventBlock", BookShade(blocker.gameObject, "Event Block"));
         Set(blocker, "_starsFilling", BookPart<Image>(blocker.gameObject, "Stars"));
         return blocker;
+    }
+
+    /// <summary>A part stretched over its parent's rect, as a block drawn over a row is.</summary>
+    private static GameObject BookStretched(GameObject part)
+    {
+        var rect = part.AddComponent<RectTransform>();
+        rect.anchorMin = Vector2.zero;
+        rect.anchorMax = new Vector2(1f, 1f);
+        return part;
+    }
+
+    /// <summary>A shade stretched over its parent: its image takes the pointer there.</summary>
+    private static GameObject BookShade(GameObject parent, string name)
+    {
+        GameObject shade = BookStretched(BookChild(parent, name));
+        shade.AddComponent<Image>();
+        return shade;
     }
 
     private static T BookElementRow<T>(string name) where T : BaseDesignElementUI

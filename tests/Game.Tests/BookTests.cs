@@ -145,7 +145,7 @@ public class BookTests
     private static readonly string[] OpenChocolateEditor = Lines("look ChocolateDesignTable", "press Interaction", "wait 0.2", "look Bar Design(Clone)");
 
     // D1: place a star, then one turned with the second interaction, save the layout; a new base
-    // clears them; loading the built-in bar layout brings back the bar.
+    // clears them; loading the saved layout, picked by its name, brings back the bar and its stars.
     [Fact]
     public void ChocolateDesignPlacesSavesAndLoadsALayout()
     {
@@ -163,8 +163,9 @@ public class BookTests
         Assert.Empty(Placed());
         Assert.Single(Active("Square Design(Clone)"));
 
-        InputPlayer.Run("click Design Save Load", "click Layout Load", "wait 0.1");
-        Assert.Contains(Output.Lines, line => line.Contains("Controller loaded Plain Bar layout"));
+        InputPlayer.Run("click Design Save Load", "click Layout Load/Two Stars", "wait 0.1");
+        Assert.Contains(Output.Lines, line => line.Contains("Controller loaded Two Stars layout"));
+        Assert.Equal(new[] { "Star 0", "Star 270" }, Placed());
         Assert.Single(Active("Bar Design(Clone)"));
     }
 
@@ -290,8 +291,8 @@ public class BookTests
     [Fact]
     public void MenuButtonsOpenTheMainMenuAndCreditsAndKeysShowTheMap()
     {
-        InputPlayer.Play("click Main Menu Button", "click Credits Button", "key N");
-        Assert.Contains("[Log] [Window Manager] Opened Main Menu", Output.Lines);
+        InputPlayer.Play("click Main Menu Button", "click Main Menu Button", "click Credits Button", "key N");
+        Assert.Single(Output.Lines, "[Log] [Window Manager] Opened Main Menu");
         Assert.Contains("[Log] [Window Manager] Opened Credits", Output.Lines);
         Assert.Single(Active("Map"));
 
