@@ -117,7 +117,7 @@ public partial class FactoryScene
         SceneItems.Item(go, SceneItems.Data(name), SceneItems.Info((_formingEmptyHand, interaction), (_formingAnyItem, interaction)), Vector3.one * 0.2f);
     }
 
-    /// <summary>A place a held item is set on: the drop action and the slot it is carried to.</summary>
+    /// <summary>A place a held item is set on: the drop action, the slot it is carried to and the save service that keeps the item there.</summary>
     private T FormingDropTarget<T>(string name, Vector3 position, Vector3 size, GameObject parent, params ItemData[] allowed) where T : DropItemTarget
     {
         GameObject go = Add(name, parent);
@@ -131,6 +131,7 @@ public partial class FactoryScene
         T target = go.AddComponent<T>();
         Set(target, "_animationsContainer", slots);
         Set(target, "_itemsAllowed", allowed.ToList());
+        Set(go.AddComponent<DropItemTargetSaveService>(), "_guid", $"{name} Target");
         return target;
     }
 
@@ -255,6 +256,7 @@ public partial class FactoryScene
             formObject.AddComponent<ShowObjectInfo>();
             var form = formObject.AddComponent<PressForm>();
             FormingContainer(form, 100);
+            Set(formObject.AddComponent<IngredientContainerSaveService>(), "_guid", $"PressForm{i + 1} Container");
             form.CanStoreMultipleIngredients = true;
             Set(form, "_finalProductPrefab", bar);
             GameObject barSpot = Add($"PressForm{i + 1} Bar Spot", formObject);
@@ -274,6 +276,7 @@ public partial class FactoryScene
         jugContainer.IngredientsParameters.Add(chocolate);
         jugContainer.Amount.Value = 300;
         jugContainer.Rigidbody = jug.gameObject.AddComponent<Rigidbody>();
+        Set(jug.gameObject.AddComponent<IngredientContainerSaveService>(), "_guid", "Chocolate Jug Container");
         jug.gameObject.AddComponent<ShowObjectInfo>();
         PouringController pouring = jug.gameObject.AddComponent<PouringController>();
         PouringLever(jug.gameObject, pouring);
@@ -331,6 +334,7 @@ public partial class FactoryScene
         spotObject.AddComponent<ShowObjectInfo>();
         var spot = spotObject.AddComponent<FormingPressFillingSpot>();
         FormingContainer(spot, 20);
+        Set(spotObject.AddComponent<IngredientContainerSaveService>(), "_guid", "FormingPressFillingSpot Container");
         spot.IsPourableBySyringe = true;
         Set(spot, "_press", press);
         Set(spot, "_progressIncreaseAmount", 0.5f);
@@ -371,6 +375,7 @@ public partial class FactoryScene
         icingContainer.IngredientsParameters.Add(FormingIngredient(IngredientType.ChocolateIcing, IngredientUseType.Icing, 50));
         icingContainer.Amount.Value = 50;
         icingContainer.Rigidbody = container.gameObject.AddComponent<Rigidbody>();
+        Set(container.gameObject.AddComponent<IngredientContainerSaveService>(), "_guid", "Icing Container Container");
         container.gameObject.AddComponent<ShowObjectInfo>();
     }
 

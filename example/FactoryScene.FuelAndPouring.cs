@@ -54,6 +54,7 @@ public partial class FactoryScene
         Set(furnace, "_airFlowController", airVent);
         Set(furnace, "_ashPit", BuildFurnaceAshPit(ashData));
         Set(furnace, "_barometerController", barometer);
+        Set(furnaceObject.AddComponent<FurnaceSaveService>(), "_guid", "Furnace Fuel");
         AudioPlayer furnaceAudioPlayer = furnaceObject.AddComponent<AudioPlayer>();
         AudioSource furnaceAudioSource = furnaceObject.AddComponent<AudioSource>();
         Set(furnace, "_audioPlayerAddingFuel", furnaceAudioPlayer);
@@ -103,6 +104,7 @@ public partial class FactoryScene
         FurnaceAshPit ashPit = pitObject.AddComponent<FurnaceAshPit>();
         Set(ashPit, "Amount", new ReferenceValue<int>(0, true, 0, 20));
         Set(ashPit, "_ashVisualsItemData", ashData);
+        Set(pitObject.AddComponent<AshPitSaveService>(), "_guid", "AshPit Ash");
         var clean = pitObject.AddComponent<CleanAction>();
         Set(clean, "_tooltip", FuelAndPouringTooltip("Empty the ash pit", 1));
         var tooLittle = RefusalAction(pitObject);
@@ -139,6 +141,7 @@ public partial class FactoryScene
         GameObject syringe = FuelAndPouringPickable("Syringe", new Vector3(-4.5f, 0.9f, -2.2f), syringeData).gameObject;
         syringe.AddComponent<ShowObjectInfo>();
         SyringeContainer syringeContainer = PouringContainer<SyringeContainer>(syringe, 10);
+        Set(syringe.AddComponent<IngredientContainerSaveService>(), "_guid", "Syringe Container");
         Set(syringeContainer, "_availableIngredientUseType", IngredientUseType.Filling);
         // Looked at by itself, an empty or full syringe still lets the player take it.
         syringeContainer.IgnoreReasons = new List<FailureReason> { FailureReason.IsEmpty, FailureReason.IsFull };
@@ -186,6 +189,7 @@ public partial class FactoryScene
         dispenserObject.transform.position = new Vector3(-2.6f, 1f, -2.6f);
         dispenserObject.AddComponent<ShowObjectInfo>();
         Dispenser dispenser = PouringContainer<Dispenser>(dispenserObject, 100, PouringIngredient(IngredientType.Sugar, IngredientUseType.BasicIngredient, 40, PhysicalForm.Solid));
+        Set(dispenserObject.AddComponent<IngredientContainerSaveService>(), "_guid", "Dispenser Container");
         var refill = dispenserObject.AddComponent<RefillDispenserAction>();
         Set(refill, "_tooltip", FuelAndPouringTooltip("Refill", 1));
         Set(refill, "_title", (I2.Loc.LocalizedString)"Refill the dispenser?");
@@ -226,10 +230,13 @@ public partial class FactoryScene
         Set(spotTarget, "_itemsAllowed", new List<ItemData> { mugData });
         Set(spotTarget, "_animationsContainer", spotPoint);
         Set(spotTarget, "_pouringController", tapController);
+        // The spot's own save service keeps the mug on it.
+        Set(spot.AddComponent<DropItemTargetSaveService>(), "_guid", "DispenserSpot Target");
 
         GameObject mug = FuelAndPouringPickable("Mug", new Vector3(-3.2f, 0.9f, -2.2f), mugData).gameObject;
         mug.AddComponent<ShowObjectInfo>();
         PouringContainer(mug, 200).Rigidbody = mug.AddComponent<Rigidbody>();
+        Set(mug.AddComponent<IngredientContainerSaveService>(), "_guid", "Mug Container");
     }
 
     /// <summary>An item the player picks up with an empty hand and puts down again, as base's table items.</summary>

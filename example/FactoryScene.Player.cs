@@ -73,6 +73,7 @@ public partial class FactoryScene
         cupContainer.Amount = new ReferenceValue<int>(0, true, 0, 500);
         cupContainer.IngredientsParameters = new ObservableList<IngredientParameters>();
         cupContainer.Rigidbody = cup.gameObject.AddComponent<Rigidbody>();
+        Set(cup.gameObject.AddComponent<IngredientContainerSaveService>(), "_guid", "Cup Container");
         cup.gameObject.AddComponent<ShowObjectInfo>();
         Pickable("Spoon", new Vector3(-0.5f, 0.95f, 2f), SceneItems.Data("Spoon"));
         Pickable("Rubbish", new Vector3(-0.3f, 0.95f, 1.8f), SceneItems.Data("Rubbish"));
@@ -90,6 +91,7 @@ public partial class FactoryScene
         Set(tableTarget, "_itemsAllowed", new System.Collections.Generic.List<ItemData> { cupData });
         Set(tableTarget, "_canAttachMultipleItems", true);
         Set(tableTarget, "_animationsContainer", spots);
+        Set(table.AddComponent<DropItemTargetSaveService>(), "_guid", "Table Target");
 
         BuildGarbageCan(anyItem);
     }

@@ -147,6 +147,7 @@ public partial class FactoryScene
             jar.Amount = new ReferenceValue<int>(0, true, 0, 300);
             jar.IngredientsParameters = new ObservableList<IngredientParameters>();
             jar.Rigidbody = item.AddComponent<Rigidbody>();
+            Set(item.AddComponent<IngredientContainerSaveService>(), "_guid", "Jar Container");
         }
         return item.GetComponent<ItemDataContainer>();
     }

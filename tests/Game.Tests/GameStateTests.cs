@@ -25,25 +25,37 @@ public class GameStateTests
 
     private static GameObject Find(string name) => EngineLoop.AllGameObjects().First(item => item.name == name);
 
-    // G1: run 1 throws the rubbish away, earns money, grinds the mortar, finishes the first quest
-    // and quits; run 2 loads the same funds, reputation, quest and mortar, with no rubbish and no
-    // second reward. With the save gone the factory starts new.
+    private static int Amount(string name) => Find(name).GetComponent<IngredientContainer>().Amount.Value;
+
+    // G1: run 1 throws the rubbish away, earns money, grinds the mortar, finishes the first quest,
+    // fills the mug at the dispenser, refills the dispenser for 10 $ and quits; run 2 loads the
+    // same funds, reputation, quest and mortar, the mug with its sugar back on the dispenser's spot
+    // and the full dispenser, with no rubbish and no second reward. With the save gone the
+    // factory starts new.
     [Fact]
     public void QuittingSavesTheGameAndTheNextStartLoadsIt()
     {
         string saveFile = Path.Combine(Application.persistentDataPath, "save.json");
         try
         {
-            InputPlayer.Play("look Rubbish", "press Interaction", "wait 0.3", "look GarbageCan", "press Interaction", "wait 0.5", "click Money/100",
+            InputPlayer.Play(new[] { "look Rubbish", "press Interaction", "wait 0.3", "look GarbageCan", "press Interaction", "wait 0.5", "click Money/100",
                 "walk QuestShelf", "look Cup", "press Interaction", "wait 0.3", "look QuestShelf", "press Interaction", "wait 1.5",
                 "walk Mortar", "look Pestle", "axis Look Horizontal 1", "axis Look Vertical 1", "hold Interaction 2.6",
-                "axis Look Horizontal 0", "axis Look Vertical 0", "quit");
+                "axis Look Horizontal 0", "axis Look Vertical 0" }
+                .Concat(Making.Use("Mug", 0.3f)).Concat(Making.Use("DispenserSpot", 1.2f)).Concat(Making.Tip("DispenserTap", 0.5f, 1f))
+                .Concat(Making.Use("Dispenser")).Append("click Yes").ToArray());
+            int mug = Amount("Mug");
+            InputPlayer.Run("quit");
 
             InputPlayer.Play("wait 0.5");
-            Assert.Equal(new[] { "[Funds] 1100 $", "[Reputation] 100", "[Quest] Open the steam valve" }, Output.Lines.Where(line => line.StartsWith("[Funds]") || line.StartsWith("[Reputation]") || line.StartsWith("[Quest]")));
+            Assert.Equal(new[] { "[Funds] 1090 $", "[Reputation] 100", "[Quest] Open the steam valve" }, Output.Lines.Where(line => line.StartsWith("[Funds]") || line.StartsWith("[Reputation]") || line.StartsWith("[Quest]")));
             Assert.Equal(Consistency.Coarse, Object.FindObjectOfType<Mortar>().IngredientsParameters.Single().Consistency);
             Assert.DoesNotContain(EngineLoop.AllGameObjects(), item => item.name == "Rubbish");
             Assert.True(Find("QuestShelf").GetComponent<DropItemTarget>().IsItemAttached);
+            Assert.InRange(mug, 1, 39);
+            Assert.Equal(mug, Amount("Mug"));
+            Assert.Equal(100, Amount("Dispenser"));
+            Assert.True(Find("DispenserSpot").GetComponent<DropItemTarget>().IsItemAttached);
         }
         finally
         {
