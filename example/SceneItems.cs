@@ -46,10 +46,13 @@ public static class SceneItems
     /// <summary>
     /// Makes the object an item the player can look at: ItemServiceLocator, ItemDataContainer,
     /// ItemInfo, VisualItemService, a box collider with ItemDetectable, and an ItemSaveService
-    /// with a fixed GUID (the object's name).
+    /// with a fixed GUID (the object's name). An item that can be dropped lists its DropAction
+    /// under Drop Item for any held item, so looking at it the player drops what they hold.
     /// </summary>
     public static ServiceLocator Item(GameObject item, ItemData data, InteractionInfo info, Vector3 size)
     {
+        if (item.TryGetComponent(out DropAction drop))
+            info.Interactions[Data("All")] = new List<Interaction> { Interaction(drop, InteractionType.AdditiveInteraction) };
         ItemServiceLocator locator = item.AddComponent<ItemServiceLocator>();
         ItemDataContainer container = item.AddComponent<ItemDataContainer>();
         container.ItemData = data;

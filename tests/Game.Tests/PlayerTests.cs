@@ -7,12 +7,17 @@ public class PlayerTests
     private static CharacterHand Hand => Object.FindObjectOfType<CharacterHand>();
     private static GameObject Find(string name) => EngineLoop.AllGameObjects().First(item => item.name == name);
 
-    // P1: look at an item and press Interaction: it flies into the hand; look at the table and
-    // press again: it jumps onto the table's spot and is attached there.
+    // P1: look at an item and press Interaction: it flies into the hand; Drop Item lets it go.
+    // Another item picked up and looked at the table: Interaction sets it on the table's spot,
+    // where it is attached.
     [Fact]
     public void PickUpAnItemAndSetItOnTheTable()
     {
-        InputPlayer.Play("look Cup", "press Interaction", "wait 0.3");
+        InputPlayer.Play("look Spoon", "press Interaction", "wait 0.3", "look Cup", "press Drop Item", "wait 0.3");
+        Assert.True(Hand.IsHandEmpty);
+        Assert.Null(Find("Spoon").transform.parent);
+
+        InputPlayer.Run("look Cup", "press Interaction", "wait 0.3");
         Assert.Equal("Cup", Hand.ItemInHand.name);
 
         InputPlayer.Run("look Table", "press Interaction", "wait 1.2");
