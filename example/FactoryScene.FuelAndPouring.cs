@@ -63,6 +63,11 @@ public partial class FactoryScene
         Set(furnace, "_audioPlayerAddingFuelNoFire", furnaceAudioPlayer);
         Set(furnace, "_audioSourceAddingFuelNoFire", furnaceAudioSource);
         Set(furnace, "_audioStorageAddingFuelNoFire", SceneItems.Sound(furnaceObject, "FurnaceAddingFuelNoFire"));
+        // The fire's loop plays on a source of its own, its volume following the fuel inside.
+        GameObject fire = Add("FurnaceFire", furnaceObject);
+        Set(furnace, "_audioPlayerWorkingMachine", fire.AddComponent<AudioPlayer>());
+        Set(furnace, "_audioSourceWorkingMachine", fire.AddComponent<AudioSource>());
+        Set(furnace, "_audioStorageWorkingMachine", SceneItems.Sound(fire, "FurnaceWorking", true));
 
         // Adding fuel lights the furnace; with the door closed the fuel refuses to go in.
         var useFuel = furnaceObject.AddComponent<UseIngredientOnMachineAction>();
@@ -285,9 +290,14 @@ public partial class FactoryScene
         return tooltip;
     }
 
-    /// <summary>The pouring lever of a held container: vertical look input tips it while Interaction is held.</summary>
+    /// <summary>
+    /// The pouring lever of a held container: vertical look input tips it while Interaction is
+    /// held; its pouring sound plays on its own source while it pours.
+    /// </summary>
     private static void PouringLever(GameObject owner, PouringController controller)
     {
+        Set(controller, "_audioPouringController", owner.AddComponent<AudioPouringController>());
+        Set(controller, "_audioSourcePouringController", owner.AddComponent<AudioSource>());
         ShowPouringInfo info = owner.AddComponent<ShowPouringInfo>();
         Set(info, "_pouringController", controller);
         Set(controller, "_showPouringInfo", info);

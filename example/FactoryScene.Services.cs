@@ -40,6 +40,18 @@ public partial class FactoryScene
         services.AddComponent<AudioPlayer>();
         services.AddComponent<AudioSource>();
         services.AddComponent<UIAudioSource>();
+        // The pouring sounds by the poured ingredient's form: a solid one and a liquid one.
+        AudioPouringStorage pouringSounds = ScriptableObject.CreateInstance<AudioPouringStorage>();
+        var pouringAudio = new System.Collections.Generic.List<PouringAudio>();
+        foreach (PhysicalForm form in new[] { PhysicalForm.Solid, PhysicalForm.Liquid })
+        {
+            var entry = new PouringAudio();
+            Set(entry, "_physicalForm", form);
+            Set(entry, "_audioDatabase", SceneItems.SoundEvent($"Pouring{form}", true));
+            pouringAudio.Add(entry);
+        }
+        Set(pouringSounds, "IngredientsAudio", pouringAudio);
+        Set(services.AddComponent<AudioPouringManager>(), "_audioPouringDatabase", pouringSounds);
 
         ItemDatabase = ScriptableObject.CreateInstance<ItemDataDatabase>();
         ItemDatabase.name = "Item Data Database";

@@ -68,15 +68,22 @@ public static class SceneItems
     /// <summary>
     /// An audio storage with one variant of a blank clip of that name.
     /// </summary>
-    public static AudioStorage Sound(GameObject owner, string clipName)
+    public static AudioStorage Sound(GameObject owner, string clipName, bool loop = false)
+    {
+        AudioStorage storage = owner.AddComponent<AudioStorage>();
+        FactoryScene.Set(storage, "_audioDatabase", SoundEvent(clipName, loop));
+        return storage;
+    }
+
+    /// <summary>An audio event asset with one variant of a blank clip of that name, looped or not.</summary>
+    public static AudioEvent SoundEvent(string clipName, bool loop = false)
     {
         AudioEventVariant variant = ScriptableObject.CreateInstance<AudioEventVariant>();
         variant.name = clipName;
         FactoryScene.Set(variant, "_clip", AudioClip.Create(clipName, 4410, 1, 44100, false));
+        FactoryScene.Set(variant, "_loop", loop);
         AudioEvent audioEvent = ScriptableObject.CreateInstance<AudioEvent>();
         audioEvent.Entries[clipName] = variant;
-        AudioStorage storage = owner.AddComponent<AudioStorage>();
-        FactoryScene.Set(storage, "_audioDatabase", audioEvent);
-        return storage;
+        return audioEvent;
     }
 }

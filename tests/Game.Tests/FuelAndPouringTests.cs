@@ -21,9 +21,9 @@ public class FuelAndPouringTests
     private static void PlayWithAshPit(params string[] lines) =>
         InputPlayer.Play(lines.Prepend("click Unlocks/Unlock All WITHOUT Notifications").ToArray());
 
-    // M7 and G4: coal goes into the open furnace with its sound, and the furnace lights: each
-    // burn tick publishes power, shows the fuel on its gauge and, with the upgrade installed,
-    // drops the coal's waste into the ash pit.
+    // M7 and G4: coal goes into the open furnace with its sound, and the furnace lights with its
+    // fire's loop playing: each burn tick publishes power, shows the fuel on its gauge and, with
+    // the upgrade installed, drops the coal's waste into the ash pit.
     [Fact]
     public void CoalBurnsInTheFurnaceGivingPowerAndAsh()
     {
@@ -34,6 +34,8 @@ public class FuelAndPouringTests
         Assert.Contains("[Log] [Notification] Ingredients/Type/Coal added to the furnace", Output.Lines);
         Assert.Contains("[Log] [Notification] The furnace has started", Output.Lines);
         Assert.Equal(new[] { "FurnaceAddingFuelNoFire" }, Find("Furnace").GetComponent<AudioSource>().PlayedClips.Select(clip => clip.name));
+        Assert.Equal(new[] { "FurnaceWorking" }, Find("FurnaceFire").GetComponent<AudioSource>().PlayedClips.Select(clip => clip.name));
+        Assert.True(Find("FurnaceFire").GetComponent<AudioSource>().isPlaying);
         Assert.Equal("3.6", Find("FurnaceBarometer").GetComponent<TMPro.TextMeshPro>().text);
         Assert.True(Object.FindObjectOfType<PowerManager>().CurrentPowerAmount > 0f);
         InputPlayer.Run("look AshPit");
@@ -90,8 +92,9 @@ public class FuelAndPouringTests
         Assert.Equal("[Info] Fill level: 0 %", Output.Lines.Last(line => line.StartsWith("[Info] Fill level")));
     }
 
-    // M9: holding Interaction and tipping the jug pours its cocoa into the bowl, one gram a tick;
-    // the lever springs back, so a second pour adds more. A bowl holding sugar refuses the cocoa.
+    // M9 and G4: holding Interaction and tipping the jug pours its cocoa into the bowl, one gram a
+    // tick, with the pouring sound; the lever springs back, so a second pour adds more. A bowl
+    // holding sugar refuses the cocoa.
     [Fact]
     public void JugPoursCocoaIntoABowlTwiceButNotOntoSugar()
     {
@@ -103,6 +106,7 @@ public class FuelAndPouringTests
         Assert.InRange(poured - first, 5, 20);
         Assert.Equal(200 - poured, Amount("Jug"));
         Assert.Contains($"[Info] Ingredients/Type/Cocoa: {poured}g", Output.Lines);
+        Assert.Equal(new[] { "PouringSolid", "PouringSolid" }, Find("Jug").GetComponent<AudioSource>().PlayedClips.Select(clip => clip.name));
 
         Output.Lines.Clear();
         InputPlayer.Run(Lines(new[] { "wait 2" }, Tip("SugarBowl", 0.5f), new[] { "look PouringBowl", "look SugarBowl" }));
