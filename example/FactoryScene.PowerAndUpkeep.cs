@@ -136,7 +136,7 @@ public partial class FactoryScene
         Set(lever, "_usableWhenMachineIsWorking", false);
         heater.MainController = valve;
 
-        // Wear: two half-loose screws; a few seconds of work wear the heater through.
+        // Wear: two screws that start tight (no wear); a few seconds of work wear the heater through.
         var maintenance = go.AddComponent<MaintenanceController>();
         GameObject screws = Add("Screws", go);
         Set(maintenance, "_maintenanceElementsParent", screws);
