@@ -46,10 +46,13 @@ public static class SceneItems
     /// <summary>
     /// Makes the object an item the player can look at: ItemServiceLocator, ItemDataContainer,
     /// ItemInfo, VisualItemService, a box collider with ItemDetectable, and an ItemSaveService
-    /// with a fixed GUID (the object's name).
+    /// with a fixed GUID (the object's name). An item that can be dropped lists its DropAction
+    /// under Drop Item for any held item, so looking at it the player drops what they hold.
     /// </summary>
     public static ServiceLocator Item(GameObject item, ItemData data, InteractionInfo info, Vector3 size)
     {
+        if (item.TryGetComponent(out DropAction drop))
+            info.Interactions[Data("All")] = new List<Interaction> { Interaction(drop, InteractionType.AdditiveInteraction) };
         ItemServiceLocator locator = item.AddComponent<ItemServiceLocator>();
         ItemDataContainer container = item.AddComponent<ItemDataContainer>();
         container.ItemData = data;
@@ -65,15 +68,22 @@ public static class SceneItems
     /// <summary>
     /// An audio storage with one variant of a blank clip of that name.
     /// </summary>
-    public static AudioStorage Sound(GameObject owner, string clipName)
+    public static AudioStorage Sound(GameObject owner, string clipName, bool loop = false)
+    {
+        AudioStorage storage = owner.AddComponent<AudioStorage>();
+        FactoryScene.Set(storage, "_audioDatabase", SoundEvent(clipName, loop));
+        return storage;
+    }
+
+    /// <summary>An audio event asset with one variant of a blank clip of that name, looped or not.</summary>
+    public static AudioEvent SoundEvent(string clipName, bool loop = false)
     {
         AudioEventVariant variant = ScriptableObject.CreateInstance<AudioEventVariant>();
         variant.name = clipName;
         FactoryScene.Set(variant, "_clip", AudioClip.Create(clipName, 4410, 1, 44100, false));
+        FactoryScene.Set(variant, "_loop", loop);
         AudioEvent audioEvent = ScriptableObject.CreateInstance<AudioEvent>();
         audioEvent.Entries[clipName] = variant;
-        AudioStorage storage = owner.AddComponent<AudioStorage>();
-        FactoryScene.Set(storage, "_audioDatabase", audioEvent);
-        return storage;
+        return audioEvent;
     }
 }
