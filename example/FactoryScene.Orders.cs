@@ -52,6 +52,8 @@ public partial class FactoryScene
         var phoneWindow = UiPrefab<PhoneCallUI>("Phone Call Window");
         Set(phoneWindow, "_additionalInfoFieldPrefab", infoFieldPrefab);
         var customerButton = UiPrefab<CustomerButton>("Customer Button");
+        // The whole entry is the button: a click on the customer's name picks that order.
+        customerButton.gameObject.AddComponent<Button>().onClick.AddPersistentListener(customerButton, nameof(CustomerButton.OnClick));
         Set(phoneWindow, "_customerButtonPrefab", customerButton);
         WindowButton(phoneWindow, "Accept Order", nameof(PhoneCallUI.OnApplyOrder));
         WindowButton(phoneWindow, "Reject Order", nameof(PhoneCallUI.OnRejectOrder));
@@ -274,7 +276,13 @@ public partial class FactoryScene
         Set(customers, "_emergencySellTime", 1f);
         Set(customers, "_debug", true);
         var animation = machine.AddComponent<ChocolateVendingMachineAnimationController>();
-        Set(animation, "_animator", machine.AddComponent<Animator>());
+        // The art's controller: an idle entry state and the "Sell" clip, whose last event hands the
+        // sale back to the customer controller (within its one-second emergency time).
+        var animator = machine.AddComponent<Animator>();
+        var sellClip = new AnimationClip { name = "Sell", length = 0.8f };
+        sellClip.events = new[] { new AnimationEvent { functionName = nameof(ChocolateVendingMachineAnimationController.ContinueShopping), time = 0.75f } };
+        Set(animator, "_controller", new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "Idle" }, sellClip } });
+        Set(animation, "_animator", animator);
         Set(animation, "_animationTriggerName", "Sell");
         Set(animation, "_chocolateVendingMachineCustomerController", customers);
         Set(customers, "_animationController", animation);

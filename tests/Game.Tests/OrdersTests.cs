@@ -50,14 +50,17 @@ public class OrdersTests
         Assert.Equal(2, Count("[Orders Manager] Generated Easy order"));
     }
 
-    // O2: accepting shows the order on the sign; the phone then refuses while it is current.
+    // O2: with two orders waiting (Bruno's shown first), a click on Anna's name in the list shows
+    // hers; accepting shows it on the sign; the phone then refuses while it is current.
     [Fact]
     public void AcceptedOrderShowsOnTheSignAndThePhoneIsThenUnavailable()
     {
-        InputPlayer.Play(AnswerAnOrder);
-        string customer = Texts("npcNameText");
+        InputPlayer.Play(new[] { "wait 20" }.Concat(AnswerThePhone).ToArray());
+        Assert.Equal("Bruno", Texts("npcNameText"));
+        InputPlayer.Run("click Anna");
+        Assert.Equal("Anna", Texts("npcNameText"));
         InputPlayer.Run("click Accept Order", "wait 0.2");
-        Assert.Contains($"[Log] [Notification] {customer}: Thank you!", Output.Lines);
+        Assert.Contains("[Log] [Notification] Anna: Thank you!", Output.Lines);
         Assert.Contains("Parameters/Chocolate Type/Milk", Texts("Order Sign"));
 
         InputPlayer.Run("wait 12", "look Phone", "press Interaction", "wait 0.2");
@@ -179,8 +182,8 @@ public class OrdersTests
         .Concat(new[] { "walk Vending Machine Door", "look Vending Machine Door", "press Interaction", "wait 1", "look Vending Machine", "press Interaction", "wait 1" }).ToArray();
 
     // O8: a bar set on the shelf gets a price on the slider (suggested 66, 50 to 82); while the
-    // door stays open no customer comes; once it is closed a customer buys the bar and the funds
-    // rise by its price.
+    // door stays open no customer comes; once it is closed a customer buys the bar and, when the
+    // machine's Sell animation ends (not its emergency timer), the funds rise by its price.
     [Fact]
     public void VendingMachineSellsAPricedBarOnceTheDoorIsClosed()
     {
@@ -193,6 +196,8 @@ public class OrdersTests
 
         InputPlayer.Run("look Vending Machine Door", "press Interaction", "wait 8");
         Assert.Equal(1050, Find<FundsManager>().AvailableFunds);
+        Assert.Contains("[Log] Chocolate Vending Machine || Selling ended", Output.Lines);
+        Assert.Equal(0, Count("Emergency Sell"));
         Assert.DoesNotContain(Object.FindObjectsOfType<FinalProduct>(), bar => bar.IsPackaged);
     }
 
