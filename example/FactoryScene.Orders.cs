@@ -179,6 +179,7 @@ public partial class FactoryScene
         ShopGoods("Sugar Sack", ItemShopType.Ingredient, 30);
         ShopGoods("Cocoa Beans Sack", ItemShopType.Ingredient, 50);
         ShopGoods("Copper Kettle", ItemShopType.Tool, 2500);
+        DecorationGoods("Sprinkles", 20, 5);
 
         var parcelWindow = UiPrefab<ParcelFromShopUI>("Parcel Window");
         var parcelRow = UiPrefab<ParcelItem>("Parcel Row");
@@ -213,6 +214,43 @@ public partial class FactoryScene
         goods.AddComponent<DropAction>();
         Interaction pickupInteraction = SceneItems.Interaction(pickup, InteractionType.PrimaryInteraction);
         data.Prefab = SceneItems.Item(goods, data, SceneItems.Info((EmptyHandData, pickupInteraction), (AnyItem, pickupInteraction)), Vector3.one * 0.3f);
+    }
+
+    /// <summary>
+    /// A buyable decoration, the asset the decorating editor places: the parcel hands out a box of
+    /// them. Each one in the box is warehouse stock while the box is out (not hidden in the quick
+    /// bar), and confirming a decorating takes them from there.
+    /// </summary>
+    private void DecorationGoods(string name, int price, int amount)
+    {
+        ItemData data = SceneItems.Data(name);
+        data.ShopType = ItemShopType.Decoration;
+        data.BasePrice = price;
+        data.AbleToBuy = true;
+        ItemDatabase.Entries[data.Guid] = data;
+        GameObject piece = Prefab(name + " Piece");
+        piece.AddComponent<ServiceLocator>();
+        piece.AddComponent<ItemDataContainer>().ItemData = data;
+        var inBox = piece.AddComponent<DecorationInBox>();
+
+        GameObject goods = Prefab(name + " Box");
+        var locator = goods.AddComponent<ItemServiceLocator>();
+        var container = goods.AddComponent<ItemDataContainer>();
+        container.ItemData = data;
+        Interaction pickupInteraction = SceneItems.Interaction(goods.AddComponent<PickupAction>(), InteractionType.PrimaryInteraction);
+        goods.AddComponent<DropAction>();
+        Set(container, "_interactionInfo", SceneItems.Info((EmptyHandData, pickupInteraction), (AnyItem, pickupInteraction)));
+        goods.AddComponent<ItemInfo>();
+        Set(goods.AddComponent<VisualItemService>(), "_model", goods);
+        // The box's save service before the box: a new box is filled before it spawns its content.
+        goods.AddComponent<DecorationBoxSaveService>();
+        var box = goods.AddComponent<DecorationBox>();
+        Set(box, "_itemsToSpawn", inBox);
+        Set(box, "_maxAmount", amount);
+        Set(box, "_content", Point("Content", Vector3.zero, goods));
+        goods.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+        goods.AddComponent<ItemDetectable>();
+        data.Prefab = locator;
     }
 
     /// <summary>

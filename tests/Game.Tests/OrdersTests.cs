@@ -133,20 +133,29 @@ public class OrdersTests
     private static string[] AddToCart(string goods) =>
         new[] { "press Inventory", "wait 1", "click ShopPage Bookmark", $"type _inputField {goods}", "click Add To Cart" };
 
-    // O6: buying from the shop takes the funds and sends the shop zeppelin; untaken, its parcel is
-    // dropped at the landing spot.
+    // O6: buying sugar and the decorating editor's sprinkles takes the funds and sends the shop
+    // zeppelin; untaken, its parcel is dropped at the landing spot. Unpacked (the sugar stays in
+    // hand, the box goes to the second slot), the box's five sprinkles are warehouse stock only
+    // once the box is in hand, not while it is hidden in the quick bar.
     [Fact]
     public void BuyingSendsTheShopZeppelinWithAParcel()
     {
-        InputPlayer.Play(AddToCart("sugar"));
-        Assert.Equal("30 $", Texts("_finalPriceInfo"));
+        InputPlayer.Play(AddToCart("sugar").Concat(new[] { "type _inputField sprinkles", "click Add To Cart" }).ToArray());
+        Assert.Equal("50 $", Texts("_finalPriceInfo"));
         InputPlayer.Run("click Buy", "press Inventory", "wait 1.5");
-        Assert.Equal(970, Find<FundsManager>().AvailableFunds);
+        Assert.Equal(950, Find<FundsManager>().AvailableFunds);
         Assert.Contains("[Log] [Notification] The zeppelin is on its way", Output.Lines);
 
         InputPlayer.Run("wait 20");
         Assert.Contains("[Log] [Notification] The zeppelin has arrived", Output.Lines);
         Assert.Equal(new Vector3(0f, 0.5f, -8f), Find("Parcel(Clone)").transform.position);
+
+        InputPlayer.Run("axis Move Vertical -1", "wait 2.2", "axis Move Vertical 0", "look Parcel(Clone)", "press Interaction", "wait 0.2",
+            "click Take Item", "wait 0.5", "click Take Item", "wait 0.5");
+        Assert.Equal(0, Find<WarehouseManager>().Inventory.Count(stock => stock.ItemData.Id == "Sprinkles"));
+        InputPlayer.Run("press Item Two", "wait 0.1");
+        Assert.Equal("Sprinkles Box(Clone)", Find<CharacterHand>().ItemInHand.name);
+        Assert.Equal(5, Find<WarehouseManager>().Inventory.Single(stock => stock.ItemData.Id == "Sprinkles").Amount);
     }
 
     // O6 mistake: a cart over the funds is not bought and stays in the cart.
