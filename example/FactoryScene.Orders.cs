@@ -52,6 +52,8 @@ public partial class FactoryScene
         var phoneWindow = UiPrefab<PhoneCallUI>("Phone Call Window");
         Set(phoneWindow, "_additionalInfoFieldPrefab", infoFieldPrefab);
         var customerButton = UiPrefab<CustomerButton>("Customer Button");
+        // The whole entry is the button: a click on the customer's name picks that order.
+        customerButton.gameObject.AddComponent<Button>().onClick.AddPersistentListener(customerButton, nameof(CustomerButton.OnClick));
         Set(phoneWindow, "_customerButtonPrefab", customerButton);
         WindowButton(phoneWindow, "Accept Order", nameof(PhoneCallUI.OnApplyOrder));
         WindowButton(phoneWindow, "Reject Order", nameof(PhoneCallUI.OnRejectOrder));
@@ -177,6 +179,7 @@ public partial class FactoryScene
         ShopGoods("Sugar Sack", ItemShopType.Ingredient, 30);
         ShopGoods("Cocoa Beans Sack", ItemShopType.Ingredient, 50);
         ShopGoods("Copper Kettle", ItemShopType.Tool, 2500);
+        DecorationGoods("Sprinkles", 20, 5);
 
         var parcelWindow = UiPrefab<ParcelFromShopUI>("Parcel Window");
         var parcelRow = UiPrefab<ParcelItem>("Parcel Row");
@@ -211,6 +214,43 @@ public partial class FactoryScene
         goods.AddComponent<DropAction>();
         Interaction pickupInteraction = SceneItems.Interaction(pickup, InteractionType.PrimaryInteraction);
         data.Prefab = SceneItems.Item(goods, data, SceneItems.Info((EmptyHandData, pickupInteraction), (AnyItem, pickupInteraction)), Vector3.one * 0.3f);
+    }
+
+    /// <summary>
+    /// A buyable decoration, the asset the decorating editor places: the parcel hands out a box of
+    /// them. Each one in the box is warehouse stock while the box is out (not hidden in the quick
+    /// bar), and confirming a decorating takes them from there.
+    /// </summary>
+    private void DecorationGoods(string name, int price, int amount)
+    {
+        ItemData data = SceneItems.Data(name);
+        data.ShopType = ItemShopType.Decoration;
+        data.BasePrice = price;
+        data.AbleToBuy = true;
+        ItemDatabase.Entries[data.Guid] = data;
+        GameObject piece = Prefab(name + " Piece");
+        piece.AddComponent<ServiceLocator>();
+        piece.AddComponent<ItemDataContainer>().ItemData = data;
+        var inBox = piece.AddComponent<DecorationInBox>();
+
+        GameObject goods = Prefab(name + " Box");
+        var locator = goods.AddComponent<ItemServiceLocator>();
+        var container = goods.AddComponent<ItemDataContainer>();
+        container.ItemData = data;
+        Interaction pickupInteraction = SceneItems.Interaction(goods.AddComponent<PickupAction>(), InteractionType.PrimaryInteraction);
+        goods.AddComponent<DropAction>();
+        Set(container, "_interactionInfo", SceneItems.Info((EmptyHandData, pickupInteraction), (AnyItem, pickupInteraction)));
+        goods.AddComponent<ItemInfo>();
+        Set(goods.AddComponent<VisualItemService>(), "_model", goods);
+        // The box's save service before the box: a new box is filled before it spawns its content.
+        goods.AddComponent<DecorationBoxSaveService>();
+        var box = goods.AddComponent<DecorationBox>();
+        Set(box, "_itemsToSpawn", inBox);
+        Set(box, "_maxAmount", amount);
+        Set(box, "_content", Point("Content", Vector3.zero, goods));
+        goods.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+        goods.AddComponent<ItemDetectable>();
+        data.Prefab = locator;
     }
 
     /// <summary>
@@ -274,7 +314,13 @@ public partial class FactoryScene
         Set(customers, "_emergencySellTime", 1f);
         Set(customers, "_debug", true);
         var animation = machine.AddComponent<ChocolateVendingMachineAnimationController>();
-        Set(animation, "_animator", machine.AddComponent<Animator>());
+        // The art's controller: an idle entry state and the "Sell" clip, whose last event hands the
+        // sale back to the customer controller (within its one-second emergency time).
+        var animator = machine.AddComponent<Animator>();
+        var sellClip = new AnimationClip { name = "Sell", length = 0.8f };
+        sellClip.events = new[] { new AnimationEvent { functionName = nameof(ChocolateVendingMachineAnimationController.ContinueShopping), time = 0.75f } };
+        Set(animator, "_controller", new RuntimeAnimatorController { animationClips = new[] { new AnimationClip { name = "Idle" }, sellClip } });
+        Set(animation, "_animator", animator);
         Set(animation, "_animationTriggerName", "Sell");
         Set(animation, "_chocolateVendingMachineCustomerController", customers);
         Set(customers, "_animationController", animation);

@@ -50,14 +50,17 @@ public class OrdersTests
         Assert.Equal(2, Count("[Orders Manager] Generated Easy order"));
     }
 
-    // O2: accepting shows the order on the sign; the phone then refuses while it is current.
+    // O2: with two orders waiting (Bruno's shown first), a click on Anna's name in the list shows
+    // hers; accepting shows it on the sign; the phone then refuses while it is current.
     [Fact]
     public void AcceptedOrderShowsOnTheSignAndThePhoneIsThenUnavailable()
     {
-        InputPlayer.Play(AnswerAnOrder);
-        string customer = Texts("npcNameText");
+        InputPlayer.Play(new[] { "wait 20" }.Concat(AnswerThePhone).ToArray());
+        Assert.Equal("Bruno", Texts("npcNameText"));
+        InputPlayer.Run("click Anna");
+        Assert.Equal("Anna", Texts("npcNameText"));
         InputPlayer.Run("click Accept Order", "wait 0.2");
-        Assert.Contains($"[Log] [Notification] {customer}: Thank you!", Output.Lines);
+        Assert.Contains("[Log] [Notification] Anna: Thank you!", Output.Lines);
         Assert.Contains("Parameters/Chocolate Type/Milk", Texts("Order Sign"));
 
         InputPlayer.Run("wait 12", "look Phone", "press Interaction", "wait 0.2");
@@ -130,20 +133,29 @@ public class OrdersTests
     private static string[] AddToCart(string goods) =>
         new[] { "press Inventory", "wait 1", "click ShopPage Bookmark", $"type _inputField {goods}", "click Add To Cart" };
 
-    // O6: buying from the shop takes the funds and sends the shop zeppelin; untaken, its parcel is
-    // dropped at the landing spot.
+    // O6: buying sugar and the decorating editor's sprinkles takes the funds and sends the shop
+    // zeppelin; untaken, its parcel is dropped at the landing spot. Unpacked (the sugar stays in
+    // hand, the box goes to the second slot), the box's five sprinkles are warehouse stock only
+    // once the box is in hand, not while it is hidden in the quick bar.
     [Fact]
     public void BuyingSendsTheShopZeppelinWithAParcel()
     {
-        InputPlayer.Play(AddToCart("sugar"));
-        Assert.Equal("30 $", Texts("_finalPriceInfo"));
+        InputPlayer.Play(AddToCart("sugar").Concat(new[] { "type _inputField sprinkles", "click Add To Cart" }).ToArray());
+        Assert.Equal("50 $", Texts("_finalPriceInfo"));
         InputPlayer.Run("click Buy", "press Inventory", "wait 1.5");
-        Assert.Equal(970, Find<FundsManager>().AvailableFunds);
+        Assert.Equal(950, Find<FundsManager>().AvailableFunds);
         Assert.Contains("[Log] [Notification] The zeppelin is on its way", Output.Lines);
 
         InputPlayer.Run("wait 20");
         Assert.Contains("[Log] [Notification] The zeppelin has arrived", Output.Lines);
         Assert.Equal(new Vector3(0f, 0.5f, -8f), Find("Parcel(Clone)").transform.position);
+
+        InputPlayer.Run("axis Move Vertical -1", "wait 2.2", "axis Move Vertical 0", "look Parcel(Clone)", "press Interaction", "wait 0.2",
+            "click Take Item", "wait 0.5", "click Take Item", "wait 0.5");
+        Assert.Equal(0, Find<WarehouseManager>().Inventory.Count(stock => stock.ItemData.Id == "Sprinkles"));
+        InputPlayer.Run("press Item Two", "wait 0.1");
+        Assert.Equal("Sprinkles Box(Clone)", Find<CharacterHand>().ItemInHand.name);
+        Assert.Equal(5, Find<WarehouseManager>().Inventory.Single(stock => stock.ItemData.Id == "Sprinkles").Amount);
     }
 
     // O6 mistake: a cart over the funds is not bought and stays in the cart.
@@ -179,8 +191,8 @@ public class OrdersTests
         .Concat(new[] { "walk Vending Machine Door", "look Vending Machine Door", "press Interaction", "wait 1", "look Vending Machine", "press Interaction", "wait 1" }).ToArray();
 
     // O8: a bar set on the shelf gets a price on the slider (suggested 66, 50 to 82); while the
-    // door stays open no customer comes; once it is closed a customer buys the bar and the funds
-    // rise by its price.
+    // door stays open no customer comes; once it is closed a customer buys the bar and, when the
+    // machine's Sell animation ends (not its emergency timer), the funds rise by its price.
     [Fact]
     public void VendingMachineSellsAPricedBarOnceTheDoorIsClosed()
     {
@@ -193,6 +205,8 @@ public class OrdersTests
 
         InputPlayer.Run("look Vending Machine Door", "press Interaction", "wait 8");
         Assert.Equal(1050, Find<FundsManager>().AvailableFunds);
+        Assert.Contains("[Log] Chocolate Vending Machine || Selling ended", Output.Lines);
+        Assert.Equal(0, Count("Emergency Sell"));
         Assert.DoesNotContain(Object.FindObjectsOfType<FinalProduct>(), bar => bar.IsPackaged);
     }
 
