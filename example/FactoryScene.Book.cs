@@ -141,7 +141,8 @@ public partial class FactoryScene
     /// </summary>
     private void BuildDecorating(DesignerManager manager, BaseChocolateShape barShape)
     {
-        ItemData sprinkles = SceneItems.Data("Sprinkles");
+        // The shop's decoration, when the shop sells it.
+        ItemData sprinkles = ItemDatabase.GetEntry("Sprinkles") ?? SceneItems.Data("Sprinkles");
         ItemDatabase.Entries[sprinkles.Guid] = sprinkles;
         var sprinkle = BookDesignPiece<DecoratingDesignElement>("Sprinkle");
         sprinkle.Guid = "sprinkle";

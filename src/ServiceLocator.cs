@@ -15,12 +15,14 @@ public class ServiceLocator : MonoBehaviour
 
     public ServiceLocator ParentLocator { get; private set; }
 
-    // A spawned object's locator gathers its components and fills their members as it wakes,
-    // so their Awake finds them; ConnectObject then runs their CustomAwake and CustomStart.
+    // A spawned object's locator gathers its components and fills their members as it wakes, from
+    // its own and the locators above it, so their Awake and OnEnable find them; ConnectObject then
+    // runs their CustomAwake and CustomStart.
     private void Awake()
     {
         if (_components.Count > 0)
             return;
+        ParentLocator ??= transform.parent != null ? transform.parent.GetComponentInParent<ServiceLocator>(true) : null;
         List<Component> gathered = new List<Component>();
         Gather(gathered);
         foreach (Component component in gathered)
