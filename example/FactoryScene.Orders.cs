@@ -168,6 +168,11 @@ public partial class FactoryScene
         var shop = Add("Shop Manager").AddComponent<ShopManager>();
         var shopItem = UiPrefab<ShopItem>("Shop Item");
         WindowButton(shopItem, "Add To Cart", nameof(ShopItem.OnAddToCart));
+        // The blocker is drawn over the whole row, its button included; its blocks' shades take the pointer.
+        var blocker = (Blocker)EngineLoop.GetField(shopItem, "_reputationThreshold");
+        BookStretched(blocker.gameObject).transform.SetAsLastSibling();
+        foreach (string block in new[] { "_reputationBlock", "_eventBlock" })
+            BookStretched((GameObject)EngineLoop.GetField(blocker, block)).AddComponent<Image>();
         Set(shop, "_shopItemPrefab", shopItem);
         var cartItem = UiPrefab<CartItem>("Cart Item");
         Set(cartItem, "_maxAmount", 10);

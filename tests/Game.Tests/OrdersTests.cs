@@ -223,7 +223,7 @@ public class OrdersTests
     }
 
     // O9: the warehouse counts the crate stocked in it and the book's warehouse page shows it;
-    // carried out, it leaves the stock, and carried back in while held it is not added.
+    // carried out, it leaves the stock and the page, and carried back in while held it is not added.
     [Fact]
     public void WarehouseCountsItsStockButNotAHeldCrate()
     {
@@ -232,15 +232,18 @@ public class OrdersTests
         Assert.Equal("Sugar Crate|1", Texts("Warehouse Item(Clone)"));
         Assert.Equal("Sugar Crate|1", Texts("Item Details"));
 
-        InputPlayer.Run("press Inventory", "wait 1.5", "look Sugar Crate", "press Interaction", "wait 0.5", "axis Move Horizontal 1", "axis Move Vertical 1", "wait 1.5");
+        InputPlayer.Run("press Inventory", "wait 1.5", "look Sugar Crate", "press Interaction", "wait 0.5", "axis Move Horizontal 1", "axis Move Vertical 1", "wait 1.5",
+            "axis Move Horizontal 0", "axis Move Vertical 0", "press Inventory", "wait 1", "click WarehousePage Bookmark");
         Assert.Empty(Find<WarehouseManager>().Inventory);
+        Assert.DoesNotContain(EngineLoop.AllGameObjects(), item => item.activeInHierarchy && item.name is "Warehouse Item(Clone)" or "Item Details");
+        InputPlayer.Run("press Inventory", "wait 1.5");
         InputPlayer.Run("axis Move Horizontal -1", "axis Move Vertical -1", "wait 1.5", "axis Move Horizontal 0", "axis Move Vertical 0");
         Assert.Equal("Sugar Crate", Find<CharacterHand>().ItemInHand.name);
         Assert.Empty(Find<WarehouseManager>().Inventory);
     }
 
     // O10: after the clear skies, a sugar shortage doubles the sugar's shop price, shown on the
-    // events page; then a cocoa blight takes the cocoa beans out of the shop.
+    // events page; then a cocoa blight blocks the cocoa beans in the shop, and they can't be bought.
     [Fact]
     public void WorldEventsChangeThePricesAndWhatTheShopSells()
     {
@@ -250,8 +253,11 @@ public class OrdersTests
         Assert.Contains("Sugar Shortage|Sugar Shortage Description", Texts("EventsPage"));
         Assert.Equal("Clear Skies", Find<PastEventItem>().GetComponentInChildren<I2.Loc.Localize>().Term);
 
-        InputPlayer.Run("wait 60", "click ShopPage Bookmark", "type _inputField cocoa");
+        InputPlayer.Run("wait 60", "click ShopPage Bookmark", "type _inputField cocoa", "click Add To Cart", "click Buy");
         Assert.Equal("Cocoa Blight", Find<WorldEventsManager>().CurrentEvent.name);
         Assert.True(Find("Shop Item(Clone)").transform.Find("reputationThreshold").gameObject.activeSelf);
+        Assert.Contains("Add To Cart is covered by eventBlock", Output.Lines);
+        // Only the sugar in the cart is paid for.
+        Assert.Equal(940, Find<FundsManager>().AvailableFunds);
     }
 }
