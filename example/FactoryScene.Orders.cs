@@ -243,8 +243,8 @@ public partial class FactoryScene
         var container = goods.AddComponent<ItemDataContainer>();
         container.ItemData = data;
         Interaction pickupInteraction = SceneItems.Interaction(goods.AddComponent<PickupAction>(), InteractionType.PrimaryInteraction);
-        goods.AddComponent<DropAction>();
-        Set(container, "_interactionInfo", SceneItems.Info((EmptyHandData, pickupInteraction), (AnyItem, pickupInteraction)));
+        Interaction dropInteraction = SceneItems.Interaction(goods.AddComponent<DropAction>(), InteractionType.AdditiveInteraction);
+        Set(container, "_interactionInfo", SceneItems.Info((EmptyHandData, pickupInteraction), (AnyItem, pickupInteraction), (AnyItem, dropInteraction)));
         goods.AddComponent<ItemInfo>();
         Set(goods.AddComponent<VisualItemService>(), "_model", goods);
         // The box's save service before the box: a new box is filled before it spawns its content.
@@ -287,13 +287,13 @@ public partial class FactoryScene
         GameObject item = Add(name);
         item.transform.position = position;
         PickupAction pickup = item.AddComponent<PickupAction>();
-        item.AddComponent<DropAction>();
+        Interaction dropInteraction = SceneItems.Interaction(item.AddComponent<DropAction>(), InteractionType.AdditiveInteraction);
         item.AddComponent<PutDownAction>();
         Interaction pickupInteraction = SceneItems.Interaction(pickup, InteractionType.PrimaryInteraction);
         item.AddComponent<ItemServiceLocator>();
         ItemDataContainer container = item.AddComponent<ItemDataContainer>();
         container.ItemData = data;
-        Set(container, "_interactionInfo", SceneItems.Info((EmptyHandData, pickupInteraction), (AnyItem, pickupInteraction)));
+        Set(container, "_interactionInfo", SceneItems.Info((EmptyHandData, pickupInteraction), (AnyItem, pickupInteraction), (AnyItem, dropInteraction)));
         item.AddComponent<ItemDetectionInfo>();
         Set(item.AddComponent<VisualItemService>(), "_model", item);
         Set(item.AddComponent<ItemSaveService>(), "_guid", name);
