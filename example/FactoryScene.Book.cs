@@ -342,8 +342,8 @@ public partial class FactoryScene
         var blocker = BookPart<Blocker>(parent, "Blocker");
         blocker.gameObject.SetActive(false);
         BookStretched(blocker.gameObject);
-        Set(blocker, "_reputationBlock", BookShade(blocker.gameObject, "Reputation Block"));
-        Set(blocker, "_eventBlock", BookShade(blocker.gameObject, "Event Block"));
+        Set(blocker, "_reputationBlock", BookShade(BookChild(blocker.gameObject, "Reputation Block")));
+        Set(blocker, "_eventBlock", BookShade(BookChild(blocker.gameObject, "Event Block")));
         Set(blocker, "_starsFilling", BookPart<Image>(blocker.gameObject, "Stars"));
         return blocker;
     }
@@ -357,12 +357,11 @@ public partial class FactoryScene
         return part;
     }
 
-    /// <summary>A shade stretched over its parent: its image takes the pointer there.</summary>
-    private static GameObject BookShade(GameObject parent, string name)
+    /// <summary>Makes the part a shade stretched over its parent: its image takes the pointer there.</summary>
+    private static GameObject BookShade(GameObject part)
     {
-        GameObject shade = BookStretched(BookChild(parent, name));
-        shade.AddComponent<Image>();
-        return shade;
+        BookStretched(part).AddComponent<Image>();
+        return part;
     }
 
     private static T BookElementRow<T>(string name) where T : BaseDesignElementUI

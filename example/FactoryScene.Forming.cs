@@ -182,7 +182,7 @@ public partial class FactoryScene
         prefab.AddComponent<BoxCollider>().size = new Vector3(0.3f, 0.05f, 0.2f);
         var pickup = prefab.AddComponent<PickupAction>();
         prefab.AddComponent<PutDownAction>();
-        var drop = prefab.AddComponent<DropAction>();
+        prefab.AddComponent<DropAction>();
         prefab.AddComponent<ItemDetectable>();
         prefab.AddComponent<ShowObjectInfo>();
         prefab.AddComponent<EPOOutline.Outlinable>();
@@ -193,8 +193,7 @@ public partial class FactoryScene
         ItemDatabase.Entries[packed.Guid] = packed;
         var container = prefab.AddComponent<ItemDataContainer>();
         container.ItemData = data;
-        Set(container, "_interactionInfo", SceneItems.Info((SceneItems.Data<EmptyHand>("EmptyHand"), SceneItems.Interaction(pickup, InteractionType.PrimaryInteraction)),
-            (SceneItems.Data("All"), SceneItems.Interaction(drop, InteractionType.AdditiveInteraction))));
+        Set(container, "_interactionInfo", SceneItems.WithDrop(prefab, SceneItems.Info((SceneItems.Data<EmptyHand>("EmptyHand"), SceneItems.Interaction(pickup, InteractionType.PrimaryInteraction)))));
         var product = prefab.AddComponent<FinalProduct>();
         Set(product, "IngredientParameters", FormingIngredient(IngredientType.ChocolateBar, IngredientUseType.FinalProduct, 0));
         Set(product, "_itemDataContainer", container);

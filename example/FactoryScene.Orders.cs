@@ -172,7 +172,7 @@ public partial class FactoryScene
         var blocker = (Blocker)EngineLoop.GetField(shopItem, "_reputationThreshold");
         BookStretched(blocker.gameObject).transform.SetAsLastSibling();
         foreach (string block in new[] { "_reputationBlock", "_eventBlock" })
-            BookStretched((GameObject)EngineLoop.GetField(blocker, block)).AddComponent<Image>();
+            BookShade((GameObject)EngineLoop.GetField(blocker, block));
         Set(shop, "_shopItemPrefab", shopItem);
         var cartItem = UiPrefab<CartItem>("Cart Item");
         Set(cartItem, "_maxAmount", 10);
@@ -243,8 +243,8 @@ public partial class FactoryScene
         var container = goods.AddComponent<ItemDataContainer>();
         container.ItemData = data;
         Interaction pickupInteraction = SceneItems.Interaction(goods.AddComponent<PickupAction>(), InteractionType.PrimaryInteraction);
-        Interaction dropInteraction = SceneItems.Interaction(goods.AddComponent<DropAction>(), InteractionType.AdditiveInteraction);
-        Set(container, "_interactionInfo", SceneItems.Info((EmptyHandData, pickupInteraction), (AnyItem, pickupInteraction), (AnyItem, dropInteraction)));
+        goods.AddComponent<DropAction>();
+        Set(container, "_interactionInfo", SceneItems.WithDrop(goods, SceneItems.Info((EmptyHandData, pickupInteraction), (AnyItem, pickupInteraction))));
         goods.AddComponent<ItemInfo>();
         Set(goods.AddComponent<VisualItemService>(), "_model", goods);
         // The box's save service before the box: a new box is filled before it spawns its content.
@@ -287,13 +287,13 @@ public partial class FactoryScene
         GameObject item = Add(name);
         item.transform.position = position;
         PickupAction pickup = item.AddComponent<PickupAction>();
-        Interaction dropInteraction = SceneItems.Interaction(item.AddComponent<DropAction>(), InteractionType.AdditiveInteraction);
+        item.AddComponent<DropAction>();
         item.AddComponent<PutDownAction>();
         Interaction pickupInteraction = SceneItems.Interaction(pickup, InteractionType.PrimaryInteraction);
         item.AddComponent<ItemServiceLocator>();
         ItemDataContainer container = item.AddComponent<ItemDataContainer>();
         container.ItemData = data;
-        Set(container, "_interactionInfo", SceneItems.Info((EmptyHandData, pickupInteraction), (AnyItem, pickupInteraction), (AnyItem, dropInteraction)));
+        Set(container, "_interactionInfo", SceneItems.WithDrop(item, SceneItems.Info((EmptyHandData, pickupInteraction), (AnyItem, pickupInteraction))));
         item.AddComponent<ItemDetectionInfo>();
         Set(item.AddComponent<VisualItemService>(), "_model", item);
         Set(item.AddComponent<ItemSaveService>(), "_guid", name);

@@ -47,12 +47,11 @@ public static class SceneItems
     /// Makes the object an item the player can look at: ItemServiceLocator, ItemDataContainer,
     /// ItemInfo, VisualItemService, a box collider with ItemDetectable, and an ItemSaveService
     /// with a fixed GUID (the object's name). An item that can be dropped lists its DropAction
-    /// under Drop Item for any held item, so looking at it the player drops what they hold.
+    /// (WithDrop).
     /// </summary>
     public static ServiceLocator Item(GameObject item, ItemData data, InteractionInfo info, Vector3 size)
     {
-        if (item.TryGetComponent(out DropAction drop))
-            info.Interactions[Data("All")] = new List<Interaction> { Interaction(drop, InteractionType.AdditiveInteraction) };
+        WithDrop(item, info);
         ItemServiceLocator locator = item.AddComponent<ItemServiceLocator>();
         ItemDataContainer container = item.AddComponent<ItemDataContainer>();
         container.ItemData = data;
@@ -63,6 +62,17 @@ public static class SceneItems
         item.AddComponent<BoxCollider>().size = size;
         item.AddComponent<ItemDetectable>();
         return locator;
+    }
+
+    /// <summary>
+    /// Lists the item's DropAction, when it has one, under Drop Item for any held item, so looking
+    /// at it the player drops what they hold.
+    /// </summary>
+    public static InteractionInfo WithDrop(GameObject item, InteractionInfo info)
+    {
+        if (item.TryGetComponent(out DropAction drop))
+            info.Interactions[Data("All")] = new List<Interaction> { Interaction(drop, InteractionType.AdditiveInteraction) };
+        return info;
     }
 
     /// <summary>
