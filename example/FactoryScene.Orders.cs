@@ -200,7 +200,11 @@ public partial class FactoryScene
         open.OnUseActions.AddPersistentListener(parcelFromShop, nameof(ParcelFromShop.OpenParcel));
         PickupAction pickup = parcel.AddComponent<PickupAction>();
         parcel.AddComponent<DropAction>();
-        SceneItems.Item(parcel, SceneItems.Data("Parcel"), SceneItems.Info(
+        // The parcel's rows are saved with it, and its asset re-creates it on load.
+        parcel.AddComponent<ParcelSaveService>();
+        ItemData parcelData = SceneItems.Data("Parcel");
+        ItemDatabase.Entries[parcelData.Guid] = parcelData;
+        parcelData.Prefab = SceneItems.Item(parcel, parcelData, SceneItems.Info(
             (EmptyHandData, SceneItems.Interaction(open, InteractionType.PrimaryInteraction)),
             (EmptyHandData, SceneItems.Interaction(pickup, InteractionType.SecondaryInteraction))), new Vector3(0.4f, 0.3f, 0.4f));
         Set(shop, "_parcelFromShopPrefab", parcelFromShop);

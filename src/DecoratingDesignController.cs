@@ -326,6 +326,7 @@ public class DecoratingDesignController : BaseDesignController
         }
         
         ConfirmDecorating(saveInfo);
+        _startDecorating = saveInfo;
         _createdDesignUI.RefreshAmount();
         _notificationsSystem.SendCenterNotification(_success, NotificationType.Information);
         Logger?.Log(LogType.Log, "Decorating Design Controller", this, $"Success!");

@@ -236,6 +236,15 @@ public class BookTests
         Assert.Equal(2, Active("Sample Bar").Single().GetComponent<FinalProduct>().InfoLayoutDecoratingLayoutSaveInfo.Elements.Count);
     }
 
+    // D3 fault: confirming again in the same window with nothing added takes nothing more.
+    [Fact]
+    public void ConfirmingDecoratingAgainChargesNothingMore()
+    {
+        DecorateWith(1);
+        InputPlayer.Run("click Confirm Decorating", "click Yes");
+        Assert.Equal(1, SprinklesInStock);
+    }
+
     // D3 mistake: a third sprinkle the warehouse lacks: the two taken are put back, with a warning.
     [Fact]
     public void DecoratingWithAMissingItemRefundsTheRest()

@@ -186,6 +186,24 @@ public class OrdersTests
         Assert.Single(Object.FindObjectsOfType<ParcelItem>());
     }
 
+    // O7 and G1: a parcel not yet opened is saved with its rows; the next start re-creates it and
+    // its sugar can still be taken.
+    [Fact]
+    public void AnUnopenedParcelComesBackAfterARestart()
+    {
+        string saveFile = System.IO.Path.Combine(Application.persistentDataPath, "save.json");
+        try
+        {
+            InputPlayer.Play(AddToCart("sugar").Concat(new[] { "click Buy", "press Inventory", "wait 22", "quit" }).ToArray());
+            InputPlayer.Play("wait 0.5", "axis Move Vertical -1", "wait 2.2", "axis Move Vertical 0", "look Parcel(Clone)", "press Interaction", "wait 0.2", "click Take Item", "wait 0.5");
+            Assert.Equal("Sugar Sack(Clone)", Find<CharacterHand>().ItemInHand.name);
+        }
+        finally
+        {
+            System.IO.File.Delete(saveFile);
+        }
+    }
+
     // A bar is made and packed, then carried to the vending machine and set on its shelf.
     private static readonly string[] StockTheVendingMachine = Making.PackABar.Concat(Making.Use("Pressed Bar(Clone)"))
         .Concat(new[] { "walk Vending Machine Door", "look Vending Machine Door", "press Interaction", "wait 1", "look Vending Machine", "press Interaction", "wait 1" }).ToArray();
