@@ -298,6 +298,7 @@ public partial class FactoryScene
     {
         Set(controller, "_audioPouringController", owner.AddComponent<AudioPouringController>());
         Set(controller, "_audioSourcePouringController", owner.AddComponent<AudioSource>());
+        Set(controller, "_particleController", owner.AddComponent<ParticleController>());
         ShowPouringInfo info = owner.AddComponent<ShowPouringInfo>();
         Set(info, "_pouringController", controller);
         Set(controller, "_showPouringInfo", info);

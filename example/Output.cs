@@ -25,7 +25,7 @@ public static class Output
 
     /// <summary>
     /// Prints the labels the game shows (the handbook's funds, the quest title), the reputation,
-    /// the handbook's open page, the map and where the quest marker stands at the start and when they change, and the info rows
+    /// the handbook's open page, the map, where the quest marker stands and the language at the start and when they change, and the info rows
     /// of what the player looks at when they change.
     /// </summary>
     public static void Watch(FactoryScene scene)
@@ -50,6 +50,7 @@ public static class Output
             ("[Funds]", () => funds?.text), ("[Reputation]", () => reputation?.ReputationAmount.ToString()), ("[Quest]", () => quest?.text),
             ("[Map]", () => map == null ? null : map.activeSelf ? "shown" : "hidden"),
             ("[Marker]", () => marker == null ? null : marker.gameObject.activeSelf ? marker.position.ToString() : "hidden"),
+            ("[Language]", () => I2.Loc.LocalizationManager.CurrentLanguage),
         };
         _shownValues.Clear();
         PrintWatched();

@@ -206,8 +206,6 @@ public class ChocolateVendingMachineCustomerController : MonoBehaviour, IService
         // Prices are read before removal, because removal destroys the product objects.
         _moneyFromSelling = _currentCustomer.BoughtFinalProducts.Sum(product => product.FinalProduct.SelectedPrice);
 
-        RemoveBoughtFinalProducts();
-
         if (_debug)
         {
             var text = "Chocolate Vending Machine || Customer bought: ";
@@ -219,6 +217,8 @@ public class ChocolateVendingMachineCustomerController : MonoBehaviour, IService
 
             Debug.Log(text);
         }
+
+        RemoveBoughtFinalProducts();
     }
 
 

@@ -321,10 +321,12 @@ public class BookTests
     public void WelcomeWindowPicksTheDeviceLanguageOnce(SystemLanguage device, string expected)
     {
         PlayerPrefs.DeleteAll();
+        SystemLanguage machine = Application.systemLanguage;
         Application.systemLanguage = device;
         InputPlayer.Play("wait 0.1");
         GameObject welcome = Active("Welcome Window").Single();
         Assert.Equal(expected, LocalizationManager.CurrentLanguage);
+        Assert.Contains($"[Language] {expected}", Output.Lines);
 
         InputPlayer.Run("click Accept");
         Assert.False(welcome.activeSelf);
@@ -333,6 +335,6 @@ public class BookTests
         InputPlayer.Play("wait 0.1");
         Assert.Empty(Active("Welcome Window"));
         PlayerPrefs.DeleteAll();
-        Application.systemLanguage = SystemLanguage.English;
+        Application.systemLanguage = machine;
     }
 }

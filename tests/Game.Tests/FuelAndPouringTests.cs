@@ -93,8 +93,8 @@ public class FuelAndPouringTests
     }
 
     // M9 and G4: holding Interaction and tipping the jug pours its cocoa into the bowl, one gram a
-    // tick, with the pouring sound; the lever springs back, so a second pour adds more. A bowl
-    // holding sugar refuses the cocoa.
+    // tick, with the pouring sound and no missing particle controller; the lever springs back, so
+    // a second pour adds more. A bowl holding sugar refuses the cocoa.
     [Fact]
     public void JugPoursCocoaIntoABowlTwiceButNotOntoSugar()
     {
@@ -107,6 +107,7 @@ public class FuelAndPouringTests
         Assert.Equal(200 - poured, Amount("Jug"));
         Assert.Contains($"[Info] Ingredients/Type/Cocoa: {poured}g", Output.Lines);
         Assert.Equal(new[] { "PouringSolid", "PouringSolid" }, Find("Jug").GetComponent<AudioSource>().PlayedClips.Select(clip => clip.name));
+        Assert.DoesNotContain(Output.Lines, line => line.Contains("Particle Player is null"));
 
         Output.Lines.Clear();
         InputPlayer.Run(Lines(new[] { "wait 2" }, Tip("SugarBowl", 0.5f), new[] { "look PouringBowl", "look SugarBowl" }));

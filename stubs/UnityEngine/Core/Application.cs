@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.Application (Unity engine): version, language, a writable data folder and the log event.
 using System;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -18,7 +20,19 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
 
         public static string version { get; set; } = "1.0";
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+        /// <summary>
+        /// The language of the machine it runs on, read from the process's culture (LANG), as the
+        /// engine reads the device's; Unknown when the culture names none.
+        /// </summary>
+        public static SystemLanguage systemLanguage { get; set; } = LanguageOf(CultureInfo.CurrentUICulture);
+
+        // The neutral culture's English name without spaces or brackets names the language
+        // ("Chinese (Simplified)" is ChineseSimplified).
+        private static SystemLanguage LanguageOf(CultureInfo culture)
+        {
+            string name = (culture.IsNeutralCulture ? culture : culture.Parent).EnglishName;
+            return Enum.TryParse(new string(name.Where(char.IsLetter).ToArray()), out SystemLanguage language) ? language : SystemLanguage.Unknown;
+        }
         public static bool isPlaying => true;
         public static bool isEditor => false;
         public static string persistentDataPath
