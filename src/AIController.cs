@@ -345,7 +345,7 @@ public class AIController : MonoBehaviour, IServiceLocatorComponent, IStartable,
     private void UpdateMaintenanceMode(bool state, bool isInDockingStation)
     {
         IsInMaintenanceMode = state;
-        IsInDockingStation = isInDockingStation;
+        IsInDockingStation = state;
     }
     
     public void AddCreateCommandAction(Func<bool> action, Trigger trigger = null)
@@ -566,7 +566,7 @@ public class AIController : MonoBehaviour, IServiceLocatorComponent, IStartable,
             // The trigger produced no command, so it is released, and the rest of the queue waits
             // for the next call.
             _currentTrigger = null;
-            IsProcessingQueue = _toProcessQueue != null && _toProcessQueue.Count > 0;
+            IsProcessingQueue = false;
             return;
         }
         
@@ -575,7 +575,7 @@ public class AIController : MonoBehaviour, IServiceLocatorComponent, IStartable,
             return;
         }
         
-        IsProcessingQueue = _toProcessQueue != null && _toProcessQueue.Count > 0;
+        IsProcessingQueue = false;
     }
     
     public void ClearAllCommands()
