@@ -430,7 +430,7 @@ public class AIControllerActions
 
         // One-time-use items are used without dropping them afterward, and no return trip to the
         // warehouse is added.
-        if (!PickUpItemAndUseItOnItem(itemDataContainer.MyServiceLocator, itemToUseOn, valueToPass, null, out var command, false, isItemOneTimeUse))
+        if (!PickUpItemAndUseItOnItem(itemDataContainer.MyServiceLocator, itemToUseOn, valueToPass, null, out var command, false, isItemOneTimeUse, moveHeldItemToLocation: false))
             return false;
         if (!isItemOneTimeUse)
         {
@@ -676,9 +676,9 @@ public class AIControllerActions
         if (!itemDataContainer.MyServiceLocator.TryGetServiceLocatorComponent(out VisualItemService visualItemService))
             return;
 
-        // Only colliders that are currently enabled are toggled. A collider that was disabled on
-        // purpose stays disabled through a pickup and drop cycle.
-        List<Collider> colliders = visualItemService.GetComponentsInChildren<Collider>().Where(collider => collider.enabled).ToList();
+        // When disabling, only colliders that are currently enabled are toggled. When enabling,
+        // every collider is turned back on so a dropped item is solid again.
+        List<Collider> colliders = visualItemService.GetComponentsInChildren<Collider>().Where(collider => state || collider.enabled).ToList();
         if (colliders != null && colliders.Count > 0)
         {
             foreach (Collider collider in colliders)
@@ -694,7 +694,7 @@ public class AIControllerActions
     private Vector3? GetDropPoint(LocationType locationType, GameObject item)
     {
         if (!_locationsManager.TryGetDropPointPositionForLocationType(locationType, item, out Vector3? colliderPoint))
-            return Vector3.zero;
+            return null;
 
         return colliderPoint;
     }
