@@ -57,7 +57,7 @@ public class AIDockingStation : Machine, IStartable, IInteractable
             }
         }
         
-        if (_offActionStat != null && _onActionStat != null)
+        if (_offActionStat != null && _onActionStat != null && _aiController != null)
         {
             // Records one stat per maintenance-mode change, picking the on or off stat.
             _aiController.OnMaintenanceModeChanged += (isInMaintenanceMode,_) => AddMaintenanceModeStat(isInMaintenanceMode);
@@ -174,7 +174,7 @@ public class AIDockingStation : Machine, IStartable, IInteractable
         failureReasons = new System.Collections.Generic.HashSet<FailureReason>();
         
         // After a toggle the dock is unavailable, except while the main controller is in use.
-        if (!_available && !MainController.InUsing)
+        if (!_available && (MainController == null || !MainController.InUsing))
         {
             failureReasons.Add(FailureReason.Unavailable);
             
