@@ -153,9 +153,8 @@ public class AIInteraction
         if (!itemDataContainer.MyServiceLocator.TryGetServiceLocatorComponent(out VisualItemService visualService))
             return;
 
-        // Only colliders enabled at call time are touched, so colliders that were already disabled
-        // stay as they are.
-        var colliders = visualService.GetComponentsInChildren<Collider>().Where(collider => collider.enabled).ToList();
+        // Only colliders not already in the requested state are touched.
+        var colliders = visualService.GetComponentsInChildren<Collider>().Where(collider => collider.enabled != enable).ToList();
         if (colliders is {Count: > 0})
             foreach (var collider in colliders)
             {
@@ -236,13 +235,14 @@ public class AIInteraction
 
     private void RefreshCurrentActions()
     {
+        CurrentActions.Clear();
         foreach (var (interactionType, value) in AvailableActions.Interactions)
             RefreshCurrentActions(interactionType, value);
     }
 
     /// <summary>
     /// Stores the first action whose Available check passes, which may be null; entries for types
-    /// missing from the new read keep their old value.
+    /// missing from the new read are cleared beforehand.
     /// </summary>
     private void RefreshCurrentActions(InteractionType interactionType, List<IAction> actions)
     {
