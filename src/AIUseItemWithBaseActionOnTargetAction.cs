@@ -122,7 +122,7 @@ public class AIUseItemWithBaseActionOnTargetAction : AIBaseAction
             pickUpItem = false;
         }
         
-        if (!interactionItem.TryGetServiceLocatorComponent(out IAIUsable IAIUsable))
+        if (interactionItem == null || !interactionItem.TryGetServiceLocatorComponent(out IAIUsable IAIUsable))
         {
             return;
         }
