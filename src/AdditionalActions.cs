@@ -155,6 +155,7 @@ public class AdditionalActions : MonoBehaviour, IServiceLocatorComponent, IWindo
             foreach (var aiCommandMenuItemToRemove in _aiMenuItems.Where(aiCommandMenuItemToIterate =>
                              aiCommandMenuItemToIterate != aiCommandMenuItem)
                          .Where(aiCommandMenuItemToIterate =>
+                             aiCommandMenuItemToIterate.Tooltip != null && aiCommandMenuItem.Tooltip != null &&
                              aiCommandMenuItemToIterate.Tooltip.ActionName.Equals(aiCommandMenuItem.Tooltip
                                  .ActionName)))
             {
@@ -201,7 +202,7 @@ public class AdditionalActions : MonoBehaviour, IServiceLocatorComponent, IWindo
         if (_objectPoolUtility == null) return;
 
         var actionTooltip = aiCommandMenuItem.Tooltip as ActionTooltip;
-        LocalizedString localizedString = aiCommandMenuItem.Tooltip.ToString();
+        LocalizedString localizedString = aiCommandMenuItem.Tooltip?.ToString();
         var button = CreateAndConfigureButton(actionTooltip, localizedString, aiCommandMenuItem.HasSubMenuItems,
             aiCommandMenuItem.IsAvailable);
 
