@@ -189,6 +189,7 @@ public abstract class BaseDesignController : MonoBehaviour, IServiceLocatorCompo
         _cameraClampedX.Value += zValue / 10;
 
         _cameraBrain.transform.DOKill();
+        _changingHeight = false;
 
         // The target is read back from the reference values after adding, so any limits they apply
         // are respected.
@@ -225,6 +226,7 @@ public abstract class BaseDesignController : MonoBehaviour, IServiceLocatorCompo
         _cameraClampedY.Value += value;
 
         _cameraBrain.transform.DOKill();
+        _changingDistance = false;
 
         _cameraBrain.transform.DOLocalMoveY(_cameraClampedY.Value, 0.2f)
             .SetEase(Ease.Linear)
