@@ -251,7 +251,7 @@ public abstract class BehaviourNode : ScriptableObject, IServiceLocatorComponent
         if (parentNode == nodeToAttach)
             return false;
 
-        T node = GetNodeOfType<T>();
+        T node = parentNode;
         if (node == null)
         {
             return false;
