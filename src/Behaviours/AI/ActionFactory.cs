@@ -231,8 +231,8 @@ namespace Behaviours.AI
 			foreach (MachineData machine in _machinesManager.Machines)
 			{
 				AICommandMenuItem machineMenu = new AICommandMenuItem();
-				// ItemDataContainer is not null-checked here, unlike in the use-item-on menu.
-				SetTooltip(machineMenu, TranslationKeys.GetMachine(machine.ItemDataContainer.name));
+				// As in the use-item-on menu, the placeholder name only keeps the label lookup from failing.
+				SetTooltip(machineMenu, TranslationKeys.GetMachine(machine.ItemDataContainer != null ? machine.ItemDataContainer.name : "Missing ItemDataContainer"));
 				foreach (MachinePart machinePart in machine.Parts)
 				{
 					// Only parts and elements that implement IAIUsable and report
@@ -308,7 +308,7 @@ namespace Behaviours.AI
 			foreach (MachineData machine in _machinesManager.Machines)
 			{
 				AICommandMenuItem machineMenu = new AICommandMenuItem();
-				SetTooltip(machineMenu, TranslationKeys.GetMachine(machine.ItemDataContainer.name));
+				SetTooltip(machineMenu, TranslationKeys.GetMachine(machine.ItemDataContainer != null ? machine.ItemDataContainer.name : "Missing ItemDataContainer"));
 				foreach (MachinePart machinePart in machine.Parts)
 				{
 					if (machinePart.IsUsableByAI)
