@@ -43,12 +43,13 @@ public class ChocolateDesignController : BaseDesignController
 
     public void ChangeBaseShape(string newShapeGuid)
     {
-        // An unknown guid leaves _currentShape null and keeps the old base object. Later code that
-        // reads _currentShape must allow for this.
-        _currentShape = _designManager.BaseChocolates.FirstOrDefault(shape => shape.Guid == newShapeGuid);
+        // An unknown guid keeps the current _currentShape and the old base object.
+        BaseChocolateShape newShape = _designManager.BaseChocolates.FirstOrDefault(shape => shape.Guid == newShapeGuid);
 
-        if (_currentShape == null)
+        if (newShape == null)
             return;
+
+        _currentShape = newShape;
        
         _createdChocolateDesignUI.SetShapeDropDown(newShapeGuid);
 
