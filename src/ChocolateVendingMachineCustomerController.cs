@@ -158,8 +158,9 @@ public class ChocolateVendingMachineCustomerController : MonoBehaviour, IService
             Debug.Log("Chocolate Vending Machine || Waiting ended");
         }
 
-        // If this customer buys nothing, no next wait is scheduled here. The cycle only resumes
-        // through a later StartShopping call, such as the next door close.
+        _waitingCoroutine = null;
+
+        // If this customer buys nothing, TryShopForChocolate schedules the next wait itself.
         TryShopForChocolate();
     }
 
@@ -184,11 +185,13 @@ public class ChocolateVendingMachineCustomerController : MonoBehaviour, IService
 
         if (!TryCreateList(_chocolateVendingMachine.FinalProductsWithPrice))
         {
+            StartShopping();
             return;
         }
 
         if (!TryBuyChocolate())
         {
+            StartShopping();
             return;
         }
 

@@ -229,14 +229,12 @@ public class OrdersTests
     }
 
     // The customer cycle: a customer who finds the price too high buys nothing, and the next one
-    // comes only when the door is closed again.
+    // still comes after the next wait, with the door left closed.
     [Fact]
-    public void NextCustomerComesAtTheNextDoorCloseWhenOneBuysNothing()
+    public void NextCustomerComesAfterTheNextWaitWhenOneBuysNothing()
     {
-        InputPlayer.Play(StockTheVendingMachine.Concat(new[] { "set slider 82", "click Confirm Price", "look Vending Machine Door", "press Interaction", "wait 20" }).ToArray());
-        Assert.Equal(1, Count("Generating customer"));
-        InputPlayer.Run("look Vending Machine Door", "press Interaction", "wait 1", "press Interaction", "wait 20");
-        Assert.Equal(2, Count("Generating customer"));
+        InputPlayer.Play(StockTheVendingMachine.Concat(new[] { "set slider 82", "click Confirm Price", "look Vending Machine Door", "press Interaction", "wait 9" }).ToArray());
+        Assert.True(Count("Generating customer") >= 2);
         Assert.Equal(1000, Find<FundsManager>().AvailableFunds);
     }
 
