@@ -56,6 +56,8 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
 
     private List<Renderer> _listOfMeshOnStart = new List<Renderer>();
 
+    private List<int> _materialCountsOnStart = new List<int>();
+
     private List<MaterialType> _boughtMaterialTypes = new List<MaterialType>();
 
     public string CustomizationGuid;
@@ -309,8 +311,10 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
             GetPreviousMaterial();
             GetPreviousShape();
             
-            // These append to the part lists without clearing them, so each confirmed session adds
-            // more entries.
+            // These append to the part lists, so the lists are cleared first to hold only this
+            // session's state.
+            _currentMaterialTypeForParts.Clear();
+            _currentShapeIndexForParts.Clear();
             GetPreviousMaterialForParts();
             GetPreviousShapeForParts();
         }
@@ -446,6 +450,7 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
     {
         _listOfMaterialsOnStart.Clear();
         _listOfMeshOnStart.Clear();
+        _materialCountsOnStart.Clear();
 
         var materials = GetComponentsInChildren<Renderer>();
         
@@ -464,9 +469,11 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
         foreach (var material in materials)
         {
             _listOfMeshOnStart.Add(material);
-            // Materials from all renderers go into one flat list, and SetPreviousMaterial gives
-            // that whole list to each renderer.
-            _listOfMaterialsOnStart.AddRange(material.materials);
+            // Materials from all renderers go into one flat list; the per-renderer counts let
+            // SetPreviousMaterial give each renderer its own part of that list.
+            var rendererMaterials = material.materials;
+            _listOfMaterialsOnStart.AddRange(rendererMaterials);
+            _materialCountsOnStart.Add(rendererMaterials.Length);
         }
 
         if (_boughtMaterialTypes.Contains(_currentMaterialType)) return;
@@ -586,16 +593,19 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
             return;
         }
 
-        // Indexes the captured renderer list with the live renderer count, so both counts must
-        // match or the index goes out of range.
-        for (var i = 0; i < materials.Length; i++)
+        // Walks the captured renderer list and gives each captured renderer its own materials;
+        // the captured renderers take the place of the live ones.
+        var offset = 0;
+        for (var i = 0; i < _listOfMeshOnStart.Count; i++)
         {
             if (_listOfMeshOnStart != null && _listOfMeshOnStart.Count > 0)
             {
                 if (_listOfMaterialsOnStart != null && _listOfMaterialsOnStart.Count > 0)
                 {
-                    materials[i] = _listOfMeshOnStart[i];
-                    materials[i].materials = _listOfMaterialsOnStart.ToArray();
+                    if (i == 0) materials = _listOfMeshOnStart.ToArray();
+                    _listOfMeshOnStart[i].materials =
+                        _listOfMaterialsOnStart.GetRange(offset, _materialCountsOnStart[i]).ToArray();
+                    offset += _materialCountsOnStart[i];
                 }
             }
         }
