@@ -253,7 +253,7 @@ public class CustomizationManager : MonoBehaviour, IServiceLocatorComponent, ISa
     public List<string> SetAvailableRooms()
     {
         List<string> rooms = new List<string>();
-        rooms.Add(rooms.First());
+        rooms.Add(Room.AllRooms.ToString());
         foreach (var database in _roomsDatabase)
         {
             if(database.GetDistinctListOfAvailableTypesObjects().Count > 0)
