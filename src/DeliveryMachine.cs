@@ -61,14 +61,14 @@ public class DeliveryMachine : Machine, IStartable
         bool doorAreClosed = true;
         foreach (DoorSettings item in _doorInfo.DoorsSettings)
         {
-            if (!item.Opened)
+            if (item.Opened)
             {
                 doorAreClosed = false;
                 break;
             }
         }
 
-        return !doorAreClosed;
+        return doorAreClosed;
     }
 
     private bool CheckItemsInside(out List<FinalProduct> finalProductsInside)
