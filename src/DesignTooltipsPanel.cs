@@ -42,7 +42,12 @@ public class DesignTooltipsPanel : MonoBehaviour
     public void UpdateKeybindingsLabels()
     {
         // This runs every frame but only rebuilds when the last active controller type changes.
-        ControllerType lastControllerType = ReInput.controllers.GetLastActiveController().type;
+        Controller lastController = ReInput.controllers.GetLastActiveController();
+        if (lastController == null)
+        {
+            return;
+        }
+        ControllerType lastControllerType = lastController.type;
         if (lastControllerType == _controllerType)
         {
             return;
