@@ -7,6 +7,6 @@ using UnityEngine;
 [CreateAssetMenu(fileName = "DirtInfo ", menuName = "ScriptableObjects/Dirt/DirtInfo")]
 public class DirtInfo : SerializedScriptableObject
 {
-	public readonly string DirtName;
-    public readonly float DirtAmount;
+	public string DirtName;
+    public float DirtAmount;
 }
