@@ -34,12 +34,11 @@ public class Dispenser : IngredientContainer, IStartable
     }
     public void CustomStart()
     {
-        if (_dispenserNamePlate == null)
+        if (_dispenserNamePlate != null && IngredientsParameters != null)
         {
-            return;
+            IngredientsParameters.OnListChanged += SetNamePlate;
+            SetNamePlate();
         }
-        IngredientsParameters.OnListChanged += SetNamePlate;
-        SetNamePlate();
         
         
                 
@@ -246,6 +245,10 @@ public class Dispenser : IngredientContainer, IStartable
 
         if (itemInHand != null)
         {
+            if (_fundsManager != null && _fundsManager.AvailableFunds < _refillCost && itemInHand.TryGetServiceLocatorComponent(out ItemDataContainer handItemData) && handItemData.ItemData is EmptyHand)
+            {
+                failureReasons.Add(FailureReason.LackOfFunds);
+            }
             if (IsFull)
             {
                 // A full dispenser refuses an empty hand, and also refuses a pack of the same
@@ -262,7 +265,7 @@ public class Dispenser : IngredientContainer, IStartable
                         failureReasons.Add(FailureReason.LackOfFunds);
                     }
                 }
-                if(itemInHand.TryGetServiceLocatorComponent(out DispenserRefill dispenserRefill) && IngredientUtilities.IsEqualTo(dispenserRefill.IngredientsParameters[0], IngredientsParameters[0]))
+                if(itemInHand.TryGetServiceLocatorComponent(out DispenserRefill dispenserRefill) && dispenserRefill.IngredientsParameters != null && dispenserRefill.IngredientsParameters.Count > 0 && IngredientUtilities.IsEqualTo(dispenserRefill.IngredientsParameters[0], IngredientsParameters[0]))
                 {
                     failureReasons.Add(FailureReason.IsFull);
                 }
