@@ -58,7 +58,7 @@ public class DispenserNamePlate : MonoBehaviour
             return;
         }
 
-        _namePlateText.text = TranslationKeys.Translate(TranslationKeys.Empty, null);
+        _namePlateText.GetComponent<Localize>().SetTerm(TranslationKeys.Empty.mTerm);
         _icon.SetMipmap(_database.GetDefaultIngredientIcon(IngredientType.None));
     }
 }
