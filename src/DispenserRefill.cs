@@ -12,6 +12,8 @@ public class DispenserRefill : IngredientContainer, IStartable
     private Coroutine _scaleVisualsCoroutine;
     private bool _isScalingVisuals = false;
     private int _originalAmount;
+    private Vector3 _fullVisualsScale;
+    private bool _hasFullVisualsScale = false;
 
     public void CustomStart()
     {
@@ -62,9 +64,10 @@ public class DispenserRefill : IngredientContainer, IStartable
     private System.Collections.IEnumerator ScaleVisuals()
     {
         Vector3 originalScale = _fullVisuals.transform.localScale;
-        Vector3 targetScale = new Vector3(CalculateScale(originalScale.x, _emptyVisualsScale.x),
-            CalculateScale(originalScale.y, _emptyVisualsScale.y),
-            CalculateScale(originalScale.z, _emptyVisualsScale.z));
+        Vector3 fullScale = GetFullVisualsScale();
+        Vector3 targetScale = new Vector3(CalculateScale(fullScale.x, _emptyVisualsScale.x),
+            CalculateScale(fullScale.y, _emptyVisualsScale.y),
+            CalculateScale(fullScale.z, _emptyVisualsScale.z));
         
         float elapsedTime = 0f;
         float duration = 0.5f;
@@ -93,11 +96,21 @@ public class DispenserRefill : IngredientContainer, IStartable
 
     private void ScaleVisualsCompletely()
     {
-        Vector3 originalScale = _fullVisuals.transform.localScale;
+        Vector3 originalScale = GetFullVisualsScale();
         Vector3 targetScale = new Vector3(CalculateScale(originalScale.x, _emptyVisualsScale.x),
             CalculateScale(originalScale.y, _emptyVisualsScale.y),
             CalculateScale(originalScale.z, _emptyVisualsScale.z));
         _fullVisuals.transform.localScale = targetScale;
+    }
+
+    private Vector3 GetFullVisualsScale()
+    {
+        if (!_hasFullVisualsScale)
+        {
+            _fullVisualsScale = _fullVisuals.transform.localScale;
+            _hasFullVisualsScale = true;
+        }
+        return _fullVisualsScale;
     }
 
     public override bool CanBeInteractedWith(out HashSet<FailureReason> failureReasons, ServiceLocator caller = null, ServiceLocator itemInHand = null, ServiceLocator itemInInteraction = null)
