@@ -92,14 +92,16 @@ public class DropItemOnTargetAction : BaseAction
         AttachDroppable(itemInInteractionServiceLocator, itemInHand, out droppable);
 
         // dropItemTarget is used to identify if we are connecting with machine or just putting down a product
-        if (!itemInInteractionServiceLocator.TryGetServiceLocatorComponent<DropItemTarget>(out DropItemTarget dropItemTarget, true, false) &&
+        itemInInteractionServiceLocator.TryGetServiceLocatorComponent<DropItemTarget>(out DropItemTarget dropItemTarget, true, false);
+        Transform droppableAnimationTarget = droppable != null ? dropItemTarget.GetAnimationTarget(droppable) : null;
+        if (droppableAnimationTarget == null &&
             itemInInteractionServiceLocator.TryGetServiceLocatorComponent<TweenAnimationTarget>(out TweenAnimationTarget tweenAnimationTarget, true, false))
             SetupAction(tweenAnimationTarget.MyTransform.transform, 1);
 
         // Runs after the TweenAnimationTarget choice above, so the droppable's animation target
         // wins.
-        if (droppable != null)
-            SetupAction(dropItemTarget.GetAnimationTarget(droppable), 1);
+        if (droppableAnimationTarget != null)
+            SetupAction(droppableAnimationTarget, 1);
 
         // Marked incomplete for the whole flight; the landing callback sets it back to true.
         SetIsAttachingStateState(dropItemTarget, false);
