@@ -28,6 +28,7 @@ public class EncyclopediaPageUI : MonoBehaviour, IServiceLocatorComponent
 
         // false sorts before true, so unlocked entries come first, each group sorted by title.
         var popups = new System.Collections.Generic.List<PopUp>(_popUpManager.PopUps)
+            .Where(popup => popup != null)
             .OrderBy(popup => !_popUpManager.CheckPopupIsUnlocked(popup)) //ordering to to show unlocked popups firts
             .ThenBy(popup => popup.EncyclopediaEntryTitle.ToString())
             .ToList();
