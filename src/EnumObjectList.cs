@@ -198,7 +198,7 @@ public class EnumObjectList<T1, T2> : IEnumerable where T1 : Enum where T2 : Uni
         {
             foreach (var pair in _list)
             {
-                if (pair.Value.Equals(value))
+                if (pair.Value == value)
                 {
                     return pair.Key;
                 }
