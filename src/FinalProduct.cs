@@ -332,6 +332,14 @@ public class FinalProduct : Ingredient, IDroppableOnTarget, IInteractable, IRigi
                     item.ItemData.Guid == decoration.ItemDataGuid);
                 if (decorationInfo != null)
                 {
+                    // Elements whose saved element Guid matches no design element are skipped.
+                    var designElementPrefab =
+                        decorationInfo.DesignElements.FirstOrDefault(element => element.Guid == decoration.ElementGuid);
+                    if (designElementPrefab == null)
+                    {
+                        continue;
+                    }
+
                     // Decorations are counted per item data, so several elements of the same item
                     // add to one entry. For example, three pieces of one sprinkle give Amount 3.
                     var alreadyAdded = Decorations.FirstOrDefault(item =>
@@ -344,10 +352,7 @@ public class FinalProduct : Ingredient, IDroppableOnTarget, IInteractable, IRigi
 
                     alreadyAdded.AddAmount();
 
-                    // If no design element has the saved element Guid, FirstOrDefault returns null
-                    // and Instantiate is given null.
-                    DecoratingDesignElement decoratingDesignElement = Instantiate(
-                        decorationInfo.DesignElements.FirstOrDefault(element => element.Guid == decoration.ElementGuid));
+                    DecoratingDesignElement decoratingDesignElement = Instantiate(designElementPrefab);
                     decoratingDesignElement.Initialize(decorationInfo);
 
                     decoratingDesignElement.transform.SetParent(_decoratingContent);
@@ -453,9 +458,13 @@ public class FinalProduct : Ingredient, IDroppableOnTarget, IInteractable, IRigi
             return;
         }
 
-        // An unknown package Guid gives null here, and Instantiate is then given
-        // package.PackagePrefab on a null package.
+        // An unknown package Guid is read as an unpacked product, like a null layout.
         Package package = _designManager.Packages.FirstOrDefault(item => item.Guid == layout.PackageGuid);
+        if (package == null)
+        {
+            IsPackaged = false;
+            return;
+        }
         DesignBaseItem packageDesignBaseItem = Instantiate(package.PackagePrefab);
 
         packageDesignBaseItem.transform.SetParent(_packageContent);
