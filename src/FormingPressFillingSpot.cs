@@ -365,8 +365,8 @@ public class FormingPressFillingSpot : IngredientContainer, ICleanable
 
     private Quaternion GetNewRotation(float value)
     {
-        var rotation = _levar.rotation;
-        Quaternion newRotation = rotation;
+        var rotation = _levar.localEulerAngles;
+        Quaternion newRotation = _levar.localRotation;
         switch (_workingAxis)
         {
             case Axis.X:
@@ -388,7 +388,7 @@ public class FormingPressFillingSpot : IngredientContainer, ICleanable
         ServiceLocator itemInHand = null,
         ServiceLocator itemInInteraction = null)
     {
-        base.CanBeInteractedWith(out failureReasons, itemInHand, itemInInteraction);
+        base.CanBeInteractedWith(out failureReasons, caller, itemInHand, itemInInteraction);
 
         // A broken spot rejects a syringe that is not in use.
         if(itemInHand != null && itemInHand.TryGetServiceLocatorComponent<SyringePouringController>(out var syringePouringController, callInitInterfaces: true) 
