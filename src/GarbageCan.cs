@@ -153,10 +153,10 @@ public class GarbageCan : IngredientContainer, IPlayAudio, IOpenable
 
     private Vector3 GetNewRotation(float value)
     {
-        // Only the working axis gets the new value; the other two come from the world rotation
-        // quaternion's x and y (or z) components, not from its Euler angles.
-        Quaternion currentRotation = _lidTransform.rotation;
-        Vector3 newRotation = currentRotation.eulerAngles;
+        // Only the working axis gets the new value; the other two keep the lid's current local
+        // Euler angles.
+        Vector3 currentRotation = _lidTransform.localEulerAngles;
+        Vector3 newRotation = currentRotation;
 
         newRotation = _workingAxis switch
         {
