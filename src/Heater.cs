@@ -186,9 +186,9 @@ public class Heater : Machine
         SubscribeThermometerListeners();
         Logger?.Log(LogType.Log, "Heater", this, $"{heatable} is set as _heatable");
         
-        // Heating starts right away only when the valve is already open far enough; otherwise
-        // TurnOn starts it later.
-        if (MainController == null || MainController.Value.Value < _minMainControllerValue) return;
+        // Heating starts right away only when the heater is already working with the valve open
+        // far enough; otherwise TurnOn starts it later.
+        if (MainController == null || MainController.Value.Value < _minMainControllerValue || !IsWorking) return;
             
         _heatable.StartHeatingUp();
         Logger?.Log(LogType.Log, "Heater", this, "_heatable started heating");
@@ -287,7 +287,7 @@ public class Heater : Machine
     
     public override bool CanBeInteractedWith(out HashSet<FailureReason> failureReasons, ServiceLocator caller = null, ServiceLocator itemInHand = null, ServiceLocator itemInInteraction = null)
     {
-        base.CanBeInteractedWith(out failureReasons, itemInHand, itemInInteraction);
+        base.CanBeInteractedWith(out failureReasons, caller, itemInHand, itemInInteraction);
 
         // A thermostat upgrade is refused until a thermometer is unlocked.
         if (itemInHand != null && itemInHand.TryGetServiceLocatorComponent(out UpgradeModuleForMachine upgrade, true) &&
