@@ -46,6 +46,7 @@ public interface IAIUsable : IServiceLocatorComponent
     public void DisconnectValue()
     {
         OnDisconnectValue?.Invoke();
+        OnDisconnectValue = null;
         ValueForAI = null;
     }
 
