@@ -21,6 +21,6 @@ public interface IAvailableActions
         // The passed actions are not read here; the set is read fresh from the two service
         // locators.
         AvailableActions _avActions = ActionsUtility.ReadActionsBetween(itemInHand, detectedItem);
-        SetupActions(_avActions, itemInHand, detectedItem);
+        SetupActions(itemInHand, detectedItem);
     }
 }
