@@ -70,15 +70,14 @@ public interface IContainerContent
             float current = Mathf.Lerp(blenshapeWeight, fillPercentage, Time.deltaTime * ContentUpdateIntervalModifier);
             ContentVisualizer.SkinnedMeshRenderer.SetBlendShapeWeight(index: 0, current);
 
-            // This scales the visualizer's own transform, not the renderer's transform that the
-            // instant path and the reset use.
-            ContentVisualizer.transform.localScale = Vector3.Lerp(ContentVisualizer.transform.localScale, Vector3.one * scale, Time.deltaTime * ContentUpdateIntervalModifier);
+            // This scales the renderer's transform, the same one the instant path and the reset use.
+            ContentVisualizer.SkinnedMeshRenderer.transform.localScale = Vector3.Lerp(ContentVisualizer.SkinnedMeshRenderer.transform.localScale, Vector3.one * scale, Time.deltaTime * ContentUpdateIntervalModifier);
             yield return null;
         }
 
         // If any axis ends below MinContentScale, scale and weight collapse to zero, which hides
         // near-empty content.
-        if(ContentVisualizer.transform.localScale.x < MinContentScale || ContentVisualizer.transform.localScale.y < MinContentScale || ContentVisualizer.transform.localScale.z < MinContentScale) ResetContentVisuals();
+        if(ContentVisualizer.SkinnedMeshRenderer.transform.localScale.x < MinContentScale || ContentVisualizer.SkinnedMeshRenderer.transform.localScale.y < MinContentScale || ContentVisualizer.SkinnedMeshRenderer.transform.localScale.z < MinContentScale) ResetContentVisuals();
         // Cleared before the stop callback, so a new run can be started from inside it.
         ContentValueCoroutine = null;
         OnStopUpdatingContentVisualization?.Invoke();
