@@ -1136,10 +1136,13 @@ public interface IHeatable
     {
         if (Heater != null && Heater.MainController != null && Heater.MainController.Value != null)
             Heater.MainController.Value.OnValueChanged -= ResetKeepingTemperature;
-        // These unsubscribes assume AverageTemperature was created, as SetHeater does when the
+        // These unsubscribes run only when AverageTemperature was created, as SetHeater does when the
         // keep-temperature mechanic is on.
-        AverageTemperature.OnValueChanged -= CheckIfShouldStartKeepingTemperature;
-        AverageTemperature.OnValueChanged -= CheckIfShouldStopKeepingTemperature;
+        if (AverageTemperature != null)
+        {
+            AverageTemperature.OnValueChanged -= CheckIfShouldStartKeepingTemperature;
+            AverageTemperature.OnValueChanged -= CheckIfShouldStopKeepingTemperature;
+        }
         StopKeepingTemperature(false);
         StopCooldownAfterTransformation();
         Heater = null;
