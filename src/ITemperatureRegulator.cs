@@ -60,10 +60,9 @@ public interface ITemperatureRegulator
 
         foreach (var ingredient in IngredientsParameters)
         {
-          // Each step moves an ingredient by ChangeAmount toward the average. Ones within the
+          // Each step moves an ingredient by up to ChangeAmount toward the average. Ones within the
           // margin were already snapped by the check above.
-          var temperature = ingredient.Temperature.Value - average > 0 ?
-            ingredient.Temperature.Value - ChangeAmount : ingredient.Temperature.Value + ChangeAmount;
+          var temperature = Mathf.MoveTowards(ingredient.Temperature.Value, average, ChangeAmount);
           ingredient.SetTemperature(temperature);
         }
 
@@ -93,8 +92,9 @@ public interface ITemperatureRegulator
         foreach (var ingredient in IngredientsParameters)
         {
           // difference is average minus default, so a positive value cools every ingredient.
-          var temperature = difference > 0 ? ingredient.Temperature.Value - ChangeAmount
-            : ingredient.Temperature.Value + ChangeAmount;
+          var step = Mathf.Min(ChangeAmount, Mathf.Abs(difference));
+          var temperature = difference > 0 ? ingredient.Temperature.Value - step
+            : ingredient.Temperature.Value + step;
           ingredient.SetTemperature(temperature);
         }
 
