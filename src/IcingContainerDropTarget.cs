@@ -13,7 +13,10 @@ public class IcingContainerDropTarget : DropItemTarget<IcingContainer>
     public override bool TryAttachContainer(IDroppableOnTarget droppableOnTarget, PickupAction pickupAction, bool setParent = false)
     {
         // Base attach runs for any droppable; only an icing container is recorded and announced.
-        base.TryAttachContainer(droppableOnTarget, pickupAction);
+        if (!base.TryAttachContainer(droppableOnTarget, pickupAction, setParent))
+        {
+            return false;
+        }
 
         IcingContainer icingContainer = droppableOnTarget as IcingContainer;
 
