@@ -230,6 +230,15 @@ public class IcingMachine : Machine
             return false;
         }
 
+        if (!TryGetUnlockedNozzle(out _))
+        {
+            if (IsWorking.Value)
+                IsWorking.Value = false;
+
+            Logger?.Log(LogType.Log, "Icing Machine", this, $"No unlocked icing nozzle");
+            return false;
+        }
+
         if (!_canStart)
         {
             _notificationsSystem.SendSideNotification(TranslationKeys.IcingMachineStartedWork, NotificationType.Information);

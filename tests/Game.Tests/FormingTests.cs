@@ -191,7 +191,7 @@ public class FormingTests
         Assert.True(Shown("The icing container is empty"));
     }
 
-    // F4 rule: with no nozzle fitted the machine applies nothing and runs on until it is turned off.
+    // F4 rule: with no nozzle fitted the machine applies nothing and does not start.
     [Fact]
     public void IcingMachineWithoutNozzleAppliesNothing()
     {
