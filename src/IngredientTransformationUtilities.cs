@@ -356,7 +356,7 @@ public static class IngredientTransformationUtilities
             
             // Both values are unboxed as float. A value stored as any other type throws
             // InvalidCastException here.
-            var isLess = (float)predicate.ParameterValue.GetValue() < (float)parameter.GetValue();
+            var isLess = (float)parameter.GetValue() < (float)predicate.ParameterValue.GetValue();
             Debug.Log($"Parameter {predicate.ParameterType} is less than {predicate.ParameterValue.GetValue()}? {isLess}");
             return isLess;
         }
@@ -373,7 +373,7 @@ public static class IngredientTransformationUtilities
                 return false;
             }
 
-            var isGreater = (float)predicate.ParameterValue.GetValue() > (float)parameter.GetValue();
+            var isGreater = (float)parameter.GetValue() > (float)predicate.ParameterValue.GetValue();
             Debug.Log($"Parameter {predicate.ParameterType} is greater than {predicate.ParameterValue.GetValue()}? {isGreater}");
             return isGreater;
         }
@@ -396,19 +396,25 @@ public static class IngredientTransformationUtilities
                 case ComparisonType.None:
                     break;
                 case ComparisonType.IsEqual:
-                    return IsEqual(predicate);
+                    if (!IsEqual(predicate)) return false;
+                    break;
                 case ComparisonType.IsNotEqual:
-                    return IsNotEqual(predicate);
+                    if (!IsNotEqual(predicate)) return false;
+                    break;
                 case ComparisonType.IsLess:
-                    return IsLess(predicate);
+                    if (!IsLess(predicate)) return false;
+                    break;
                 case ComparisonType.IsGreater:
-                    return IsGreater(predicate);
+                    if (!IsGreater(predicate)) return false;
+                    break;
                 case ComparisonType.IsLessOrEqual:
                     // The or-equal forms combine the equality check with the strict check and may
                     // log twice.
-                    return IsEqual(predicate) || IsLess(predicate);
+                    if (!(IsEqual(predicate) || IsLess(predicate))) return false;
+                    break;
                 case ComparisonType.IsGreaterOrEqual:
-                    return IsEqual(predicate) || IsGreater(predicate);
+                    if (!(IsEqual(predicate) || IsGreater(predicate))) return false;
+                    break;
                 default:
                     break;
             }
