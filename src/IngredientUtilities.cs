@@ -154,7 +154,8 @@ public static class IngredientUtilities
         var allIngredientParameters = ingredientParameters.GetAllIngredientParameters(false);
         if (allIngredientParameters == null || allIngredientParameters.Count <= 0) return 0;
 
-        return allIngredientParameters.GetAverageTemperature();
+        return allIngredientParameters
+            .Average(ingredient => ingredient.Temperature.Value);
     }
 
     #endregion
@@ -473,7 +474,7 @@ public static class IngredientUtilities
 
             // Only the first ingredient that has the parameter is compared. The rest are never
             // looked at.
-            return valueToCompare == parameterToCompare.GetValue();
+            return Equals(valueToCompare, parameterToCompare.GetValue());
         }
 
         return false;
@@ -516,7 +517,7 @@ public static class IngredientUtilities
 
         if (ingredientParameters.TryGetParameter(parameterType, out var parameterToCompare))
         {
-            return valueToCompare == parameterToCompare.GetValue();
+            return Equals(valueToCompare, parameterToCompare.GetValue());
         }
         
         return false;
@@ -620,8 +621,8 @@ public static class IngredientUtilities
 
         // Only direction is checked, and the nested comparison uses the default flags. The second
         // ingredient may hold extra ingredients and still count as equal.
-        return firstIngredientParameters.IngredientsInside.All(
-            ingredient => secondIngredientParameters.IngredientsInside.Any(
+        return firstIngredientParameters.IngredientsInside == null || firstIngredientParameters.IngredientsInside.All(
+            ingredient => secondIngredientParameters.IngredientsInside != null && secondIngredientParameters.IngredientsInside.Any(
                 secondIngredient => ingredient.IsEqualTo(secondIngredient)));
     }
 
@@ -653,13 +654,12 @@ public static class IngredientUtilities
     public static void CompareIngredientParametersAndSetToLowest<T>(this IngredientParameters firstIngredient,
         IngredientParameters secondIngredient, ParameterType parameterType) where T : Enum
     {
-        // The method returns unless the two values are already equal.
-        if (!firstIngredient.TryCompareParameterValue(secondIngredient, parameterType)) return;
+        // The method returns when the two values are already equal.
+        if (firstIngredient.TryCompareParameterValue(secondIngredient, parameterType)) return;
 
-        // Both values are read from firstIngredient, so the comparison below always sees equal
-        // values.
+        // One value is read from each ingredient, so the comparison below picks the lower one.
         if (!firstIngredient.TryGetParameterValue(parameterType, out T firstParameterResult)) return;
-        if (!firstIngredient.TryGetParameterValue(parameterType, out T secondParameterResult)) return;
+        if (!secondIngredient.TryGetParameterValue(parameterType, out T secondParameterResult)) return;
 
         firstIngredient.TrySetParameterValue(parameterType, firstParameterResult.CompareTo(secondParameterResult) < 0
             ? firstParameterResult
