@@ -232,7 +232,9 @@ public class ItemDropPointForAI : MonoBehaviour
 			}
 
 			// Rotation or negative scale can make components negative, hence the absolute values.
-			Vector3? scaledSize = mainCollider.transform.TransformVector(mainCollider.size);
+			Vector3? scaledSize = AbsVector(mainCollider.transform.TransformVector(mainCollider.size.x, 0f, 0f))
+				+ AbsVector(mainCollider.transform.TransformVector(0f, mainCollider.size.y, 0f))
+				+ AbsVector(mainCollider.transform.TransformVector(0f, 0f, mainCollider.size.z));
 			SetAbsoluteValues(ref scaledSize);
 			size = scaledSize + padding * Vector3.one;
 			center = mainCollider.center;
@@ -294,14 +296,12 @@ public class ItemDropPointForAI : MonoBehaviour
 			return false;
 		}
 
-		size = item.transform.InverseTransformVector(size.Value);
 		SetAbsoluteValues(ref size);
 		center = item.transform.InverseTransformPoint(center.Value);
 
 		return size != null
 			&& size != Vector3.zero
-			&& center != null
-			&& center != Vector3.zero;
+			&& center != null;
 	}
 
 	private static void SetAbsoluteValues(ref Vector3? vector)
@@ -312,6 +312,11 @@ public class ItemDropPointForAI : MonoBehaviour
 		}
 
 		vector = new Vector3(Mathf.Abs(vector.Value.x), Mathf.Abs(vector.Value.y), Mathf.Abs(vector.Value.z));
+	}
+
+	private static Vector3 AbsVector(Vector3 vector)
+	{
+		return new Vector3(Mathf.Abs(vector.x), Mathf.Abs(vector.y), Mathf.Abs(vector.z));
 	}
 
 	public void ResetDropPoint()
