@@ -736,8 +736,9 @@ public abstract class Machine : MonoBehaviour, IAwake, IHasInfo, IUnlockable, IU
     {
         if (MinPowerConsumption <= 0) return;
 
-        // Statuses missing from the notification map are shown nothing. This path reads
-        // _notificationsSystem without a null check.
+        // Statuses missing from the notification map are shown nothing. Nothing is shown without
+        // a notifications system.
+        if (_notificationsSystem == null) return;
         if (!_powerLevelStatusNotifications.TryGetValue(CurrentPowerLevelStatus, out var notification)) return;
 
         var itemNameParameter = new TranslationParameter(TranslationKeys.ValueKey, Name);
@@ -765,9 +766,9 @@ public abstract class Machine : MonoBehaviour, IAwake, IHasInfo, IUnlockable, IU
             return true;
         }
 
-        // _maintenanceController is dereferenced without a null check here, unlike
+        // Technical status is only checked when a maintenance controller is present, as in
         // CheckIfShouldFailDueToTechnicalStatus.
-        if (CheckIfShouldFail(_technicalStatusFailChance, _maintenanceController.TechnicalStatus,
+        if (_maintenanceController != null && CheckIfShouldFail(_technicalStatusFailChance, _maintenanceController.TechnicalStatus,
                 out percentageModifier, out signModifier))
         {
             return true;
@@ -793,7 +794,7 @@ public abstract class Machine : MonoBehaviour, IAwake, IHasInfo, IUnlockable, IU
         }
 
         if (CheckIfShouldFail(_technicalStatusFailChance, _maintenanceController.TechnicalStatus,
-                out percentageModifier, out signModifier))
+                out percentageModifier, out signModifier, failChanceModifier))
         {
             Logger?.Log(LogType.Log, "Machine", this, $"The machine should fail due to technical status ({transform.name})");
             return true;
@@ -914,9 +915,9 @@ public abstract class Machine : MonoBehaviour, IAwake, IHasInfo, IUnlockable, IU
         // force lets the initial reset in CustomAwake run even for machines that don't show steam.
         if (!_showSteamFarts && !force) return;
 
-        // With no power in the grid the steam stops whatever intensity was asked for; this reads
-        // _powerManager without a null check.
-        if (_powerManager.CurrentPowerAmount <= 0)
+        // With no power in the grid the steam stops whatever intensity was asked for; this is
+        // only read when there is a power manager.
+        if (_powerManager != null && _powerManager.CurrentPowerAmount <= 0)
         {
             _steamFartGenerator.UpdateIntensity(0f);
             return;
