@@ -98,6 +98,12 @@ public class MaintenanceElement : MachinePart, IControllableManually, IInteracta
 		_visualizePositionCoroutine = null;
 		_isVisualizingRotation = false;
 		_isVisualizingPosition = false;
+		
+		if (_isValueChangingOverTime)
+		{
+			_isValueChangingOverTime = false;
+			IsInUse = false;
+		}
 	}
 
 	#endregion
@@ -137,6 +143,10 @@ public class MaintenanceElement : MachinePart, IControllableManually, IInteracta
 		{
 			_visualizeRotationCoroutine = StartCoroutine(VisualizeRotation());
 			_visualizePositionCoroutine = StartCoroutine(VisualizePosition());
+			if (!_isVisualizingPosition)
+			{
+				_visualizePositionCoroutine = null;
+			}
 		}
 
 		MyServiceLocator.TryGetServiceLocatorComponent(out _additionalInfo);
