@@ -18,6 +18,7 @@ public class MaterialIntensityController : MonoBehaviour
 
         foreach (Material material in _materials.Where(material => material.HasFloat("_Intensity")))
         {
+            DOTween.Kill(material);
             float currentValue = material.GetFloat("_Intensity");
             // Duration is 50 seconds per unit of change, so going from 0 to 1 takes 50 s. A change
             // smaller than 0.002 comes to under 0.1 s and is applied at once.
@@ -34,7 +35,7 @@ public class MaterialIntensityController : MonoBehaviour
             DOTween.To(() => currentValue,
                 x => currentValue = x,
                 intensity,
-                duration).OnUpdate(() => material.SetFloat(Intensity, currentValue));
+                duration).SetTarget(material).OnUpdate(() => material.SetFloat(Intensity, currentValue));
         }
     }
 
@@ -50,6 +51,7 @@ public class MaterialIntensityController : MonoBehaviour
 
         foreach (Material material in _materials.Where(material => material.HasFloat("_Intensity")))
         {
+            DOTween.Kill(material);
             material.SetFloat(Intensity, 0f);
         }
     }
