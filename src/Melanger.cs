@@ -40,7 +40,7 @@ public class Melanger : MachineTriggerable
         {Consistency.Coarse, 0.25f, 0.12f, 0.37f},
         {Consistency.Medium, 0.5f, 0.37f, 0.62f},
         {Consistency.Fine, 0.75f, 0.62f, 0.87f},
-        {Consistency.VeryFine, 0.1f, 0.87f, 0.1f}
+        {Consistency.VeryFine, 1f, 0.87f, 1f}
     };
 
     public Action<float> OnTemperatureChanged;
