@@ -47,9 +47,8 @@ public class MoveToPointAnimation : MonoBehaviour
             return;
         }
 
-        // The point's world position is used as a local target, so the two match only when the
-        // parent has no offset.
-        _objectToMove.DOLocalMove(_pointsToMove[index].TargetPoint.position, _pointsToMove[index].DurationOfArrivalAtThisPoint).SetEase(_pointsToMove[index].EaseType);
+        // The point's world position is used as a world target, so the parent's offset does not matter.
+        _objectToMove.DOMove(_pointsToMove[index].TargetPoint.position, _pointsToMove[index].DurationOfArrivalAtThisPoint).SetEase(_pointsToMove[index].EaseType);
     }
 
     private IEnumerator WaitToMakeNextStep()
