@@ -12,8 +12,8 @@ public abstract class NodeDecorator : BehaviourNode
     public BehaviourNode Child => _child;
 
     /// <summary>
-    /// If the child is not the target, the search goes one level down. The destroyNode flag is not
-    /// passed on, so the nested call uses its default.
+    /// If the child is not the target, the search goes one level down. The destroyNode flag is
+    /// passed on to the nested call.
     /// </summary>
     public override bool RemoveChildNode(BehaviourNode nodeToRemove, bool destroyNode = true)
     {
@@ -21,7 +21,7 @@ public abstract class NodeDecorator : BehaviourNode
         if (_child == null)
             return false;
         if (_child != nodeToRemove)
-            return _child.RemoveChildNode(nodeToRemove);
+            return _child.RemoveChildNode(nodeToRemove, destroyNode);
         if (destroyNode)
             Destroy(_child);
 
@@ -106,8 +106,8 @@ public abstract class NodeDecorator : BehaviourNode
     public override BehaviourNode CloneNode()
     {
         NodeDecorator clone = Instantiate(this);
-        // This throws if there is no child.
-        clone._child = this._child.CloneNode();
+        // A missing child stays missing in the clone.
+        clone._child = this._child == null ? null : this._child.CloneNode();
         return clone;
     }
 
