@@ -83,7 +83,6 @@ public class OpenCloseDoorAction : BaseAction, IAwake
 			onEndAnimation.AddListener(OnClose);
 			
 			_onClosed.AddListener(() => PlayAdditiveAnimation(_additiveCloseAnimation, onEndAnimation));
-			return;
 		}
 		else
 		{
