@@ -57,10 +57,6 @@ public class OpenCloseIngredientContainer : MonoBehaviour, IOpenable
         }
         _coroutine = StartCoroutine(PlayAnimationOnStop());
         _isOpen = false;
-        if (_cap.localPosition != _startCapPosition)
-        {
-            StartCoroutine(PlayAnimationOnStop());
-        }
     }
     
     private void Twist(int value)
