@@ -1270,9 +1270,10 @@ public class Order : IHasInfo
         _logger?.Log(ObbeRelLogger.LogType.Info, "Order", this, $"Drawing weighted types (multiple) for order... Amount: {randomAmount}");
 
         List<T> drawnTypes = new List<T>();
-        // Clamped to the list size so the loop cannot need more distinct types than exist; for
-        // example, 4 requested from 2 preferences gives at most 2.
-        randomAmount = weightedTypes.Count < randomAmount ? weightedTypes.Count : randomAmount;
+        // Clamped to the number of distinct types with a positive weight so the loop cannot need
+        // more distinct types than exist; for example, 4 requested from 2 preferences gives at most 2.
+        int distinctCount = weightedTypes.Where(weightedType => weightedType.Weight > 0).Select(weightedType => weightedType.Type).Distinct().Count();
+        randomAmount = distinctCount < randomAmount ? distinctCount : randomAmount;
 
         for (int i = 0; i < randomAmount; i++)
         {
@@ -1484,6 +1485,8 @@ public class Order : IHasInfo
     {
         // Round-trips through the save format and then regenerates, so the clone has fresh
         // parameters but keeps the same ingredients, weights and settings.
-        return new Order(new Order(new OrderSaveInfo(this)), _ordersManager, _recipeManager, _logger, _reputationManager);
+        Order restored = new Order(new OrderSaveInfo(this));
+        restored._npcInfo = _npcInfo;
+        return new Order(restored, _ordersManager, _recipeManager, _logger, _reputationManager);
     }
 }
