@@ -750,6 +750,7 @@ public class OrdersManager : MonoBehaviour, IManager, IServiceLocatorComponent, 
         ((IPlayAudio)this).PlayAudio(_audioPlayerTimerFailure, _audioSourceTimerFailure, _audioStorageTimerFailure, true);
         
         _counterTime = 0f;
+        _counterStarted = false;
         _cunterShowed = false;
         _orderCounter.HideCounter();
     }
