@@ -210,6 +210,12 @@ public class PackagingMachine : Machine
         if (_packingProcessCoroutine != null)
         {
             StopCoroutine(_packingProcessCoroutine);
+            _packingProcessCoroutine = null;
+
+            if (_packingArea.FinalProduct != null)
+            {
+                _packingArea.FinalProduct.IsInUse = false;
+            }
         }
 
         // The area cannot take another item while a product is still on it, so the player is told
