@@ -81,7 +81,7 @@ public class ParticleController : MonoBehaviour, IServiceLocatorComponent
         if (!TryFindMainIngredientForMixing(ingredientsInside)) return;
         if (_spawnedMixingParticles == null || _spawnedMixingParticles.Count <= 0) return;
         _particleSystemsForMixing = null;
-        _emissionRateOverTimeList.Clear();
+        _mixingEmissionRateOverTimeList.Clear();
         foreach (var mixingParticle in _spawnedMixingParticles)
         {
             mixingParticle.SetActive(true);
@@ -91,7 +91,7 @@ public class ParticleController : MonoBehaviour, IServiceLocatorComponent
                 particle.Play();
 
                 var particleEmission = particle.emission;
-                _emissionRateOverTimeList.Add(particleEmission.rateOverTime.constant);
+                _mixingEmissionRateOverTimeList.Add(particleEmission.rateOverTime.constant);
             }
         }
         _isMixingPlaying = true;
@@ -133,7 +133,7 @@ public class ParticleController : MonoBehaviour, IServiceLocatorComponent
         {
             foreach (var particle in _particleSystemsForMixing)
             {
-                SetEmission(particle, value * _mixingEmmisionModifier, index);
+                SetMixingEmission(particle, value * _mixingEmmisionModifier, index);
                 index++;
             }
         }
@@ -143,6 +143,7 @@ public class ParticleController : MonoBehaviour, IServiceLocatorComponent
     #region Private Members
     private GameObject _particlePrefab;
     private List<float> _emissionRateOverTimeList = new();
+    private List<float> _mixingEmissionRateOverTimeList = new();
     private ParticleSystem[] _particleSystems;
     private ParticleSystem[] _particleSystemsForMixing;
     private List<GameObject> _spawnedMixingParticles = new List<GameObject>();
@@ -258,6 +259,13 @@ public class ParticleController : MonoBehaviour, IServiceLocatorComponent
         var emission = particle.emission;
         emission.rateOverTime = _emissionRateOverTimeList[index] * value;
     }
+    private void SetMixingEmission(ParticleSystem particle, float value, int index)
+    {
+        if (value < 0 || index < 0 || particle == null) return;
+        if (index >= _mixingEmissionRateOverTimeList.Count) return;
+        var emission = particle.emission;
+        emission.rateOverTime = _mixingEmissionRateOverTimeList[index] * value;
+    }
     private void SetSizeDepends(ParticleSystem particle, float value) 
     {
         if (!_isSizeDepends) return;
@@ -324,10 +332,10 @@ public class ParticleController : MonoBehaviour, IServiceLocatorComponent
         // One instance is spawned at each mixing point.
         foreach (var mixingPoint in _mixingParticlesPoints)
         {
-            _particlePrefab = Instantiate(particle, mixingPoint);
-            _particlePrefab.transform.SetParent(mixingPoint);
-            _particlePrefab.transform.position = mixingPoint.position;
-            _spawnedMixingParticles.Add(_particlePrefab);
+            GameObject spawnedParticle = Instantiate(particle, mixingPoint);
+            spawnedParticle.transform.SetParent(mixingPoint);
+            spawnedParticle.transform.position = mixingPoint.position;
+            _spawnedMixingParticles.Add(spawnedParticle);
         }
     }
     #endregion
