@@ -107,7 +107,7 @@ public class PipeAnimManager : MonoBehaviour
     {
         index = 0;
         int RandomAnimInt = UnityEngine.Random.Range(0, animationClips.Length);
-        string animationName = animationClips[index].name;
+        string animationName = animationClips[RandomAnimInt].name;
         if (STOP)
         {
             return;
@@ -143,6 +143,7 @@ public class PipeAnimManager : MonoBehaviour
         else
         {
             index = Parent.index;
+            animationName = animationClips[index].name;
             // Children start at animPoint of the clip (0.5 is halfway), offset from the parent.
             animator.Play(animationName, 0, animPoint);
             Invoke("NotifyAnimationPlay", animationClips[index].length);
@@ -161,7 +162,10 @@ public class PipeAnimManager : MonoBehaviour
     void NotifyAnimationPlay()
     {
         OnAnimationPlay?.Invoke(animationClips[UnityEngine.Random.Range(0, animationClips.Length)].name, timeBetweenAnimations);
-        Invoke("PipePlayer", timeBetweenAnimations);
+        if (Parent == null)
+        {
+            Invoke("PipePlayer", timeBetweenAnimations);
+        }
     }
 
     void ParentFin(string animationName, float length)
