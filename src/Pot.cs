@@ -255,6 +255,8 @@ public class Pot : Bowl, IHeatable, IPlayAudio
 
             OnFirstTemperatureChange += FirstTemperatureChange;
 
+            OnHeatingStarted += HeatingStarted;
+
             // (DELAY BEFORE KEEPING TEMPERATURE)
 
             OnKeepingTemperatureStarted += StartKeepingTemperature; // start keeping temperature when heating up is over and (DELAY BEFORE KEEPING TEMPERATURE) progress reaches max,  or if CHECK BEFORE KEEPING TEMPERATURE is false also after the temperature changes in other cases (content not in a heater or the temperature is not changing)
