@@ -385,6 +385,9 @@ public class PouringController : LeverController
             yield return null;
         }
 
+        _pouringCoroutine = null;
+        _isPouring = false;
+        SetupFillable(_isPouring);
         ResetPouringState();
         StartCooldown();
     }
