@@ -36,6 +36,7 @@ public class PowerManager : MonoBehaviour, IServiceLocatorComponent, IUpdateable
     {
         if (machine == null) return;
         if (powerAmount < 0) return;
+        if (_powerDistributor == null) return;
         
         _powerDistributor.SetPowerUsageForMachine(machine, powerAmount);
     }
