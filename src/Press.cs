@@ -357,7 +357,7 @@ public class Press : MachineTriggerable,  ITransformable, IPlayAudio
                 if (CheckAvailablePower() == false)
                 {
                     _turnMachineLeverController.Emergency();
-                    yield break;
+                    break;
                 }
 
                 // Once a failure is rolled it stays set, and later intervals no longer roll.
@@ -472,9 +472,9 @@ public class Press : MachineTriggerable,  ITransformable, IPlayAudio
             return;
 
         _madeChocolates = save.MadeChocolates;
-        // _shape is still the in-scene value here, because DelayLoadShape assigns it only after
-        // this check. A saved working state restarts only when a shape is already set.
-        if (save.IsWorking == true && _shape != null)
+        // The saved layout is checked here, because DelayLoadShape assigns _shape only after
+        // this check. A saved working state restarts only when the save holds a shape.
+        if (save.IsWorking == true && save.LayoutSaveInfo != null)
         {
             StartCoroutine(DelayStartMachine(save));
             return;
