@@ -304,7 +304,14 @@ public class ProgressionManager : MonoBehaviour, IServiceLocatorComponent, ISave
 
     protected void Destroy()
     {
+        if (_reputationManager == null) return;
         _reputationManager.OnLevelUp -= UnlockProgressForReputation;
+        _reputationManager.OnLevelUp -= UnlockProgressForLevel;
+    }
+
+    private void OnDestroy()
+    {
+        Destroy();
     }
     
     private void UnlockProgressForLevel(int level)
