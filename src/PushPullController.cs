@@ -49,6 +49,7 @@ public class PushPullController : MachineElementController
     /// _activationValue, not every frame above it.
     /// </summary>
     private bool _shouldBeActivated;
+    private Tween _returnTween;
     
     private void Start()
     {
@@ -81,6 +82,8 @@ public class PushPullController : MachineElementController
 
     public override void ControlObject(IVirtualController controller)
     {
+        _returnTween?.Kill();
+        
         // With _canBeHeld, zero input still updates the element so activation checks keep running
         // while held.
         if (controller.Mouse.y == 0 && !_canBeHeld)
@@ -115,9 +118,11 @@ public class PushPullController : MachineElementController
             return;
         }
 
-        // Plays on every value change at or above the threshold, unlike the event, which fires
-        // once.
-        PlayAudio();
+        // Plays once per crossing of the threshold, like the event.
+        if (!_isActivated)
+        {
+            PlayAudio();
+        }
         ActivationValueReached();
     }
     
@@ -198,7 +203,8 @@ public class PushPullController : MachineElementController
 
         // Tweens Value back to 0 over one second, running UpdateElement each step so position and
         // listeners follow.
-        DOTween.To(() => currentValue, x => currentValue = x, 0f, 1)
+        _returnTween?.Kill();
+        _returnTween = DOTween.To(() => currentValue, x => currentValue = x, 0f, 1)
             .OnUpdate(() =>
             {
                 Value.Value = currentValue;
