@@ -43,6 +43,10 @@ public class QuestRewardMachineDamage : AQuestReward
 
         MachineData machineData;
         // Only the first machine whose item data matches is damaged.
+        if (!machinesManager.Machines.Any((data) => data.Machine?.GetItemData() == _machineItemData))
+        {
+            yield break;
+        }
         machineData = machinesManager.Machines.FirstOrDefault((machineData) => machineData.Machine?.GetItemData() == _machineItemData);
         ServiceLocator locator = machineData.Machine.MyServiceLocator;
 
