@@ -16,6 +16,7 @@ public class QuestTaskEmptyContainer : AQuestTask
 
     public override void ForceCompleteTask()
     {
+        _complete = true;
         InvokeOnTaskProgress();
 
         base.ForceCompleteTask();
