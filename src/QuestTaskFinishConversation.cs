@@ -13,7 +13,7 @@ public class QuestTaskFinishConversation : AQuestTask
     public override bool TryCompleteTask(ActionStat actionStat = null)
     {
         // Once finished, further stats are ignored and the task keeps reporting true.
-        if (_conversationFinished)
+        if (_conversationFinished && IsCompleted)
             return true;
 
         // The stat data is cast to StringActionStatData. The conversation name must match exactly,
