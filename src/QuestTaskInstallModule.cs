@@ -12,6 +12,7 @@ public class QuestTaskInstallModule : AQuestTask
 
     public override void ForceCompleteTask()
     {
+        _complete = true;
         InvokeOnTaskProgress();
 
         base.ForceCompleteTask();
