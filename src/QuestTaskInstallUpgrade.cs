@@ -12,6 +12,7 @@ public class QuestTaskInstallUpgrade : AQuestTask
 
     public override void ForceCompleteTask()
     {
+        _complete = true;
         InvokeOnTaskProgress();
 
         base.ForceCompleteTask();
