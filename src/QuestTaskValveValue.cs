@@ -35,12 +35,12 @@ public class QuestTaskValveValue : AQuestTask
             // Progress is the valve's normalized value as a percent, so 0.42 gives 42.
             _count = _valve.Controller.Value.NormalizedValue() * 100;
             // Uses a half-point tolerance. With _amount 50, a value of 49.5 or more completes both
-            // greater comparisons, and 49.5 or less completes both lesser ones. IsEqual needs an
+            // greater comparisons, and 50.5 or less completes both lesser ones. IsEqual needs an
             // exact float match with no tolerance.
             if (Comparison == ComparisonType.IsGreaterOrEqual || Comparison == ComparisonType.IsGreater)
                 _complete = _count >= _amount - 0.5f;
             else if (Comparison == ComparisonType.IsLessOrEqual || Comparison == ComparisonType.IsLess)
-                _complete = _count <= _amount - 0.5f;
+                _complete = _count <= _amount + 0.5f;
             else if (Comparison == ComparisonType.IsEqual)
                 _complete = _count == _amount;
             
@@ -97,7 +97,7 @@ public class QuestTaskValveValue : AQuestTask
         if (Comparison == ComparisonType.IsGreaterOrEqual || Comparison == ComparisonType.IsGreater)
             comaprisonValue = currentValue >= _amount - 0.5f;
         else if (Comparison == ComparisonType.IsLessOrEqual || Comparison == ComparisonType.IsLess)
-            comaprisonValue = currentValue <= _amount - 0.5f;
+            comaprisonValue = currentValue <= _amount + 0.5f;
         else if (Comparison == ComparisonType.IsEqual)
             comaprisonValue = currentValue == _amount;
 
