@@ -32,6 +32,7 @@ public class QuestUseItem : AQuestTask
             {
                 ClearOnTaskProgress();
             
+                _itemBought = true;
                 IsCompleted = true;
             }
         }
