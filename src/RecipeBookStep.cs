@@ -245,6 +245,7 @@ public class RecipeBookStep : MonoBehaviour, IServiceLocatorComponent
 				}
 				return;
 			}
+			CalculatedAmount = Mathf.RoundToInt((float)_value.Value * mass / 100f);
 			switch (_ingredientRecipeAdditionalInfo.UnitType)
 			{
 			case UnitType.Weight:
