@@ -127,6 +127,10 @@ public class RecipeContainer : MonoBehaviour, IServiceLocatorComponent
 		}
 		foreach (IngredientParameters item in list)
 		{
+			if (checkOnlyBaseIngredients && item.UseType != IngredientUseType.BasicIngredient)
+			{
+				continue;
+			}
 			if (!IngredientUtilities.TryGetIngredientParameterForType(availableIngredients, item.Type, out var ingredientParameters))
 			{
 				failureReasons.Add(FailureReason.IncorrectIngredients);
