@@ -11,7 +11,7 @@ public class SelectionPanel : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
-        _selectionSwitches = GetComponentsInChildren<SelectionSwitch>();
+        _selectionSwitches = GetComponentsInChildren<SelectionSwitch>(true);
 
         foreach (var selectionSwitch in _selectionSwitches)
         {
