@@ -106,11 +106,11 @@ public class SelectionSwitch : MonoBehaviour, IServiceLocatorComponent
             return;
         }
 
-        // A list that shrank by one since the last selection would leave the index one past the
-        // end. This steps it back so it points at the new last entry.
-        if (_listOfChoice.Count == _currentVariantIndex)
+        // A list that shrank since the last selection would leave the index past the end.
+        // This moves it back so it points at the new last entry.
+        if (_currentVariantIndex >= _listOfChoice.Count)
         {
-            _currentVariantIndex--;
+            _currentVariantIndex = _listOfChoice.Count - 1;
         }
         
         SetValueOnView(_listOfChoice[_currentVariantIndex]);
