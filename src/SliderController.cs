@@ -23,9 +23,9 @@ public class SliderController : LeverController
 
         if (_controllerTransform != null)
         {
-            // Vector3.Lerp clamps t to 0..1, so the Negative direction always yields the start
-            // marker.
-            _controllerTransform.position = Vector3.Lerp(_startTransform.position, _endTransform.position, movement);
+            // Vector3.LerpUnclamped does not clamp t, so the Negative direction moves away from the
+            // start marker opposite to the end marker.
+            _controllerTransform.position = Vector3.LerpUnclamped(_startTransform.position, _endTransform.position, movement);
         }
         
         OnChangeValue?.Invoke();
