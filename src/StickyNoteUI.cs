@@ -102,7 +102,7 @@ public class StickyNoteUI : MonoBehaviour, IWindow
     /// </summary>
     private void EqualizeWeight(int difference)
     {
-        if (_steps is not { Count: > 0 })
+        if (_steps is not { Count: > 0 } || _steps.All(step => step.IsConst))
         {
             return;
         }
