@@ -11,7 +11,7 @@ public class SyringeContainer : IngredientContainer
 
     public override bool CanBeInteractedWith(out HashSet<FailureReason> failureReasons, ServiceLocator caller = null, ServiceLocator itemInHand = null, ServiceLocator itemInInteraction = null)
     {
-        base.CanBeInteractedWith(out failureReasons, itemInHand, null, itemInInteraction);
+        base.CanBeInteractedWith(out failureReasons, caller, itemInHand, itemInInteraction);
 
         // Rules for the container being interacted with.
         if (itemInInteraction != null && itemInInteraction.TryGetServiceLocatorComponent(out IngredientContainer ingredientContainer)) 
