@@ -47,6 +47,8 @@ public class TaskPresentItem : NodeTask {
     {
         // The wait is timed from the start, not from when the drop succeeds.
         _startTime = Time.time;
+        _itemDropped = false;
+        _collidersEnabled = false;
 
         if (!TryGetRootData(NodeDataType.AIController, out _aiController))
             return;
@@ -124,9 +126,9 @@ public class TaskPresentItem : NodeTask {
         if (_aiController == null)
             return;
 
-        // Temporary mode is never toggled while the worker is already in that state of full
+        // Temporary mode is never turned on while the worker is already in full
         // maintenance mode.
-        if (_aiController.IsInMaintenanceMode == state)
+        if (state && _aiController.IsInMaintenanceMode)
             return;
 
         if (_aiController.IsInTemporaryMaintenanceMode == state)
