@@ -77,9 +77,8 @@ public class TaskWait : NodeTask
     {
         if (_aiController == null) return;
 
-        // When regular maintenance mode already matches the state, temporary mode is left as it
-        // is.
-        if (_aiController.IsInMaintenanceMode == state) return;
+        // When regular maintenance mode is already on, temporary mode is not turned on as well.
+        if (state && _aiController.IsInMaintenanceMode) return;
 
         if (_aiController.IsInTemporaryMaintenanceMode == state) return;
 
