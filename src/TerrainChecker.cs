@@ -11,8 +11,8 @@ public class TerrainChecker
     {
         Vector3 terrainPosition = terrain.transform.position;
         TerrainData terrainData = terrain.terrainData;
-        int _mapPositionX = Mathf.RoundToInt((position.x - terrainPosition.x) / terrainData.size.x * terrainData.alphamapWidth);
-        int _mapPositionZ = Mathf.RoundToInt((position.z - terrainPosition.z) / terrainData.size.z * terrainData.alphamapHeight);
+        int _mapPositionX = Mathf.Min(Mathf.RoundToInt((position.x - terrainPosition.x) / terrainData.size.x * terrainData.alphamapWidth), terrainData.alphamapWidth - 1);
+        int _mapPositionZ = Mathf.Min(Mathf.RoundToInt((position.z - terrainPosition.z) / terrainData.size.z * terrainData.alphamapHeight), terrainData.alphamapHeight - 1);
 
         float[,,] splatMapData = terrainData.GetAlphamaps(_mapPositionX, _mapPositionZ, 1, 1);
         float[] cellMix = new float[splatMapData.GetUpperBound(2) + 1];
