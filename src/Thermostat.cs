@@ -179,6 +179,8 @@ public class Thermostat : MachinePart, ILogger
 
         if(temperature <= temperatures.startTemperature)
         {
+            _isCoolingDown = false;
+
             // No turn-on request is sent while the heater is already working and heating.
             if(_heater.IsWorking.Value && _heater.IsHeatableConnected && _heater.Heatable.IsHeatingUp)
                 return;
