@@ -121,5 +121,8 @@ public class TweenAnimationSequencePlayer
                 }
             }
         }
+
+        // always signal the end of the sequence, whatever the last entry added
+        sequence.OnComplete(() => { onEndAnimation?.Invoke(); });
     }
 }
