@@ -159,7 +159,7 @@ public class UnlockUpgradeByHandAction : BaseAction
             return;
         }
 
-        if (!itemInHand.TryGetServiceLocatorComponent(out ItemDataContainer itemInHandData, true, true) && itemInHandData.ItemData != null && itemInHandData.ItemData is EmptyHand)
+        if (!itemInHand.TryGetServiceLocatorComponent(out ItemDataContainer itemInHandData, true, true) || (itemInHandData.ItemData != null && itemInHandData.ItemData is EmptyHand))
         {
             return;
         }
