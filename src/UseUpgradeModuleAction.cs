@@ -27,11 +27,14 @@ public class UseUpgradeModuleAction : BaseAction
     {
         if (!base.Available(playerServiceLocator, interactionItem, caller)) return false;
 
-        // Only the first non-null arguments are kept, so OnStart and OnStop always work with the
-        // first caller and item seen.
-        if (_playerServiceLocator == null) _playerServiceLocator = playerServiceLocator;
-        if (_interactionItem == null) _interactionItem = interactionItem;
-        if (_caller == null) _caller = caller;
+        // The latest arguments are kept while no hologram is shown, so OnStop hides the same
+        // preview that OnStart showed.
+        if (!_isHologramVisible)
+        {
+            _playerServiceLocator = playerServiceLocator;
+            _interactionItem = interactionItem;
+            _caller = caller;
+        }
 
         return true;
     }
