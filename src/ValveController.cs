@@ -84,7 +84,7 @@ public class ValveController : MachineElementController, IPlayAudio
     {
         if (Value == null)
         {
-            Value = new(0f, _maxValveValue, Value.Value);
+            Value = new(0f, _maxValveValue, 0f);
         }
 
         UpdateElement();
