@@ -29,11 +29,6 @@ public partial class VfxPlayer : MonoBehaviour
                effects.Count == 0 ||
                vfxObject.PlaybackDelay < 0) continue;
             
-            // With a duration of 2 and a delay of 2 the stop would come as soon as play starts, so
-            // the entry is skipped; a duration of 0 or less skips this check.
-            if(vfxObject.PlaybackDuration > 0 && 
-               vfxObject.PlaybackDelay >= vfxObject.PlaybackDuration) continue;
-            
             // Entries without a start event are skipped, even when they only drive a parameter.
             if(string.IsNullOrEmpty(vfxObject.StartEventName)) continue;
             if (vfxObject.IsEventsOperated)
