@@ -23,6 +23,13 @@ namespace DG.Tweening
             });
 
         public static Sequence Sequence() => new Sequence();
+
+        public static int Kill(object target, bool complete = false)
+        {
+            var tweens = TweenRunner.WithTarget(target).ToList();
+            foreach (Tween t in tweens) t.Kill(complete);
+            return tweens.Count;
+        }
     }
 
     public static class TweenSettingsExtensions
@@ -33,6 +40,7 @@ namespace DG.Tweening
         public static T SetLoops<T>(this T t, int loops) where T : Tween { if (!t.started) t.loops = loops == 0 ? 1 : loops; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
+        public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
     }
 
     public static class ShortcutExtensions
@@ -136,11 +144,6 @@ namespace DG.Tweening
                     start.b + (endValue.b - start.b) * p, start.a + (endValue.a - start.a) * p);
             });
 
-        public static int DOKill(this Component target, bool complete = false)
-        {
-            var tweens = TweenRunner.WithTarget(target).ToList();
-            foreach (Tween t in tweens) t.Kill(complete);
-            return tweens.Count;
-        }
+        public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
     }
 }
