@@ -365,7 +365,7 @@ namespace Behaviours.AI
 							if (maintenanceElement == null || anyPartHasIssues) continue; //only Tighten the Screws for Facility are supported
 							if (maintenanceElement.IsDamaged == false) continue;
 							LocalizedString tighten = TranslationKeys.Translate(TranslationKeys.MachineTightenScrews,
-								new TranslationParameter(TranslationKeys.ItemKey, TranslationKeys.GetMachine(machine.ItemDataContainer.name))
+								new TranslationParameter(TranslationKeys.ItemKey, TranslationKeys.GetMachine(machine.ItemDataContainer != null ? machine.ItemDataContainer.name : "Missing ItemDataContainer"))
 							);
 							SetTooltip(machineSubMenu, tighten);
 							machineSubMenu.Action = CreateTightenScrewAction(maintenanceElement.MyServiceLocator, machineSubMenu.Tooltip);
