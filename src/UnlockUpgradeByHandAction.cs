@@ -33,20 +33,12 @@ public class UnlockUpgradeByHandAction : BaseAction
             return false;
         }
 
-        // Only the first non-null values are kept and are never replaced later. OnStart and OnStop
-        // therefore act on the first player, item and caller seen.
-        if (_playerServiceLocator == null)
+        // The latest values are kept while no hologram is shown, so OnStop hides the same
+        // preview that OnStart showed.
+        if (!_isHologramVisible)
         {
             _playerServiceLocator = playerServiceLocator;
-        }
-
-        if (_interactionItem == null)
-        {
             _interactionItem = interactionItem;
-        }
-
-        if(_caller == null)
-        {
             _caller = caller;
         }
 
