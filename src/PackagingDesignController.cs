@@ -337,12 +337,13 @@ public class PackagingDesignController : BaseDesignController
     /// </summary>
     public void LoadElements(PackagingLayoutSaveInfo saveInfo)
     {
-        _currentPackage = _designManager.Packages.FirstOrDefault(item => item.Guid == saveInfo.PackageGuid);
-        if (_currentPackage == null)
+        Package package = _designManager.Packages.FirstOrDefault(item => item.Guid == saveInfo.PackageGuid);
+        if (package == null)
         {
             Logger?.Log( UnityEngine.LogType.Error, "Packaging Design Controller",this, "Package " + saveInfo.PackageGuid + " not found", "", nameof(LoadElements));
             return;
         }
+        _currentPackage = package;
         
         // The restart spawns the saved package's prefab.
         RestartDesignObject();
