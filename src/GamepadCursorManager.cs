@@ -24,7 +24,7 @@ public class GamepadCursorManager : MonoBehaviour, IServiceLocatorComponent, IUp
     {
         if (!Cursor.visible)
             return;
-        if (ReInput.controllers.GetLastActiveController().type != ControllerType.Joystick)
+        if (ReInput.controllers.GetLastActiveController()?.type != ControllerType.Joystick)
             return;
 
         Player player = ReInput.players.GetPlayer(_playerId);

@@ -59,7 +59,7 @@ public class NougatTooltip : MonoBehaviour, IServiceLocatorComponent, IStartable
             SetActive(true);
         }
 
-        ControllerType lastControllerType = ReInput.controllers.GetLastActiveController().type;
+        ControllerType lastControllerType = ReInput.controllers.GetLastActiveController()?.type ?? _currentControllerType;
         // Icon and key text are rebuilt only when the last active controller type differs from the
         // stored one.
         if (lastControllerType != _currentControllerType)

@@ -16,7 +16,7 @@ public class PopUpAnimation : MonoBehaviour
 
         // Checked every frame, so the prompt switches as soon as the player moves between gamepad
         // and keyboard; any non-joystick device counts as keyboard.
-        if (lastActiveController.type == ControllerType.Joystick)
+        if (lastActiveController?.type == ControllerType.Joystick)
         {
             _animator.SetBool("Keyboard", false);
             _animator.SetBool("Joystick", true);
