@@ -187,6 +187,18 @@ public class PowerAndUpkeepTests
         Assert.Equal(MaterialType.Style1, Find("Customizable Wall").GetComponent<Customizable>().CurrentMaterialType);
     }
 
+    // F11: the handle let go half-way springs back; grabbed again at once, it follows the pull
+    // (the spring-back no longer holds it) and opens the window.
+    [Fact]
+    public void HandleGrabbedAgainWhileSpringingBackOpensTheWindow()
+    {
+        InputPlayer.Play("walk Customization Machine", "look Customization Handle", "axis Look Vertical 1", "look Customization Handle",
+            "hold Interaction 0.25", "axis Look Vertical 0", "look Customization Handle", "axis Look Vertical 1", "look Customization Handle",
+            "hold Interaction 0.6", "axis Look Vertical 0");
+
+        Assert.Contains("[Log] [Window Manager] Opened Customization Window", Output.Lines);
+    }
+
     // F11 mistake: a style dearer than the funds blocks accepting.
     [Fact]
     public void StyleOverTheFundsBlocksAccept()
