@@ -202,6 +202,17 @@ public class FormingTests
         Assert.False(bar.IngredientParameters.TryGetIngredientParameterForUseType(IngredientUseType.Icing, out _));
     }
 
+    // Fault: with no nozzle fitted the pulled lever left the machine working for ever and the bar locked on it.
+    [Fact]
+    public void IcingMachineWithoutNozzleLeavesTheBarFree()
+    {
+        FinalProduct bar = BarOnIcingMachine(scene => scene.WithoutUpgrade(UnlockType.IcingNozzleCircle));
+        Pull("IcingLever", 1f);
+        InputPlayer.Wait(6f);
+        Use("IcingArea");
+        Assert.Equal(bar, Object.FindObjectOfType<PlayerInteraction>().ItemInHand?.GetComponent<FinalProduct>());
+    }
+
     /// <summary>Saves a box design in the packaging editor, makes bars and carries a new bar from the press onto the packing area.</summary>
     private static FinalProduct BarOnPackingArea()
     {
