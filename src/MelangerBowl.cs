@@ -466,9 +466,7 @@ public class MelangerBowl : IngredientContainer, ITransformable, IUnlockable
     public override bool CanBeInteractedWith(out HashSet<FailureReason> failureReasons, ServiceLocator caller = null,
         ServiceLocator itemInHand = null, ServiceLocator itemInInteraction = null)
     {
-        // The base call does not receive caller, and itemInHand is passed first; the final
-        // argument is null.
-        base.CanBeInteractedWith(out failureReasons, itemInHand, itemInInteraction, null);
+        base.CanBeInteractedWith(out failureReasons, caller, itemInHand, itemInInteraction);
 
         if (_melanger != null && _melanger.IsWorking)
         {
