@@ -98,7 +98,7 @@ public class QuestTaskRepairMachine : AQuestTask
         var machine = _machinesManager.Machines.FirstOrDefault
         (machineData =>
             machineData.Machine?.GetItemData() == _machineItemData
-        ).Machine;
+        )?.Machine;
 
         if (machine == null) return false;
 
