@@ -368,9 +368,13 @@ public class DecoratingDesignController : BaseDesignController
                 
                 if (decoratingInfo != null)
                 {
-                    // If no variant has the saved ElementGuid, FirstOrDefault gives null and
-                    // Instantiate throws.
-                    var decoratingElement = Instantiate(decoratingInfo.DesignElements.FirstOrDefault(element => element.Guid == elementToLoad.ElementGuid));
+                    // Entries whose variant is no longer in the item's element list are skipped too.
+                    var designElement = decoratingInfo.DesignElements.FirstOrDefault(element => element.Guid == elementToLoad.ElementGuid);
+                    if (designElement == null)
+                    {
+                        continue;
+                    }
+                    var decoratingElement = Instantiate(designElement);
                     decoratingElement.Initialize(decoratingInfo, this);
                     decoratingElement.transform.SetParent(_editedFinalProduct.DecoratingContent);
                     decoratingElement.transform.localPosition = elementToLoad.Position.Vector3;
