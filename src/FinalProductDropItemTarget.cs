@@ -34,7 +34,10 @@ public class FinalProductDropItemTarget : DropItemTarget<FinalProduct>, IInterac
     public override bool TryAttachContainer(IDroppableOnTarget droppableOnTarget, PickupAction pickupAction,
         bool setParent = false)
     {
-        base.TryAttachContainer(droppableOnTarget, pickupAction);
+        if (!base.TryAttachContainer(droppableOnTarget, pickupAction))
+        {
+            return false;
+        }
 
         if (droppableOnTarget is not FinalProduct finalProduct)
         {
