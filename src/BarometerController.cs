@@ -76,7 +76,7 @@ public class BarometerController : MonoBehaviour
 
     private IEnumerator UpdateIndicator(float newValue)
     {
-        var defaultRotation = transform.rotation;
+        var defaultRotation = _indicator.localEulerAngles;
         var targetRotation = Quaternion.Euler(defaultRotation.x, defaultRotation.y, newValue); 
 
         // Eases toward the target and snaps once within 0.1 degrees.
