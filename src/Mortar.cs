@@ -414,7 +414,7 @@ public class Mortar : IngredientContainer, ITransformable, IControllableManually
     {
         if(!_particlesArePlayed)
             return;
-        _particleController.ModifyParticle(value);
+        _particleController.ModifyParticle(value, false);
     }
 
     public void PlayAudio()
