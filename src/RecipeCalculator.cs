@@ -106,15 +106,15 @@ public class RecipeCalculator : MonoBehaviour, IServiceLocatorComponent
 			_temperaturesObject.SetActive(value: true);
 			EnumValueList<TemperatureType, float> temperatures = chocolate.Temperatures;
 			temperatures.TryGetMinMax(TemperatureType.Working, out (float, float) _);
-			if (temperatures.TryGetMinMax(TemperatureType.Tempering, out var value))
+			if (temperatures.TryGetMinMax(TemperatureType.Tempering, out var temperingRange))
 			{
-				_minTemperingTemperature = value.Item1;
-				_temperingTemperature.text = TextFormater.FormatTemperature(value.Item1, _showDecimals: false) + " - " + TextFormater.FormatTemperature(value.Item2, _showDecimals: false);
+				_minTemperingTemperature = temperingRange.Item1;
+				_temperingTemperature.text = TextFormater.FormatTemperature(temperingRange.Item1, _showDecimals: false) + " - " + TextFormater.FormatTemperature(temperingRange.Item2, _showDecimals: false);
 			}
-			if (temperatures.TryGetMinMax(TemperatureType.Crystallization, out var value2))
+			if (temperatures.TryGetMinMax(TemperatureType.Crystallization, out var crystallizationRange))
 			{
-				_maxCristalizeTemperature = value2.Item2;
-				_crystalizedTemperature.text = TextFormater.FormatTemperature(value2.Item1, _showDecimals: false) + " - " + TextFormater.FormatTemperature(value2.Item2, _showDecimals: false);
+				_maxCristalizeTemperature = crystallizationRange.Item2;
+				_crystalizedTemperature.text = TextFormater.FormatTemperature(crystallizationRange.Item1, _showDecimals: false) + " - " + TextFormater.FormatTemperature(crystallizationRange.Item2, _showDecimals: false);
 			}
 		}
 		SpawnProcessSteps(recipeBook.RecipeProcess);
@@ -127,14 +127,14 @@ public class RecipeCalculator : MonoBehaviour, IServiceLocatorComponent
 		// Rounding each step's amount can leave the total off from slider mass times count; this
 		// spreads the difference.
 		CheckIfNeedToEqualizeWeight();
-		if (base.gameObject.TryGetComponent<RectTransform>(out var component))
+		if (base.gameObject.TryGetComponent<RectTransform>(out var rectTransform))
 		{
 			// The layout rebuild waits a frame so newly instantiated steps have their sizes.
-			StartCoroutine(Rebuild(component));
+			StartCoroutine(Rebuild(rectTransform));
 		}
-		if (_recipeContent.TryGetComponent<RectTransform>(out var component2))
+		if (_recipeContent.TryGetComponent<RectTransform>(out var contentRectTransform))
 		{
-			StartCoroutine(Rebuild(component2));
+			StartCoroutine(Rebuild(contentRectTransform));
 		}
 	}
 
@@ -155,8 +155,8 @@ public class RecipeCalculator : MonoBehaviour, IServiceLocatorComponent
 			// Separators go only between process steps, never after the last.
 			if (i != recipeProcess.Steps.Count - 1)
 			{
-				GameObject item = Object.Instantiate(_separatorPrefab, _recipeProcessContent);
-				_separators.Add(item);
+				GameObject separator = Object.Instantiate(_separatorPrefab, _recipeProcessContent);
+				_separators.Add(separator);
 			}
 		}
 	}
@@ -214,7 +214,7 @@ public class RecipeCalculator : MonoBehaviour, IServiceLocatorComponent
 	{
 		foreach (RecipeBookStep step in _steps)
 		{
-			step.CalculateValues(_chocolateMassSlider.value * (float)_amount);
+			step.CalculateValues(_chocolateMassSlider.value * _amount);
 		}
 		CheckIfNeedToEqualizeWeight();
 		OnToggleChange(toggle: false);
@@ -224,11 +224,11 @@ public class RecipeCalculator : MonoBehaviour, IServiceLocatorComponent
 	{
 		// Target total is slider mass times batch count, truncated to int; constant steps are left
 		// out of the sum.
-		int num = (int)(_chocolateMassSlider.value * (float)_amount);
-		int num2 = _steps.Where((RecipeBookStep step) => !step.IsConst).Sum((RecipeBookStep step) => step.CalculatedAmount);
-		if (num2 != num)
+		int targetAmount = (int)(_chocolateMassSlider.value * _amount);
+		int stepsAmount = _steps.Where((RecipeBookStep step) => !step.IsConst).Sum((RecipeBookStep step) => step.CalculatedAmount);
+		if (stepsAmount != targetAmount)
 		{
-			EqualizeWeight(num - num2);
+			EqualizeWeight(targetAmount - stepsAmount);
 		}
 	}
 
@@ -245,21 +245,21 @@ public class RecipeCalculator : MonoBehaviour, IServiceLocatorComponent
 		// Steps with the widest allowed range absorb the correction first, one unit at a time in
 		// round-robin; constant steps are skipped, and the loop relies on at least one
 		// non-constant step, checked above.
-		List<RecipeBookStep> list = _steps.OrderByDescending((RecipeBookStep step) => step.RangeAmount).ToList();
-		int num = Mathf.Abs(difference);
-		int num2 = 0;
-		while (num > 0)
+		List<RecipeBookStep> stepsByRange = _steps.OrderByDescending((RecipeBookStep step) => step.RangeAmount).ToList();
+		int remaining = Mathf.Abs(difference);
+		int index = 0;
+		while (remaining > 0)
 		{
-			if (!list[num2].IsConst)
+			if (!stepsByRange[index].IsConst)
 			{
 				// Adds +1 or -1 depending on whether the total was short or over.
-				list[num2].CalculatedAmount += (int)Mathf.Sign(difference);
-				num--;
+				stepsByRange[index].CalculatedAmount += (int)Mathf.Sign(difference);
+				remaining--;
 			}
-			num2++;
-			if (num2 >= list.Count)
+			index++;
+			if (index >= stepsByRange.Count)
 			{
-				num2 = 0;
+				index = 0;
 			}
 		}
 		foreach (RecipeBookStep step in _steps)
@@ -309,13 +309,13 @@ public class RecipeCalculator : MonoBehaviour, IServiceLocatorComponent
 
 	private void ClearCalculatorProcess()
 	{
-		foreach (RecipeBookProcessStepUI item in _process)
+		foreach (RecipeBookProcessStepUI processStep in _process)
 		{
-			Object.Destroy(item.gameObject);
+			Object.Destroy(processStep.gameObject);
 		}
-		foreach (GameObject item2 in _separators)
+		foreach (GameObject separator in _separators)
 		{
-			Object.Destroy(item2);
+			Object.Destroy(separator);
 		}
 		_separators.Clear();
 		_process.Clear();
