@@ -226,8 +226,7 @@ public class IngredientContainer : MonoBehaviour, IFillable, IPourable, IHasInfo
         // Exposes Amount as the value AI workers read and change.
         IAIUsable.ConnectValue(Amount);
 
-        ILogger Ilogger = this;
-        Ilogger.TryRegisterLogger();
+        ((ILogger)this).TryRegisterLogger();
 
         // Blockers start hidden. Only AdditionalOperationsOnStartFilling turns them on.
         if (_particleBlockerObject != null && _particleBlockerObject.activeSelf)

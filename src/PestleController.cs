@@ -86,7 +86,7 @@ public class PestleController : ManualController
             return false;
         }
 
-        ((IInteractable)_controllableManually).CanBeInteractedWith(out reasons);
+        _controllableManually.CanBeInteractedWith(out reasons);
         return reasons.Count == 0;
     }
 }
