@@ -325,15 +325,15 @@ public class Furnace : MachineTriggerable, IPlayAudio
             // its start.
             yield return new WaitForSeconds(_powerManager.ConsumptionRate * GetAirFlowModifier());
 
-            // The amount actually removed comes back through the out value and becomes the ash
-            // added, so a nearly empty item yields less ash.
-            bool fuelRunnedOut = nextFuel.TryRemoveFuel(_fuelConsumption, out int fuelAmountToRemove);
+            // The fuel's combustion waste comes back through the out value and becomes the ash
+            // added; fuel that was already spent yields none.
+            bool fuelRunnedOut = nextFuel.TryRemoveFuel(_fuelConsumption, out int combustionWaste);
 
             if (_ashPit != null && _airFlowAndAshPitUpgrade != null && _airFlowAndAshPitUpgrade.IsUnlocked)
             {
                 // isFull reflects the pit before this ash was added, so the tick that fills the
                 // pit still burns, and the loop stops on the next tick.
-                _ashPit.AddAsh(fuelAmountToRemove, out bool isFull);
+                _ashPit.AddAsh(combustionWaste, out bool isFull);
 
                 if (isFull)
                 {
