@@ -133,9 +133,9 @@ public class RecipeBookStep : MonoBehaviour, IServiceLocatorComponent
 	{
 		if (!(_forceConsistency == null))
 		{
-			if (_forceConsistency.TryGetComponent<TextMeshProUGUI>(out var component) && _visualsManager != null && _visualsManager.TryGetColor(ColorType.Parameter, out var color))
+			if (_forceConsistency.TryGetComponent<TextMeshProUGUI>(out var forceConsistencyText) && _visualsManager != null && _visualsManager.TryGetColor(ColorType.Parameter, out var color))
 			{
-				component.color = color;
+				forceConsistencyText.color = color;
 			}
 			// Hides the consistency label when there is no consistency term, as for temperature
 			// ingredients.
@@ -200,9 +200,9 @@ public class RecipeBookStep : MonoBehaviour, IServiceLocatorComponent
 					// Values here are percentages of a 100-unit batch; the midpoint of the range
 					// is scaled to the current mass, e.g. min 20, max 40 at mass 250 gives 30 *
 					// 2.5 = 75.
-					float @decimal = ((float)_value.Min + (float)_value.Max) / 2f;
-					float percentageOf = Utilities.GetPercentageOf(mass, 100f);
-					CalculatedAmount = Mathf.RoundToInt(Utilities.GetValueFromPercentage(@decimal, percentageOf));
+					float midpoint = ((float)_value.Min + (float)_value.Max) / 2f;
+					float massPercentage = Utilities.GetPercentageOf(mass, 100f);
+					CalculatedAmount = Mathf.RoundToInt(Utilities.GetValueFromPercentage(midpoint, massPercentage));
 					switch (_ingredientRecipeAdditionalInfo.UnitType)
 					{
 					case UnitType.Weight:

@@ -69,14 +69,14 @@ public class RecipeContainer : MonoBehaviour, IServiceLocatorComponent
 			return false;
 		}
 		failureReasons = new HashSet<FailureReason>();
-		List<IngredientParameters> list = new List<IngredientParameters>();
+		List<IngredientParameters> requiredIngredients = new List<IngredientParameters>();
 		foreach (Ingredient requiredIngredient in RequiredIngredients)
 		{
-			list.Add(requiredIngredient.IngredientParameters);
+			requiredIngredients.Add(requiredIngredient.IngredientParameters);
 		}
 		// With checkOnlyBaseIngredients, both required and available lists are reduced to basic
 		// ingredients and only their types are matched.
-		List<IngredientType> list2 = ((!checkOnlyBaseIngredients) ? list.Select((IngredientParameters ingredient) => ingredient.Type).ToList() : (from ingredient in list
+		List<IngredientType> requiredTypes = ((!checkOnlyBaseIngredients) ? requiredIngredients.Select((IngredientParameters ingredient) => ingredient.Type).ToList() : (from ingredient in requiredIngredients
 			where ingredient.UseType == IngredientUseType.BasicIngredient
 			select ingredient.Type).ToList());
 		if (checkOnlyBaseIngredients)
@@ -85,14 +85,14 @@ public class RecipeContainer : MonoBehaviour, IServiceLocatorComponent
 		}
 		if (checkOnlyBaseIngredients)
 		{
-			if (!IngredientUtilities.CheckForIngredientTypes(availableIngredients, list2, checkForAll: true))
+			if (!IngredientUtilities.CheckForIngredientTypes(availableIngredients, requiredTypes, checkForAll: true))
 			{
 				failureReasons.Add(FailureReason.IncorrectIngredients);
 				_notificationsSystem.SendNotificationFailureReasons(FailureReason.IncorrectIngredients);
 				return false;
 			}
 		}
-		else if (!IngredientUtilities.CheckForIngredientTypes(availableIngredients, list, checkForAll: true))
+		else if (!IngredientUtilities.CheckForIngredientTypes(availableIngredients, requiredIngredients, checkForAll: true))
 		{
 			failureReasons.Add(FailureReason.IncorrectIngredients);
 			_notificationsSystem.SendNotificationFailureReasons(FailureReason.IncorrectIngredients);
@@ -106,26 +106,26 @@ public class RecipeContainer : MonoBehaviour, IServiceLocatorComponent
 			return false;
 		}
 		// The total of all available amounts is the base for the proportion check.
-		int num = availableIngredients.Sum((IngredientParameters ingredient) => ingredient.Amount.Value);
+		int totalAmount = availableIngredients.Sum((IngredientParameters ingredient) => ingredient.Amount.Value);
 		if (checkTemperature && _needsTemperature && !_checkIndividualTemperatures)
 		{
 			// A positive temperature argument overrides the average of the ingredients; zero or
 			// below means use the average.
-			float num2 = ((temperature > 0f) ? temperature : IngredientUtilities.GetAverageTemperature(availableIngredients));
+			float temperatureToCheck = ((temperature > 0f) ? temperature : IngredientUtilities.GetAverageTemperature(availableIngredients));
 			// Temperature failures are recorded but do not stop the check, so several reasons can
 			// be reported together.
-			if (num2 > (float)Result.IngredientParameters.Temperature.Max)
+			if (temperatureToCheck > Result.IngredientParameters.Temperature.Max)
 			{
 				failureReasons.Add(FailureReason.TemperatureTooHigh);
 				_notificationsSystem.SendNotificationFailureReasons(FailureReason.TemperatureTooHigh);
 			}
-			if (num2 < (float)Result.IngredientParameters.Temperature.Min)
+			if (temperatureToCheck < Result.IngredientParameters.Temperature.Min)
 			{
 				failureReasons.Add(FailureReason.TemperatureTooLow);
 				_notificationsSystem.SendNotificationFailureReasons(FailureReason.TemperatureTooLow);
 			}
 		}
-		foreach (IngredientParameters item in list)
+		foreach (IngredientParameters item in requiredIngredients)
 		{
 			if (checkOnlyBaseIngredients && item.UseType != IngredientUseType.BasicIngredient)
 			{
@@ -141,8 +141,8 @@ public class RecipeContainer : MonoBehaviour, IServiceLocatorComponent
 			{
 				// A requested consistency is raised to the ingredient's own when the ingredient's
 				// is higher; with None, the ingredient's own consistency is expected.
-				Consistency consistency2 = ((consistency != Consistency.None && item.Consistency > consistency) ? item.Consistency : consistency);
-				if (((consistency2 == Consistency.None) ? item.Consistency : consistency2) != ingredientParameters.Consistency)
+				Consistency expectedConsistency = ((consistency != Consistency.None && item.Consistency > consistency) ? item.Consistency : consistency);
+				if (((expectedConsistency == Consistency.None) ? item.Consistency : expectedConsistency) != ingredientParameters.Consistency)
 				{
 					failureReasons.Add(FailureReason.IncorrectConsistency);
 					_notificationsSystem.SendNotificationFailureReasons(FailureReason.IncorrectConsistency);
@@ -150,11 +150,11 @@ public class RecipeContainer : MonoBehaviour, IServiceLocatorComponent
 			}
 			// Required min and max are percentages of the total, e.g. 20 to 40 of total 500 allows
 			// 100 to 200.
-			int percentageOf = Utilities.GetPercentageOf(item.Amount.Min, 100);
-			int percentageOf2 = Utilities.GetPercentageOf(item.Amount.Max, 100);
-			int valueFromPercentage = Utilities.GetValueFromPercentage(num, percentageOf);
-			int valueFromPercentage2 = Utilities.GetValueFromPercentage(num, percentageOf2);
-			if (ingredientParameters.Amount.Value < valueFromPercentage || ingredientParameters.Amount.Value > valueFromPercentage2)
+			int minPercentage = Utilities.GetPercentageOf(item.Amount.Min, 100);
+			int maxPercentage = Utilities.GetPercentageOf(item.Amount.Max, 100);
+			int minAmount = Utilities.GetValueFromPercentage(totalAmount, minPercentage);
+			int maxAmount = Utilities.GetValueFromPercentage(totalAmount, maxPercentage);
+			if (ingredientParameters.Amount.Value < minAmount || ingredientParameters.Amount.Value > maxAmount)
 			{
 				failureReasons.Add(FailureReason.IncorrectProportions);
 				_notificationsSystem.SendNotificationFailureReasons(FailureReason.IncorrectProportions);
@@ -162,12 +162,12 @@ public class RecipeContainer : MonoBehaviour, IServiceLocatorComponent
 			// Per-ingredient temperature checks apply regardless of the checkTemperature argument.
 			if (_needsTemperature && _checkIndividualTemperatures)
 			{
-				if ((float)ingredientParameters.Temperature.Value > (float)item.Temperature.Max)
+				if (ingredientParameters.Temperature.Value > item.Temperature.Max)
 				{
 					failureReasons.Add(FailureReason.TemperatureTooHigh);
 					_notificationsSystem.SendNotificationFailureReasons(FailureReason.TemperatureTooHigh);
 				}
-				if ((float)ingredientParameters.Temperature.Value < (float)item.Temperature.Min)
+				if (ingredientParameters.Temperature.Value < item.Temperature.Min)
 				{
 					failureReasons.Add(FailureReason.TemperatureTooLow);
 					_notificationsSystem.SendNotificationFailureReasons(FailureReason.TemperatureTooLow);
