@@ -233,7 +233,7 @@ public static class IngredientUtilities
         if (ingredientParameters.IngredientsInside is not { Count: > 0 }) return false;
         if (ingredientTypes == null || ingredientTypes.Count <= 0) return false;
 
-        return ((List<IngredientParameters>)ingredientParameters.IngredientsInside)
+        return ingredientParameters.IngredientsInside
             .CheckForIngredientTypes(ingredientTypes, checkForAll, false);
     }
     
@@ -284,7 +284,7 @@ public static class IngredientUtilities
         {
             // The IngredientsInside property is cast to List, which assumes its runtime type
             // derives from List.
-            if (!((List<IngredientParameters>)ingredientParameter.IngredientsInside).TryGetIngredientParameterForType(ingredientType, out ingredientParameters)) continue;
+            if (!ingredientParameter.IngredientsInside.TryGetIngredientParameterForType(ingredientType, out ingredientParameters)) continue;
 
             return true;
         }
@@ -306,7 +306,7 @@ public static class IngredientUtilities
             return true;
         }
 
-        return ((List<IngredientParameters>)ingredientParameters.IngredientsInside).TryGetIngredientParameterForType(ingredientType, out ingredientParametersResult);
+        return ingredientParameters.IngredientsInside.TryGetIngredientParameterForType(ingredientType, out ingredientParametersResult);
     }
 
     public static bool TryRemoveIngredientParameter(this List<IngredientParameters> ingredientsParameters, IngredientParameters ingredientParameters)
@@ -330,7 +330,7 @@ public static class IngredientUtilities
             return true;
         }
 
-        return ((List<IngredientParameters>)ingredientParameters.IngredientsInside).TryGetIngredientParameterForUseType(ingredientUseType,
+        return ingredientParameters.IngredientsInside.TryGetIngredientParameterForUseType(ingredientUseType,
             out ingredientParametersResult);
     }
     
@@ -346,7 +346,7 @@ public static class IngredientUtilities
 
         foreach (var ingredientParameter in ingredientParameters.Where(parameters => parameters.IngredientsInside is { Count: > 0 }))
         {
-            if (!((List<IngredientParameters>)ingredientParameter.IngredientsInside).TryGetIngredientParameterForUseType(ingredientUseType, out ingredientParametersResult))
+            if (!ingredientParameter.IngredientsInside.TryGetIngredientParameterForUseType(ingredientUseType, out ingredientParametersResult))
                 continue;
 
             return true;
@@ -359,7 +359,7 @@ public static class IngredientUtilities
     {
         if (ingredientParameters?.IngredientsInside is not { Count: > 0 }) return false;
 
-        var ingredientParameterForUseType = ((List<IngredientParameters>)ingredientParameters.IngredientsInside)
+        var ingredientParameterForUseType = ingredientParameters.IngredientsInside
             .Where(parameters => parameters.UseType == ingredientUseType)
             .ToList();
         if (ingredientParameterForUseType is { Count: > 0 })

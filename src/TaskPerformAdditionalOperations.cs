@@ -80,7 +80,7 @@ public class TaskPerformAdditionalOperations : NodeTask {
         {
             // When the usable is itself an action, its operations come from the AIShowMoreActions
             // component on the same locator instead.
-            if ((object)aIUsable is IAction)
+            if (aIUsable is IAction)
             {
                 if (!aIUsable.MyServiceLocator.TryGetServiceLocatorComponent(out AIShowMoreActions aiUsableWithBaseActions))
                     return NodeState.Success;

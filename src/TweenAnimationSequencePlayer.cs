@@ -23,13 +23,13 @@ public class TweenAnimationSequencePlayer
     public void PlaySequence(BaseTweenAnimation[] tweenAnimations, UnityEvent onEndAnimation = null, ServiceLocator caller = null, Transform target = null)
     {
         // try turning the caller into a playerservicelocator 
-        PlayerServiceLocator pSl = (object)caller as PlayerServiceLocator;
+        PlayerServiceLocator playerServiceLocator = caller as PlayerServiceLocator;
 
         // if it was a player, block the player input until the animation is done
-        if (pSl != null)
+        if (playerServiceLocator != null)
         {
             // try getting the player input blocker of the caller
-            if (pSl.TryGetServiceLocatorComponent(out PlayerInputBlocker blocker))
+            if (playerServiceLocator.TryGetServiceLocatorComponent(out PlayerInputBlocker blocker))
             {
                 // lock the input
                 InputBlockerSettings settings = new(this);
