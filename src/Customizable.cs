@@ -380,19 +380,19 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
     }
     
     /// <summary>
-    /// Shows the part model whose GameObject name equals index within the part group whose item id
-    /// equals data, and hides the rest of that group.
+    /// Shows the part model whose GameObject name equals modelName within the part group whose item id
+    /// equals itemId, and hides the rest of that group.
     /// </summary>
-    private void SetParts(Room room, CustomizableObjectType obj, string data, string index)
+    private void SetParts(Room room, CustomizableObjectType objectType, string itemId, string modelName)
     {
-        if (room != _room || obj != _customizableObjectType) return;
-        if (data == null) return;
+        if (room != _room || objectType != _customizableObjectType) return;
+        if (itemId == null) return;
 
         if (!HasCustomParts) return;
 
         foreach (var part in _parts)
         {
-            if (part.ItemData.Id == data)
+            if (part.ItemData.Id == itemId)
             {
                 int j = 0;
 
@@ -400,7 +400,7 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
                 {
                     model.SetActive(false);
 
-                    if (model.name == index)
+                    if (model.name == modelName)
                     {
                         model.SetActive(true);
 
@@ -415,16 +415,16 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
         }
     }
 
-    private void SetPartsColor(Room room, CustomizableObjectType obj, string data, MaterialType index)
+    private void SetPartsColor(Room room, CustomizableObjectType objectType, string itemId, MaterialType materialType)
     {
-        if (room != _room || obj != _customizableObjectType) return;
-        if (data == null) return;
+        if (room != _room || objectType != _customizableObjectType) return;
+        if (itemId == null) return;
         
         if (!HasCustomParts) return;
 
         foreach (var part in _parts)
         {
-            if (part.ItemData.Id == data)
+            if (part.ItemData.Id == itemId)
             {
                 // The outer loop only repeats the assignment once per material in the storage; the
                 // result is the same as a single pass, but the viewed list gets one entry per
@@ -433,9 +433,9 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
                 {
                     foreach (var model in part.Parts)
                     {
-                        model.GetComponent<Renderer>().materials = part.MaterialStorage.GetMaterials(index);
+                        model.GetComponent<Renderer>().materials = part.MaterialStorage.GetMaterials(materialType);
 
-                        _viewedMaterialTypeForParts.Add(index);
+                        _viewedMaterialTypeForParts.Add(materialType);
                     }
                 }
             }

@@ -343,9 +343,9 @@ public interface IHeatable
     /// <summary>
     /// Resets the keeping temperature.
     /// </summary>
-    /// <param name="value1">The value1.</param>
-    /// <param name="value2">The value2.</param>
-    void ResetKeepingTemperature(float value1, float value2);
+    /// <param name="oldValue">The old value.</param>
+    /// <param name="newValue">The new value.</param>
+    void ResetKeepingTemperature(float oldValue, float newValue);
 
     /// <summary>
     /// Determines whether heating ingredients can be burned.
