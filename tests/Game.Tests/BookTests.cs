@@ -236,7 +236,7 @@ public class BookTests
         Assert.Equal(2, Active("Sample Bar").Single().GetComponent<FinalProduct>().InfoLayoutDecoratingLayoutSaveInfo.Elements.Count);
     }
 
-    // D3 fault: confirming again in the same window with nothing added takes nothing more.
+    // D3 rule: confirming again in the same window with nothing added takes nothing more.
     [Fact]
     public void ConfirmingDecoratingAgainChargesNothingMore()
     {
@@ -256,7 +256,7 @@ public class BookTests
         Assert.Single(Active("Sprinkles Box 1"));
     }
 
-    // D3 fault: a bar decorated with three sprinkles and set on the table again counts them; the
+    // D3 rule: a bar decorated with three sprinkles and set on the table again counts them; the
     // budget of 10 takes two more, the third is refused; confirming asks first, with a title.
     [Fact]
     public void DecoratingADecoratedBarCountsItsSprinkles()
@@ -272,7 +272,7 @@ public class BookTests
         Assert.Contains("[Log] [Modal Window] Design/AlreadyDecoratedTitle", Output.Lines);
     }
 
-    // D3 fault: loading a saved layout over other sprinkles counts the loaded ones only and leaves
+    // D3 rule: loading a saved layout over other sprinkles counts the loaded ones only and leaves
     // nothing to confirm on exit.
     [Fact]
     public void LoadingADecoratingLayoutLeavesItUnchanged()

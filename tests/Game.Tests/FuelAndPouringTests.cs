@@ -69,8 +69,8 @@ public class FuelAndPouringTests
         Assert.Equal(0f, Object.FindObjectOfType<PowerManager>().CurrentPowerAmount);
     }
 
-    // Fault: the only coal burnt out left the furnace at 6/30 and it never said it was out of
-    // fuel (the coal's amount fell only at exact multiples of its calories).
+    // The only coal, burnt out, leaves the furnace empty and out of fuel (the coal's amount
+    // follows its calories left, not only their exact multiples).
     [Fact]
     public void BurntOutCoalLeavesTheFurnaceEmpty()
     {
@@ -117,8 +117,8 @@ public class FuelAndPouringTests
         Assert.Contains("Quality: Ingredients/Quality/Basic", Output.InfoRows());
     }
 
-    // Fault: a pour started within the 1.5 s cooldown after the last one poured nothing for that
-    // whole use; it starts once the cooldown is over.
+    // A pour started within the 1.5 s cooldown after the last one starts once the cooldown is
+    // over.
     [Fact]
     public void PourInTheCooldownStartsWhenItEnds()
     {

@@ -46,8 +46,8 @@ public class ProcessingTests
         Assert.Empty(Object.FindObjectsOfType<Mortar>().Single(mortar => mortar.name == "Spare Mortar").IngredientsParameters);
     }
 
-    // Fault: at start the bowl's mix of cocoa mass and sugar, which stirs into chocolate, showed
-    // "Matching recipe found: No" (the preview was made only after a save was loaded).
+    // At start the bowl's mix of cocoa mass and sugar, which stirs into chocolate, shows its
+    // matching recipe (the preview is made without a save being loaded).
     [Fact]
     public void BowlShowsItsMatchingRecipeAtStart()
     {
