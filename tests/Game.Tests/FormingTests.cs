@@ -191,7 +191,8 @@ public class FormingTests
         Assert.True(Shown("The icing container is empty"));
     }
 
-    // F4 rule: with no nozzle fitted the machine applies nothing and does not start.
+    // F4 rule: with no nozzle fitted the machine applies nothing and does not start, so the bar
+    // stays free to take.
     [Fact]
     public void IcingMachineWithoutNozzleAppliesNothing()
     {
@@ -200,15 +201,6 @@ public class FormingTests
         InputPlayer.Wait(6f);
         Assert.False(Shown("The icing machine has stopped"));
         Assert.False(bar.IngredientParameters.TryGetIngredientParameterForUseType(IngredientUseType.Icing, out _));
-    }
-
-    // Fault: with no nozzle fitted the pulled lever left the machine working for ever and the bar locked on it.
-    [Fact]
-    public void IcingMachineWithoutNozzleLeavesTheBarFree()
-    {
-        FinalProduct bar = BarOnIcingMachine(scene => scene.WithoutUpgrade(UnlockType.IcingNozzleCircle));
-        Pull("IcingLever", 1f);
-        InputPlayer.Wait(6f);
         Use("IcingArea");
         Assert.Equal(bar, Object.FindObjectOfType<PlayerInteraction>().ItemInHand?.GetComponent<FinalProduct>());
     }
