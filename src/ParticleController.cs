@@ -124,7 +124,7 @@ public class ParticleController : MonoBehaviour, IServiceLocatorComponent
         {
             foreach (var particle in _particleSystems)
             {
-                SetEmission(particle, value, index);
+                SetEmission(particle, value, index, _emissionRateOverTimeList);
                 SetSizeDepends(particle, value);
                 index++;
             }
@@ -133,7 +133,7 @@ public class ParticleController : MonoBehaviour, IServiceLocatorComponent
         {
             foreach (var particle in _particleSystemsForMixing)
             {
-                SetMixingEmission(particle, value * _mixingEmmisionModifier, index);
+                SetEmission(particle, value * _mixingEmmisionModifier, index, _mixingEmissionRateOverTimeList);
                 index++;
             }
         }
@@ -253,18 +253,11 @@ public class ParticleController : MonoBehaviour, IServiceLocatorComponent
                 shape.scale = _shapeSize;
         }
     }
-    private void SetEmission(ParticleSystem particle, float value, int index) 
+    private void SetEmission(ParticleSystem particle, float value, int index, List<float> emissionRates) 
     {
         if (value < 0 || index < 0 || particle == null) return;
         var emission = particle.emission;
-        emission.rateOverTime = _emissionRateOverTimeList[index] * value;
-    }
-    private void SetMixingEmission(ParticleSystem particle, float value, int index)
-    {
-        if (value < 0 || index < 0 || particle == null) return;
-        if (index >= _mixingEmissionRateOverTimeList.Count) return;
-        var emission = particle.emission;
-        emission.rateOverTime = _mixingEmissionRateOverTimeList[index] * value;
+        emission.rateOverTime = emissionRates[index] * value;
     }
     private void SetSizeDepends(ParticleSystem particle, float value) 
     {
