@@ -245,7 +245,8 @@ public class Dispenser : IngredientContainer, IStartable
 
         if (itemInHand != null)
         {
-            if (_fundsManager != null && _fundsManager.AvailableFunds < _refillCost && itemInHand.TryGetServiceLocatorComponent(out ItemDataContainer handItemData) && handItemData.ItemData is EmptyHand)
+            bool isEmptyHand = itemInHand.TryGetServiceLocatorComponent(out ItemDataContainer itemDataContainer) && itemDataContainer.ItemData is EmptyHand;
+            if (isEmptyHand && _fundsManager != null && _fundsManager.AvailableFunds < _refillCost)
             {
                 failureReasons.Add(FailureReason.LackOfFunds);
             }
@@ -253,7 +254,7 @@ public class Dispenser : IngredientContainer, IStartable
             {
                 // A full dispenser refuses an empty hand, and also refuses a pack of the same
                 // ingredient. A pack of a different ingredient is still accepted.
-                if(itemInHand.TryGetServiceLocatorComponent(out ItemDataContainer itemDataContainer) && itemDataContainer.ItemData is EmptyHand)
+                if(isEmptyHand)
                 {
                     failureReasons.Add(FailureReason.IsFull);
                 }
