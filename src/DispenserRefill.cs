@@ -12,8 +12,7 @@ public class DispenserRefill : IngredientContainer, IStartable
     private Coroutine _scaleVisualsCoroutine;
     private bool _isScalingVisuals = false;
     private int _originalAmount;
-    private Vector3 _fullVisualsScale;
-    private bool _hasFullVisualsScale = false;
+    private Vector3? _fullVisualsScale;
 
     public void CustomStart()
     {
@@ -103,15 +102,7 @@ public class DispenserRefill : IngredientContainer, IStartable
         _fullVisuals.transform.localScale = targetScale;
     }
 
-    private Vector3 GetFullVisualsScale()
-    {
-        if (!_hasFullVisualsScale)
-        {
-            _fullVisualsScale = _fullVisuals.transform.localScale;
-            _hasFullVisualsScale = true;
-        }
-        return _fullVisualsScale;
-    }
+    private Vector3 GetFullVisualsScale() => _fullVisualsScale ??= _fullVisuals.transform.localScale;
 
     public override bool CanBeInteractedWith(out HashSet<FailureReason> failureReasons, ServiceLocator caller = null, ServiceLocator itemInHand = null, ServiceLocator itemInInteraction = null)
     { 
