@@ -163,7 +163,7 @@ namespace Behaviours.AI
 				};
 				// The placeholder name only keeps the label lookup from failing; such a machine
 				// gets no self-entry below.
-				SetTooltip(machineMenu, TranslationKeys.GetMachine(machine.ItemDataContainer != null ? machine.ItemDataContainer.name : "Missing ItemDataContainer"));
+				SetTooltip(machineMenu, TranslationKeys.GetMachine(GetMachineName(machine)));
 				if (machine.Machine.IsUsableByAI && machine.ItemDataContainer != null)
 				{
 					AICommandMenuItem<Machine> machineSubMenu = new AICommandMenuItem<Machine>
@@ -232,7 +232,7 @@ namespace Behaviours.AI
 			{
 				AICommandMenuItem machineMenu = new AICommandMenuItem();
 				// As in the use-item-on menu, the placeholder name only keeps the label lookup from failing.
-				SetTooltip(machineMenu, TranslationKeys.GetMachine(machine.ItemDataContainer != null ? machine.ItemDataContainer.name : "Missing ItemDataContainer"));
+				SetTooltip(machineMenu, TranslationKeys.GetMachine(GetMachineName(machine)));
 				foreach (MachinePart machinePart in machine.Parts)
 				{
 					// Only parts and elements that implement IAIUsable and report
@@ -308,7 +308,7 @@ namespace Behaviours.AI
 			foreach (MachineData machine in _machinesManager.Machines)
 			{
 				AICommandMenuItem machineMenu = new AICommandMenuItem();
-				SetTooltip(machineMenu, TranslationKeys.GetMachine(machine.ItemDataContainer != null ? machine.ItemDataContainer.name : "Missing ItemDataContainer"));
+				SetTooltip(machineMenu, TranslationKeys.GetMachine(GetMachineName(machine)));
 				foreach (MachinePart machinePart in machine.Parts)
 				{
 					if (machinePart.IsUsableByAI)
@@ -365,7 +365,7 @@ namespace Behaviours.AI
 							if (maintenanceElement == null || anyPartHasIssues) continue; //only Tighten the Screws for Facility are supported
 							if (maintenanceElement.IsDamaged == false) continue;
 							LocalizedString tighten = TranslationKeys.Translate(TranslationKeys.MachineTightenScrews,
-								new TranslationParameter(TranslationKeys.ItemKey, TranslationKeys.GetMachine(machine.ItemDataContainer != null ? machine.ItemDataContainer.name : "Missing ItemDataContainer"))
+								new TranslationParameter(TranslationKeys.ItemKey, TranslationKeys.GetMachine(GetMachineName(machine)))
 							);
 							SetTooltip(machineSubMenu, tighten);
 							machineSubMenu.Action = CreateTightenScrewAction(maintenanceElement.MyServiceLocator, machineSubMenu.Tooltip);
@@ -515,6 +515,11 @@ namespace Behaviours.AI
 		private void SetTooltip(IHasTooltip tooltip, LocalizedString tooltipText)
 		{
 			tooltip.Tooltip = CreateTooltip(tooltipText);
+		}
+
+		private static string GetMachineName(MachineData machine)
+		{
+			return machine.ItemDataContainer != null ? machine.ItemDataContainer.name : "Missing ItemDataContainer";
 		}
 		
 		/// <summary>
