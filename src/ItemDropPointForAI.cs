@@ -235,7 +235,6 @@ public class ItemDropPointForAI : MonoBehaviour
 			Vector3? scaledSize = AbsVector(mainCollider.transform.TransformVector(mainCollider.size.x, 0f, 0f))
 				+ AbsVector(mainCollider.transform.TransformVector(0f, mainCollider.size.y, 0f))
 				+ AbsVector(mainCollider.transform.TransformVector(0f, 0f, mainCollider.size.z));
-			SetAbsoluteValues(ref scaledSize);
 			size = scaledSize + padding * Vector3.one;
 			center = mainCollider.center;
 
@@ -311,7 +310,7 @@ public class ItemDropPointForAI : MonoBehaviour
 			return;
 		}
 
-		vector = new Vector3(Mathf.Abs(vector.Value.x), Mathf.Abs(vector.Value.y), Mathf.Abs(vector.Value.z));
+		vector = AbsVector(vector.Value);
 	}
 
 	private static Vector3 AbsVector(Vector3 vector)

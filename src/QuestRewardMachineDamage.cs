@@ -43,11 +43,11 @@ public class QuestRewardMachineDamage : AQuestReward
 
         MachineData machineData;
         // Only the first machine whose item data matches is damaged.
-        if (!machinesManager.Machines.Any((data) => data.Machine?.GetItemData() == _machineItemData))
+        machineData = machinesManager.Machines.FirstOrDefault((machineData) => machineData.Machine?.GetItemData() == _machineItemData);
+        if (machineData == null)
         {
             yield break;
         }
-        machineData = machinesManager.Machines.FirstOrDefault((machineData) => machineData.Machine?.GetItemData() == _machineItemData);
         ServiceLocator locator = machineData.Machine.MyServiceLocator;
 
         if (!locator.TryGetServiceLocatorComponent(out MaintenanceController maintenanceController))
