@@ -240,9 +240,6 @@ public class LeverController : MachineElementController
     
     public override void BackToStartPosition()
     {
-        // Clearing the start rotation makes the rest pose the transform's identity rotation rather
-        // than the captured one.
-        _startRotation = Vector3.zero;
         base.BackToStartPosition();
     }
 
