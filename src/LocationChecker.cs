@@ -155,10 +155,6 @@ public class LocationChecker : MonoBehaviour, IServiceLocatorComponent, IStartab
                 locationsFromColliders.Add(locationCollider.Location);
         }
         
-        // Clearing here means a location that was left always differs from the new result, so
-        // SetLocation raises the event even when the new result is null.
-        if (!locationsFromColliders.Contains(CurrentLocation)) CurrentLocation = null;
-        
         var highestPriorityLoc = (LocationSettings)null;
         
         foreach (var location in locationsFromColliders)
