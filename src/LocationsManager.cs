@@ -100,8 +100,9 @@ public class LocationsManager : MonoBehaviour, IServiceLocatorComponent, IAwake
             return false;
         }
 
-        // When several locations contain the position, the first one in the list wins.
-        locationSettings = Locations.FirstOrDefault(location => location.IsObjectInsideLocation(position));
+        // When several locations contain the position, the one of highest priority wins.
+        locationSettings = Locations.Where(location => location.IsObjectInsideLocation(position))
+            .OrderByDescending(location => location.LocationPriority).FirstOrDefault();
 
         return locationSettings != null;
     }
