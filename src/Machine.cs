@@ -60,8 +60,8 @@ public abstract class Machine : MonoBehaviour, IAwake, IHasInfo, IUnlockable, IU
     [SerializeField] [Range(.001f, 5f)] protected float _failChanceModifier = .1f;
 
     /// <summary>
-    /// These chances are read as percent against 100 × modifier in CheckIfShouldFail; the min..max
-    /// band is the range the percentage modifier is drawn from.
+    /// These chances are read as percent against a roll of 0..100 × modifier in CheckIfShouldFail;
+    /// the min..max band is the range the percentage modifier is drawn from.
     /// </summary>
     [SerializeField]
     protected EnumValueList<PowerLevelStatus, int> _powerLevelFailChance = new EnumValueList<PowerLevelStatus, int>(0)
@@ -840,10 +840,10 @@ public abstract class Machine : MonoBehaviour, IAwake, IHasInfo, IUnlockable, IU
             return false;
         }
 
-        // A stored chance is compared against 100 × modifier, so with the default modifier 1 any
-        // chance below 100 returns false here. Example: Critical power chance 50 < 100 means no
-        // fail; a modifier of 0.4 gives 40, so a chance of 50 passes on to the modifier roll.
-        if (100 * failChanceModifier > chance)
+        // A roll of 0..100 scaled by the modifier is compared against the stored chance, so with
+        // the default modifier 1 a chance of 50 fails half the time; a modifier of 0.4 shrinks the
+        // roll to 0..40, so a chance of 50 always fails.
+        if (UnityEngine.Random.Range(0f, 100f) * failChanceModifier > chance)
         {
             return false;
         }
