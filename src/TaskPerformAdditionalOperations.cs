@@ -40,7 +40,7 @@ public class TaskPerformAdditionalOperations : NodeTask {
         if (_itemServiceLocator == null)
         {
             if (!_isInitializedByNodeCreator)
-                TryGetData(NodeDataType.ItemDataContainer, out _itemServiceLocator, this);
+                TryGetData(NodeDataType.ItemServiceLocator, out _itemServiceLocator, this);
             else
             {
                 if (_behaviourTree != null && _behaviourTree.Controller != null)
