@@ -180,12 +180,10 @@ public class MaintenanceElement : MachinePart, IControllableManually, IInteracta
 				return;
 			}
 			
-			_isValueChangingOverTime = true;
-			
 			if (gameObject.activeSelf)
 			{
-				// If the object is inactive the flag stays set and further timed changes are
-				// ignored.
+				// If the object is inactive nothing runs and the flag stays clear.
+				_isValueChangingOverTime = true;
 				StartCoroutine(ChangeValueOverTimeCoroutine(value));
 			}
 		}
