@@ -115,6 +115,13 @@ public class Unlockable : MonoBehaviour, IServiceLocatorComponent, IUnlockable, 
         //Включаем Unlockable'ы
         Toggle(_unlockablesToActivate, true, false);
 
+        // Rescans only the areas of the colliders this unlock turns off, so paths can pass
+        // through them; skipped when restoring from a save. Their bounds are read before they or
+        // their objects are turned off, as a turned-off collider has empty bounds; the queued
+        // graph update runs after this frame's changes.
+        if (_updateAstarGraph && !fromSave)
+            UpdateAstarGraph(_collidersToDeactivate);
+
         //Выключаем визуалы
         Toggle(_visualsToDeactivate, false);
 
@@ -136,11 +143,6 @@ public class Unlockable : MonoBehaviour, IServiceLocatorComponent, IUnlockable, 
         // showNotifications and _showRewardNotification must both be set for the notification and
         // its sound.
         if (showNotifications) ShowRewardNotification();
-
-        // Rescans only the areas of the colliders this unlock turned off, so paths can pass
-        // through them; skipped when restoring from a save.
-        if (_updateAstarGraph && !fromSave)
-            UpdateAstarGraph(_collidersToDeactivate);
 
         // Applied on every unlock, including one restored from a save.
         ApplyStat(_unlockActionStat);
