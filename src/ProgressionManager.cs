@@ -379,8 +379,10 @@ public class ProgressionManager : MonoBehaviour, IServiceLocatorComponent, ISave
 
    public SaveData CollectData(SaveData data)
    {
-        // The set is copied into a new list, so later unlocks do not change the collected data.
-        data.ProgressionUnlocks = new List<UnlockType>(_unlockedUpgrades.ToList());
+        // One entry for each unlocked object of a recorded type, so a type unlocked on several
+        // objects is saved as often. The list is new, so later unlocks do not change the data.
+        data.ProgressionUnlocks = _unlockableObjects.Where(unlockable => unlockable.IsUnlocked && _unlockedUpgrades.Contains(unlockable.UnlockType))
+            .Select(unlockable => unlockable.UnlockType).ToList();
 
         return data;
    }
@@ -389,9 +391,9 @@ public class ProgressionManager : MonoBehaviour, IServiceLocatorComponent, ISave
    {
        if (save is null) return;
        
-       // Saved types unlock with notifications off and fromSave set. Each type goes through
-       // UnlockUpgrade, so it unlocks at most one further locked object.
-       UnlockUpgrades(save.ProgressionUnlocks.ToHashSet<UnlockType>(), false, true);
+       // Saved types unlock with notifications off and fromSave set. Each entry goes through
+       // UnlockUpgrade, which unlocks one further locked object, so a type saved twice unlocks two.
+       foreach (UnlockType unlockType in save.ProgressionUnlocks) UnlockUpgrade(unlockType, false, true);
        _machinesManager.Refresh();
        
        // The A* Pathfinding graph is rescanned so paths account for the restored unlock state.
