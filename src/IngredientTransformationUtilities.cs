@@ -248,23 +248,15 @@ public static class IngredientTransformationUtilities
             Debug.Log($"... into {ingredient.PhysicalForm}!");
         }
 
-        // When parameter changes are disabled, or the list is null or empty, the method returns
-        // here. OnTransformation is then not invoked, even if an earlier step changed something.
-        if (!transformation.Settings.ChangeParameters)
-        {
-            return;
-        }
-        
-        var additionalParameters = transformation.AdditionalParameters;
-        if (additionalParameters == null
-            || additionalParameters.Count <= 0)
-        {
-            return;
-        }
+        // When parameter changes are disabled, or the list is null, no parameter is set, and
+        // OnTransformation still follows an earlier change.
+        var additionalParameters = transformation.Settings.ChangeParameters
+            ? transformation.AdditionalParameters
+            : null;
         
         // Null entries are skipped. A parameter is written only if it differs from the target
         // value, its predicates pass and the setter accepts it.
-        foreach (var additionalParameter in transformation.AdditionalParameters.Where(
+        foreach (var additionalParameter in (additionalParameters ?? new List<AdditionalParameter>()).Where(
                      additionalParameter => additionalParameter != null))
         {
             if (IngredientUtilities.AreParameterValuesEqual(ingredient, additionalParameter.ParameterType,
