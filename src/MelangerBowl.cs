@@ -379,12 +379,13 @@ public class MelangerBowl : IngredientContainer, ITransformable, IUnlockable
         ingredientParameters.Quality = IngredientUtilities.GetAverageQuality(IngredientsParameters);
 
         // Quality starts as the average of the inputs, then moves one step: down on failure unless
-        // already VeryBad, up when power level exceeds 3.
+        // already Defective, up when power level exceeds 3 unless already Gourmet.
         if (shouldFail && ingredientParameters.Quality > IngredientQuality.Defective)
         {
             ingredientParameters.Quality--;
         }
-        else if (!shouldFail && _melanger != null && (int)_melanger.GetPowerLevel() > 3)
+        else if (!shouldFail && _melanger != null && (int)_melanger.GetPowerLevel() > 3
+                 && ingredientParameters.Quality < IngredientQuality.Gourmet)
         {
             ingredientParameters.Quality++;
         }
