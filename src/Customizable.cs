@@ -696,8 +696,8 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
     }
 
     /// <summary>
-    /// Sends the position of each active model within the requested group; it is sent through the
-    /// material-index setter.
+    /// Sends the position of each active model within the requested group through the
+    /// shape-index setter.
     /// </summary>
     private void SendShapeInfoToCustomizationManagerForParts(Room room, CustomizableObjectType customizableObjectType,
         string itemDataId)
@@ -731,7 +731,7 @@ public class Customizable : MonoBehaviour, IServiceLocatorComponent, IAwake, ILo
                         }
                         else
                         {
-                            _customizationManager.SetIndexForMaterialTypeForParts(i);
+                            _customizationManager.SetIndexForShapeTypeForParts(i);
                         }
                     }
                 }
