@@ -1,10 +1,12 @@
 using UnityEngine;
 
-
+/// <summary>
+/// A world point that a tooltip follows; call UpdatePosition before reading Point.
+/// </summary>
 public interface ITooltipPoint
 {
-    Vector3 Point { get; }
-    void UpdatePosition();
+    public void UpdatePosition();
+    public Vector3 Point { get; }
 }
 
 
