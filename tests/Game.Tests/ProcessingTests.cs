@@ -175,7 +175,8 @@ public class ProcessingTests
 
     // M6: a batch at the optimal power level tempers the bitter chocolate at the machine's 31 °C,
     // which its barometer shows. With the upgrades installed and the power lever pushed to
-    // critical, the batch left running past its end fails.
+    // critical, the batch left running a few seconds past its end fails: each second past it
+    // rolls against the critical chance.
     [Fact]
     public void TemperingMachineTempersOrFailsAtCriticalPower()
     {
@@ -184,7 +185,7 @@ public class ProcessingTests
         Assert.Contains(Output.InfoRows(), row => row.StartsWith("Parameters/Chocolate Type/Bitter (Parameters/IsTempered): 400g"));
         Assert.Equal("31", GameObject.Find("Tempering Machine Barometer Text").GetComponent<TMPro.TMP_Text>().text);
 
-        Play(new[] { UnlockAll, "walk Tempering Machine" }, Work("Tempering Machine Power Lever", 1, 1.5f), TemperingRun(15f));
+        Play(new[] { UnlockAll, "walk Tempering Machine" }, Work("Tempering Machine Power Lever", 1, 1.5f), TemperingRun(6f));
         Assert.Equal(PowerLevelStatus.Critical, Find<TemperingMachine>().CurrentPowerLevelStatus);
         Assert.Contains("[Log] [Notification] Tempering process failed", Output.Lines);
         Assert.Contains(Output.InfoRows(), row => row.StartsWith("Parameters/Chocolate Type/Bitter: 400g"));
