@@ -67,6 +67,27 @@ public class GameStateTests
         Assert.Contains(EngineLoop.AllGameObjects(), item => item.name == "Rubbish");
     }
 
+    // G1: what the debug panel unlocks is unlocked again after a quit and a new start, each of
+    // several objects of one upgrade type (here the objects of no type) included.
+    [Fact]
+    public void UnlockedObjectsStayUnlockedOverAQuit()
+    {
+        string saveFile = Path.Combine(Application.persistentDataPath, "save.json");
+        try
+        {
+            InputPlayer.Play("click Unlocks/Unlock All WITHOUT Notifications", "wait 0.5");
+            InputPlayer.Run("quit");
+
+            InputPlayer.Play("wait 0.5");
+            Assert.All(EngineLoop.AllGameObjects().Select(item => item.GetComponent<Unlockable>()).Where(unlockable => unlockable != null),
+                unlockable => Assert.True(unlockable.IsUnlocked, unlockable.name));
+        }
+        finally
+        {
+            File.Delete(saveFile);
+        }
+    }
+
     // G2: a decoration put on the shelf sets the achievement and counts in the stat; the cup, of
     // another item type, counts in neither.
     [Fact]
