@@ -178,9 +178,9 @@ public class ProgressionManager : MonoBehaviour, IServiceLocatorComponent, ISave
     }
     
     /// <summary>
-    /// Unlocks upgrades based on the passed hashHet.
+    /// Unlocks upgrades based on the passed collection, one UnlockUpgrade for each entry.
     /// </summary>
-    public void UnlockUpgrades(HashSet<UnlockType> unlockTypes, bool showNotifications = true, bool fromSave = false)
+    public void UnlockUpgrades(ICollection<UnlockType> unlockTypes, bool showNotifications = true, bool fromSave = false)
     {
         if (unlockTypes is null || unlockTypes.Count <= 0) return;
         
@@ -393,7 +393,7 @@ public class ProgressionManager : MonoBehaviour, IServiceLocatorComponent, ISave
        
        // Saved types unlock with notifications off and fromSave set. Each entry goes through
        // UnlockUpgrade, which unlocks one further locked object, so a type saved twice unlocks two.
-       foreach (UnlockType unlockType in save.ProgressionUnlocks) UnlockUpgrade(unlockType, false, true);
+       UnlockUpgrades(save.ProgressionUnlocks, false, true);
        _machinesManager.Refresh();
        
        // The A* Pathfinding graph is rescanned so paths account for the restored unlock state.
